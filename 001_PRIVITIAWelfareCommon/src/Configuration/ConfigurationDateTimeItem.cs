@@ -1,0 +1,63 @@
+using System;
+
+
+namespace PRIVITIA.Welfare.Common.Configuration
+{
+    /// <summary>
+    /// Encapsulates a configuration item that stores
+    ///    dates and times
+    /// </summary>
+    internal class ConfigurationDateTimeItem : ConfigurationItem
+    {
+        #region constructors
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		/// <param name="name">dat item name</param>
+		/// <param name="key">date item key</param>
+		/// <param name="state">date item state</param>
+        public ConfigurationDateTimeItem(string name, string key, 
+            Common.Configuration.ServiceAgents.State state)
+			: this(name, key, DateTime.Now, state)
+		{			
+		}
+
+		/// <summary>
+		/// Overloaded constructor to specify item initial value
+		/// </summary>
+		/// <param name="name">date item name</param>
+		/// <param name="key">date item key</param>
+		/// <param name="dateTime">date item initial value</param>
+		/// <param name="state">date item state</param>
+		public ConfigurationDateTimeItem(string name, string key, DateTime dateTime, 
+            Common.Configuration.ServiceAgents.State state)
+            : base(name, key, ConfigurationValueType.DateTime, state)
+        {
+            _value =  dateTime;
+        }
+		#endregion
+		#region private fields
+		/// <summary>
+		/// stores the date item value
+		/// </summary>
+		private DateTime _value;
+		#endregion
+		#region overrides
+		/// <summary>
+		/// sets the date item's value
+		/// </summary>
+		/// <param name="value"></param>
+		internal override void SetValue(string value)
+		{
+			_value =  Convert.ToDateTime(value);
+		}
+		/// <summary>
+		/// returns the date item's value
+		/// </summary>
+        public override DateTime GetDateTime()
+        {
+            return _value;
+        } 
+		#endregion
+	}
+}

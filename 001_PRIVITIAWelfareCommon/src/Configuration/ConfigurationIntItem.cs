@@ -1,0 +1,30 @@
+using System;
+
+namespace PRIVITIA.Welfare.Common.Configuration
+{
+    internal class ConfigurationIntItem : ConfigurationItem
+    {
+        private int _value;
+        public ConfigurationIntItem(string name, string key, 
+            Common.Configuration.ServiceAgents.State state)
+            : base(name, key, ConfigurationValueType.Int, state)
+        {
+            _value = 0;
+        }
+
+        public ConfigurationIntItem(string name, string key, int value, 
+            Common.Configuration.ServiceAgents.State state)
+            : base(name, key, ConfigurationValueType.Int, state)
+        {
+            _value = value;
+        }
+        internal override void SetValue(string value)
+        {
+            _value = Convert.ToInt32(value);
+        }
+        public override int GetInt()
+        {
+            return _value;
+        }
+    }
+}

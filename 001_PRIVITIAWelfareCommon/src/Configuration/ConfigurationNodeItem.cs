@@ -1,0 +1,18 @@
+using System.Xml.XPath;
+
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+
+namespace PRIVITIA.Welfare.Common.Configuration
+{
+    public class ConfigurationNodeItem : ConfigurationItem
+    {
+        public ConfigurationNodeItem(string name, string key, State state)
+            : base(name, key, ConfigurationValueType.Node, state)
+        {
+        }
+
+        internal override void SetValue(string value)
+        {
+        }
+    }
+}

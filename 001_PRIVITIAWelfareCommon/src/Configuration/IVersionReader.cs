@@ -1,0 +1,9 @@
+namespace PRIVITIA.Welfare.Common.Configuration
+{
+    public interface IVersionReader
+    {
+        bool HasVersion { get; }
+
+        string ReadVersion();
+    }
+}

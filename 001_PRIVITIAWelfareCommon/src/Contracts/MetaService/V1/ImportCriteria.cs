@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
+{
+    [Serializable]
+    [DataContract]
+    public enum ImportCriteria
+    {
+        [EnumMember]
+        AddValue,
+
+        [EnumMember]
+        AddValueOnce,
+
+        [EnumMember]
+        SetValueState
+    }
+}

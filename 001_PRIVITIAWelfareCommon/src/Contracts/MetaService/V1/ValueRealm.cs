@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
+{
+    [Serializable]
+    [DataContract]
+    public enum ValueRealm
+    {
+        [EnumMember] System = 1,
+        [EnumMember] Domain = 2
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V2
+{
+    [DataContract]
+    public class SaveChangeSetRequest
+    {
+        [DataMember]
+        public string Domain;
+
+        [DataMember]
+        public List<StateListItem<V1.ConfigurationValue>> ConfigurationValues;
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
+{
+    [Serializable]
+    [DataContract]
+    public class SaveMetaKeyChangeSetRequest
+    {
+        public SaveMetaKeyChangeSetRequest()
+        {
+            MetaKeys = new List<StateListItem<MetaKey>>();
+        }
+
+        [DataMember]
+        public List<StateListItem<MetaKey>> MetaKeys { get; set; }
+    }
+}

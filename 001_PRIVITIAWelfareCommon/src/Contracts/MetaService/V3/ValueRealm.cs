@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
+{
+    [Serializable]
+    [DataContract]
+    [Flags]
+    public enum ValueRealm
+    {
+        [EnumMember] System = 1,
+        [EnumMember] Domain = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Interfaces
+{
+    public interface IFlushable
+    {
+        void Flush();
+    }
+}

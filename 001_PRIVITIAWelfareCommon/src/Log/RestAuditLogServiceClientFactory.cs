@@ -1,0 +1,10 @@
+using PRIVITIA.Welfare.Common.Contracts.LogService.V1;
+using PRIVITIA.Welfare.Common.Net;
+
+namespace PRIVITIA.Welfare.Common.Log {
+    class RestAuditLogServiceClientFactory : IWcfClientFactory<IAuditLog> {
+        public IWcfClient<IAuditLog> Create(IExecutionContext context = null) {
+            return new RestAuditLogServiceClient(context);
+        }
+    }
+}

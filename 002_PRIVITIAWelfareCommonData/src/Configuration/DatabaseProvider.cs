@@ -1,0 +1,10 @@
+namespace PRIVITIA.Welfare.Common.Data.Configuration;
+
+/// <summary>
+/// An enumeration of the supported database types.
+/// </summary>
+public enum DatabaseProvider
+{
+    Unknown,
+    SqlServer
+};

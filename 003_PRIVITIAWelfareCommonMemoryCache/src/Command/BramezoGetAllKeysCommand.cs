@@ -1,0 +1,29 @@
+namespace PRIVITIA.Welfare.Common.MemoryCache.Command
+{
+    public class BramezoGetAllKeysCommand : CommandBase
+    {
+        public BramezoGetAllKeysCommand(ICacheContext cacheContext)
+            : base(cacheContext)
+        {
+            RestrictedCommand = true;
+        }
+
+        public override Result Execute()
+        {
+            System.Collections.Generic.Dictionary<string, string> keyValues;
+
+            using (CacheContext.AcquireReaderLock())
+            {
+                keyValues = CacheContext.GetAllKeys();
+            }
+
+            var sw = new System.IO.StringWriter();
+            foreach (var keyValue in keyValues)
+            {
+                sw.WriteLine(keyValue.Key + " " + keyValue.Value);
+            }
+            sw.WriteLine("END");
+            return new Result(sw.ToString());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace PRIVITIA.Welfare.Common.MemoryCache.Command
+{
+    public abstract class LruCrawlerCommandBase : CommandBase
+    {
+        protected LruCrawlerCommandBase(ICacheContext cacheContext)
+            : base(cacheContext)
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace PRIVITIA.Welfare.Common.MemoryCache
+{
+    public delegate void SyncRemoveDelegate(object sender, SyncRemoveEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace PRIVITIA.Welfare.Common.MemoryCache
+{
+    public delegate void SyncSetDelegate(object sender, SyncSetEventArgs e);
+}

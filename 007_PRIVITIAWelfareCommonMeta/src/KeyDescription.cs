@@ -1,0 +1,5 @@
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+
+namespace PRIVITIA.Welfare.Common.Meta
+{
+}

@@ -1,0 +1,17 @@
+namespace PRIVITIA.Welfare.Common.ServiceModel
+{
+    public enum AuthenticationScheme
+    {
+        /// <summary>
+        /// No authentication was required.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Represents a secure token service identity provider.  This is a token
+        /// from GetToken or IValidateToken.
+        /// </summary>
+        IdentityProvider,
+        BasicAuthentication,
+        TrustedTransport
+    }
+}

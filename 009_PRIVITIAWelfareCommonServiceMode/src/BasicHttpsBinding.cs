@@ -1,0 +1,12 @@
+using System.ServiceModel;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel
+{
+    public class BasicHttpsBinding : BasicHttpBinding
+    {
+        public BasicHttpsBinding()
+            : base(BasicHttpSecurityMode.Transport)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel
+{
+    interface IStatisticsService<out TChannel> : IDisposable
+    {
+        TChannel Channel { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using PRIVITIA.Welfare.Common.ServiceModel.V2;
+using System.Runtime.Serialization;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel.V1.FaultContracts
+{
+    [DataContract]
+    public class ArtifactServiceFault : FaultContract
+    {
+        public ArtifactServiceFault(int errorId, string message, string correlationId)
+            : base(errorId, message, correlationId)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.ServiceModel;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel.V1.ServiceContracts
+{
+    [MessageContract]
+    public class CreateAccessTokenRequest : CreateTokenRequest
+    { }
+}

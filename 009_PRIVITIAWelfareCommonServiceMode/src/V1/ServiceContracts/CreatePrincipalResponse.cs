@@ -1,0 +1,12 @@
+using System;
+using System.ServiceModel;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel.V1.ServiceContracts
+{
+    [MessageContract]
+    public class CreatePrincipalResponse
+    {
+        [MessageBodyMember]
+        public String Key;
+    }
+}

@@ -1,0 +1,19 @@
+using System.ServiceModel;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel.V1.ServiceContracts
+{
+    [MessageContract]
+    public class CreateShortLivedArtifactsRequest
+    {
+        [MessageBodyMember]
+        public string DomainId;
+        [MessageBodyMember]
+        public string IdentityKey;
+        [MessageBodyMember]
+        public string Uri;
+        [MessageBodyMember]
+        public int Number;
+        [MessageBodyMember]
+        public int TimespanMilliseconds;
+    }
+}

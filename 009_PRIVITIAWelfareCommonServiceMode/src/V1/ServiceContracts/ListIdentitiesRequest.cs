@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace PRIVITIA.Welfare.Common.ServiceModel.V1.ServiceContracts
+{
+    [MessageContract]
+    public class ListIdentitiesRequest
+    {
+        [MessageBodyMember]
+        public string DomainId { get; set; }
+    }
+}

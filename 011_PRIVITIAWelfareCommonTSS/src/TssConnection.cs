@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Diagnostics;
+
+namespace PRIVITIA.Welfare.Common.TSS {
+    using MessageProtocol;
+
+    internal class TssConnection : Connection {
+        private const string SecurityServiceService = "\\\\progid:Titan.QSecurityService.1";
+
+        public TssConnection(string hostname, Stream stream, string username, string password, string domain)
+            : base(hostname, stream, SecurityServiceService) {
+            SendLoginRequest(hostname, username, password, domain);
+        }
+
+        public override void Close() {
+            try {
+                SendLogoutRequest();
+            }
+            catch (System.Exception) {
+                // Bury: logout is not critical
+            }
+            base.Close();
+        }
+
+        // Helper
+
+        private void SendLoginRequest(string hostname, string username, string password, string domain) {
+            // Reuse the same encoder as for the other direction
+            var dcs = new MemoryStream();
+            var xr = new MessageStream(dcs);
+            xr.WriteNullString(CmpVersion);
+            xr.WriteNullString(GetConnectedUser(username));
+            xr.WriteNullString(password);
+            xr.WriteNullString(domain);
+            xr.WriteNullString(hostname);
+            xr.WriteNullString("");            
+
+            SendData(ControlType.PrivateConnect, dcs.ToArray(), 0);
+
+            ReadLoginResponse();
+        }
+
+        /// <summary>
+        /// Read unencrypted reply to login.
+        /// </summary>
+        private LoginMessageResponse ReadLoginResponse() {
+            byte[] rdata;
+            MessageHeader rheader;
+            ReadRespone(out rheader, out rdata);
+            return new LoginMessageResponse(rheader, rdata);
+        }
+
+        private void SendLogoutRequest() {
+            var dcs = new MemoryStream();
+            SendData(ControlType.PrivateDisconnect, dcs.ToArray(), 0);
+        }
+
+        // ID for an open connection.
+
+        private static string GetConnectedUser(string user) {
+            var os = Environment.OSVersion.Version;
+            var osId = string.Format("Windows {0}.{1}", os.Major, os.Minor);
+            var hostname = new PRIVITIA.Welfare.Common.OS.IPGlobalProperties().HostName;
+            string applicationId;
+            var entryAssembly = Assembly.GetEntryAssembly();
+            if (entryAssembly == null) {
+                applicationId = Process.GetCurrentProcess().ProcessName;
+            }
+            else {
+                applicationId = string.Format("{0} {1}",
+                    Path.GetFileName(entryAssembly.Location),
+                    entryAssembly.GetName().Version);
+            }
+            var conn = string.Format("\\\\progid:Titan.QSecurityConnection" +
+                "\\system:{0}\\host:{1}\\application:{2} {3}\\screen:0*0\\{4}",
+                osId, hostname, applicationId, CmpVersion, user);
+            return conn;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PRIVITIA.Welfare.Common.Web.Helpers
+{
+    public interface IHelperConfiguration
+    {
+        string ClientCertificateHeader { get; }
+        string PreferredUriScheme { get; }
+
+        bool UseLoadBalancerHeaders { get; }
+        bool UrlDecodeClientCertificate { get; }
+    }
+}

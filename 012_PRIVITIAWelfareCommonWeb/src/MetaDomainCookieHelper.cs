@@ -1,0 +1,64 @@
+using System;
+using PRIVITIA.Welfare.Common.Configuration;
+using System.Web;
+
+namespace PRIVITIA.Welfare.Common.Web
+{
+    public class MetaDomainCookieHelper
+    {
+        public static string MetaDomainCookie
+        {
+            get
+            {
+                string metaDomain = null;
+
+                var context = HttpContext.Current;
+                metaDomain = context.Request.QueryString["domain"];
+                if (string.IsNullOrEmpty(metaDomain))
+                {
+
+                    var cookie = context.Request.Cookies.Get("metadomain");
+                    if (cookie == null)
+                    {
+                        if (ConfigurationManager.IsInitialized)
+                        {
+                            var domains = ConfigurationManager.ListDomains();
+                            var domainCount = domains.Count;
+                            if (domainCount == 1)
+                            {
+                                metaDomain = domains[0].DomainId;
+                            }
+                            else
+                            {
+                                var reader = ConfigurationManager.GetReader(ConfigurationManager.SystemDomain);
+                                if (reader.ContainsKey("Developer.DebugDomain"))
+                                {
+                                    metaDomain = reader.ReadString("Developer.DebugDomain");
+                                }
+                                else
+                                {
+                                    throw new ApplicationException("No domain found!");
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        metaDomain = cookie.Value;
+                    }
+                }
+                return metaDomain;
+            }
+            set
+            {
+                var context = HttpContext.Current;
+
+                if (context.Request.Cookies.Get("metadomain") == null || context.Request.Cookies.Get("metadomain").Value != value)
+                {
+                    var cookie = new HttpCookie("metadomain", value);
+                    context.Response.AppendCookie(cookie);
+                }
+            }
+        }
+    }
+}

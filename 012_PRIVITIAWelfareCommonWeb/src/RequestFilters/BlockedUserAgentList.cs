@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace PRIVITIA.Welfare.Common.Web.RequestFilters
+{
+    public class BlockedUserAgentList : System.Collections.Generic.List<BlockedUserAgent>
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Web.Security
+{
+    public class AllowedFederationProfile
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Web.Security
+{
+    public interface IAccessTokenHandler
+    {
+        bool Handle(IHttpContext context);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Web.Services.Actions
+{
+    public interface IFeatureAuthorizeAction
+    {
+        void Authorize();
+    }
+}

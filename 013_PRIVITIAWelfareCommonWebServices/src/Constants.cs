@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Web.Services
+{
+    public static class Constants
+    {
+        public const string AccessDomainId = "Houston";
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIVITIA.Welfare.Common.Web.Services
+{
+    public enum SoapComparisonMode
+    {
+        Identical,
+        IdenticalSchema,
+        SchemaSubset
+    }
+}

@@ -1,0 +1,8 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.ClientCertInstallerLibrary
+{
+    public enum Permission
+    {
+        FullControl,
+        Read
+    }
+}

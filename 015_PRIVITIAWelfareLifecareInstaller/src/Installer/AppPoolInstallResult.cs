@@ -1,0 +1,9 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
+{
+    public enum AppPoolInstallResult
+    {
+        Success,
+        Warning,
+        Fail
+    }
+}

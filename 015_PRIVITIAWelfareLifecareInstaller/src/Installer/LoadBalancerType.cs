@@ -1,0 +1,8 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
+{
+    public enum LoadBalancerType
+    {
+        None = 0,
+        SslTermination = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
+{
+    public enum ScriptType
+    {
+        IMP = 0,
+        META = 1
+    }
+}

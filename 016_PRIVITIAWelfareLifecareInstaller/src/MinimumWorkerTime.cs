@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+
+namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
+{
+    public class MinimumWorkerTime : IDisposable
+    {
+        private readonly long _minimumTicks;
+        private readonly Stopwatch _stopwatch;
+
+        public MinimumWorkerTime(long minimumTicks)
+        {
+            _minimumTicks = minimumTicks;
+            _stopwatch = new Stopwatch();
+            _stopwatch.Start();
+        }
+
+        public void Dispose()
+        {
+            _stopwatch.Stop();
+            if (_stopwatch.Elapsed.Ticks < _minimumTicks)
+            {
+                Thread.Sleep(new TimeSpan(_minimumTicks - _stopwatch.Elapsed.Ticks));
+            }
+        }
+    }
+}

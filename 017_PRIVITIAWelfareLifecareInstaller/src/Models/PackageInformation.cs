@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models
+{
+    public class PackageInformation
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Setup
+{
+    public enum ActionHandlerResult
+    {
+        Success,
+        Failure,
+        BreakingFailure
+    }
+}

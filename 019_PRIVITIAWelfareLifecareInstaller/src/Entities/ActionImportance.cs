@@ -1,0 +1,9 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Entities
+{
+    public enum ActionImportance
+    {
+        Critical,
+        Important,
+        Normal
+    }
+}

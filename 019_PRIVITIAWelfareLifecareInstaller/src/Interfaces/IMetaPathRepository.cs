@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces
+{
+    public interface IMetaPathRepository
+    {
+        void AddIntegrationPathForAllDomains();
+    }
+}

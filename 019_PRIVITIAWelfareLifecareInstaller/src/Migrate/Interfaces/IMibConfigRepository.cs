@@ -1,0 +1,9 @@
+using PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities;
+
+namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Interfaces
+{
+    public interface IMibConfigRepository
+    {
+        MibConfig Load(string name);
+    }
+}

@@ -1,0 +1,15 @@
+namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Prerequisites
+{
+    public enum PrerequisiteStepStatus
+    {
+        Pending,
+
+        Running,
+
+        Valid,
+
+        Warning,
+
+        Invalid
+    }
+}

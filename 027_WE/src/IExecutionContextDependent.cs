@@ -1,0 +1,10 @@
+using System;
+using PRIVITIA.Welfare.Common;
+
+namespace WE
+{
+    public interface IExecutionContextDependent
+    {
+        Func<IExecutionContext> GetExecutionContext { get; set; }
+    }
+}

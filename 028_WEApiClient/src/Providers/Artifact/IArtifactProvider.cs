@@ -1,0 +1,7 @@
+namespace WE.Api.Client.Providers.Artifact
+{
+    public interface IArtifactProvider
+    {
+        string Get();
+    }
+}

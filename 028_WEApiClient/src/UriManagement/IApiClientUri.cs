@@ -1,0 +1,9 @@
+using System;
+
+namespace WE.Api.Client.UriManagement
+{
+    public interface IApiClientUri
+    {
+        Uri GetCompleteApiUri();
+    }
+}

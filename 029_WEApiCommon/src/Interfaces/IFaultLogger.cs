@@ -1,0 +1,9 @@
+using System;
+
+namespace WE.Api.Common.Interfaces
+{
+    public interface IFaultLogger<in TFault>
+    {
+        void Log(TFault fault, Exception exception = null);
+    }
+}

@@ -1,0 +1,11 @@
+using PRIVITIA.Welfare.Common.Data;
+using PRIVITIA.Welfare.Common.Data.MetaData;
+using WE.Deploy.Entities;
+
+namespace WE.Deploy.DAL
+{
+    public interface IImpScriptImportEngine
+    {
+        void Import(string metaDomain, string tssDomain, string scriptPath);
+    }
+}

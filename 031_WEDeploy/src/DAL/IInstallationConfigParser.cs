@@ -1,0 +1,11 @@
+using WE.Deploy.Entities;
+using WE.Deploy.Extensions;
+
+namespace WE.Deploy.DAL
+{
+    public interface IInstallationConfigParser
+    {
+        IisAppConfig Parse(string zipName, string installationConfigXml, string version = "",
+            bool isSlot = false, bool createSlotApplication = false);
+    }
+}

@@ -1,0 +1,9 @@
+namespace WE.Deploy.Entities
+{
+    public enum DatabaseRecoveryModel
+    {
+        FULL,
+        BULK_LOGGED,
+        SIMPLE
+    }
+}

@@ -1,0 +1,7 @@
+namespace WE.Deploy.Entities;
+
+public class HttpResponseHeader
+{
+    public string Name { get; set; }
+    public string Value { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace WE.Deploy.Entities
+{
+    public enum IisAuthenticationMethod
+    {
+        Anonymous,
+        Basic,
+        Digest,
+        Windows
+    }
+}

@@ -1,0 +1,9 @@
+namespace WE.Deploy.Entities
+{
+    public enum IisClientCertificateMethod
+    {
+        Ignore,
+        Allow,
+        Require
+    }
+}

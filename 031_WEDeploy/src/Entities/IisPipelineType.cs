@@ -1,0 +1,8 @@
+namespace WE.Deploy.Entities
+{
+    public enum IisPipelineType
+    {
+        Integrated,
+        Classic
+    }
+}

@@ -1,0 +1,9 @@
+namespace WE.Deploy.Entities
+{
+    public enum OperationalWsType
+    {
+        None,
+        System,
+        DomainSpecific,
+    }
+}

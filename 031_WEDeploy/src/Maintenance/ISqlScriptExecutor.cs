@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace WE.Deploy.Maintenance
+{
+    public interface ISqlScriptExecutor
+    {
+        ScriptResult Update(ICollection<SqlScript> scripts, int installedVersion);
+    }
+}
