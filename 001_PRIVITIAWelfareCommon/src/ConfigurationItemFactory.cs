@@ -1,5 +1,6 @@
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 using System;
 
 namespace PRIVITIA.Welfare.Common

@@ -13,6 +13,16 @@ namespace PRIVITIA.Welfare.Common
     public interface IConfigurationDomain
     {
         string DomainId { get; }
+
+        /// <summary>
+        /// Gets the id the domain has in cloud services, or null when it has none.
+        /// </summary>
+        string CloudDomainId { get; }
+
+        /// <summary>
+        /// Gets the default culture of the domain.
+        /// </summary>
+        CultureInfo DefaultCulture { get; }
     }
 
     /// <summary>

@@ -46,7 +46,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
         throw new ArgumentOutOfRangeException("domainId", "SystemDomain is only allowed when it is explicitly stated!");
       }
 
-      _safeDomainId = PRIVITIA.Welfare.Common.MemoryCache.Client.Key.Safe(domainId);
+      _safeDomainId = PRIVITIA.Welfare.Common.MemoryCache.Key.Safe(domainId);
       Type = SelectType(type);
       Cache = CreateCache();
     }

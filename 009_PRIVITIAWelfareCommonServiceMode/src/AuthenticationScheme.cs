@@ -12,6 +12,14 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
         /// </summary>
         IdentityProvider,
         BasicAuthentication,
-        TrustedTransport
+        TrustedTransport,
+        /// <summary>
+        /// Windows (SPNEGO) authentication over HTTP, with the UserId and Password of the execution context.
+        /// </summary>
+        SspiNegotiate,
+        /// <summary>
+        /// Same as <see cref="None"/>: no authentication.
+        /// </summary>
+        Anonymous = None
     }
 }

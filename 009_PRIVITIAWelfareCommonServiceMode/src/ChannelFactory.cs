@@ -64,6 +64,10 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 SetupBasicAuthentication(Binding);
             }
+            else if (AuthenticationScheme.SspiNegotiate == authenticationScheme)
+            {
+                SetupWindowsAuthentication(Binding);
+            }
 
             Binding = bindingConfigurator.Configure(Binding);
         }
@@ -95,7 +99,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             if (context != null)
 			{
 				factory.Endpoint.Behaviors.Add(new UserContextBehavior(context, _authenticationScheme));
-                if(_authenticationScheme == AuthenticationScheme.BasicAuthentication)
+                if(_authenticationScheme == AuthenticationScheme.BasicAuthentication || _authenticationScheme == AuthenticationScheme.SspiNegotiate)
                 {
                     AddClientCredentials(factory.Endpoint, context);
                 }
@@ -126,6 +130,15 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             basicBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;            
         }
 
+        private void SetupWindowsAuthentication(Binding binding)
+        {
+            BasicHttpBinding basicBinding = binding as BasicHttpBinding;
+            if (basicBinding == null) throw new CommonException("Failed AuthenticationScheme.SspiNegotiate: binding is not of type BasicHttpBinding: " + binding.GetType().FullName);
+
+            basicBinding.Security.Mode = _insecureBinding ? BasicHttpSecurityMode.TransportCredentialOnly : BasicHttpSecurityMode.Transport;
+            basicBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
+        }
+
         private void AddClientCredentials(ServiceEndpoint endpoint, IExecutionContext context)
         {
             ClientCredentials clientCrendentials = endpoint.Behaviors.Find<ClientCredentials>();
@@ -142,7 +155,8 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             return
                 new ClientCredentials
                 {
-                    UserName = { UserName = userId, Password = password }
+                    UserName = { UserName = userId, Password = password },
+                    Windows = { ClientCredential = new System.Net.NetworkCredential(userId, password) }
                 };
         }
 

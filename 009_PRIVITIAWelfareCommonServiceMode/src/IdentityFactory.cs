@@ -206,7 +206,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             else
                 byteArrayBinding = new BasicHttpBinaryBinding();
 
-            var channelFactory = new ChannelFactory<T>(byteArrayBinding);
+            var channelFactory = new System.ServiceModel.ChannelFactory<T>(byteArrayBinding);
 
             if (!FeatureControl.HasFeature(ConfigurationManager.SystemDomain, "Common.Features.DoNotUseHMAC"))
                 channelFactory.Endpoint.Behaviors.Add(new HmacVerificationEndpointBehavior());

@@ -18,6 +18,10 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 
     public class InternalLongRunningChannelFactory<TBinding> : ConfiguredChannelFactory<TBinding> where TBinding : Binding, new()
     {
+        public InternalLongRunningChannelFactory()
+            : this(AuthenticationScheme.None)
+        { }
+
         public InternalLongRunningChannelFactory(AuthenticationScheme authenticationScheme)
             : this(authenticationScheme, false)
         { }

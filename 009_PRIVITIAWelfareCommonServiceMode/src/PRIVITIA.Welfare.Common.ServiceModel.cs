@@ -56,11 +56,11 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             return new WcfClient<T>(result);
         }
 
-        private ChannelFactory<T> GetFactory<T>(EndpointAddress address, IEnumerable<IEndpointBehavior> items)
+        private System.ServiceModel.ChannelFactory<T> GetFactory<T>(EndpointAddress address, IEnumerable<IEndpointBehavior> items)
         {
             if (!this.TryToCacheChannelFactory || items != null)
             {
-                return this.CreateFactory<T>(address, items) as ChannelFactory<T>;
+                return this.CreateFactory<T>(address, items) as System.ServiceModel.ChannelFactory<T>;
             }
 
             lock (Lock)
@@ -89,7 +89,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                     }
                 }
 
-                return factory as ChannelFactory<T>;
+                return factory as System.ServiceModel.ChannelFactory<T>;
             }
         }
 
@@ -109,7 +109,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             return newFactory;
         }
 
-        protected abstract ChannelFactory<T> CreateChannelFactory<T>(EndpointAddress address, IEnumerable<IEndpointBehavior> items);
+        protected abstract System.ServiceModel.ChannelFactory<T> CreateChannelFactory<T>(EndpointAddress address, IEnumerable<IEndpointBehavior> items);
 
         protected virtual string ToKey<T>(EndpointAddress address)
         {
@@ -279,8 +279,8 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
     /// </summary>
     public class ArtifactService : IArtifactServiceClient
     {
-        private static ChannelFactory<V1.ServiceContracts.IArtifactService> _artifactServiceHttpChannelFactory;
-        private static ChannelFactory<V1.ServiceContracts.IArtifactService> _artifactServiceHttpsChannelFactory;
+        private static System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService> _artifactServiceHttpChannelFactory;
+        private static System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService> _artifactServiceHttpsChannelFactory;
         private readonly string _domainId;
         private readonly ExecutionContext _nullContext;
 
@@ -453,26 +453,26 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             }
             else
             {
-                ChannelFactory<V1.ServiceContracts.IArtifactService> factory = GetChannelFactory(address);
+                System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService> factory = GetChannelFactory(address);
                 var ep = new EndpointAddress(address);
                 var service = factory.CreateChannel(ep);
                 return new WcfClient<V1.ServiceContracts.IArtifactService>(service);
             }
         }
 
-        private static ChannelFactory<V1.ServiceContracts.IArtifactService> GetChannelFactory(string address)
+        private static System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService> GetChannelFactory(string address)
         {
             Uri addressUri = new Uri(address);
             if (addressUri.Scheme == Uri.UriSchemeHttp)
             {
                 return _artifactServiceHttpChannelFactory ??
-                       (_artifactServiceHttpChannelFactory = new ChannelFactory<V1.ServiceContracts.IArtifactService>(new BasicHttpBinaryBinding()));
+                       (_artifactServiceHttpChannelFactory = new System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService>(new BasicHttpBinaryBinding()));
             }
 
             if (addressUri.Scheme == Uri.UriSchemeHttps)
             {
                 return _artifactServiceHttpsChannelFactory ??
-                       (_artifactServiceHttpsChannelFactory = new ChannelFactory<V1.ServiceContracts.IArtifactService>(new BasicHttpsBinaryBinding()));
+                       (_artifactServiceHttpsChannelFactory = new System.ServiceModel.ChannelFactory<V1.ServiceContracts.IArtifactService>(new BasicHttpsBinaryBinding()));
             }
 
             return null;

@@ -68,7 +68,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 			}
 
 			var uri = new Uri(address);
-            var factory = new ChannelFactory<IPing>(uri.Scheme == Uri.UriSchemeHttp ? (Binding)new BasicHttpBinding() : new BasicHttpsBinding());
+            var factory = new System.ServiceModel.ChannelFactory<IPing>(uri.Scheme == Uri.UriSchemeHttp ? (Binding)new BasicHttpBinding() : new BasicHttpsBinding());
 			var pingAddress = uri + "/Ping";
 			return new WcfClient<IPing>(factory.CreateChannel(new EndpointAddress(pingAddress)));
 		}

@@ -49,7 +49,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 return null;
             }
-            ChannelFactory<IIDPStatisticsStorage> factory = new ChannelFactory<IIDPStatisticsStorage>(GetBinding(serviceUri), new System.ServiceModel.EndpointAddress(serviceUri));
+            System.ServiceModel.ChannelFactory<IIDPStatisticsStorage> factory = new System.ServiceModel.ChannelFactory<IIDPStatisticsStorage>(GetBinding(serviceUri), new System.ServiceModel.EndpointAddress(serviceUri));
             return new Service<IIDPStatisticsStorage>(factory.CreateChannel());
         }
 

@@ -339,7 +339,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 				return new RestTokenService(new Uri(path));
 			}
 
-			var factory = new ChannelFactory<ITokenService>(GetTokenServiceBinding(uri));
+			var factory = new System.ServiceModel.ChannelFactory<ITokenService>(GetTokenServiceBinding(uri));
 
 			// HMAC verification can be turned off by a feature
 			if (!FeatureControl.HasFeature(ConfigurationManager.SystemDomain, "Common.Features.DoNotUseHMAC"))

@@ -30,6 +30,8 @@ public class NameService : INameService
         }
     }
 
+    public IEnumerable<TnsServerInfo> Lookup(string type) => Lookup(type, string.Empty);
+
     public IEnumerable<TnsServerInfo> Lookup(string type, string filter)
     {
 
@@ -83,8 +85,8 @@ public class NameService : INameService
                     var addrCount = response.ReadInt32();
                     while (addrCount-- > 0)
                     {
-                        var tnsAddress = ReadTnsServerAddress(response);
-                        tnsServerInfo.Addresses.Add(tnsAddress);
+                        var serverAddress = ReadTnsServerAddress(response);
+                        tnsServerInfo.Addresses.Add(serverAddress);
                     }
                 }
 

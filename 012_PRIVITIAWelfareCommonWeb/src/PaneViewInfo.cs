@@ -5,6 +5,9 @@
  */
 using System.Xml.Serialization;
 
+// In a namespace of its own (its XML namespace's name): a global-namespace Attribute would hide System.Attribute
+namespace PRIVITIA.Welfare.Web.Controls {
+
 [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://PRIVITIA.Welfare.Web.Controls/PaneViewInfo.xsd")]
 [System.Xml.Serialization.XmlRootAttribute(Namespace="http://PRIVITIA.Welfare.Web.Controls/PaneViewInfo.xsd", IsNullable=false)]
 public partial class PaneViewInfo {
@@ -72,4 +75,5 @@ public partial class Attribute {
     public string Key;
     
     public string Value;
+}
 }

@@ -78,6 +78,9 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             _mmsClient = new IMSBasicService.MembershipManagementServiceSyncClient(CreateBinding(), CreateEndpointAddress("MembershipManagementServiceSync"));
             _pmsClient = new IMSBasicService.PersonManagementServiceSyncClient(CreateBinding(), CreateEndpointAddress("PersonManagementServiceSync"));
             _extClient = new IMSBasicService.ExtensionServiceSyncClient(CreateBinding(), CreateEndpointAddress("ExtensionServiceSync"));
+            XmlSerializerHeaders.Apply(_gmsClient.Endpoint);
+            XmlSerializerHeaders.Apply(_mmsClient.Endpoint);
+            XmlSerializerHeaders.Apply(_pmsClient.Endpoint);
         }
 
         #endregion

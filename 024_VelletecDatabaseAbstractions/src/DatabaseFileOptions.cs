@@ -1,4 +1,6 @@
 namespace Velletec.Database.Abstractions {
+    using ByteSizeLib;
+
     /// <summary>
     /// General settings to apply to a database file.
     /// </summary>

@@ -6,6 +6,9 @@ namespace Velletec.SysLog.Client.Abstractions
     public enum SysLogFacility
     {
         Application,
-        Security
+        Security,
+
+        // The legacy name of Security (one value): audit entries go to the security log.
+        Audit = Security
     }
 }

@@ -12,6 +12,16 @@ namespace Velletec.SysLog.Client.Abstractions
         Warning = 4,
         Notice = 5,
         Information = 6,
-        Debug = 7
+        Debug = 7,
+
+        // The names the legacy levels go by. Fatal is Emergency, Warn is Warning and Info is
+        // Information (one value each); Verbose and Trace are finer than Debug, and None, above
+        // every severity, is the level nothing is logged at.
+        Fatal = Emergency,
+        Warn = Warning,
+        Info = Information,
+        Verbose = 8,
+        Trace = 9,
+        None = -1
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {

@@ -1,4 +1,6 @@
 using System;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
@@ -6,14 +8,14 @@ namespace PRIVITIA.Welfare.Common.Configuration
     {
         private bool _value;
         public ConfigurationBoolItem(string name, string key, 
-            Common.Configuration.ServiceAgents.State state)
+            Contracts.MetaService.V1.State state)
             : base(name, key, ConfigurationValueType.Bool, state)
         {
             _value = false;
         }
 
         public ConfigurationBoolItem(string name, string key, bool value, 
-            Common.Configuration.ServiceAgents.State state)
+            Contracts.MetaService.V1.State state)
             : base(name, key, ConfigurationValueType.Bool, state)
         {
             _value = value;

@@ -1,4 +1,6 @@
 using System;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 
 namespace PRIVITIA.Welfare.Common.Configuration
@@ -17,7 +19,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// <param name="key">date item key</param>
 		/// <param name="state">date item state</param>
         public ConfigurationDateTimeItem(string name, string key, 
-            Common.Configuration.ServiceAgents.State state)
+            Contracts.MetaService.V1.State state)
 			: this(name, key, DateTime.Now, state)
 		{			
 		}
@@ -30,7 +32,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// <param name="dateTime">date item initial value</param>
 		/// <param name="state">date item state</param>
 		public ConfigurationDateTimeItem(string name, string key, DateTime dateTime, 
-            Common.Configuration.ServiceAgents.State state)
+            Contracts.MetaService.V1.State state)
             : base(name, key, ConfigurationValueType.DateTime, state)
         {
             _value =  dateTime;

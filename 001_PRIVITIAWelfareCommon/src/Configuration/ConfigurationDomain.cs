@@ -58,6 +58,17 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			}
 		}
 		/// <summary>
+		/// Returns the id the domain has in cloud services (Common.Domain.CloudDomainId), or null when it has none
+		/// </summary>
+		public string CloudDomainId
+		{
+			get
+			{
+				string cloudDomainId;
+				return GetReader().TryGetString("Common.Domain.CloudDomainId", out cloudDomainId) ? cloudDomainId : null;
+			}
+		}
+		/// <summary>
 		/// Returns the list of active cultures
 		/// </summary>
 		public List<System.Globalization.CultureInfo> ActiveUICultures 
@@ -129,7 +140,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// restricted to the given value types
 		/// </summary>
 		public List<ServiceAgents.ConfigurationValue> ListValues(string key, bool showGrandChildren, 
-			List<ServiceAgents.ConfigurationValueType> typeList)
+			List<Contracts.MetaService.V1.ConfigurationValueType> typeList)
 		{			
 			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ProviderWS providerWS = new PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ProviderWS();
@@ -163,6 +174,14 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			response = providerWS.ExportChangeSet(request);
             // return the result
             return new StateList<ServiceAgents.ConfigurationValue>(response.ConfigurationValues);
+		}
+		/// <summary>
+		/// Saves the change set in the domain of the specified id
+		/// </summary>
+		public static StateList<ServiceAgents.ConfigurationValue> SaveChangeSet(IConfigurationManager configurationManager, string domainId, StateList<ServiceAgents.ConfigurationValue> changeSet)
+		{
+			ConfigurationDomain domain = configurationManager.GetDomain(domainId) as ConfigurationDomain ?? ConfigurationManager.GetDomain(domainId);
+			return domain.SaveChangeSet(changeSet);
 		}
 		public StateList<PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ConfigurationValue> SaveChangeSet(StateList<PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ConfigurationValue> changeSet)
         {            

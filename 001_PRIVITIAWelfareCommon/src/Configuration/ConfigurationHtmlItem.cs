@@ -1,3 +1,5 @@
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 namespace PRIVITIA.Welfare.Common.Configuration
 {
     /// <summary>
@@ -7,12 +9,12 @@ namespace PRIVITIA.Welfare.Common.Configuration
     internal class ConfigurationHtmlItem : ConfigurationItem
     {
         #region constructors
-        public ConfigurationHtmlItem(string name, string key, Common.Configuration.ServiceAgents.State state)
+        public ConfigurationHtmlItem(string name, string key, Contracts.MetaService.V1.State state)
             : base(name, key, ConfigurationValueType.Html, state)
         {
             _value = "";
         }
-        public ConfigurationHtmlItem(string name, string key, string value, Common.Configuration.ServiceAgents.State state)
+        public ConfigurationHtmlItem(string name, string key, string value, Contracts.MetaService.V1.State state)
             : base(name, key, ConfigurationValueType.Html, state)
         {
             _value = value;

@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
@@ -22,7 +24,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
         /// <param name="type">item type</param>
         /// <param name="state">item state</param>
         public ConfigurationItem(string name, string key, ConfigurationValueType type,
-            Common.Configuration.ServiceAgents.State state)
+            Contracts.MetaService.V1.State state)
 		{
 			_type = type;
             _name = name;
@@ -48,7 +50,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// <summary>
 		/// item state
 		/// </summary>
-        private readonly Common.Configuration.ServiceAgents.State _state;
+        private readonly Contracts.MetaService.V1.State _state;
         /// <summary>
         /// collection of item's child items
         /// </summary>
@@ -74,7 +76,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// <summary>
 		/// read-only access to the item state
 		/// </summary>
-		public Common.Configuration.ServiceAgents.State State { get { return _state; } }
+		public Contracts.MetaService.V1.State State { get { return _state; } }
 		/// <summary>
 		/// stores the child items
 		/// </summary>
@@ -191,6 +193,29 @@ namespace PRIVITIA.Welfare.Common.Configuration
         }
         #endregion
         #region helper methods
+        /// <summary>
+        /// Turns a name (such as a host name) into one segment of a configuration key: every
+        /// character other than a letter, a digit, '_' or '-' (the '.' of key paths included)
+        /// becomes '_'.
+        /// </summary>
+        public static string SafeKey(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return name;
+            }
+
+            char[] chars = name.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (!char.IsLetterOrDigit(chars[i]) && chars[i] != '_' && chars[i] != '-')
+                {
+                    chars[i] = '_';
+                }
+            }
+            return new string(chars);
+        }
+
 		/// <summary>
 		/// Checks if the specified item exists.
 		/// </summary>

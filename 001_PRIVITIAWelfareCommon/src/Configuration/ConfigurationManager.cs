@@ -27,6 +27,65 @@ namespace PRIVITIA.Welfare.Common.Configuration
         static Uri s_metaServiceLocal = null;
         static FileSystemWatcher s_localConfigurationWatcher = null;
         static List<ConfigurationDomain> s_DomainList = new List<ConfigurationDomain>();
+        static IConfigurationRootFactory s_rootFactory = null;
+        static int s_apiVersion = 0;
+
+        /// <summary>
+        /// The configuration manager as an IConfigurationManager.
+        /// </summary>
+        public static IConfigurationManager Instance { get; } = new ConfigurationManagerImpl();
+
+        /// <summary>
+        /// Gets the id of the system domain.
+        /// </summary>
+        public static string SystemDomainId
+        {
+            get
+            {
+                return SystemDomain.DomainId;
+            }
+        }
+
+        /// <summary>
+        /// Gets the API version of the meta service (read once per MetaServiceUri).
+        /// </summary>
+        public static int ApiVersion
+        {
+            get
+            {
+                if (s_apiVersion == 0)
+                {
+                    s_apiVersion = ConfigurationClient.ReadApiVersion(MetaServiceUri);
+                }
+                return s_apiVersion;
+            }
+        }
+
+        internal static int KnownApiVersion
+        {
+            get
+            {
+                return s_apiVersion;
+            }
+        }
+
+        /// <summary>
+        /// Gets the factory of the configuration roots the readers read from.
+        /// </summary>
+        public static IConfigurationRootFactory ConfigurationRootFactory
+        {
+            get
+            {
+                lock (s_DomainList)
+                {
+                    if (s_rootFactory == null)
+                    {
+                        s_rootFactory = new ConfigurationRootFactory(Instance, ApiVersion, -1);
+                    }
+                    return s_rootFactory;
+                }
+            }
+        }
 
         static ConfigurationManager()
         {
@@ -350,9 +409,14 @@ namespace PRIVITIA.Welfare.Common.Configuration
         /// </summary>
         public static void Reset()
         {
-            ConfigurationReader.Reset();
+            // the roots are created again, for the API version of the (new) meta service
+            s_rootFactory?.Reset();
+            s_rootFactory = null;
+            s_apiVersion = 0;
 
             s_DomainList = new List<ConfigurationDomain>();
+
+            ((ConfigurationManagerImpl)Instance).OnResetCache();
         }
 
         /// <summary>
@@ -364,6 +428,15 @@ namespace PRIVITIA.Welfare.Common.Configuration
             ConfigurationReader.Reset(GetDomain(domain));
 
             s_DomainList = new List<ConfigurationDomain>();
+        }
+
+        /// <summary>
+        /// Reset the cached data of a domain and let it be read again.
+        /// </summary>
+        /// <param name="domainId">The domain id.</param>
+        public static void ResetDomain(string domainId)
+        {
+            Reset(domainId);
         }
 
         public static void Reset(IConfigurationDomain domain, CultureInfo culture, string keyFilter)
@@ -409,6 +482,16 @@ namespace PRIVITIA.Welfare.Common.Configuration
         public static ConfigurationReader GetReader(string domainId, CultureInfo culture)
         {
             return new ConfigurationReader(GetDomain(domainId), culture);
+        }
+
+        /// <summary>
+        /// Gets a reader of the domain's own values, without the system domain's values.
+        /// </summary>
+        /// <param name="domainId">The domain id.</param>
+        /// <param name="culture">The UI culture, or null for the thread's UI culture.</param>
+        public static ConfigurationDomainReader GetDomainReader(string domainId, CultureInfo culture)
+        {
+            return new ConfigurationDomainReader(GetDomain(domainId), culture ?? System.Threading.Thread.CurrentThread.CurrentUICulture);
         }
 
         /// <summary>
@@ -508,7 +591,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
                 {
                     if (exceptions)
                     {
-                        throw new ConfigurationException("Unknown domain: " + domainId);
+                        throw new UnknownDomainException(domainId);
                     }
 
                     return null;
@@ -542,7 +625,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
                         {
                             if (exceptions)
                             {
-                                throw new ConfigurationException("Unknown domain: " + domainId);
+                                throw new UnknownDomainException(domainId);
                             }
                             else
                             {

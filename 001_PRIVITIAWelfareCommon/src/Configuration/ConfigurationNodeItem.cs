@@ -1,6 +1,8 @@
 using System.Xml.XPath;
 
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {

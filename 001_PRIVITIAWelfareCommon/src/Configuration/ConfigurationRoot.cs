@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
@@ -12,12 +13,50 @@ using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
-    internal class ConfigurationRoot : ConfigurationRootBase
+    internal class ConfigurationRoot : ConfigurationRootBase, IConfigurationRoot
     {
+        readonly Uri _metaServiceUri;
+        readonly Uri _metaServiceLocal;
+
         public ConfigurationRoot(ConfigurationDomain domain, CultureInfo uICulture)
-            : base(domain, uICulture)
+            : this(domain, uICulture, ConfigurationManager.MetaServiceUri, ConfigurationManager.MetaServiceLocal)
         {
 
+        }
+
+        public ConfigurationRoot(IConfigurationDomain domain, CultureInfo uICulture, Uri metaServiceUri, Uri metaServiceLocal)
+            : base(domain, uICulture)
+        {
+            _metaServiceUri = metaServiceUri;
+            _metaServiceLocal = metaServiceLocal;
+        }
+
+        public bool ContainsKey(string key)
+        {
+            return GetConfigurationItem(key) != null;
+        }
+
+        public ConfigurationItem GetConfigurationItem(string key)
+        {
+            ConfigurationItem item;
+            return GetKeyLookupTable(key).TryGetValue(key, out item) ? item : null;
+        }
+
+        public void Clear(string keyFilter)
+        {
+            lock (m_cacheTable)
+            {
+                if (string.IsNullOrEmpty(keyFilter))
+                {
+                    m_cacheTable.Clear();
+                    m_rootNode.Items.Clear();
+                    m_valueCount = 0;
+                }
+                else
+                {
+                    m_cacheTable.Remove(GetCacheKey(keyFilter));
+                }
+            }
         }
                 
 
@@ -51,13 +90,13 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
 
 
-            var configurationValues = ReadValues(cacheKey, ConfigurationManager.MetaServiceUri);
+            var configurationValues = ReadValues(cacheKey, _metaServiceUri);
 
             FillValues(configurationValues, keyLookup);
 
-            if (ConfigurationManager.HasLocalSettings)
+            if (_metaServiceLocal != null)
             {
-                configurationValues = ReadValues(cacheKey, ConfigurationManager.MetaServiceLocal);
+                configurationValues = ReadValues(cacheKey, _metaServiceLocal);
                 FillValues(configurationValues, keyLookup);
             }
 
@@ -88,9 +127,11 @@ namespace PRIVITIA.Welfare.Common.Configuration
             }
             else
             {
-                arrValues = ReadServiceScheme(cacheKey);
+                return ReadServiceScheme(cacheKey);
             }
-            return arrValues;
+
+            // a file holds all values: keep those below the cache key, as the service returns them
+            return arrValues.Where(v => v.Key == cacheKey || v.Key.StartsWith(cacheKey + ".")).ToArray();
         }
 
 

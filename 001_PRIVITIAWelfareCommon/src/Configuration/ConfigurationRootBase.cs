@@ -7,6 +7,9 @@ using System.Threading;
 using System.Xml;
 
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ImportCriteria = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ImportCriteria;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
@@ -16,7 +19,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
     internal class ConfigurationRootBase
     {
         internal const int CacheLevel = 1; // anything past this value is not cached
-        internal ConfigurationDomain m_domain = null;
+        internal IConfigurationDomain m_domain = null;
 
         internal CultureInfo m_uICulture = null;
         internal ConfigurationNodeItem m_rootNode = null;
@@ -24,7 +27,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
         internal int m_valueCount;
 
-        public ConfigurationRootBase(ConfigurationDomain domain, CultureInfo uICulture)
+        public ConfigurationRootBase(IConfigurationDomain domain, CultureInfo uICulture)
         {
             m_domain = domain;
             m_uICulture = uICulture;
@@ -237,81 +240,112 @@ namespace PRIVITIA.Welfare.Common.Configuration
                 State = State.Hidden,
                 IsSystemValue = false,
                 Key = metaKey,
-                Type = ServiceAgents.ConfigurationValueType.String,
+                Type = Contracts.MetaService.V1.ConfigurationValueType.String,
                 Value = value
+            };
+        }
+
+        /// <summary>
+        /// A value read from a meta xml file.
+        /// </summary>
+        public class Value : IConfigurationFileValue
+        {
+            public string Key { get; set; }
+            public string ValueStr { get; set; }
+            public State State { get; set; }
+            public ConfigurationValueType Type { get; set; }
+        }
+
+        /// <summary>
+        /// Creates a value of a meta xml file; an element without (or with an unknown) ValueType is a string.
+        /// </summary>
+        internal static Value CreateValue(string key, string value, string type)
+        {
+            ConfigurationValueType valueType;
+            return new Value
+            {
+                Key = key,
+                ValueStr = value,
+                State = State.Hidden,
+                Type = Enum.TryParse(type, out valueType) ? valueType : ConfigurationValueType.String
             };
         }
 
         internal ConfigurationItem CreateConfigurationItem(ConfigurationValue cv)
         {
+            return CreateConfigurationItem(cv.Key, cv.Value, cv.Type, cv.State);
+        }
+
+        internal static ConfigurationItem CreateConfigurationItem(string key, string value, ConfigurationValueType type, State state)
+        {
             string name;
-            int lastPos = cv.Key.LastIndexOf('.');
+            int lastPos = key.LastIndexOf('.');
 
             if (lastPos >= 0)
             {
-                name = cv.Key.Substring(lastPos + 1);
+                name = key.Substring(lastPos + 1);
             }
             else
             {
-                name = cv.Key;
+                name = key;
             }
 
             ConfigurationItem item = null;
 
-            if (cv.Type == ServiceAgents.ConfigurationValueType.Bool)
+            if (type == Contracts.MetaService.V1.ConfigurationValueType.Bool)
             {
                 bool v = false;
                 try
                 {
-                    v = Convert.ToBoolean(cv.Value);
+                    v = Convert.ToBoolean(value);
                 }
                 catch (Exception)
                 {
-                    throw new Exception("Invalid value in key: " + cv.Key);
+                    throw new Exception("Invalid value in key: " + key);
                 }
 
-                item = new ConfigurationBoolItem(name, cv.Key, v, cv.State);
+                item = new ConfigurationBoolItem(name, key, v, state);
             }
-            else if (cv.Type == ServiceAgents.ConfigurationValueType.DateTime)
+            else if (type == Contracts.MetaService.V1.ConfigurationValueType.DateTime)
             {
                 DateTime v = DateTime.MinValue;
                 try
                 {
-                    v = Convert.ToDateTime(cv.Value);
+                    v = Convert.ToDateTime(value);
                 }
                 catch (Exception)
                 {
-                    throw new Exception("Invalid value in key: " + cv.Key);
+                    throw new Exception("Invalid value in key: " + key);
                 }
 
-                item = new ConfigurationDateTimeItem(name, cv.Key, v, cv.State);
+                item = new ConfigurationDateTimeItem(name, key, v, state);
             }
-            else if (cv.Type == ServiceAgents.ConfigurationValueType.Int)
+            else if (type == Contracts.MetaService.V1.ConfigurationValueType.Int)
             {
                 int v = 0;
 
                 try
                 {
-                    v = Convert.ToInt32(cv.Value);
+                    v = Convert.ToInt32(value);
                 }
                 catch (Exception)
                 {
-                    throw new Exception("Invalid value in key: " + cv.Key);
+                    throw new Exception("Invalid value in key: " + key);
                 }
 
-                item = new ConfigurationIntItem(name, cv.Key, v, cv.State);
+                item = new ConfigurationIntItem(name, key, v, state);
             }
-            else if (cv.Type == ServiceAgents.ConfigurationValueType.String)
+            else if (type == Contracts.MetaService.V1.ConfigurationValueType.String)
             {
-                item = new ConfigurationStringItem(name, cv.Key, cv.Value, cv.State);
+                item = new ConfigurationStringItem(name, key, value, state);
             }
-            else if (cv.Type == ServiceAgents.ConfigurationValueType.Html)
+            else if (type == Contracts.MetaService.V1.ConfigurationValueType.Html)
             {
-                item = new ConfigurationHtmlItem(name, cv.Key, cv.Value, cv.State);
+                item = new ConfigurationHtmlItem(name, key, value, state);
             }
             else
             {
-                item = new ConfigurationNodeItem(name, cv.Key, cv.State);
+                item = new ConfigurationNodeItem(name, key, state);
             }
             return item;
         }

@@ -10,6 +10,10 @@ using PRIVITIA.Welfare.Common.Configuration.Utilities;
 using PRIVITIA.Welfare.Common.Contracts.MetaService.V1;
 using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using PRIVITIA.Welfare.Common.Net;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using GetConfigurationRequest = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.GetConfigurationRequest;
+using IProviderWs = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.IProviderWs;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {

@@ -58,7 +58,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
             searchService.Abort();
         }
 
-        public void PerformSearchAsynch(String domain, String searchKey, String treePath, bool searchGrandChildren, List<ServiceAgents.ConfigurationValueType> typeList, SearchType searchCriteriaList)
+        public void PerformSearchAsynch(String domain, String searchKey, String treePath, bool searchGrandChildren, List<Contracts.MetaService.V1.ConfigurationValueType> typeList, SearchType searchCriteriaList)
         {
             SetSearchServiceUri();
 

@@ -1,4 +1,5 @@
 using System;
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using System.Collections;
 using System.Collections.Generic;
 

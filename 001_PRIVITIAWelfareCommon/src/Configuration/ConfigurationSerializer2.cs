@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Xml.Serialization;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 #endregion
 
 
@@ -106,7 +107,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 				Item = new ConfigurationValue {
 					Key = key,
 					Culture = "*-*",
-					Type = ServiceAgents.ConfigurationValueType.List
+					Type = Contracts.MetaService.V1.ConfigurationValueType.List
 				}
 			});
 			int idx = 1;
@@ -126,7 +127,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			ConfigurationValue item = new ConfigurationValue {
 				Key = key,
 				Value = val == null ? string.Empty : val.ToString(),
-				State = ServiceAgents.State.Hidden,
+				State = Contracts.MetaService.V1.State.Hidden,
 				Culture = "*-*"
 			};
 			changeSet.Add(item);

@@ -1,8 +1,10 @@
 using System;
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Xml.Serialization;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 
 namespace PRIVITIA.Welfare.Common.Configuration
@@ -131,7 +133,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
                 { 
                     Key = key, 
                     Culture = "*-*", 
-                    Type = ServiceAgents.ConfigurationValueType.List 
+                    Type = Contracts.MetaService.V1.ConfigurationValueType.List 
                 } 
             });
 
@@ -149,7 +151,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
             configurationValue.Key = key;
             configurationValue.Value = propertyInfo.GetValue(t, null).ToString();
-            configurationValue.State = ServiceAgents.State.Hidden;
+            configurationValue.State = Contracts.MetaService.V1.State.Hidden;
             configurationValue.Culture = "*-*";            
 
             changeSet.Add(configurationValue);

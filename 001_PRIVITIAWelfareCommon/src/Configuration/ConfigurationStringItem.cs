@@ -1,4 +1,6 @@
 using System;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
@@ -6,13 +8,13 @@ namespace PRIVITIA.Welfare.Common.Configuration
     {
         string _value;
 
-        public ConfigurationStringItem(string name, string key, ServiceAgents.State state) :
+        public ConfigurationStringItem(string name, string key, Contracts.MetaService.V1.State state) :
             base(name, key, ConfigurationValueType.String, state)
         {
             _value = "";
         }
 
-        public ConfigurationStringItem(string name, string key, string value, ServiceAgents.State state) :
+        public ConfigurationStringItem(string name, string key, string value, Contracts.MetaService.V1.State state) :
             base(name, key, ConfigurationValueType.String, state)
         {
             _value = value;

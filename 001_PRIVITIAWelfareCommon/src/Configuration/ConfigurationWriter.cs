@@ -2,13 +2,14 @@ using System;
 using System.Globalization;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Diagnostics;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
     /// <summary>
     /// Class used to write values to MetaService.
     /// </summary>
-    public class ConfigurationWriter : IDisposable
+    public class ConfigurationWriter : IConfigurationWriter, IDisposable
     {
         private ConfigurationDomain _domain;
         private CultureInfo _culture;
@@ -120,7 +121,8 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
             if (success)
             {
-                throw new CommonException("Failed to write configuration values");
+                throw new CommonException("Failed to write configuration values",
+                    new ConfigurationWriterException("Failed to write configuration values", result));
             }
         }
 

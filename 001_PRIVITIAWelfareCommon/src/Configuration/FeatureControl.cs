@@ -34,13 +34,20 @@ namespace PRIVITIA.Welfare.Common.Configuration
         /// </summary>
         public static bool HasFeature(string domain, string fid)
         {
-            ConfigurationReader cr = ConfigurationManager.GetReader(domain);
+            return HasFeature(ConfigurationManager.GetReader(domain), domain, fid);
+        }
+
+        /// <summary>
+        /// Returns true if the specified feature is enabled in the values of the given reader, otherwise false.
+        /// </summary>
+        public static bool HasFeature(IConfigurationReader2 cr, string domain, string fid)
+        {
             string featureLink;
 
             // Check If Feature Control Is A Link
             if (cr.TryGetString("Common.Features.Link." + fid, out featureLink))
             {
-                return HasFeature(domain, featureLink);
+                return HasFeature(cr, domain, featureLink);
             }
 
             string plugin;
@@ -79,6 +86,14 @@ namespace PRIVITIA.Welfare.Common.Configuration
         public static bool MissingFeature(string domain, string fid)
         {
             return HasFeature(domain, fid) == false;
+        }
+
+        /// <summary>
+        /// Returns true if the specified feature is missing in the values of the given reader, otherwise false.
+        /// </summary>
+        public static bool MissingFeature(IConfigurationReader2 reader, string domain, string fid)
+        {
+            return HasFeature(reader, domain, fid) == false;
         }
 
         #region Delegated Control

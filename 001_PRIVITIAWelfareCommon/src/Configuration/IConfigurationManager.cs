@@ -2,6 +2,8 @@
  * Defines configuration items as a tree of named children, each readable through typed getters,
  * plus an internal feature-switch check keyed by domain and feature id.
  */
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 namespace PRIVITIA.Welfare.Common.Configuration
 {
     using System;
@@ -14,7 +16,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
         ConfigurationValueType Type { get; }
 
-        Configuration.ServiceAgents.State State { get; }
+        Contracts.MetaService.V1.State State { get; }
 
         IEnumerable<IConfigurationItem> Items { get; }
 
@@ -35,13 +37,18 @@ namespace PRIVITIA.Welfare.Common.Configuration
     }
 
     /// <summary>
-    /// Internal, so only code in this assembly can query feature switches through it.
+    /// Queries feature switches; FeatureControlImpl implements it over a configuration manager.
     /// </summary>
-    internal interface IFeatureControl
+    public interface IFeatureControl
     {
         /// <summary>
         /// Gets the configuration value of the specified feature id.
         /// </summary>
         bool HasFeature(String domain, String fid);
+        bool HasFeature(IConfigurationDomain domain, string fid);
+        bool HasFeature(IConfigurationReader2 reader, string domainId, string fid);
+        bool MissingFeature(IConfigurationDomain domain, string fid);
+        bool MissingFeature(string domainId, string fid);
+        bool MissingFeature(IConfigurationReader2 reader, string domainId, string fid);
     }
 }

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using MetaSearchType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.SearchType;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {

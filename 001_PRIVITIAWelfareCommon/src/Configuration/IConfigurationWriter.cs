@@ -1,4 +1,5 @@
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {

@@ -1,3 +1,4 @@
+using System;
 using PRIVITIA.Welfare.Common.SysLogAgent;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics
@@ -18,6 +19,14 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
     public class SecurityLog : SysLog
     {
         /// <summary>
+        /// Creates SecurityLog without a domain.
+        /// </summary>
+        public SecurityLog(string source)
+            : base(source, String.Empty, Facility.Security)
+        {
+        }
+
+        /// <summary>
         /// Creates SecurityLog.
         /// </summary>
         /// <param name="domain">Indicates application domain, which does not necessarily mean application environment name (like dev, qa, prod, etc.).
@@ -32,7 +41,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// Creates SecurityLog.
         /// </summary>
         /// <param name="executionContext">An execution context that is used when creating SysLog items</param>
-        public SecurityLog(string source, ExecutionContext executionContext)
+        public SecurityLog(string source, IExecutionContext executionContext)
             : base(source, executionContext, Facility.Security)
         {
         }

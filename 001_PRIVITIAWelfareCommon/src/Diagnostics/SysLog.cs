@@ -40,7 +40,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// Creates SysLog.
         /// </summary>
         /// <param name="domain">A configuration domain.</param>
-        public SysLog(string source, ConfigurationDomain domain)
+        public SysLog(string source, IConfigurationDomain domain)
             : base(source, domain.DomainId)
         {
         }
@@ -61,7 +61,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// Creates SysLog.
         /// </summary>
         /// <param name="executionContext">An execution context that is used when creating SysLog items</param>
-        public SysLog(string source, ExecutionContext executionContext)
+        public SysLog(string source, IExecutionContext executionContext)
             : base(source, (IExecutionContext)executionContext)
         {
             if (executionContext != null)
@@ -80,9 +80,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         /// <param name="executionContext">An execution context that is used when creating SysLog items</param>
         /// <param name="subDomain">Defines a granular level of SysLog item grouping within a Domain.</param>
-        public SysLog(string source, ExecutionContext executionContext, string subDomain)
+        public SysLog(string source, IExecutionContext executionContext, string subDomain)
             : base(source, (IExecutionContext)executionContext, subDomain)
         {
+            ConstructFromContext(source, executionContext, Facility.Application);
         }
 
 		/// <summary>
@@ -102,7 +103,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         /// <param name="domain">A configuration domain.</param>
         /// <param name="facility">An coarse grain classification of SysLog item visible to Admin UI for filtering.</param>
-        public SysLog(string source, ConfigurationDomain domain, Facility facility)
+        public SysLog(string source, IConfigurationDomain domain, Facility facility)
 			: base(source, domain.DomainId, facility)
 		{
 		}
@@ -112,7 +113,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         /// <param name="executionContext">An execution context that is used when creating SysLog items</param>
         /// <param name="facility">An coarse grain classification of SysLog item visible to Admin UI for filtering.</param>
-        public SysLog(string source, ExecutionContext executionContext, Facility facility)
+        public SysLog(string source, IExecutionContext executionContext, Facility facility)
 			: base(source, (IExecutionContext)executionContext, facility)
 		{
             if (executionContext != null)
@@ -132,9 +133,18 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// <param name="executionContext">An execution context that is used when creating SysLog items</param>
         /// <param name="facility">An coarse grain classification of SysLog item visible to Admin UI for filtering.</param>
         /// <param name="subDomain">Defines a granular level of SysLog item grouping within a Domain.</param>
-        public SysLog(string source, ExecutionContext executionContext, Facility facility, string subDomain)
+        public SysLog(string source, IExecutionContext executionContext, Facility facility, string subDomain)
             : base(source, (IExecutionContext)executionContext, facility, subDomain)
         {
+            ConstructFromContext(source, executionContext, facility);
+        }
+
+        /// <summary>
+        /// Whether the SysLog dispatcher has started, so that logged items reach the configured target.
+        /// </summary>
+        public static bool IsInitialized
+        {
+            get { return SysLogDispatcher.IsInitialized; }
         }
 
 
@@ -193,7 +203,16 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             InfoList.Add(machineName);
         }
 
-        private void AddExecutionContext(ExecutionContext context)
+        private void ConstructFromContext(string source, IExecutionContext executionContext, Facility facility)
+        {
+            CommonConstruct(source, executionContext != null ? executionContext.CurrentDomain.DomainId : String.Empty, facility);
+            if (executionContext != null)
+            {
+                AddExecutionContext(executionContext);
+            }
+        }
+
+        private void AddExecutionContext(IExecutionContext context)
         {
             foreach (var kvp in context.Properties)
             {

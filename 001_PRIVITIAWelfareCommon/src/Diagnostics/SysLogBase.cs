@@ -9,7 +9,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 	/// <summary>
 	/// This is the base class used to write messages to SysLog subsystem
 	/// </summary>
-	public abstract class SysLogBase
+	public abstract class SysLogBase : ISysLogBase
 	{
 		public delegate void PreCreateLogItemDelegate(object sender, PreCreateLogItemArgs args);
 		public static event PreCreateLogItemDelegate PreCreateLogItem;
@@ -197,6 +197,25 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 		public static void StopLogging()
 		{
 			SysLogDispatcher.Singleton.BeginStop().AsyncWaitHandle.WaitOne();
+		}
+
+
+		/// <summary>
+		/// Tells whether items of the given level are logged at the current log level.
+		/// Nothing is active while the logging subsystem has not started.
+		/// </summary>
+		public static bool IsActive(LogLevel level)
+		{
+			return SysLogDispatcher.IsInitialized && SysLogDispatcher.Singleton.IsActive(level);
+		}
+
+
+		/// <summary>
+		/// Sets the log level of this process, in place of the configured one.
+		/// </summary>
+		public static void SetLogLevel(LogLevel level)
+		{
+			SysLogDispatcher.Singleton.SetLogLevel(level);
 		}
 
 

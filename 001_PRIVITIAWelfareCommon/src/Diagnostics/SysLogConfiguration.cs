@@ -20,6 +20,7 @@ using System.Web.Services.Protocols;
 using PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using Velletec.SysLog.Client.Abstractions;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics
 {
@@ -323,6 +324,29 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         {
             get { return m_exception; }
         }
+
+        /// <summary>
+        /// The level set by SetLogLevel; while null the level comes from configuration.
+        /// </summary>
+        private int? m_logLevel;
+
+        /// <summary>
+        /// True when the dispatcher started without error.
+        /// </summary>
+        internal static bool IsInitialized
+        {
+            get { return m_singleton.Exception == null; }
+        }
+
+        internal bool IsActive(PRIVITIA.Welfare.Common.SysLogAgent.LogLevel level)
+        {
+            return Activated(level);
+        }
+
+        internal void SetLogLevel(PRIVITIA.Welfare.Common.SysLogAgent.LogLevel level)
+        {
+            m_logLevel = (int)level;
+        }
         
         private SysLogDispatcher()
         {
@@ -402,6 +426,11 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         protected override int GetCurrentLevel()
         {
+            if (m_logLevel.HasValue)
+            {
+                return m_logLevel.Value;
+            }
+
             // The default level is 3 when no configuration overrides it.
             int currentlevel = 3;
 

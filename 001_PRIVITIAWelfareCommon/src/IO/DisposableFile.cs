@@ -10,23 +10,23 @@ namespace PRIVITIA.Welfare.Common.IO {
         public DisposableFile() : this(null, System.IO.Path.GetTempFileName()) { }
         public DisposableFile(string baseDir, string path, string value = null) {
             this.Path = System.IO.Path.IsPathRooted(path) ? path : System.IO.Path.Combine(baseDir, path);
-            if (value != null) File.WriteAllText(this.Path, value);
+            if (value != null) System.IO.File.WriteAllText(this.Path, value);
         }
         public string GetContent() {
-            return File.ReadAllText(this.Path);
+            return System.IO.File.ReadAllText(this.Path);
         }
         public byte[] GetBinaryContent() {
-            return File.ReadAllBytes(this.Path);
+            return System.IO.File.ReadAllBytes(this.Path);
         }
         public void SetContent(string value) {
-            File.WriteAllText(this.Path, value);
+            System.IO.File.WriteAllText(this.Path, value);
         }
         public void SetContent(byte[] value) {
-            File.WriteAllBytes(this.Path, value);
+            System.IO.File.WriteAllBytes(this.Path, value);
         }
         public void Dispose() {
-            if (this.Path != null && File.Exists(this.Path)) {
-                File.Delete(this.Path);
+            if (this.Path != null && System.IO.File.Exists(this.Path)) {
+                System.IO.File.Delete(this.Path);
                 this.Path = null;
             }
         }

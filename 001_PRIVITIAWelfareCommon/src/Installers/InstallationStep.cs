@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace PRIVITIA.Welfare.Common.Installers
@@ -9,6 +10,8 @@ namespace PRIVITIA.Welfare.Common.Installers
         public string Message { get; set; }
         public List<InstallationStep> Details { get; set; }
         public string CorrelationId { get; set; }
+        public DateTime StartTime { get; set; }
+        public TimeSpan TotalTime { get; set; }
 
         public bool HasCorrelationId
         {
@@ -20,6 +23,16 @@ namespace PRIVITIA.Welfare.Common.Installers
             Name = name;
             State = InstallationState.NotExecuted;
             Details = new List<InstallationStep>();
+            StartTime = DateTime.Now;
+        }
+
+        /// <summary>
+        /// Marks the step completed and takes the time since it started
+        /// </summary>
+        public void CompleteStep()
+        {
+            State = InstallationState.Completed;
+            TotalTime = DateTime.Now - StartTime;
         }
 
         public InstallationStep AddDetail(string name)

@@ -40,6 +40,10 @@ namespace PRIVITIA.Welfare.Common.Log
 	{
 		NotApplicable,
 		Failed,
-		Success
+		Success,
+		// Other names callers use for the same values.
+		Failure = Failed,
+		Error = Failed,
+		Ok = Success
 	}
 }

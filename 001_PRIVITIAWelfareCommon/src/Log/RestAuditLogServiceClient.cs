@@ -13,14 +13,15 @@ using PRIVITIA.Welfare.Common.Extensions;
 using PRIVITIA.Welfare.Common.Net;
 
 namespace PRIVITIA.Welfare.Common.Log {
-    class RestAuditLogServiceClient : IWcfClient<IAuditLog>,
-                                           IAuditLog {
+    // IAuditLog and AuditLog of this namespace hide the service contract's, so those are named in full.
+    class RestAuditLogServiceClient : IWcfClient<Contracts.LogService.V1.IAuditLog>,
+                                           Contracts.LogService.V1.IAuditLog {
         const string MetaAddressKey = "log_service";
 
         readonly IExecutionContext _context;
         readonly Uri _logServiceUri;
 
-        IAuditLog IWcfClient<IAuditLog>.Channel => this;
+        Contracts.LogService.V1.IAuditLog IWcfClient<Contracts.LogService.V1.IAuditLog>.Channel => this;
 
         public RestAuditLogServiceClient(IExecutionContext context)
             : this(context, null) {
@@ -35,14 +36,14 @@ namespace PRIVITIA.Welfare.Common.Log {
             // nothing to release
         }
 
-        public void Log(IEnumerable<AuditLog> logs, string callingIp) {
+        public void Log(IEnumerable<Contracts.LogService.V1.AuditLog> logs, string callingIp) {
             var uri = GetLogServiceUri("api/auditlog/v1/items", callingIp);
             var request = (HttpWebRequest)WebRequest.Create(uri);
             request.Method = "POST";
             request.ContentType = "application/json";
             Trace.WriteLine(string.Format("[{0}] {1}: {2}", GetType().Name, request.Method, uri));
 
-            var serializer = new DataContractJsonSerializer(typeof(IEnumerable<AuditLog>), new DataContractJsonSerializerSettings {
+            var serializer = new DataContractJsonSerializer(typeof(IEnumerable<Contracts.LogService.V1.AuditLog>), new DataContractJsonSerializerSettings {
                 DateTimeFormat = new DateTimeFormat("o"),
             });
             using (var stream = request.GetRequestStream()) {

@@ -1,5 +1,4 @@
 using System;
-using PRIVITIA.Welfare.Common.ClientHost;
 
 namespace PRIVITIA.Welfare.Common.Net
 {

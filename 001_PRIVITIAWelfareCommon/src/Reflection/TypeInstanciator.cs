@@ -8,6 +8,7 @@
 
 using System;
 using System.Reflection;
+using PRIVITIA.Welfare.Common.DesignByContract;
 
 
 #endregion

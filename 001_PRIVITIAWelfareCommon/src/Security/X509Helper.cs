@@ -5,6 +5,8 @@
  * stream. Only AssertValid uses the certificate given to the constructor.
  */
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Security;
@@ -24,7 +26,32 @@ namespace PRIVITIA.Welfare.Common.Security
 
 		public void AssertValid()
 		{
-			AssertValid(null);
+			AssertValid((string)null);
+		}
+
+		/// <summary>
+		/// As AssertValid(issuer), where the issuer may be any of the valid issuers; null skips the issuer check
+		/// </summary>
+		public void AssertValid(IEnumerable<string> validIssuers)
+		{
+			if (validIssuers != null && !validIssuers.Any(issuer => m_cert.Issuer.Equals(issuer, StringComparison.OrdinalIgnoreCase)))
+				throw new SecurityException(m_cert.Issuer + " is not trusted, expected issuers are " + string.Join("; ", validIssuers) + "!");
+			AssertValid((string)null);
+		}
+
+		/// <summary>
+		/// The value of a property of a subject name, e.g. "O" of "CN=A, O=B" is "B" (property
+		/// names ignore case); empty string when the subject has no such property.
+		/// </summary>
+		public static string GetSubjectProperty(string property, string subject)
+		{
+			foreach (string part in subject.Split(',', '+'))
+			{
+				string[] keyValue = part.Split(new[] { '=' }, 2);
+				if (keyValue.Length == 2 && keyValue[0].Trim().Equals(property, StringComparison.OrdinalIgnoreCase))
+					return keyValue[1].Trim();
+			}
+			return string.Empty;
 		}
 
 		public void AssertValid(string issuer)

@@ -1,5 +1,3 @@
-using PRIVITIA.Welfare.Common.Utility;
-
 namespace PRIVITIA.Welfare.Common.Data.Configuration;
 
 /// <summary>

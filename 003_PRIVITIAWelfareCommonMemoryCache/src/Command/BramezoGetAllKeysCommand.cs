@@ -22,7 +22,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Command
             {
                 sw.WriteLine(keyValue.Key + " " + keyValue.Value);
             }
-            sw.WriteLine("END");
+            // the result writer ends the status line itself; a line end here too left an empty
+            // line on the connection after END
+            sw.Write("END");
             return new Result(sw.ToString());
         }
     }

@@ -137,7 +137,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             }
             else if (command is AppendCommand)
             {
-                text = string.Format("append 0 0 {0} {1}{2}\r\n", command.Key, command.Data.Length, NoReplyArg(command.NoReply));
+                text = string.Format("append {0} 0 0 {1}{2}\r\n", command.Key, command.Data.Length, NoReplyArg(command.NoReply));
             }
             else if (command is CasCommand)
             {
@@ -153,7 +153,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             }
             else if (command is PrependCommand)
             {
-                text = string.Format("prepend 0 0 {0} {1}{2}\r\n", command.Key, command.Data.Length, NoReplyArg(command.NoReply));
+                text = string.Format("prepend {0} 0 0 {1}{2}\r\n", command.Key, command.Data.Length, NoReplyArg(command.NoReply));
             }
             else if (command is ReplaceCommand)
             {

@@ -4,7 +4,7 @@ using System.IdentityModel.Policy;
 using System.Security.Principal;
 using PRIVITIA.Welfare.Common.DesignByContract;
 using PRIVITIA.Welfare.Common.Security;
-using ExecutionContext = PRIVITIA.Welfare.Common.Security.ExecutionContext;
+using ExecutionContext = PRIVITIA.Welfare.Common.ExecutionContext;
 
 namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 {

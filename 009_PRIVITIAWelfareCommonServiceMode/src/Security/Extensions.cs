@@ -1,6 +1,6 @@
 /*
  * Adds a ToClaims extension that turns a token into an array of claims by passing it and the
- * issuer name to ClaimsFactory.
+ * issuer name to ClaimsFactory, and CreateArtifact/ResolveArtifact on identity keys and artifacts.
  */
 namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 {
@@ -17,6 +17,18 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 		{
 			ClaimsFactory claimsFactory = new ClaimsFactory(token, _issuer);
 			return claimsFactory.TokenClaims;
+		}
+
+		/// <summary>Creates an artifact of the identity key at the identity provider that issued it.</summary>
+		public static string CreateArtifact(this string identityKey)
+		{
+			return ArtifactClient.CreateArtifact(identityKey);
+		}
+
+		/// <summary>Resolves the artifact to its token at the identity provider that issued it.</summary>
+		public static Token ResolveArtifact(this string artifact)
+		{
+			return ArtifactClient.ResolveArtifact(artifact);
 		}
 	}
 }

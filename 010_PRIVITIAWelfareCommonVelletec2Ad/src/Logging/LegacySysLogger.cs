@@ -69,6 +69,14 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Logging
                     return SysLogAgent.LogLevel.Warn;
                 case SysLogLevel.Info:
                     return SysLogAgent.LogLevel.Info;
+                // The syslog levels without a legacy alias (Fatal, Warn and Info are Emergency,
+                // Warning and Information).
+                case SysLogLevel.Alert:
+                    return SysLogAgent.LogLevel.Alert;
+                case SysLogLevel.Error:
+                    return SysLogAgent.LogLevel.Error;
+                case SysLogLevel.Notice:
+                    return SysLogAgent.LogLevel.Notice;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(sysLogLevel), sysLogLevel, null);
             }

@@ -59,7 +59,9 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities {
         Deep = 4,
         SysObject = 8,
         ShowSys = 16,
-        HideObject = 32
+        HideObject = 32,
+        // names used by callers (017), same value as Descendent
+        Contained = Descendent
     }
     [System.FlagsAttribute]
     public enum OpenAttribute {
@@ -68,7 +70,19 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities {
         Authority = 4,
         Cache = 8,
         Clear = 16,
-        Exclusive = 32
+        Exclusive = 32,
+        // names used by callers (015-019, 031) for the open modes above: the read modes are Read,
+        // the update modes are Write
+        ReadOnly = Read,
+        Retrieve = Read,
+        TransactionReadOnly = Read,
+        IgnoreFileNotFound = Read,
+        Attach = Read,
+        Update = Write,
+        Edit = Write,
+        UpdateDatabase = Write,
+        Protect_Write = Write,
+        ReadWriteCreate = Read | Write
     }
     [System.FlagsAttribute]
     public enum ReadAttribute {
@@ -80,12 +94,18 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities {
         Cache = 32,
         Disk = 64,
         Cd = 128,
-        Organization = 256
+        Organization = 256,
+        // names used by callers (017, 019) for the object's own (global) data, same value as Global
+        Database = Global,
+        Demanded = Global,
+        GetStartupValues = Global,
+        IgnoreEditRecord = Global
     }
     internal enum RpcResult {
         Succeeded = 0,
         Pending = 1,
         Exists = 2,
+        Success = Succeeded, // the name NameService uses
         Failed = -1,
         FailedWithException = -2
     }
@@ -109,7 +129,16 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities {
         ServiceOperation = 16,
         Organization = 17,
         LinkedUser = 18,
-        FlowComponent = 19
+        FlowComponent = 19,
+        // names used by callers (017, 019): a host/machine is a Workstation object, the
+        // configuration objects ("*.Konfiguration") are Service objects
+        Host = Workstation,
+        LocalMachine = Workstation,
+        Product = Service,
+        Gem = Service,
+        Object = Service,
+        AttachAttribute = Service,
+        Global = Service
     }
     public enum TransportType {
         TransportUnknown = -1,
@@ -131,6 +160,11 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities {
         Workstation = 2,
         Role = 4,
         Public = 8,
-        Global = 16
+        Global = 16,
+        // names used by callers (017, 019) for the object's own (global) data, same value as Global
+        Overwrite = Global,
+        UpdateDatabase = Global,
+        CreateRecord = Global,
+        Replace_key_and_set_type_protect = Global
     }
 }

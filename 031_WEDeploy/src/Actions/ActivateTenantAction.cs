@@ -9,7 +9,6 @@
  */
 using WE.Deploy.Entities;
 using WE.Deploy.Gateways;
-using WE.Deploy.Services.Package;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -2,7 +2,6 @@ using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.OS;
 using PRIVITIA.Welfare.Common.TSS;
-using PRIVITIA.Welfare.Common.XDT;
 using Microsoft.Web.Administration;
 using Newtonsoft.Json;
 using System;
@@ -14,7 +13,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using WE.Deploy.DAL;
 using WE.Deploy.Entities;
-using WE.Deploy.Entities.MetaData;
 using WE.Deploy.Gateways;
 
 namespace WE.Deploy.Actions

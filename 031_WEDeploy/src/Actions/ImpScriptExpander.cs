@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using WE.Deploy.DAL;
+using PRIVITIA.Welfare.LifecareInstaller.Setup.Actions;
 
 namespace WE.Deploy.Actions
 {

@@ -84,6 +84,11 @@ namespace WE.Deploy.Actions {
             return config;
         }
 
+        /// <summary>As SlotDeployAction reads it: the slot's configuration, or with alwaysReadFromMeta the one for creating the slot application.</summary>
+        protected IisAppConfig ReadIisAppConfig(IUnzipAction unzipAction, bool useOperationalServiceSlot, bool alwaysReadFromMeta = false) {
+            return ReadIisAppConfig(unzipAction, string.Empty, useOperationalServiceSlot, alwaysReadFromMeta);
+        }
+
         protected bool CheckRole(IisAppConfig appConfig, out OperationalWsResult operationalResult) {
             operationalResult = null;
             var skipReason = CheckRole(appConfig);
@@ -175,7 +180,7 @@ namespace WE.Deploy.Actions {
                 return null;
             }
 
-            var hasFeatureTrigger = DeployContext.EnvironmentDomains.Any(domain => FeatureControl.HasFeature(domain, appConfig.FeatureTrigger));
+            var hasFeatureTrigger = DeployContext.EnvironmentDomains.Any(domain => FeatureControl.HasFeature(domain.DomainId, appConfig.FeatureTrigger));
             if (!hasFeatureTrigger) {
                 return string.Format(
                     "Skipping installation of {0}, this application is not enabled in license",
@@ -415,6 +420,11 @@ namespace WE.Deploy.Actions {
                 } };
                 }
             }
+        }
+
+        /// <summary>As SlotDeployAction calls it: up to <paramref name="retry"/> retries; this install never diagnoses, so diagnoseTimeout only names that.</summary>
+        protected OperationalWsResult OperationalInstall(IisAppConfig appConfig, int retry, int diagnoseTimeout) {
+            return OperationalInstall(appConfig, retry, 0, false);
         }
 
         private void TryChangeDatabaseSourceAndAdminCredentials(DatabaseSourceAndAdminCredentials databaseSourceAndAdminCredentials, string databaseFamily) {

@@ -56,7 +56,7 @@ namespace WE.Deploy.Actions
             var appConfig = ReadIisAppConfig(unzipAction, version);
             RemoveResult removeResult;
             var endpointsToReset = new List<string>();
-            if (appConfig.Type == TypeIisApp.Application)
+            if (appConfig.Type == IisAppType.IisApplication)
             {
                 RemoveVisibleInRuntimeContext(appConfig, DeployContext.EnvironmentConfigRepository.MovableRoles);
                 removeResult = RemoveIisApplicationInternal(appConfig);
@@ -89,7 +89,7 @@ namespace WE.Deploy.Actions
             }
             catch (Exception exception)
             {
-                var appKind = appConfig.Type == TypeIisApp.Application ? "IIS application" : "flow module";
+                var appKind = appConfig.Type == IisAppType.IisApplication ? "IIS application" : "flow module";
                 removeResult.Success = false;
                 removeResult.Message = $"Failed to remove {appKind} {appConfig.ZipName} from meta.";
                 removeResult.Exception = exception;

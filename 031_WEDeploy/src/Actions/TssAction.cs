@@ -36,7 +36,7 @@ namespace WE.Deploy.Actions
         public bool AddWorkstation(string workstation)
         {
             bool addWorkstationSuccess = true;
-            DatabaseSourceAndAdminCredentials credentials = _environmentConfigRepository.GetAdminCredentials();
+            DatabaseSourceAndAdminCredentials credentials = _environmentConfigRepository.GetAdminCredentials(true);
             if (string.IsNullOrEmpty(credentials.AdminUsername) || string.IsNullOrEmpty(credentials.AdminPassword))
             {
                 _log.ReportError("Missing tss credentials");

@@ -128,7 +128,7 @@ namespace WE.Deploy.Actions
                 // which resolves to C:\evil.dll, so it is recorded as failed rather than written.
                 if (!IsInsideFolder(destinationPath, outputPath))
                 {
-                    Log.ReportWarning($"Skipped entry {entry.FullName} because it resolves outside {outputPath}", null);
+                    Log.ReportWarning($"Skipped entry {entry.FullName} because it resolves outside {outputPath}", (string)null);
                     res.FilesFailed.Add(destinationPath);
                     continue;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using WE.Deploy.Interfaces.DAL;
-using WE.Deploy.Interfaces.Logging;
 
 namespace WE.Deploy.DAL
 {

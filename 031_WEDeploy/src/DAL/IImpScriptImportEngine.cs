@@ -1,5 +1,4 @@
 using PRIVITIA.Welfare.Common.Data;
-using PRIVITIA.Welfare.Common.Data.MetaData;
 using WE.Deploy.Entities;
 
 namespace WE.Deploy.DAL

@@ -5,7 +5,6 @@ using WE.Deploy.Contracts;
 using PRIVITIA.Welfare.Common.Data;
 using Newtonsoft.Json;
 using PRIVITIA.Welfare.Common.TSS;
-using WE.Deploy.Services;
 
 namespace WE.Deploy.DAL
 {

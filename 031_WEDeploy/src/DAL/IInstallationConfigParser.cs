@@ -1,5 +1,4 @@
 using WE.Deploy.Entities;
-using WE.Deploy.Extensions;
 
 namespace WE.Deploy.DAL
 {

@@ -1,12 +1,9 @@
 using PRIVITIA.Welfare.Common.Contracts;
 using PRIVITIA.Welfare.Common.Data.Configuration;
 using WE.Deploy.Entities;
-using PRIVITIA.Welfare.Common.Data.MetaData;
-using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.Web.Services;
 using System.IO;
 using System.IO.Compression;
-using PRIVITIA.Welfare.Common.Services.Soap;
 
 namespace WE.Deploy.DAL
 {

@@ -41,4 +41,26 @@ namespace WE.Deploy.Entities
 		{
 		}
 	}
+
+	public class DeployConfigException : DeployException
+	{
+		public DeployConfigException(string message) : base(message)
+		{
+		}
+
+		public DeployConfigException(string message, Exception innerException) : base(message, innerException)
+		{
+		}
+	}
+
+	public class DeployArgumentException : DeployException
+	{
+		public DeployArgumentException(string message) : base(message)
+		{
+		}
+
+		public DeployArgumentException(string message, Exception innerException) : base(message, innerException)
+		{
+		}
+	}
 }

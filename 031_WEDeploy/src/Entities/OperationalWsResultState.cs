@@ -4,6 +4,8 @@ namespace WE.Deploy.Entities
     {
         NotExecuted,
         Failed,
-        Success
+        Success,
+        /// <summary>Same value as Success: a step whose sub-steps all ran.</summary>
+        Completed = Success
     }
 }

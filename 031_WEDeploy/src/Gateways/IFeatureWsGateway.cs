@@ -1,7 +1,5 @@
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
-using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.Data;
-using WE.Deploy.Contracts.Feature;
 using WE.Deploy.Entities;
 
 namespace WE.Deploy.Gateways

@@ -1,16 +1,12 @@
 using System.ServiceModel;
 using System.Security.AccessControl;
-using PRIVITIA.Welfare.Common.Contracts.Constants;
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
 using WE.Deploy.Entities;
-using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.Web.Services;
 using PRIVITIA.Welfare.Common.ServiceModel;
 using PRIVITIA.Welfare.Common.Data;
 using PRIVITIA.Welfare.Common.TSS;
 using Version = System.Version;
-using CustomerResult = PRIVITIA.Welfare.Common.Contracts.Customer.V1.Result;
-using FeatureServiceConstants = WE.Deploy.Contracts.Feature.FeatureServiceConstants;
 using System;
 using DatabaseSourceAndAdminCredentials = PRIVITIA.Welfare.Common.Data.Configuration.DatabaseSourceAndAdminCredentials;
 

@@ -10,7 +10,6 @@ using Microsoft.Web.Administration;
 using System;
 using System.ServiceModel;
 using System.Text;
-using ServiceConfiguration = WE.Deploy.Entities.ServiceConfiguration;
 using BasicHttpsBinding = PRIVITIA.Welfare.Common.ServiceModel.BasicHttpsBinding;
 
 namespace WE.Deploy.Gateways

@@ -10,7 +10,7 @@ namespace WE.Deploy.Manifests
         private string _downloadedToPath;
         private string _installedVersion;
         private Uri _downloadUri;
-        private Build _build;
+        private Entities.Build _build;
         private readonly BuildArtifact _buildArtifact;
 
         public string Id => _buildArtifact.Id;
@@ -113,12 +113,18 @@ namespace WE.Deploy.Manifests
             return _downloadUri != null;
         }
 
+        /// <returns>true when the artifact names none of the business units (it serves all) or one of those given</returns>
+        public bool IsAllowedForAny(System.Collections.Generic.IEnumerable<BusinessUnit> businessUnits)
+        {
+            return BusinessUnits.Length == 0 || BusinessUnits.Any(businessUnits.Contains);
+        }
+
         public string GetBuildId()
         {
             return _build.Id;
         }
 
-        public void SetBuild(Build build)
+        public void SetBuild(Entities.Build build)
         {
             _build = build;
         }

@@ -42,6 +42,8 @@ namespace WE.Deploy.Manifests
 
         string GetBuildId();
 
+        bool IsAllowedForAny(System.Collections.Generic.IEnumerable<BusinessUnit> businessUnits);
+
         void SetDownloadUri(Uri downloadUri);
 
         string GetDownloadPath(string storagePath);

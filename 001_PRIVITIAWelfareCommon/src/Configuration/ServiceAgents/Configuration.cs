@@ -10,6 +10,7 @@ using System.Xml.Schema;
 using System.Web.Services.Protocols;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
 
 namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents {
     /// <remarks/>

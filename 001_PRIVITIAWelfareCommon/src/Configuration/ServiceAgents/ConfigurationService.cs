@@ -29,6 +29,9 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents {
         
         /// <remarks/>
         Failed_ReferenceValidation,
+        
+        // the name callers of the meta contracts use for Succeeded
+        Success = Succeeded,
     }
     
     /// <remarks/>
@@ -54,5 +57,11 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents {
         
         /// <remarks/>
         Validated,
+        
+        // the name callers of the meta contracts use for Added
+        New = Added,
+        
+        // the name callers of the meta contracts use for Unchanged (already stored)
+        Persisted = Unchanged,
     }
 }

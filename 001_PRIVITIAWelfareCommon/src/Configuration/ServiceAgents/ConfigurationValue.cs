@@ -1,3 +1,8 @@
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using MetaBindingType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.MetaBindingType;
+using ImportCriteria = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ImportCriteria;
+using ValueRealm = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ValueRealm;
 namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents
 {
     /// <remarks/>
@@ -59,31 +64,31 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents
 			get
 			{
 				ConfigurationItem configurationValue = ConfigurationManager.SystemDomain.GetReader()[Key];
-				if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.Bool)
+				if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.Bool)
 				{
 					return configurationValue.GetBool().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.DateTime)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.DateTime)
 				{
 					return configurationValue.GetDateTime().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.Html)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.Html)
 				{
 					return configurationValue.GetHtml().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.Int)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.Int)
 				{
 					return configurationValue.GetInt().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.List)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.List)
 				{
 					return configurationValue.GetNode().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.Node)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.Node)
 				{
 					return configurationValue.GetNode().ToString();
 				}
-				else if (configurationValue.Type == PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType.String)
+				else if (configurationValue.Type == Contracts.MetaService.V1.ConfigurationValueType.String)
 				{
 					return configurationValue.GetString().ToString();
 				}

@@ -25,10 +25,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
             this.results = results;
         }
         
-        public PRIVITIA.Welfare.Common.Diagnostics.RequestResult Result {
+        public PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((PRIVITIA.Welfare.Common.Diagnostics.RequestResult)(this.results[0]));
+                return ((PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult)(this.results[0]));
             }
         }
     }
@@ -49,11 +49,11 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
         }
         
         public
-            PRIVITIA.Welfare.Common.Diagnostics.LogDSRequestResult Result {
+            PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.LogDSRequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
                 return ((
-                        PRIVITIA.Welfare.Common.Diagnostics.LogDSRequestResult)(this.results[0]));
+                        PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.LogDSRequestResult)(this.results[0]));
             }
         }
     }
@@ -73,10 +73,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
             this.results = results;
         }
         
-        public PRIVITIA.Welfare.Common.Diagnostics.RequestResult Result {
+        public PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((PRIVITIA.Welfare.Common.Diagnostics.RequestResult)(this.results[0]));
+                return ((PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult)(this.results[0]));
             }
         }
     }
@@ -96,10 +96,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
             this.results = results;
         }
         
-        public PRIVITIA.Welfare.Common.Diagnostics.RequestResult Result {
+        public PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((PRIVITIA.Welfare.Common.Diagnostics.RequestResult)(this.results[0]));
+                return ((PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult)(this.results[0]));
             }
         }
     }
@@ -119,10 +119,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
             this.results = results;
         }
         
-        public PRIVITIA.Welfare.Common.Diagnostics.RequestResult Result {
+        public PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((PRIVITIA.Welfare.Common.Diagnostics.RequestResult)(this.results[0]));
+                return ((PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult)(this.results[0]));
             }
         }
     }
@@ -142,10 +142,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents
             this.results = results;
         }
         
-        public PRIVITIA.Welfare.Common.Diagnostics.RequestResult Result {
+        public PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult Result {
             get {
                 this.RaiseExceptionIfNecessary();
-                return ((PRIVITIA.Welfare.Common.Diagnostics.RequestResult)(this.results[0]));
+                return ((PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.RequestResult)(this.results[0]));
             }
         }
     }

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace PRIVITIA.Welfare.Common.ServiceModel.V1.FaultContracts
 {
     [DataContract]
-    public class ServiceBusFault : FaultContract
+    public class ServiceBusFault : V2.FaultContract
     {
         public ServiceBusFault(int errorId, string message) :
             base(errorId, message)

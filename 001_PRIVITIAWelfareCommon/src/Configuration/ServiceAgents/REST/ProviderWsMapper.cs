@@ -5,11 +5,16 @@
  * domain lists come back as local types. Composite mappers delegate to the single-value and state
  * overloads, so a change to one field mapping reaches every request and response that carries it.
  * Collections are built with ToList or ToArray, so conversion happens at once and a null source
- * collection throws. The two state switches round-trip Hidden, Visible and ReadOnly unchanged.
+ * collection throws. The state switch keeps Hidden, Visible and ReadOnly unchanged.
  */
 using System;
 using System.Linq;
 using Contract = PRIVITIA.Welfare.Common.Contracts.MetaService;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using MetaBindingType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.MetaBindingType;
+using ImportCriteria = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ImportCriteria;
+using ValueRealm = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ValueRealm;
 
 namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
 {
@@ -106,24 +111,10 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
                     return Contract.V1.State.Visible;
                 case State.ReadOnly:
                     return Contract.V1.State.ReadOnly;
-                // Any undefined local state falls back to Hidden, matching the reverse switch.
+                // Any undefined state falls back to Hidden. State is the contract's V1 State, so this
+                // one switch maps both ways.
                 default:
                     return Contract.V1.State.Hidden;
-            }
-        }
-
-        internal static State Map(Contract.V1.State state)
-        {
-            switch (state)
-            {
-                case Contract.V1.State.Hidden:
-                    return State.Hidden;
-                case Contract.V1.State.Visible:
-                    return State.Visible;
-                case Contract.V1.State.ReadOnly:
-                    return State.ReadOnly;
-                default:
-                    return State.Hidden;
             }
         }
 

@@ -95,19 +95,6 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
             }
         }
 
-        private static State Map(Contracts.MetaService.V1.State state)
-        {
-            switch (state)
-            {
-                case Contracts.MetaService.V1.State.Visible:
-                    return State.Visible;
-                case Contracts.MetaService.V1.State.ReadOnly:
-                    return State.ReadOnly;
-                default:
-                    return State.Hidden;
-            }
-        }
-
         private static ConfigurationValue Map(Contracts.MetaService.V1.ConfigurationValue value)
         {
             return new ConfigurationValue

@@ -9,6 +9,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Contract = PRIVITIA.Welfare.Common.Contracts.MetaService;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using MetaBindingType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.MetaBindingType;
+using ImportCriteria = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ImportCriteria;
+using ValueRealm = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ValueRealm;
 
 namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.V3
 {

@@ -25,6 +25,9 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         [EnumMember]
         Html,
         [EnumMember]
-        Password
+        Password,
+
+        // a value read from a meta xml file without a ValueType attribute: a plain string
+        Scalar = String
     }
 }

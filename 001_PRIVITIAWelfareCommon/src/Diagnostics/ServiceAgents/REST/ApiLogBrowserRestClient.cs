@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using PRIVITIA.Welfare.Common.Contracts.LogService.V1;
-using PRIVITIA.Welfare.Common.Log.RestApiLogServiceClient;
+using static PRIVITIA.Welfare.Common.Log.RestApiLogServiceClient;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
 {

@@ -7,7 +7,7 @@ using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Web;
 using PRIVITIA.Welfare.Common.Configuration;
-using PRIVITIA.Welfare.Common.Log.RestApiLogServiceClient;
+using static PRIVITIA.Welfare.Common.Log.RestApiLogServiceClient;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
 {

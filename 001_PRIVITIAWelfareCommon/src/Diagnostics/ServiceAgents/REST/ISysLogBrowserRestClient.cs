@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Contracts.LogService.V1;
-using PRIVITIA.Welfare.Common.Contracts.StatusService.V1;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
 {

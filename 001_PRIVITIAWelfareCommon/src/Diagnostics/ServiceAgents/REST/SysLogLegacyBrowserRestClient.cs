@@ -8,10 +8,12 @@ using System.Runtime.Serialization.Json;
 using System.Web;
 
 using PRIVITIA.Welfare.Common.Configuration;
-using Contracts = PRIVITIA.Welfare.Common.Contracts.LogService.V1;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
 {
+    // Inside the namespace, so that it is found before the namespace PRIVITIA.Welfare.Common.Contracts.
+    using Contracts = PRIVITIA.Welfare.Common.Contracts.LogService.V1;
+
     /// <summary>
     /// REST Implementation of the SysLog Browser API.
     /// </summary>

@@ -3,10 +3,10 @@ using System.IO.Compression;
 using System.Threading;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.TSS;
-using CALDELIO.Deploy.DAL;
-using CALDELIO.Deploy.Entities;
+using WE.Deploy.DAL;
+using WE.Deploy.Entities;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
     internal class AppOfflineAction
     {

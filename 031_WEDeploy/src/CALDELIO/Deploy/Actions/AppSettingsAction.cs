@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CALDELIO.Deploy.DAL;
+using WE.Deploy.DAL;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
     public class AppSettingsAction
 	{

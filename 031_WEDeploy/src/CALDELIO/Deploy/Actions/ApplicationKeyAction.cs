@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.Json;
 using System.Xml;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
 	/// <summary>
 	/// This action reads the ApplicationKey from the physical path of the application.

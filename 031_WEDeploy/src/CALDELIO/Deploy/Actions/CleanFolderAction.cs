@@ -5,9 +5,9 @@ using System.Linq;
 using System.Threading;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Lang;
-using CALDELIO.Deploy.Entities;
+using WE.Deploy.Entities;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
 	internal class CleanFolderAction
 	{

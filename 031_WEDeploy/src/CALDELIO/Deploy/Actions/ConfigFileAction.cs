@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using PRIVITIA.Welfare.Common;
-using CALDELIO.Deploy.DAL;
+using WE.Deploy.DAL;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
     public class ConfigFileAction
 	{

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using PRIVITIA.Welfare.Common;
-using CALDELIO.Deploy.DAL;
+using WE.Deploy.DAL;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
 	public class CreateDatabaseAction : DatabaseActionBase
 	{

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 
-namespace CALDELIO.Deploy.Actions
+namespace WE.Deploy.Actions
 {
   public static class CryptoAction
   {

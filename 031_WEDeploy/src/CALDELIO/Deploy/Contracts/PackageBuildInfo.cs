@@ -1,8 +1,8 @@
-using CALDELIO.Deploy.Actions;
-using CALDELIO.Deploy.DAL;
-using CALDELIO.Deploy.Entities;
+using WE.Deploy.Actions;
+using WE.Deploy.DAL;
+using WE.Deploy.Entities;
 
-namespace CALDELIO.Deploy.Contracts
+namespace WE.Deploy.Contracts
 {
     public class PackageBuildInfo
     {

@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.MemoryCache.Client
+{
+  public interface ICacheClientFactory
+  {
+    ICacheClientSimple Create(TcpConnection connection);
+  }
+}

@@ -1,0 +1,20 @@
+namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
+{
+    // A simple reply starts with the return status, error code, error text and data length, then the
+    // data the caller reads (as 026's SimpleMessageResponse).
+    internal class SimpleMessageResponse : MessageResponse
+    {
+        public SimpleMessageResponse(MessageHeader header, byte[] data) : base(header, data)
+        {
+            ReturnStatus = MessageStream.ReadInt32();
+            ErrorCode = MessageStream.ReadInt32();
+            ErrorText = MessageStream.ReadLengthString();
+            DataLength = MessageStream.ReadInt32();
+        }
+
+        public int ReturnStatus { get; }
+        public int ErrorCode { get; }
+        public string ErrorText { get; }
+        public int DataLength { get; }
+    }
+}
