@@ -82,6 +82,10 @@ namespace PRIVITIA.Welfare.Common
         public CommonException(string message, int errorCode, System.Exception inner) : base(message, errorCode, inner)
         {
         }
+
+        public CommonException(string message, string correlationId, int errorCode, System.Exception inner) : base(message, correlationId, errorCode, inner)
+        {
+        }
         
         /// <summary>
         /// This constructor is needed for [Serializable] exceptions to be rebuilt across remoting

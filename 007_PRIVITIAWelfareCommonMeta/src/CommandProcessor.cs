@@ -6,6 +6,8 @@ using System.Text;
 using PRIVITIA.Welfare.Common.Configuration;
 using configurationValue = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ConfigurationValue;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using ItemState = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ItemState;
+using ItemResult = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ItemResult;
 
 namespace PRIVITIA.Welfare.Common.Meta
 {

@@ -125,7 +125,7 @@ namespace PRIVITIA.Welfare.Common.Meta
         public ConfigurationValueResponse GetResponse()
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(this.RequestUrl);
-            request.Method = this.Method.ToString();
+            request.Method = this.Method.ToString().ToUpperInvariant(); // Get and GET (Post and POST) are one value: either name gives the verb
             request.ContentLength = 0;// GET requests carry no body; the write methods set the real length for other methods
             if (this.Method != RequestMethod.GET)
             {

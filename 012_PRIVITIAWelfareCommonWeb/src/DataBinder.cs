@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 
 
 namespace PRIVITIA.Welfare.Common.Web

@@ -71,7 +71,7 @@ namespace PRIVITIA.Welfare.Common.Web {
             m_prefixes.Add(uriPrefix);
         }
 
-        private HttpListenerContext EndGetContext(IAsyncResult result) {
+        private System.Net.HttpListenerContext EndGetContext(IAsyncResult result) {
             return m_listener.EndGetContext(result);
         }
 

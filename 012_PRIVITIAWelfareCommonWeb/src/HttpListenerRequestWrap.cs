@@ -174,7 +174,10 @@ namespace PRIVITIA.Welfare.Common.Web
             get { return _request.RemoteEndPoint; }
         }
 
-        public string UserAgent { get; }
+        public string UserAgent
+        {
+            get { return _request.UserAgent; }
+        }
 
         #endregion
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Web;
 
@@ -13,6 +14,14 @@ namespace PRIVITIA.Welfare.Common.Web {
 
         public Uri Url {
             get { return m_request.Url; }
+        }
+
+        public Uri UrlReferrer {
+            get { return m_request.UrlReferrer; }
+        }
+
+        public NameValueCollection Form {
+            get { return m_request.Form; }
         }
 
         public HttpCookieCollection Cookies {
@@ -37,6 +46,39 @@ namespace PRIVITIA.Welfare.Common.Web {
 
         public NameValueCollection Headers {
             get { return m_request.Headers; }
+        }
+
+        public string UserAgent {
+            get { return m_request.UserAgent; }
+        }
+
+        public string RawUrl {
+            get { return m_request.RawUrl; }
+        }
+
+        public bool IsSecureConnection {
+            get { return m_request.IsSecureConnection; }
+        }
+
+        public IPEndPoint LocalEndPoint {
+            get { return EndPoint("LOCAL_ADDR", "SERVER_PORT"); }
+        }
+
+        public IPEndPoint RemoteEndPoint {
+            get { return EndPoint("REMOTE_ADDR", "REMOTE_PORT"); }
+        }
+
+        public DateTime Created {
+            get { return m_request.RequestContext.HttpContext.Timestamp.ToUniversalTime(); }
+        }
+
+        private IPEndPoint EndPoint(string addressVariable, string portVariable) {
+            IPAddress address;
+            int port;
+            if (!IPAddress.TryParse(m_request.ServerVariables[addressVariable], out address))
+                return null;
+            int.TryParse(m_request.ServerVariables[portVariable], out port);
+            return new IPEndPoint(address, port);
         }
 
         public X509Certificate2 X509Certificate2 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Text;
 using System.Web;
@@ -10,6 +11,10 @@ namespace PRIVITIA.Welfare.Common.Web {
 
         public HttpResponseWrap(HttpResponse response) {
             m_response = response;
+        }
+
+        public IHttpCachePolicy Cache {
+            get { return new HttpCachePolicyWrap(m_response.Cache); }
         }
 
         public HttpCookieCollection Cookies {
@@ -80,6 +85,10 @@ namespace PRIVITIA.Welfare.Common.Web {
         public int StatusCode {
             get { return m_response.StatusCode; }
             set { m_response.StatusCode = value; }
+        }
+
+        public NameValueCollection Headers {
+            get { return m_response.Headers; }
         }
 
         public string StatusDescription {

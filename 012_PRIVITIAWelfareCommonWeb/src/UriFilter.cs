@@ -12,6 +12,15 @@ namespace PRIVITIA.Welfare.Common.Web
             validList = new List<string>();
         }
 
+        /// <summary>
+        /// A filter that lets through the one given uri (a trailing * matches any rest)
+        /// </summary>
+        public UriFilter(string uri)
+            : this()
+        {
+            addValidUri(uri);
+        }
+
         public void addValidUri(string uri)
         {
             if (string.IsNullOrEmpty(uri))

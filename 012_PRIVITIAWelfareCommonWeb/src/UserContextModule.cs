@@ -17,7 +17,6 @@ using System.Threading;
 using System.Web;
 using System.Xml;
 using PRIVITIA.Welfare.Common.Diagnostics;
-using PRIVITIA.Welfare.Common.Runtime;
 using System.Configuration;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Security;

@@ -19,7 +19,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common
         No,
         None,
         Retry,
-        Yes
+        Yes,
+        // no answer given yet
+        Unknown
     }
 
     public delegate PromptResult PromptDelegate(string title, string message, PromptButtons promptButtons);

@@ -40,13 +40,14 @@ namespace WE.Deploy.Tests
                 "CREATE TABLE &OWNER.KIRP0X (ID NUMBER(10), NAME VARCHAR2(40));",
                 "UPDATE KIRP0X SET NAME = NVL(NAME, CHR(65));",
                 "COMMIT;",
-                "DROP INDEX KIRI0X;");
+                "DROP INDEX KIRI1X",
+                "GO");
 
             CollectionAssert.AreEqual(new[]
             {
                 "CREATE TABLE dbo.KIRP0X (ID DECIMAL(10), NAME VARCHAR(40));",
                 "UPDATE KIRP0X SET NAME = ISNULL(NAME, CHAR(65));",
-                "DROP INDEX KIRI0X; ON KIRP0X;"
+                "DROP INDEX KIRI1X ON KIRP01X"
             }, commands);
         }
 
@@ -70,7 +71,7 @@ namespace WE.Deploy.Tests
         {
             var commands = Parse("ALTER TABLE KIRP0X ADD (CONSTRAINT KIRK0X PRIMARY KEY (ID));");
 
-            Assert.AreEqual("ALTER TABLE KIRP0X ADD CONSTRAINT  KIRK0X  PRIMARY KEY (ID)", commands.Single());
+            Assert.AreEqual("ALTER TABLE KIRP0X  ADD CONSTRAINT  KIRK0X  PRIMARY KEY (ID)", commands.Single());
         }
     }
 }

@@ -22,14 +22,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
             _configurationManager = configurationManager ?? ConfigurationManager.Instance;
         }
 
-        ChannelFactory<T> CreateChannelFactory<T>()
+        System.ServiceModel.ChannelFactory<T> CreateChannelFactory<T>()
         {
             var endpointAddress = new EndpointAddress(_address);
             var binding = _address.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
                 ? new BasicHttpBinding(BasicHttpSecurityMode.Transport)
                 : new BasicHttpBinding(BasicHttpSecurityMode.None);
 
-            var channelFactory = new ChannelFactory<T>(binding, endpointAddress);
+            var channelFactory = new System.ServiceModel.ChannelFactory<T>(binding, endpointAddress);
 
             // Setup authentication https://msdn.microsoft.com/en-us/library/ms751514(v=vs.110).aspx
 
@@ -122,7 +122,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
         public async Task<string> SendMessageAsync(Message message, string source)
         {
-            ChannelFactory<MessageGateway.Contracts.V1.ServiceContracts.IMessageGatewayAsync> channelFactory = CreateChannelFactory<MessageGateway.Contracts.V1.ServiceContracts.IMessageGatewayAsync>();
+            System.ServiceModel.ChannelFactory<MessageGateway.Contracts.V1.ServiceContracts.IMessageGatewayAsync> channelFactory = CreateChannelFactory<MessageGateway.Contracts.V1.ServiceContracts.IMessageGatewayAsync>();
             using (var disposableChannel = (IDisposable)channelFactory.CreateChannel())
             {
                 var channel = (MessageGateway.Contracts.V1.ServiceContracts.IMessageGatewayAsync)disposableChannel;
@@ -206,14 +206,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
             _configurationManager = configurationManager ?? ConfigurationManager.Instance;
         }
 
-        ChannelFactory<T> CreateChannelFactory<T>()
+        System.ServiceModel.ChannelFactory<T> CreateChannelFactory<T>()
         {
             var endpointAddress = new EndpointAddress(_address);
             var binding = _address.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
                 ? new BasicHttpBinding(BasicHttpSecurityMode.Transport)
                 : new BasicHttpBinding(BasicHttpSecurityMode.None);
 
-            var channelFactory = new ChannelFactory<T>(binding, endpointAddress);
+            var channelFactory = new System.ServiceModel.ChannelFactory<T>(binding, endpointAddress);
 
             // Setup authentication https://msdn.microsoft.com/en-us/library/ms751514(v=vs.110).aspx
 
@@ -306,7 +306,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
         public async Task<string> SendMessageAsync(Message message, string source)
         {
-            ChannelFactory<MessageGateway.Contracts.V2.ServiceContracts.IMessageGatewayAsync> channelFactory = CreateChannelFactory<MessageGateway.Contracts.V2.ServiceContracts.IMessageGatewayAsync>();
+            System.ServiceModel.ChannelFactory<MessageGateway.Contracts.V2.ServiceContracts.IMessageGatewayAsync> channelFactory = CreateChannelFactory<MessageGateway.Contracts.V2.ServiceContracts.IMessageGatewayAsync>();
             using (var disposableChannel = (IDisposable)channelFactory.CreateChannel())
             {
                 var channel = (MessageGateway.Contracts.V2.ServiceContracts.IMessageGatewayAsync)disposableChannel;
@@ -391,14 +391,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
             _configurationManager = configurationManager ?? ConfigurationManager.Instance;
         }
 
-        ChannelFactory<T> CreateChannelFactory<T>()
+        System.ServiceModel.ChannelFactory<T> CreateChannelFactory<T>()
         {
             var endpointAddress = new EndpointAddress(_address);
             var binding = _address.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
                 ? new BasicHttpBinding(BasicHttpSecurityMode.Transport)
                 : new BasicHttpBinding(BasicHttpSecurityMode.None);
 
-            var channelFactory = new ChannelFactory<T>(binding, endpointAddress);
+            var channelFactory = new System.ServiceModel.ChannelFactory<T>(binding, endpointAddress);
 
             // Setup authentication https://msdn.microsoft.com/en-us/library/ms751514(v=vs.110).aspx
 
@@ -526,7 +526,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
         public async Task<string> SendMessageAsync(Message message, string source)
         {
-            ChannelFactory<Contracts.ServiceContracts.V3.IMessageGatewayAsync> channelFactory = CreateChannelFactory<Contracts.ServiceContracts.V3.IMessageGatewayAsync>();
+            System.ServiceModel.ChannelFactory<Contracts.ServiceContracts.V3.IMessageGatewayAsync> channelFactory = CreateChannelFactory<Contracts.ServiceContracts.V3.IMessageGatewayAsync>();
             using (var disposableChannel = (IDisposable)channelFactory.CreateChannel())
             {
                 var channel = (Contracts.ServiceContracts.V3.IMessageGatewayAsync)disposableChannel;

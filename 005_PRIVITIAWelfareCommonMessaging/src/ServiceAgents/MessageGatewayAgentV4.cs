@@ -36,13 +36,13 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 			_configurationManager = configurationManager ?? ConfigurationManager.Instance;
 		}
 
-		ChannelFactory<T> CreateChannelFactory<T>()
+		System.ServiceModel.ChannelFactory<T> CreateChannelFactory<T>()
         {
             var endpoint = new EndpointAddress(_address);
             var binding = _address.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase)
 	            ? new BasicHttpBinding(BasicHttpSecurityMode.Transport)
 	            : new BasicHttpBinding(BasicHttpSecurityMode.None);
-            var factory = new ChannelFactory<T>(binding, endpoint);
+            var factory = new System.ServiceModel.ChannelFactory<T>(binding, endpoint);
             if (_publicEndpoint)
             {
 	            binding.Security.Transport.ClientCredentialType = string.IsNullOrEmpty(_userName)

@@ -5,6 +5,8 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents {
     using System.Web.Services.Protocols;
     using System.ComponentModel;
     using System.Xml.Serialization;
+    // the request types shaped as the service's V3 contracts; the types declared in this namespace win over these
+    using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
     
     
     /// <remarks/>

@@ -26,6 +26,12 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
         /// other uncommon events. A user shouldn't find themselves triggering this condition.
         /// </summary>
         [EnumMember]
-        UnknownError = 3
+        UnknownError = 3,
+
+        /// <summary>Same as <see cref="Failure"/>: the credentials were not accepted.</summary>
+        InvalidCredentials = Failure,
+
+        /// <summary>Same as <see cref="UnknownError"/>.</summary>
+        Error = UnknownError
     }
 }

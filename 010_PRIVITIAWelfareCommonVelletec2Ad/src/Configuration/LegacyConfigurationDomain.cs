@@ -6,9 +6,9 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration
 {
     public class LegacyConfigurationDomain : IConfigurationDomain
     {
-        private readonly global::PRIVITIA.Welfare.Common.Configuration.IConfigurationDomain _domain;
+        private readonly global::PRIVITIA.Welfare.Common.IConfigurationDomain _domain;
 
-        public LegacyConfigurationDomain(global::PRIVITIA.Welfare.Common.Configuration.IConfigurationDomain domain)
+        public LegacyConfigurationDomain(global::PRIVITIA.Welfare.Common.IConfigurationDomain domain)
         {
             _domain = domain ?? throw new ArgumentNullException(nameof(domain));
         }

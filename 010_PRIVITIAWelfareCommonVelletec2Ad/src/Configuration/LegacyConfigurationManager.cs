@@ -9,6 +9,9 @@ using IConfigurationManager = Velletec.MetaService.Client.Abstractions.IConfigur
 
 namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration
 {
+    // Inside the namespace, so that it wins over PRIVITIA.Welfare.Common.IConfigurationDomain.
+    using IConfigurationDomain = Velletec.MetaService.Client.Abstractions.IConfigurationDomain;
+
     public class LegacyConfigurationManager : IConfigurationManager
     {
         private readonly global::PRIVITIA.Welfare.Common.Configuration.IConfigurationManager _configurationManager;

@@ -1,5 +1,5 @@
 using System;
-using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 using Velletec.MetaService.Client.Abstractions;
 
 namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration

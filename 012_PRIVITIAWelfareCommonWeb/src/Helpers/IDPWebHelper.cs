@@ -205,7 +205,7 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
 
             PRIVITIA.Welfare.Common.Security.IAuthenticationEx authProvider = AuthenticationProviderHelper.GetAuthenticationProviderEx(methodList, authType, out method, out methodTypeId);
 
-            return authProvider.ChangePassword(newPassword, userInfo);
+            return authProvider.ChangePassword(newPassword, userInfo) == PRIVITIA.Welfare.Common.Security.AuthenticationResult.Success;
          }
 
     }

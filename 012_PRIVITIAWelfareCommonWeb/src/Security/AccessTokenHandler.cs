@@ -174,7 +174,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 		private ICache2 GetIdentityKeyCache ()
 		{
 			// A new wrapper is built on each call, scoped by the domain id.
-			return new CacheWrap(_domain.DomainId);
+			return new MemoryCache.Client.CacheWrap(_domain.DomainId);
 		}
 
 		private static string GetIdentityKeyCacheKey (Token token)

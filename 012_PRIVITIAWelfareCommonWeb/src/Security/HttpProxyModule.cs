@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Diagnostics;
-using PRIVITIA.Welfare.Common.Web.Utility;
 using System.Web.Configuration;
 using System.Runtime.CompilerServices;
 using PRIVITIA.Welfare.Common.ServiceModel;

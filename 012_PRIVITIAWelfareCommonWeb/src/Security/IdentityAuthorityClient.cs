@@ -122,9 +122,9 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 
             EndpointAddress address = new EndpointAddress(_uri);
             if (_uri.Scheme == "https")
-				return ChannelFactory<IIdentityAuthority>.CreateChannel(new BasicHttpsBinaryBinding(), address);
+				return System.ServiceModel.ChannelFactory<IIdentityAuthority>.CreateChannel(new BasicHttpsBinaryBinding(), address);
 
-			return ChannelFactory<IIdentityAuthority>.CreateChannel(new BasicHttpBinaryBinding(), address);
+			return System.ServiceModel.ChannelFactory<IIdentityAuthority>.CreateChannel(new BasicHttpBinaryBinding(), address);
 		}
 
 		AuthenticationResult IAuthenticationEx.Authenticate(Dictionary<string, string> userCredentials, out Dictionary<string, string> userProperties)

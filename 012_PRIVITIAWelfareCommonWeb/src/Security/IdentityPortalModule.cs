@@ -2,14 +2,11 @@ using System;
 using System.Web;
 using System.Security.Cryptography;
 using PRIVITIA.Welfare.Common.Configuration;
-using PRIVITIA.Welfare.Common.Cryptography;
-using PRIVITIA.Welfare.Common.Extentions;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using System.Reflection;
 using System.Web.Security;
 using System.Security.Principal;
 using System.Runtime.Serialization.Formatters.Binary;
-using PRIVITIA.Welfare.Common.Prerequisites;
 
 namespace PRIVITIA.Welfare.Common.Web.Security
 {

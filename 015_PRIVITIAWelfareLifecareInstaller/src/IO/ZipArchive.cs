@@ -13,7 +13,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.Setup.Exceptions;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
 {
@@ -29,7 +28,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
         /// When null, failures after the first retry end without asking; otherwise shown with
         /// abort, retry and ignore buttons.
         /// </summary>
-        private readonly Setup.PromptDelegate _prompt;
+        private readonly PromptDelegate _prompt;
         private System.IO.Compression.ZipArchive _zipArchive;
 
         /// <summary>
@@ -42,7 +41,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
         /// Read shares read access, Create creates or truncates, and Update needs an existing file;
         /// the last two lock other openers out, and leaveOpen is false so disposal closes the file.
         /// </summary>
-        public ZipArchive(string zip, ZipArchiveMode mode, Encoding encoding = null, ILog log = null, Func<string, bool> handleFileLocked = null, Setup.PromptDelegate prompt = null)
+        public ZipArchive(string zip, ZipArchiveMode mode, Encoding encoding = null, ILog log = null, Func<string, bool> handleFileLocked = null, PromptDelegate prompt = null)
         {
             _log = log ?? new NullLog();
             _handleFileLocked = handleFileLocked ?? LogFileLocked;
@@ -68,7 +67,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
             Open(stream, mode, false, encoding);
         }
 
-        public ZipArchive(Stream zip, ZipArchiveMode mode, bool leaveOpen, Encoding encoding = null, ILog log = null, Func<string, bool> handleFileLocked = null, Setup.PromptDelegate prompt = null)
+        public ZipArchive(Stream zip, ZipArchiveMode mode, bool leaveOpen, Encoding encoding = null, ILog log = null, Func<string, bool> handleFileLocked = null, PromptDelegate prompt = null)
         {
             _log = log ?? new NullLog();
             _handleFileLocked = handleFileLocked ?? LogFileLocked;
@@ -197,18 +196,18 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
 
                     // Abort throws, Ignore returns false, and every other known answer loops to
                     // retry; an unknown value throws.
-                    switch (_prompt("File Extract Error", "Failed to extract " + destination + ".", Setup.PromptButtons.AbortRetryIgnore))
+                    switch (_prompt("File Extract Error", "Failed to extract " + destination + ".", PromptButtons.AbortRetryIgnore))
                     {
-                        case Setup.PromptResult.Cancel:
-                        case Setup.PromptResult.Ok:
-                        case Setup.PromptResult.No:
-                        case Setup.PromptResult.None:
-                        case Setup.PromptResult.Retry:
-                        case Setup.PromptResult.Yes:
+                        case PromptResult.Cancel:
+                        case PromptResult.Ok:
+                        case PromptResult.No:
+                        case PromptResult.None:
+                        case PromptResult.Retry:
+                        case PromptResult.Yes:
                             break;
-                        case Setup.PromptResult.Abort:
+                        case PromptResult.Abort:
                             throw new AbortException("File extraction aborted by the user when trying to extract " + destination + ".");
-                        case Setup.PromptResult.Ignore:
+                        case PromptResult.Ignore:
                             return false;
                         default:
                             throw new ArgumentOutOfRangeException();

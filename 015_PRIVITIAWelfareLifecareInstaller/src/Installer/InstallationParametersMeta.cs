@@ -7,6 +7,7 @@ using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Meta;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 using PRIVITIA.Welfare.Common.Security;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer

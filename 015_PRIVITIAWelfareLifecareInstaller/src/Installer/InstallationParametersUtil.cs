@@ -4,7 +4,6 @@ using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.OS;
 using PRIVITIA.Welfare.Common.Security;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Extensions;
-using PRIVITIA.Welfare.LifecareInstaller.Common.SubSystemSettings.KeepInTouch;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 {

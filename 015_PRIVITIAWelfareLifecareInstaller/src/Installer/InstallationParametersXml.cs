@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.IO;
 using PRIVITIA.Welfare.Common.Extensions;
-using PRIVITIA.Welfare.Common.Web.Service;
 using PRIVITIA.Welfare.Common.Security;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer

@@ -6,6 +6,7 @@ using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Lang;
 using PRIVITIA.Welfare.Common.Meta;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 using PRIVITIA.Welfare.Common.OS;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Extensions;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
+using SysLogAgent = PRIVITIA.Welfare.Common.SysLogAgent;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 {

@@ -8,7 +8,6 @@ public interface IDatabaseSettingsRepository
   string DatabaseIdentifier { get; }
   bool Exists();
   DatabaseSettings GetDatabaseSettings();
-  DatabaseConfiguration GetDatabaseConfiguration(DatabaseSettingsRepository.DatabaseUserType databaseUserType);
   DatabaseConfiguration GetInstallationDatabaseConfiguration();
   DatabaseConfiguration GetApplicationDatabaseConfiguration();
   DatabaseSettings GenerateDatabaseSettingsForCreationOfDatabase(string source, string? schema = null);

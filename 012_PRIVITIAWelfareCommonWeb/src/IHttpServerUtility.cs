@@ -1,0 +1,7 @@
+namespace PRIVITIA.Welfare.Common.Web
+{
+    public interface IHttpServerUtility
+    {
+        void ClearError();
+    }
+}
