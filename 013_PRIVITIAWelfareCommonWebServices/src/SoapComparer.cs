@@ -28,7 +28,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
             var soapExpected = expected.GetElementsByTagName(SOAP_BODY_NODE_NAME)[0];
             var soapActual = actual.GetElementsByTagName(SOAP_BODY_NODE_NAME)[0];
 
-            if (compareMode == SoapComparisonMode.IdenticalNodes)
+            if (compareMode == SoapComparisonMode.Identical)
             {
                 return AreIdenticalNodes(soapExpected, soapActual);
             }

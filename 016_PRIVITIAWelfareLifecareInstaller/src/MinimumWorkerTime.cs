@@ -9,6 +9,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
         private readonly long _minimumTicks;
         private readonly Stopwatch _stopwatch;
 
+        // One second, the time callers give most.
+        public MinimumWorkerTime() : this(TimeSpan.TicksPerSecond)
+        {
+        }
+
         public MinimumWorkerTime(long minimumTicks)
         {
             _minimumTicks = minimumTicks;

@@ -182,16 +182,4 @@ namespace Velletec.TSS.Client.Abstractions
         // a result whose code is not shown (011: ImportStatus.DoNotDisplay)
         Unknown = int.MaxValue
     }
-
-    /// <summary>The control word of a message header (011's MessageProtocol.ControlType).</summary>
-    public enum ControlType : uint
-    {
-        SimpleRequest = 1,
-        SimpleResponse = 2,
-        StreamDone = 160,
-        PrivateConnect = 225,
-        PrivateDisconnect = 226,
-        PrivateConfirm = 227,
-        Error = 255
-    }
 }

@@ -267,14 +267,14 @@ namespace TssServer
                 case "18": // DeleteLog: the records whose time starts with the given time
                 {
                     var time = r.LengthString();
-                    w.Int32(Store.Log.RemoveAll(l => l.Time.StartsWith(time, StringComparison.Ordinal)) > 0 ? Succeeded : Failed);
+                    w.Int32(Store.Log.RemoveAll(l => InPeriod(l.Time, time)) > 0 ? Succeeded : Failed);
                     break;
                 }
                 case "19": // EnumLog: the records whose time starts with the given time, from the offset
                 {
                     var time = r.LengthString();
                     var offset = r.Int32();
-                    foreach (var l in Store.Log.Where(l => l.Time.StartsWith(time, StringComparison.Ordinal)).Skip(offset))
+                    foreach (var l in Store.Log.Where(l => InPeriod(l.Time, time)).Skip(offset))
                     {
                         w.LengthString(l.User).LengthString(l.Role).LengthString(l.Workstation).LengthString(l.Time)
                             .LengthString(l.Text).Int32(l.Type).Int32(Succeeded);
@@ -335,6 +335,14 @@ namespace TssServer
                     Fail(s, w, 40);
                     break;
             }
+        }
+
+        // A log time belongs to the asked period when it starts with it, separators aside: the
+        // installer asks by month as "yyyyMM", the import engine by a day as "yyyy-MM-dd".
+        private static bool InPeriod(string time, string period)
+        {
+            return new string(time.Where(char.IsDigit).ToArray())
+                .StartsWith(new string(period.Where(char.IsDigit).ToArray()), StringComparison.Ordinal);
         }
 
         private static void Fail(Session s, Writer w, int status)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Microsoft.Web.Administration;
+using WE.Deploy.Actions;
 using WE.Deploy.Entities;
 
 namespace WE.Deploy.Tests

@@ -24,6 +24,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
         {
             _value = Convert.ToBoolean(value);
         }
+        public override string RawValue
+        {
+            get { return _value.ToString(); }
+        }
         public override bool GetBool()
         {
             return _value;

@@ -56,6 +56,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		/// <summary>
 		/// returns the date item's value
 		/// </summary>
+        public override string RawValue
+        {
+            get { return _value.ToString("o"); }
+        }
         public override DateTime GetDateTime()
         {
             return _value;

@@ -25,6 +25,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
         {
             _value = value;
         }
+        public override string RawValue
+        {
+            get { return _value; }
+        }
         public override string GetHtml()
         {
             return _value;

@@ -24,6 +24,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
         {
             _value = Convert.ToInt32(value);
         }
+        public override string RawValue
+        {
+            get { return _value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        }
         public override int GetInt()
         {
             return _value;

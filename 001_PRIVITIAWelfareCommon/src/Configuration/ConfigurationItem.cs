@@ -264,6 +264,13 @@ namespace PRIVITIA.Welfare.Common.Configuration
         #endregion
         #region get methods
         /// <summary>
+        /// The item's value as text, as the meta service holds it; null for nodes.
+        /// </summary>
+        public virtual string RawValue
+        {
+            get { return null; }
+        }
+        /// <summary>
         /// Retrieves the string value of the current item (not implemented)
         /// </summary>
         /// <returns>throws an exception</returns>

@@ -30,6 +30,11 @@ namespace PRIVITIA.Welfare.Common.Configuration
             _value = value;
         }
 
+        public override string RawValue
+        {
+            get { return _value; }
+        }
+
         public override string GetString()
         {
             return _value;

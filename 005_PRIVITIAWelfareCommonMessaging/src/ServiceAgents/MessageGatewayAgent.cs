@@ -1,6 +1,5 @@
 using System;
 using PRIVITIA.Welfare.Common.Extensions;
-using PRIVITIA.Welfare.Common.Messaging.ClientProxys;
 using PRIVITIA.Welfare.Common.Configuration;
 using System.Threading.Tasks;
 

@@ -88,6 +88,10 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents {
         
         /// <remarks/>
         Failure,
+        
+        /// <summary>Not sent by the meta service: the call itself failed (ResetManager).</summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Error,
     }
     
     /// <remarks/>

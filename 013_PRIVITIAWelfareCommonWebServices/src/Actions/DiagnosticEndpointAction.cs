@@ -1,6 +1,8 @@
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
+using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Meta;
+using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
 using System;
 using System.Linq;
 
@@ -91,7 +93,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
         public FeatureResult ResetConfiguration(String domainId, Boolean includeCurrentHost = false)
         {
             var result = new FeatureResult();
-            var currentHost = new EnvironmentInfo().Fqdn;
+            var currentHost = new EnvironmentInfo(_configurationManager.GetReader(ConfigurationManager.SystemDomainId)).Fqdn;
             result.Messages.Add(new FeatureMessage
                                 {
                                     Message =

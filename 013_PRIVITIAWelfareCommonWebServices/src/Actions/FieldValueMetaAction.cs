@@ -8,6 +8,8 @@ using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Web.Services.Entities;
 using FieldType = PRIVITIA.Welfare.Common.Contracts.Feature.V1.FieldType;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Web.Services.Actions
 {
@@ -94,7 +96,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
         }
 
 
-        public static FieldValue ReadMetaValue(IConfigurationReader reader, string name, string key, FieldType type)
+        public static FieldValue ReadMetaValue(IConfigurationReader2 reader, string name, string key, FieldType type)
         {
             if (!reader.ContainsKey(key))
             {
@@ -103,7 +105,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
 
             switch (type)
             {
-                case FieldType.Boolean:
+                case FieldType.Bool:
                     return new FieldValueBool
                     {
                         Name = name,
@@ -163,13 +165,13 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
             }
         }
 
-        [Obsolete("Use ReadMetaValue(IConfigurationReader reader, string name, string key, FieldType type). Support most types.")]
-        public static FieldValue ReadMetaValue(IConfigurationReader reader, string name, string key)
+        [Obsolete("Use ReadMetaValue(IConfigurationReader2 reader, string name, string key, FieldType type). Support most types.")]
+        public static FieldValue ReadMetaValue(IConfigurationReader2 reader, string name, string key)
         {
             return PrivateReadMetaValue(reader, name, key);
         }
 
-        private static FieldValue PrivateReadMetaValue(IConfigurationReader reader, string name, string key)
+        private static FieldValue PrivateReadMetaValue(IConfigurationReader2 reader, string name, string key)
         {
             if (!reader.ContainsKey(key))
             {
@@ -178,19 +180,19 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
 
             switch (reader[key].Type)
             {
-                case ConfigurationValueType.Boolean:
+                case ConfigurationValueType.Bool:
                     return new FieldValueBool
                     {
                         Name = name,
                         Value = reader[key].GetBool().ToString()
                     };
-                case ConfigurationValueType.Date:
+                case ConfigurationValueType.DateTime:
                     return new FieldValueDateTime
                     {
                         Name = name,
                         Value = reader[key].GetDateTime().ToString("O")
                     };
-                case ConfigurationValueType.Int32:
+                case ConfigurationValueType.Int:
                     return new FieldValueInteger
                     {
                         Name = name,
@@ -198,18 +200,15 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
                     };
                 case ConfigurationValueType.List:
                     throw new NotSupportedException("List not supported");
-                case ConfigurationValueType.Object:
+                case ConfigurationValueType.Node:
                     throw new NotSupportedException("Object not supported");
                 case ConfigurationValueType.String:
                 case ConfigurationValueType.Password:
-                case ConfigurationValueType.SensitiveString:
                     return new FieldValueString
                     {
                         Name = name,
                         Value = reader[key].GetString()
                     };
-                case ConfigurationValueType.EncryptedPassword:
-                    throw new NotSupportedException("Password not supported");
                 default:
                     CreateLog().ReportInformation($"Unsupported MetaValue type: {reader[key].Type}");
                     return null;
@@ -285,7 +284,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Actions
             }
             else if (value != null)
             {
-                writer.AddValue(metaFieldInfo.CultureString, State.Active, metaFieldInfo.Key, value);
+                writer.AddValue(metaFieldInfo.CultureString, State.Visible, metaFieldInfo.Key, value);
             }
             else
             {

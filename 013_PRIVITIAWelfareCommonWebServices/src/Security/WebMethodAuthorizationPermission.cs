@@ -107,7 +107,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Security
                         }
 
                         user = new WindowsUser();
-                        user.Logon( credentials[ 0 ], credentials[ 1 ], m_domain, WindowsUser.LogonType.LOGON32_LOGON_NETWORK_CLEARTEXT );
+                        user.Logon( credentials[ 0 ], credentials[ 1 ], m_domain, WindowsUser.LogonType.NETWORK_CLEARTEXT );
 
                         System.Web.HttpRuntime.Cache.Insert(
                             authorization,

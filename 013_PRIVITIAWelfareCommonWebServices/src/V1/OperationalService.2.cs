@@ -71,7 +71,13 @@ namespace PRIVITIA.Welfare.Common.Web.Services.V1
         SuccessWithInfo,
         /// <summary>The installation was a failure.</summary>
         [EnumMember]
-        Failure
+        Failure,
+        /// <summary>The step is running (as PRIVITIA.Welfare.Common.Installers.InstallationState).</summary>
+        [EnumMember]
+        Running,
+        /// <summary>The step has run to its end (as PRIVITIA.Welfare.Common.Installers.InstallationState).</summary>
+        [EnumMember]
+        Completed
     }
 
     #endregion

@@ -12,6 +12,7 @@ using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Web;
 using PRIVITIA.Welfare.Common.Web.Services.Actions;
 using PRIVITIA.Welfare.Common.Web.Services.Security;
+using PRIVITIA.Welfare.Common.Web.Services.V1.ResultTypes;
 
 namespace PRIVITIA.Welfare.Common.Web.Services.V1
 {

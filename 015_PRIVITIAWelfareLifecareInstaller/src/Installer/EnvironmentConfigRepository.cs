@@ -26,7 +26,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         private MovableIisApplicationsHelper _movableIisApplicationsHelper;
         private FileCache _fileCache;
-        private readonly IIisManager _iisManager;
+        private readonly WE.Deploy.Actions.IIisManager _iisManager;
 
         private string MetaDomain => InstallationParametersUtil.GetMetaDomain(InstallationParameters, Domain);
         private string CustomerName => GetLicenseForDomain(Domain).CustomerName;
@@ -35,14 +35,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
         public Uri LicensePackageUri => LicenseHandler.LicensePackageUri;
         public LicenseAction LicenseAction => LicenseHandler.LicenseAction;
 
-        public EnvironmentConfigRepository(IConfigurationManager configurationManager, IInstallationParameters installationParameters, InstallationDirectories installationDirectories, ILicenseHandler licenseHandler, AdminCredentials adminCredentials, IIisManager iisManager = null)
+        public EnvironmentConfigRepository(IConfigurationManager configurationManager, IInstallationParameters installationParameters, InstallationDirectories installationDirectories, ILicenseHandler licenseHandler, AdminCredentials adminCredentials, WE.Deploy.Actions.IIisManager iisManager = null)
         {
             ConfigurationManager = configurationManager;
             InstallationParameters = installationParameters;
             InstallationDirectories = installationDirectories;
             LicenseHandler = licenseHandler;
             AdminCredentials = adminCredentials ?? new AdminCredentials();
-            _iisManager = iisManager ?? new IisManager(new NullSysLog());
+            _iisManager = iisManager ?? new WE.Deploy.Actions.IisManager(new NullSysLog());
         }
 
         public bool HaveRole(string role)

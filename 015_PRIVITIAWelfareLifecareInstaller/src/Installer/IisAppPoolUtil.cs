@@ -11,7 +11,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
         {
             log.TraceMsg(LogEventType.Information, "Recycle IIS application pools");
 
-            var iisManager = new IisManager(new SysLogWrapper(log));
+            var iisManager = new WE.Deploy.Actions.IisManager(new SysLogWrapper(log));
             var appPools = iisManager.RecycleApplicationPools("^((?!Houston).)*$"); // Excludes pools containing "Houston"
             Thread.Sleep(500);
 
@@ -22,7 +22,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
         {
             log.TraceMsg(LogEventType.Information, "Restart IIS application pools");
 
-            var iisManager = new IisManager(new SysLogWrapper(log));
+            var iisManager = new WE.Deploy.Actions.IisManager(new SysLogWrapper(log));
             var appPools = iisManager.RestartApplicationPools("^((?!Houston).)*$"); // Excludes pools containing "Houston"
             log.TraceMsg(LogEventType.Verbose, "Restarted {0} IIS application pools", appPools.Count());
         }

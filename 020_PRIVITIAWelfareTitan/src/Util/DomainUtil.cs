@@ -17,7 +17,7 @@ namespace PRIVITIA.Welfare.Titan.Util
 			string securityDomain = null;
 			foreach (var domain in ConfigurationManager.ListDomains())
 			{
-				if (domain.GetReader().TryGetString("PCC.Ciceron.SecurityDomain", ref securityDomain) && tssDomainId == securityDomain)
+				if (domain.GetReader().TryGetString("PCC.Ciceron.SecurityDomain", out securityDomain) && tssDomainId == securityDomain)
 				{
 					return domain.DomainId;
 				}

@@ -7,7 +7,7 @@ namespace Velletec.TSS.Client.Entities
 {
     public class Password
     {
-        public string HashBCrypt => BCrypt.Net.BCrypt.HashPassword(this._value, BcryptWorkload, SaltRevision.Revision2A);
+        public string HashBCrypt => BCrypt.Net.BCrypt.HashPassword(this._value, BCrypt.Net.BCrypt.GenerateSalt(BcryptWorkload, 'a')); // revision 2a (BCrypt.Net-Next 4 has no SaltRevision)
         public string HashMd5 => string.Join(string.Empty, MD5.Create()
                                                                .ComputeHash(Encoding.ASCII.GetBytes(this._value))
                                                                .Select(x => x.ToString("X2")).ToArray());

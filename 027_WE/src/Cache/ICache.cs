@@ -17,4 +17,10 @@ namespace WE.Cache {
         bool Push(string key, T value, TimeSpan slidingExpiration, object token);
         void Push(string key, T value, DateTime absoluteExpiration);
     }
+
+    public interface IGlobalCache<T>
+    {
+        T Peek(string key);
+        void Push(string key, T value, DateTime absoluteExpiration);
+    }
 }

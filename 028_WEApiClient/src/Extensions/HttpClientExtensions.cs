@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Extensions;
 using WE.Api.Common.Exceptions;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Net.Http;
+using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Extensions;
 
 namespace WE.Api.Client.Extensions

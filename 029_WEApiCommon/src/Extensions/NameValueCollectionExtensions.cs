@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using PRIVITIA.Welfare.Common;
 
 namespace WE.Api.Common.Extensions
 {

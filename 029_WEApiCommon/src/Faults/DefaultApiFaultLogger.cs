@@ -8,6 +8,7 @@ using WE.Api.Models.Extensions;
 using WE.Api.Models.V1.Faults;
 using ErrorCode = PRIVITIA.Welfare.Common.ErrorCode;
 using ExecutionContext = PRIVITIA.Welfare.Common.ExecutionContext;
+using SysLogAgent = PRIVITIA.Welfare.Common.SysLogAgent;
 
 namespace WE.Api.Common.Faults
 {

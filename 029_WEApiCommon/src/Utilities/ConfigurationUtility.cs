@@ -120,7 +120,7 @@ namespace WE.Api.Common.Utilities
 
         public static bool HasFeature(IConfigurationDomain domain, string featureId)
         {
-            return FeatureControl.HasFeature(domain, featureId);
+            return FeatureControl.HasFeature(domain.DomainId, featureId);
         }
 
         public static bool HasFeature(IExecutionContext context, string featureId)

@@ -31,8 +31,14 @@ namespace WE.Deploy.DAL
             writer.Flush();
         }
 
+        /// <summary>Nothing is recorded when the configuration service is not set up (as AddPackageInformation skips then).</summary>
         public void RemovePackage(string name, string host)
         {
+            if (!_configurationManager.IsInitialized)
+            {
+                return;
+            }
+
             var key = PackageKey(name, host);
             var writer = Writer();
             writer.RemoveValue(null, key + ".Version");

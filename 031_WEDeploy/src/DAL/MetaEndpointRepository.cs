@@ -14,7 +14,7 @@ using WE.Deploy.Entities;
 
 namespace WE.Deploy.DAL
 {
-    public class MetaEndpointRepository : IEndpointRepository
+    public partial class MetaEndpointRepository : IEndpointRepository
     {
         private const string EndpointsKey = "Common.Diagnostics.Endpoints";
 

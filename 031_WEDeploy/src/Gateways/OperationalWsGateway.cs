@@ -11,6 +11,7 @@ using System;
 using System.ServiceModel;
 using System.Text;
 using BasicHttpsBinding = PRIVITIA.Welfare.Common.ServiceModel.BasicHttpsBinding;
+using DiagnosticsResult = PRIVITIA.Welfare.Common.Web.Services.V1.DiagnosticsResult;
 
 namespace WE.Deploy.Gateways
 {

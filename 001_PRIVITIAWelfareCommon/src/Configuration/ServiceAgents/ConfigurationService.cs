@@ -30,6 +30,9 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents {
         /// <remarks/>
         Failed_ReferenceValidation,
         
+        /// <remarks/>
+        RuleViolation,
+        
         // the name callers of the meta contracts use for Succeeded
         Success = Succeeded,
     }

@@ -28,6 +28,8 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         #region Method
 
+        private const int DefaultPasswordLength = 16;
+
         public bool IsComplete()
         {
             if (string.IsNullOrEmpty(User) ||
@@ -37,6 +39,11 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
                 return false;
             }
             return true;
+        }
+
+        public static Credentials GetCredentialsRandomPassword(string user, string domain)
+        {
+            return GetCredentialsRandomPassword(user, domain, DefaultPasswordLength);
         }
 
         public static Credentials GetCredentialsRandomPassword(string user, string domain, int passwordLength)

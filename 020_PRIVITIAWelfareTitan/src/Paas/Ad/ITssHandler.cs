@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PRIVITIA.Welfare.Core.Misc;
 using PRIVITIA.Welfare.Common.ServiceModel;
-using PRIVITIA.Welfare.Common.ServiceModel.Paas.Ad;
 using PRIVITIA.Welfare.Titan.AccountManagement;
 using PRIVITIA.Welfare.Titan.Misc.Container;
 

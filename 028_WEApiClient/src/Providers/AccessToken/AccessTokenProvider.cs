@@ -61,14 +61,14 @@ namespace WE.Api.Client.Providers.AccessToken
             IProvider<IExecutionContext> contextProvider,
             string clientId,
             TimeSpan lifetime,
-            Func<IExecutionContext, System.Collections.Generic.IDictionary<string, string>> propertiesProvider,
+            Func<IExecutionContext, System.Collections.Generic.IDictionary<string, string>> properties,
             string scope = default(string))
             : this(
                   contextProvider,
                   new TokenServiceProvider(),
                   (context) => clientId,
                   lifetime,
-                  propertiesProvider,
+                  properties,
                   scope)
         { }
 

@@ -41,6 +41,7 @@ namespace PRIVITIA.Welfare.Common.Contracts.Feature.V1
         [EnumMember] String,
         [EnumMember] Password,
         [EnumMember] Hidden,
-        [EnumMember] ReadOnly
+        [EnumMember] ReadOnly,
+        [EnumMember] Credentials
     }
 }

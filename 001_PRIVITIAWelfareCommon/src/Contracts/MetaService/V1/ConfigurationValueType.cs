@@ -27,7 +27,26 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         [EnumMember]
         Password,
 
+        [EnumMember]
+        Property,
+        [EnumMember]
+        Uri,
+        [EnumMember]
+        Entity,
+        [EnumMember]
+        Reference,
+        [EnumMember]
+        Structure,
+        [EnumMember]
+        Entry,
+
         // a value read from a meta xml file without a ValueType attribute: a plain string
-        Scalar = String
+        Scalar = String,
+
+        // the names the core meta service uses for Undefined, String, Int and Node
+        Unspecified = Undefined,
+        Text = String,
+        Number = Int,
+        Group = Node
     }
 }

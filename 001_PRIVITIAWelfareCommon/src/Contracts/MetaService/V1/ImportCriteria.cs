@@ -14,6 +14,10 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         AddValueOnce,
 
         [EnumMember]
-        SetValueState
+        SetValueState,
+
+        // the names import scripts use: Once for AddValueOnce, State for SetValueState
+        Once = AddValueOnce,
+        State = SetValueState
     }
 }

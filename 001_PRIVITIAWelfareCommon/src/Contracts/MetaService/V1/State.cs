@@ -12,6 +12,31 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         [EnumMember]
         ReadOnly = 2,
         [EnumMember]
-        Visible = 1
+        Visible = 1,
+
+        // states of values of the import scripts and the installer, and the visibilities
+        // (Default, User, Local) of the core meta service
+        [EnumMember]
+        Open = 3,
+        [EnumMember]
+        Locked = 4,
+        [EnumMember]
+        New = 5,
+        [EnumMember]
+        Initial = 6,
+        [EnumMember]
+        Current = 7,
+        [EnumMember]
+        NotVersioned = 8,
+        [EnumMember]
+        Unapproved = 9,
+        [EnumMember]
+        Enabled = 10,
+        [EnumMember]
+        Default = 11,
+        [EnumMember]
+        User = 12,
+        [EnumMember]
+        Local = 13
     }
 }

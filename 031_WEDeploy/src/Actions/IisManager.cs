@@ -15,7 +15,7 @@ using Microsoft.Web.Administration;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using WE.Deploy.Entities;
 
-namespace WE.Deploy
+namespace WE.Deploy.Actions
 {
     public interface IIisManager
     {

@@ -1,0 +1,6 @@
+namespace WE.Api.Common.Interfaces
+{
+    public interface IConfiguration : IDomainConfiguration, ISystemConfiguration
+    {
+    }
+}

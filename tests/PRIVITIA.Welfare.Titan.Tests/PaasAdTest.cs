@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using PRIVITIA.Welfare.Titan.Misc.Container;
+using PRIVITIA.Welfare.Titan.Paas.Ad;
+
+namespace PRIVITIA.Welfare.Titan.Tests
+{
+    [TestClass]
+    public class PaasAdTest
+    {
+        [TestMethod]
+        public void CreateUserData_KeepsLinesWithValidIdsOnly()
+        {
+            var file = new StringReader(
+                "Tolvansson;Tolvan;tolv01;19121212-1212;SE2321000016-1003;Nurse;IFO\n" +
+                "Tolvansson;Elva;elva01;19121212-1213;;Nurse;IFO\n" +   // wrong check digit
+                "Tolvansson;Tio;tio01;;se2321000016-10AB;Nurse;VoO\n" +
+                "too;few;columns\n" +
+                "Tolvansson;Nio;nio01;;;Nurse;IFO\n");                  // no id at all
+
+            var users = UserHandlerHelper.CreateUserData(file);
+
+            CollectionAssert.AreEqual(new[] { "tolv01", "tio01" }, users.Select(u => u.TssId).ToList());
+            Assert.AreEqual(2, users[0].PersonIds.Count);
+            Assert.AreEqual("191212121212", users[0].Ssn.Normalized());
+            Assert.AreEqual("SE2321000016-10AB", users[1].PersonIds.Single().Normalized());
+        }
+
+        [TestMethod]
+        public void Ssn_NormalizesTenDigitFormsToTwelve()
+        {
+            Assert.AreEqual("191212121212", new Ssn("121212-1212").Normalized());
+            Assert.AreEqual("191212121212", new Ssn("191212121212").Normalized());
+            Assert.AreEqual("Ssn", PersonIdFactory.CreatePersionId("Ssn", "121212-1212").Type);
+            Assert.IsTrue(new Ssn("121212+1212").Normalized().StartsWith("18") || new Ssn("121212+1212").Normalized().StartsWith("19"));
+        }
+
+        [TestMethod]
+        public void AdSettings_ReadsEnvironmentAndCustomerFromDomainContainer()
+        {
+            var settings = new AdSettings { DomainContainer = "OU=UsersTest,OU=Kommunen,OU=Customers,DC=ad,DC=se" };
+            Assert.AreEqual("Test", settings.EnvironmentType);
+            Assert.AreEqual("Kommunen", settings.CustomerName);
+            Assert.AreEqual("OU=Kommunen,OU=Customers,DC=ad,DC=se", settings.GetParentOu());
+            Assert.AreEqual("Prod", new AdSettings { DomainContainer = "OU=Users,OU=K,DC=ad" }.EnvironmentType);
+        }
+    }
+}
