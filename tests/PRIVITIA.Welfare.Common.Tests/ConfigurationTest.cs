@@ -63,6 +63,14 @@ namespace PRIVITIA.Welfare.Common.Tests
         }
 
         [TestMethod]
+        public void ReadsValuesOfAnEmbeddedMetaResource()
+        {
+            ConfigurationManager.MetaServiceUri = new Uri("res://PRIVITIA.Welfare.Common.Tests/ConfigurationMeta.xml");
+
+            Assert.AreEqual("Embedded", ConfigurationManager.Instance.GetReader("*").ReadString("Common.Test.Name"));
+        }
+
+        [TestMethod]
         public void RepeatedElementsBecomeANumberedList()
         {
             ConfigurationItem servers = ConfigurationManager.GetReader("*")["Common.Test.Servers"];

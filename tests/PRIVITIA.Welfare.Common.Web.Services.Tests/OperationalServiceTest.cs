@@ -50,7 +50,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
     }
 
     [TestClass]
-    public class OperationalServiceTest
+    public partial class OperationalServiceTest
     {
         private static ServiceHost _host;
         private static string _address;
@@ -88,10 +88,13 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
             _host.Abort();
         }
 
-        /// <summary>A channel as 031's OperationalWsGateway creates it, the domain in the address.</summary>
+        /// <summary>
+        /// A channel as 031's OperationalWsGateway creates it, the domain in the address; with the short-running
+        /// factory: Mono cannot send with the long-running one's TimeSpan.MaxValue SendTimeout (HttpWebRequest.Timeout).
+        /// </summary>
         private static IOperationalService Channel(string domain = null)
         {
-            return new InternalLongRunningChannelFactory<BasicHttpBinding>(AuthenticationScheme.Anonymous)
+            return new InternalChannelFactory<BasicHttpBinding>(AuthenticationScheme.Anonymous)
                 .CreateChannel<IOperationalService>(_address + (domain == null ? "" : "?domain=" + domain), new ExecutionContext());
         }
 

@@ -30,10 +30,11 @@ namespace PRIVITIA.Welfare.Titan.Tests
         [TestMethod]
         public void Ssn_NormalizesTenDigitFormsToTwelve()
         {
-            Assert.AreEqual("191212121212", new Ssn("121212-1212").Normalized());
-            Assert.AreEqual("191212121212", new Ssn("191212121212").Normalized());
-            Assert.AreEqual("Ssn", PersonIdFactory.CreatePersionId("Ssn", "121212-1212").Type);
-            Assert.IsTrue(new Ssn("121212+1212").Normalized().StartsWith("18") || new Ssn("121212+1212").Normalized().StartsWith("19"));
+            // the latest century that puts the birth date in the past, one more back for '+'
+            Assert.AreEqual("198501011234", new Ssn("850101-1234").Normalized());
+            Assert.AreEqual("201212121212", new Ssn("121212-1212").Normalized());
+            Assert.AreEqual("191212121212", new Ssn("121212+1212").Normalized());
+            Assert.AreEqual("191212121212", PersonIdFactory.CreatePersionId("Ssn", "191212121212").Normalized());
         }
 
         [TestMethod]

@@ -14,7 +14,9 @@ namespace WE.Deploy.Tests
     /// <summary>
     /// The steps DeployAction takes for an IIS application, on a real package zip: read its
     /// installation.config for this environment, unzip into the application folder, expand
-    /// local.config and write the pool, site and application into the IIS stand-in.
+    /// local.config and write the pool, site and application into the IIS stand-in; then
+    /// RemoveAction takes it away again. No configuration service is set up, so package
+    /// information and endpoints are skipped as the actions do then.
     /// </summary>
     [TestClass]
     public class PackageDeployTest
@@ -81,9 +83,10 @@ namespace WE.Deploy.Tests
             var environment = CreateEnvironment();
             var parser = new InstallationConfigParser(environment, new IisConfigRepositoryXml(environment, Path.Combine(_root, "Configuration", "Iis")));
             var iis = new IisManager(null);
+            var zipPath = CreatePackage();
 
             IisAppConfig appConfig;
-            using (var unzip = new UnzipAction(CreatePackage(), null))
+            using (var unzip = new UnzipAction(zipPath, null))
             {
                 appConfig = parser.Parse("WE.Test", unzip.ReadTextFile(PackageActionBase.InstallationConfigName));
                 Assert.AreEqual(Path.Combine(_root, "sites", "Test.Site", "App"), appConfig.PhysicalPath);
@@ -109,8 +112,17 @@ namespace WE.Deploy.Tests
                 Assert.IsNotNull(serverManager.ApplicationPools["TestPool"]);
             }
 
-            Assert.IsTrue(iis.RemoveIisApp(appConfig));
+            var context = new DeployContext(new PRIVITIA.Welfare.Common.ExecutionContext()) { EnvironmentConfigRepository = environment, InstallationConfigParser = parser };
+            var removed = new RemoveAction(context).Remove(zipPath);
+
+            Assert.IsTrue(removed.Success, removed.Message);
+            Assert.IsFalse(Directory.Exists(appConfig.PhysicalPath));
             Assert.IsFalse(iis.IsInstalled(appConfig));
+            using (var serverManager = new ServerManager())
+            {
+                Assert.IsNull(serverManager.Sites["Test.Site"].Applications["/App"]);
+                Assert.IsNotNull(serverManager.ApplicationPools["TestPool"], "the site's root application still runs in it");
+            }
         }
 
         [TestMethod]

@@ -60,7 +60,7 @@ namespace PRIVITIA.Welfare.Titan.Net
                     {
                         return _httpClient;
                     }
-                    _cleanupThread = new Thread(Cleanup);
+                    _cleanupThread = new Thread(Cleanup) { IsBackground = true }; // the sweep must not keep the host process alive
                     _cleanupThread.Start();
                     _httpClient = new HttpClient(); 
 

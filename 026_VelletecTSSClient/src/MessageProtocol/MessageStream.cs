@@ -45,6 +45,11 @@ namespace Velletec.TSS.Client.MessageProtocol
             var index = 0;
             int count;
 
+            // A message without data (the server's login confirmation) reads nothing: a zero-byte
+            // read of a socket waits for the next message.
+            if (size == 0)
+                return data;
+
             do
             {
                 if (sync)

@@ -61,7 +61,7 @@ namespace WE.Deploy.Actions {
             _webConfigFilters.Add(filter, replace);
         }
 
-        protected IisAppConfig ReadIisAppConfig(IUnzipAction unzipAction, string version, bool isSlot = false, bool createSlotApplication = false) {
+        protected IisAppConfig ReadIisAppConfig(IUnzipAction unzipAction, string version = "", bool isSlot = false, bool createSlotApplication = false) {
             var installationConfig = unzipAction.ReadTextFile(InstallationConfigName);
             if (installationConfig == null) {
                 throw new DeployPackageException("missing installation.config in " + unzipAction.Path);

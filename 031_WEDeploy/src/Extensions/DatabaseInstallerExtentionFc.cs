@@ -4,7 +4,6 @@ using WE.Deploy.Interfaces;
 using System.Collections.Generic;
 using System.Data;
 using PRIVITIA.Welfare.Common.Data;
-using PRIVITIA.Welfare.Common.Data.Extensions;
 using WE.Deploy.DAL;
 
 namespace WE.Deploy.Extensions

@@ -13,7 +13,7 @@ namespace WE.Deploy.Gateways
         {
             return new OperationalWsResult
             {
-                Success = result.MainStep.State != DataContracts.InstallationState.Failed,
+                Success = result.MainStep.State != DataContracts.InstallationState.Failure,
                 Steps = { Map(result.MainStep) }
             };
         }
@@ -65,8 +65,11 @@ namespace WE.Deploy.Gateways
             {
                 case DataContracts.InstallationState.NotExecuted:
                     return OperationalWsResultState.NotExecuted;
-                case DataContracts.InstallationState.Skipped:
-                case DataContracts.InstallationState.Succeded:
+                // NotSupported: nothing to install for this name, a skipped step
+                case DataContracts.InstallationState.NotSupported:
+                case DataContracts.InstallationState.Success:
+                case DataContracts.InstallationState.SuccessWithInfo:
+                case DataContracts.InstallationState.Completed:
                     return OperationalWsResultState.Success;
                 default:
                     return OperationalWsResultState.Failed;
