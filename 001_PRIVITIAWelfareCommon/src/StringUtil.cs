@@ -83,6 +83,24 @@ namespace PRIVITIA.Welfare.Common
         }
 
         /// <summary>
+        /// The part before the n-th (1 for the first) occurrence of c, or the whole value when there are fewer
+        /// </summary>
+        public static string SubstringBeforeNth(this string value, char c, int n)
+        {
+            int ix = value.IndexOfNth(c.ToString(), StringComparison.Ordinal, n);
+            return ix < 0 ? value : value.Substring(0, ix);
+        }
+
+        /// <summary>
+        /// The part after the n-th (1 for the first) occurrence of c, or "" when there are fewer
+        /// </summary>
+        public static string SubstringAfterNth(this string value, char c, int n)
+        {
+            int ix = value.IndexOfNth(c.ToString(), StringComparison.Ordinal, n);
+            return ix < 0 ? string.Empty : value.Substring(ix + 1);
+        }
+
+        /// <summary>
         /// Splits the value and converts each part, e.g. "18.2.1" split by "." to ints 18, 2, 1
         /// </summary>
         public static List<T> SplitToListType<T>(this string value, string[] separators)

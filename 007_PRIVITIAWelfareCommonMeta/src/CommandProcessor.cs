@@ -6,8 +6,11 @@ using System.Text;
 using PRIVITIA.Welfare.Common.Configuration;
 using configurationValue = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ConfigurationValue;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using ItemState = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ItemState;
 using ItemResult = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ItemResult;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using ImportCriteria = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ImportCriteria;
 
 namespace PRIVITIA.Welfare.Common.Meta
 {
@@ -817,7 +820,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 			if (statement[0].StartsWith("OpenValue")) { associatedVerb.AssociateVerb = Verbs.OpenValue; associatedVerb.ObsoleteVerb = true; }
 
 			m_valueAssociatedData.Add(associatedVerb);
-			configurationValue value = new configurationValue() { ImportCriteria = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ImportCriteria.Once };
+			configurationValue value = new configurationValue() { ImportCriteria = ImportCriteria.Once };
 
 			this.AddValue(valueChangeSet, statement, value);
 		}
@@ -865,7 +868,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 				i = 0;
 			}
 			else
-				value.State = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State.Locked;
+				value.State = State.Locked;
 
 			string culture = statement[2 - i].Trim();
 			if (culture == "*") culture = "*-*";
@@ -892,16 +895,16 @@ namespace PRIVITIA.Welfare.Common.Meta
 			// Exception will be thrown if a given state != {open|locked}
 			try
 			{
-				PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State state =
-					(PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State)Enum.Parse(typeof(PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State), statement[1].Trim(), true);
+				State state =
+					(State)Enum.Parse(typeof(State), statement[1].Trim(), true);
 				value.State = state;
 			}
 			catch (Exception ex)
 			{
 				if (statement[1].Trim() == "Open")
-					value.State = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State.Open;
+					value.State = State.Open;
 				else if (statement[1].Trim() == "Locked")
-					value.State = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.State.Locked;
+					value.State = State.Locked;
 				else
 					throw ex;
 			}
@@ -920,7 +923,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 			if (culture == "*") culture = "*-*";
 			value.Culture = culture;
 			value.Key = statement[3];
-			value.ImportCriteria = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ImportCriteria.State;
+			value.ImportCriteria = ImportCriteria.State;
 			valueChangeSet.Add(value);
 			valueChangeSet.SetItemState(value, ItemState.Persisted); // Change state to avoid adding all values
 		}

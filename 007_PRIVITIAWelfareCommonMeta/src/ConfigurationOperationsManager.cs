@@ -3,6 +3,8 @@ using System.Linq;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
 using PRIVITIA.Welfare.Common.Configuration;
+using V1 = PRIVITIA.Welfare.Common.Contracts.MetaService.V1;
+using V3 = PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 
 namespace PRIVITIA.Welfare.Common.Meta
 {
@@ -83,7 +85,7 @@ namespace PRIVITIA.Welfare.Common.Meta
         #region Private Variable Declarations
         KeyDescription _keyDescription ; 
         private StateList<ConfigurationValue> configurationValueList=new StateList<ConfigurationValue>();
-        private StateList<ServiceAgents.MetaKey> metaChangeSet = new  StateList<ServiceAgents.MetaKey>();
+        private StateList<V3.MetaKey> metaChangeSet = new  StateList<V3.MetaKey>();
         #endregion
 
         public KeyDescription KeyDetails {
@@ -99,39 +101,39 @@ namespace PRIVITIA.Welfare.Common.Meta
 
         }
 
-        public void PrepateMetaKeyForListItem(ServiceAgents.MetaKey metaKey)
+        public void PrepateMetaKeyForListItem(V3.MetaKey metaKey)
         {
             metaChangeSet.Add(
-                    new  ServiceAgents.MetaKey()
+                    new  V3.MetaKey()
                     {
                         Binding = metaKey.Binding,
                         Digest = "0",
                         HasCulture = metaKey.HasCulture,
                         Key = metaKey.Key.Substring(0,metaKey.Key.LastIndexOf('.')),
-                        Type = ServiceAgents.ConfigurationValueType.Node,
+                        Type = V3.ConfigurationValueType.Node,
                         ValueRealm = metaKey.ValueRealm
                     }
                     );
             
         }
 
-        public void PrepareNodeValue(ServiceAgents.MetaKey metaKey,string actualElement)
+        public void PrepareNodeValue(V3.MetaKey metaKey,string actualElement)
             {
                     configurationValueList.Add(
                         new ConfigurationValue()
                         {
                             Culture = "*-*",
-                            Binding = (Configuration.ServiceAgents.MetaBindingType)Enum.Parse(typeof(Configuration.ServiceAgents.MetaBindingType), Enum.GetName(typeof(ServiceAgents.MetaBindingType), metaKey.Binding)),
+                            Binding = (V1.MetaBindingType)Enum.Parse(typeof(V1.MetaBindingType), Enum.GetName(typeof(V3.MetaBindingType), metaKey.Binding)),
                             Key = actualElement,
                             Value = string.Empty,
                             HasCulture = metaKey.HasCulture,
                             MetaKeyField = metaKey.Key.Substring(0, metaKey.Key.LastIndexOf('.')),
-                            State = Configuration.ServiceAgents.State.New,
-                            Type = Configuration.ServiceAgents.ConfigurationValueType.Entry,
-                            ValueRealm = ((metaKey.ValueRealm == (ServiceAgents.ValueRealm.System | ServiceAgents.ValueRealm.Domain))
-                                                    ? Configuration.ServiceAgents.ValueRealm.SystemDomain
+                            State = V1.State.New,
+                            Type = V1.ConfigurationValueType.Entry,
+                            ValueRealm = ((metaKey.ValueRealm == (V3.ValueRealm.System | V3.ValueRealm.Domain))
+                                                    ? V1.ValueRealm.SystemDomain
                                                     // downscale to Configuration Service level:
-                                                    : (Configuration.ServiceAgents.ValueRealm)Enum.Parse(typeof(Configuration.ServiceAgents.ValueRealm), Enum.GetName(typeof(Meta.ServiceAgents.ValueRealm), metaKey.ValueRealm)))
+                                                    : (V1.ValueRealm)Enum.Parse(typeof(V1.ValueRealm), Enum.GetName(typeof(V3.ValueRealm), metaKey.ValueRealm)))
                         }
                     );
 
@@ -162,7 +164,7 @@ namespace PRIVITIA.Welfare.Common.Meta
             return resultKey.TrimStart('.');
         }
 
-        public StateList<Meta.ServiceAgents.MetaKey> SaveMeta()
+        public StateList<V3.MetaKey> SaveMeta()
         {
             MetaManager metaManager = new MetaManager(new ExecutionContext());
             return metaManager.SaveMetaKeyChangeSet(metaChangeSet);
@@ -175,7 +177,7 @@ namespace PRIVITIA.Welfare.Common.Meta
             return result;
         }
 
-        public void AddMetas(StateList<ServiceAgents.MetaKey> metaKeys)
+        public void AddMetas(StateList<V3.MetaKey> metaKeys)
         {
             foreach (var metaKey in metaKeys)
             {

@@ -1,5 +1,6 @@
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using CreateDomainRequest = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.CreateDomainRequest;
 using DeleteDomainRequest = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.DeleteDomainRequest;
 using RenameDomainRequest = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.RenameDomainRequest;

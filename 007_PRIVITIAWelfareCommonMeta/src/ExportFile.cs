@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using configurationValue = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ConfigurationValue;
 
 namespace PRIVITIA.Welfare.Common.Meta

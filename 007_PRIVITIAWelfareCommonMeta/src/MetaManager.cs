@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 
 namespace PRIVITIA.Welfare.Common.Meta
 {
@@ -20,9 +21,8 @@ namespace PRIVITIA.Welfare.Common.Meta
 		/// </summary>
 		public StateList<MetaKey> SaveMetaKeyChangeSet(StateList<MetaKey> changeSet)
 		{
-			StateListItem<MetaKey>[] items = new StateListItem<MetaKey>[changeSet.RawList.Count];
-			changeSet.RawList.CopyTo(items, 0);
-			SaveMetaKeyChangeSetResponse response = AdministrationProxy.Create(_executionContext).SaveMetaKeyChangeSet(new SaveMetaKeyChangeSetRequest() { MetaKeys = items });
+			SaveMetaKeyChangeSetRequest request = new SaveMetaKeyChangeSetRequest() { MetaKeys = new List<StateListItem<MetaKey>>(changeSet.RawList) };
+			SaveMetaKeyChangeSetResponse response = AdministrationProxy.Create(_executionContext).SaveMetaKeyChangeSet(request);
 			return ToStateList(response.MetaKeys);
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using OperationResult = PRIVITIA.Welfare.Common.Meta.ServiceAgents.OperationalWS.OperationResult;
 
 namespace PRIVITIA.Welfare.Common.Meta

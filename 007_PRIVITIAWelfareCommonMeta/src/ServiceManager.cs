@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 
 namespace PRIVITIA.Welfare.Common.Meta
 {

@@ -1,4 +1,5 @@
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using UserConfigurationRequest = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.UserConfigurationRequest;
 
 namespace PRIVITIA.Welfare.Common.Meta

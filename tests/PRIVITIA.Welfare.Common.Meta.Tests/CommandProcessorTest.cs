@@ -4,9 +4,7 @@ using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
-using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
-using ConfigurationValueType = PRIVITIA.Welfare.Common.Meta.ServiceAgents.ConfigurationValueType;
-using ValueRealm = PRIVITIA.Welfare.Common.Meta.ServiceAgents.ValueRealm;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 
 namespace PRIVITIA.Welfare.Common.Meta.Tests
 {

@@ -2,7 +2,7 @@ using System;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
-using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 
 namespace PRIVITIA.Welfare.Common.Meta.Tests
 {

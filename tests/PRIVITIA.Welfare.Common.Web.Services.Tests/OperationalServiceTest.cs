@@ -9,6 +9,7 @@ using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.Web;
 using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using PRIVITIA.Welfare.Common.ServiceModel;
 using PRIVITIA.Welfare.Common.Web.Services.V1;
 using CommonDiagnostics = PRIVITIA.Welfare.Common.Diagnostics;

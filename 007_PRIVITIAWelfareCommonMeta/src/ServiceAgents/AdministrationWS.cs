@@ -5,7 +5,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents {
     using System.Web.Services.Protocols;
     using System.ComponentModel;
     using System.Xml.Serialization;
-    // the request types shaped as the service's V3 contracts; the types declared in this namespace win over these
+    // the service's data contracts; with no XmlType of their own they are written in the binding's namespace
     using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
     
     

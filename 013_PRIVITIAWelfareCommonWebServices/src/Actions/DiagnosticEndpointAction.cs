@@ -2,7 +2,7 @@ using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Meta;
-using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using System;
 using System.Linq;
 

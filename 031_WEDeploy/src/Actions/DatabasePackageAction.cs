@@ -67,7 +67,7 @@ namespace WE.Deploy.Actions
         /// Constructor for the non-test world
         /// </summary>
         public DatabasePackageAction(DeployContext context, IisAppConfig config, string packagePath)
-                : this(context, config, packagePath, new FeatureControl(), null, null)
+                : this(context, config, packagePath, new FeatureControlImpl(context.ConfigurationManager), null, null)
         {
         }
 
@@ -766,7 +766,7 @@ namespace WE.Deploy.Actions
                         // severity, it is logged as an error and the exception ends the script.
                         var log = "Failed to execute SQL (" + script.ScriptPath + "): " + exc.Message;
 
-                        if (script.ErrorSeverity != ErrorSeverity.Default)
+                        if (script.ErrorSeverity != SqlScriptCommand.SeverityType.Abort)
                         {
                             DeployContext.Log.ReportDebug("Ignore: " + log, statement);
                         }
@@ -775,7 +775,7 @@ namespace WE.Deploy.Actions
                             DeployContext.Log.ReportError(log, statement);
                         }
 
-                        if (script.ErrorSeverity == ErrorSeverity.Default)
+                        if (script.ErrorSeverity == SqlScriptCommand.SeverityType.Abort)
                             throw new Exception(log, exc);
                     }
                     catch (Exception exc)

@@ -143,7 +143,7 @@ public class DatabaseSettingsRepository : IDatabaseSettingsRepository
       UserPassword = databaseSettings.InstallationPassword,
       Name = databaseSettings.Name,
       TableOwner = databaseSettings.Schema,
-      DatabaseProvider = DatabaseProvider.Sql
+      DatabaseProvider = DatabaseProvider.SqlServer
     };
   }
 
@@ -159,7 +159,7 @@ public class DatabaseSettingsRepository : IDatabaseSettingsRepository
       UserPassword = databaseSettings.ApplicationPassword,
       Name = databaseSettings.Name,
       TableOwner = databaseSettings.Schema,
-      DatabaseProvider = DatabaseProvider.Sql
+      DatabaseProvider = DatabaseProvider.SqlServer
     };
   }
 

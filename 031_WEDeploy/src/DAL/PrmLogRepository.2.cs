@@ -18,6 +18,8 @@ namespace WE.Deploy.DAL
         Version,
         Upgrade,
         FixOnce,
+        /// <summary>A repeatable fix, run every time its task is met.</summary>
+        Fix,
         FixRecept,
         Rebase
     }

@@ -142,6 +142,11 @@ namespace WE.Deploy.DAL
 					return "FIX_ONCE";
 				}
 
+				case PrmLogFunction.Fix:
+				{
+					return "FIX";
+				}
+
 				case PrmLogFunction.FixRecept:
 				{
 					return "FIX_RECEPT";

@@ -7,6 +7,15 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
     [DataContract]
     public class MetaServiceResult
     {
+        public MetaServiceResult()
+        {
+        }
+
+        public MetaServiceResult(MetaServiceResultCode code)
+        {
+            Code = code;
+        }
+
         [DataMember]
         public MetaServiceResultCode Code { get; set; }
 

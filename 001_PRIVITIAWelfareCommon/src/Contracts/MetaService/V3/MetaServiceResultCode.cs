@@ -14,6 +14,9 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
         SuccessWithInfo,
 
         [EnumMember]
-        Failure
+        Failure,
+
+        // not sent by the meta service: the call itself failed (Meta's ResetManager)
+        Error
     }
 }
