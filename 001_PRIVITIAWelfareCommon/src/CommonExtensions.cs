@@ -85,6 +85,22 @@ namespace PRIVITIA.Welfare.Common
             return value.Length <= count ? value : value.Substring(value.Length - count);
         }
 
+        /// <summary>
+        /// The value with its first letter in upper case (the same as StringUtil.ToFirstUpper)
+        /// </summary>
+        public static string FirstLetterToUpper(this string value)
+        {
+            return value.ToFirstUpper();
+        }
+
+        /// <summary>
+        /// The value without diacritics (å becomes a), other characters kept
+        /// </summary>
+        public static string RemoveDiacritics(this string value)
+        {
+            return value == null ? null : Formatters.RemoveDiacritics.Remove(value);
+        }
+
         public static bool IsNull(this object value)
         {
             return value == null;

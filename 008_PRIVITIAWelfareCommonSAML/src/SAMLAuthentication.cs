@@ -22,6 +22,7 @@ using PRIVITIA.Welfare.Common.Validators;
 using PRIVITIA.Welfare.Common.Web;
 using PRIVITIA.Welfare.Common.Web.Helpers;
 using PRIVITIA.Welfare.Common.Web.Security;
+using CacheWrap = PRIVITIA.Welfare.Common.MemoryCache.Client.CacheWrap;
 
 namespace PRIVITIA.Welfare.Common.SAML
 {
@@ -52,8 +53,7 @@ namespace PRIVITIA.Welfare.Common.SAML
         public SAMLAuthentication()
             : this(new SamlContext(), null, null, null, null, null, new Crypto())
         {
-            System.Security.Cryptography.CryptoConfig.AddAlgorithm(typeof(System.Deployment.Internal.CodeSigning.RSAPKCS1SHA256SignatureDescription),
-                        "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
+            SignatureHelper.RegisterRsaSha256();
         }
 
         public SAMLAuthentication(SamlContext context, ISysLogBase securityLog, ISamlIdpMetadata idPMetadata, IFeatureControl featureControl, ICache2 cache,
@@ -586,7 +586,7 @@ namespace PRIVITIA.Welfare.Common.SAML
                     var logoutRequest = new SamlLogoutRequest(null, _idPMetadata, samlRequestB64, ExcludeKeyInfo(metaDomain));
                     var idpMetadata = new SamlWebBrowserSso(domain, federationProfile, _context);
                     var samlPostLogoutResponse = idpMetadata.GetSamlPostLogoutResponse(logoutRequest)
-                        .CreateSamlAuthnDoc(false, idpMetadata.HttpPostResponseLogoutAddress);
+                        .CreateSamlAuthnDoc(false, idpMetadata.HttpPostResponseLogoutAddress, null);
 
                     securityLog.ReportDebug($"Post LogoutResponse to {idpMetadata.HttpRedirectResponseLogoutAddress}", samlPostLogoutResponse);
                     Post(context, samlPostLogoutResponse);

@@ -12,10 +12,10 @@ using PRIVITIA.Welfare.Common.MemoryCache.Client;
 using PRIVITIA.Welfare.Common.SAML.Entities;
 using System.Deployment.Internal.CodeSigning;
 using System.Security.Cryptography.Xml;
-using PRIVITIA.Welfare.Common.Configuration.PeerMeta;
 using PRIVITIA.Welfare.Common.Security;
 using PRIVITIA.Welfare.Common.ServiceModel;
 using PRIVITIA.Welfare.Common.Web;
+using CacheWrap = PRIVITIA.Welfare.Common.MemoryCache.Client.CacheWrap;
 
 // ReSharper disable CheckNamespace
 

@@ -36,7 +36,7 @@ namespace PRIVITIA.Welfare.Common.SAML
             }
 
             // Override AddAlgorithm: Algorithm Does not support SHA-256, throws InvalidCastException("Unexpected element '<DigestMethod Algorithm="http://www.w3.org/2001/04/xmlenc#sha256"/>' found in Reference node.")
-            CryptoConfig.AddAlgorithm(typeof(RSAPKCS1SHA256SignatureDescription), "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
+            RegisterRsaSha256();
             SignedXml signedXml = new SignedXml(doc);
             signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/2001/10/xml-exc-c14n#";
             signedXml.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
@@ -71,6 +71,25 @@ namespace PRIVITIA.Welfare.Common.SAML
 
             signedXml.ComputeSignature();
             return signedXml.GetXml();
+        }
+
+        /// <summary>
+        /// Registers .NET's description of rsa-sha256 with CryptoConfig. Mono has no
+        /// RSAPKCS1SHA256SignatureDescription, and its CryptoConfig maps rsa-sha256 by itself, so
+        /// there the type is never touched (kept in its own method, which Mono then never compiles).
+        /// </summary>
+        internal static void RegisterRsaSha256()
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                AddRsaSha256Algorithm();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void AddRsaSha256Algorithm()
+        {
+            CryptoConfig.AddAlgorithm(typeof(RSAPKCS1SHA256SignatureDescription), "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
         }
     }
 

@@ -14,6 +14,7 @@ namespace PRIVITIA.Welfare.Common.Web
         IHttpRequest Request { get; }
         IHttpResponse Response { get; }
         IDictionary Items { get; }
+        IHttpApplication ApplicationInstance { get; }
         void RewritePath(string path, bool rebaseClientPath);
     }
     #endregion
@@ -36,6 +37,11 @@ namespace PRIVITIA.Welfare.Common.Web
             get { return new HttpRequestWrap(m_context.Request); }
         }
         #region IHttpContext Members
+
+        public IHttpApplication ApplicationInstance
+        {
+            get { return new HttpApplicationWrap(m_context.ApplicationInstance); }
+        }
 
         public System.Collections.IDictionary Items
         {

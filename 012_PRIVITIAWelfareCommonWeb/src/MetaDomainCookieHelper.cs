@@ -8,11 +8,28 @@ namespace PRIVITIA.Welfare.Common.Web
     {
         public static string MetaDomainCookie
         {
-            get
+            get { return GetMetaDomain(new HttpContextWrap(HttpContext.Current)); }
+            set
+            {
+                var context = HttpContext.Current;
+
+                if (context.Request.Cookies.Get("metadomain") == null || context.Request.Cookies.Get("metadomain").Value != value)
+                {
+                    var cookie = new HttpCookie("metadomain", value);
+                    context.Response.AppendCookie(cookie);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The request's meta domain: its "domain" query parameter, else its "metadomain" cookie,
+        /// else the only configured domain or the configured debug domain.
+        /// </summary>
+        public static string GetMetaDomain(IHttpContext context)
+        {
             {
                 string metaDomain = null;
 
-                var context = HttpContext.Current;
                 metaDomain = context.Request.QueryString["domain"];
                 if (string.IsNullOrEmpty(metaDomain))
                 {
@@ -48,16 +65,6 @@ namespace PRIVITIA.Welfare.Common.Web
                     }
                 }
                 return metaDomain;
-            }
-            set
-            {
-                var context = HttpContext.Current;
-
-                if (context.Request.Cookies.Get("metadomain") == null || context.Request.Cookies.Get("metadomain").Value != value)
-                {
-                    var cookie = new HttpCookie("metadomain", value);
-                    context.Response.AppendCookie(cookie);
-                }
             }
         }
     }

@@ -3,10 +3,10 @@ using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;
 using MibModule = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibModule;
 using MibPortInterval = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibPortInterval;
 using MibPortListener = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibPortListener;
-using OldMibConfig = PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities.MibConfig;
-using OldMibModule = PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities.MibModule;
-using OldMibPortInterval = PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities.MibPortInterval;
-using OldMibPortListener = PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities.MibPortListener;
+using OldMibConfig = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibConfig;
+using OldMibModule = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibModule;
+using OldMibPortInterval = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibPortInterval;
+using OldMibPortListener = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.MibPortListener;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration.Install;
+using InstallContext = PRIVITIA.Welfare.LifecareInstaller.Setup.Entities.InstallContext;
 using System.Linq;
 using System.Text;
 

@@ -6,7 +6,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 {
     public class TitanFacade : ITitanFacade, IDisposable
     {
-        private readonly SecurityService _securityService;
+        private readonly PRIVITIA.Welfare.Common.TSS.SecurityService _securityService;
         private readonly int _tssPort;
         private int TssPort
         {
@@ -16,7 +16,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         public TitanFacade(string address, string user, string password, string domain)
         {
             _tssPort = 2100;
-            _securityService = new SecurityService(address, TssPort, domain);
+            _securityService = new PRIVITIA.Welfare.Common.TSS.SecurityService(address, TssPort, domain);
 
             try
             {

@@ -8,7 +8,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 {
     public class TssHandler : IDisposable
     {
-        private SecurityService _securityService;
+        private PRIVITIA.Welfare.Common.TSS.SecurityService _securityService;
 
         public TssHandler(string server, string domain, string user, string password, string role)
         {
@@ -17,7 +17,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
             if (tnsServerInfo != null)
             {
-                _securityService = new SecurityService(tnsServerInfo.ServiceAddress.Host, tnsServerInfo.ServiceAddress.Port, domain);
+                _securityService = new PRIVITIA.Welfare.Common.TSS.SecurityService(tnsServerInfo.ServiceAddress.Host, tnsServerInfo.ServiceAddress.Port, domain);
 
                 try
                 {

@@ -183,7 +183,7 @@ public abstract class SamlDocBase : ISamlDocBase
         }
 
         nodeList[0]!.ParentNode!.InsertAfter(doc.ImportNode(signature, true), nodeList[0]);
-        new SecurityLog(nameof(SAMLWebBrowserSSO)).ReportDebug("SignRequestDone");
+        new SecurityLog(nameof(SamlWebBrowserSso)).ReportDebug("SignRequestDone");
         return doc;
     }
 

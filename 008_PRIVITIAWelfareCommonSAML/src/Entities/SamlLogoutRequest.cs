@@ -130,7 +130,7 @@ public class SamlLogoutRequest : SamlRequestBase, ISamlLogoutRequest
 
     public override byte[] GetCompressedXml(string serviceUri, bool force)
     {
-        new SecurityLog(nameof(SAMLWebBrowserSLO)).ReportDebug("GetCompressedRedirectLogoutRequestXml");
+        new SecurityLog("SAMLWebBrowserSLO").ReportDebug("GetCompressedRedirectLogoutRequestXml");
         XmlDocument doc = this.GetRequestXml();
 
         using (MemoryStream memoryStream = new MemoryStream())
@@ -148,11 +148,11 @@ public class SamlLogoutRequest : SamlRequestBase, ISamlLogoutRequest
 
     private XmlDocument GetRequestXml()
     {
-        new SecurityLog(nameof(SAMLWebBrowserSLO)).ReportDebug("Getting SAML Logout Request");
+        new SecurityLog("SAMLWebBrowserSLO").ReportDebug("Getting SAML Logout Request");
 
         var doc = SerializeAndValidateLogoutRequest(this._logoutReq);
 
-        new SecurityLog(nameof(SAMLWebBrowserSLO)).ReportDebug("SAML Logout Request doc ready");
+        new SecurityLog("SAMLWebBrowserSLO").ReportDebug("SAML Logout Request doc ready");
         return doc;
     }
 
@@ -169,7 +169,7 @@ public class SamlLogoutRequest : SamlRequestBase, ISamlLogoutRequest
         }
 
         nodeList[0]!.ParentNode!.InsertAfter(doc.ImportNode(signature, true), nodeList[0]);
-        new SecurityLog(nameof(SAMLWebBrowserSLO)).ReportDebug("SignRequestDone");
+        new SecurityLog("SAMLWebBrowserSLO").ReportDebug("SignRequestDone");
         return doc;
     }
 

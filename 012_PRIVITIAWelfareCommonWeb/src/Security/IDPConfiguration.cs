@@ -10,6 +10,9 @@ namespace PRIVITIA.Welfare.Common.Web.Security
         { 
         }
 
+        [XmlElement("Federation")]
+        public Federation Federation { get; set; }
+
         [XmlArrayItem("Method", typeof(Method))]
         [XmlArray("MethodList")]
         public List<Method> MethodList

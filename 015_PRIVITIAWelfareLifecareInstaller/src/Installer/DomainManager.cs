@@ -3,13 +3,12 @@
  */
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Meta;
-using PRIVITIA.Welfare.Common.Meta.ServiceAgents;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 {
     public interface IDomainManager
     {
-        MetaServiceResult CreateDomain(string domainId, string domainName, string defaultCulture);
+        void CreateDomain(string domainId, string domainName, string defaultCulture);
     }
 
     public class DomainManager : IDomainManager
@@ -22,9 +21,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
         }
 
         // The new domain is described by its name and has no TSS domain of its own.
-        public MetaServiceResult CreateDomain(string domainId, string domainName, string defaultCulture)
+        public void CreateDomain(string domainId, string domainName, string defaultCulture)
         {
-            return _domainManager.CreateDomain(domainId, domainName, domainName, null, defaultCulture);
+            _domainManager.CreateDomain(domainId, domainName, domainName, null, defaultCulture);
         }
     }
 }

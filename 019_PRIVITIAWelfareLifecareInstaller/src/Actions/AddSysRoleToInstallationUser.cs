@@ -13,6 +13,8 @@ using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+
     public class AddSysRoleToInstallationUser : BaseAction, IAction
     {
         public AddSysRoleToInstallationUser(IInstallContext installContext) : base(installContext) { }

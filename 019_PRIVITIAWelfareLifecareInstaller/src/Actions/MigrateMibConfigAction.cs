@@ -2,7 +2,7 @@ using System;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate;
-using PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities;
+using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;
 using MigrateConfigs = PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
@@ -11,7 +11,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
     {
         private const string MibConfigName = "titan";
 
-        private readonly MigrateConfigs.Entities.MibConfig _oldConfig;
+        private readonly MibConfig _oldConfig;
 
         private string MibBasePath
         {

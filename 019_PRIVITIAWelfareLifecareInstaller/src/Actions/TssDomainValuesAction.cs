@@ -18,7 +18,6 @@ using PRIVITIA.Welfare.Common.TSS.Entities;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Extensions;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.Setup.Extensions;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;
 using OpenAttribute = PRIVITIA.Welfare.Common.TSS.Entities.OpenAttribute;
 using WriteAttribute = PRIVITIA.Welfare.Common.TSS.Entities.WriteAttribute;
@@ -27,11 +26,12 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Installation.Common.ServiceAgents.Log;
 using LogEventType = PRIVITIA.Welfare.LifecareInstaller.Common.Log.LogEventType;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+
     public class TssDomainValuesAction : BaseAction, IAction
     {
         /// <summary>

@@ -19,6 +19,8 @@ using OpenAttribute = PRIVITIA.Welfare.Common.TSS.Entities.OpenAttribute;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+
     public class TssLocalUserAction : BaseAction, IAction
     {
         #region Constructors

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using PRIVITIA.Welfare.Common.ZipUtility;
 using PRIVITIA.Welfare.Common.Extensions;
 using PRIVITIA.Welfare.LifecareInstaller.Common;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;

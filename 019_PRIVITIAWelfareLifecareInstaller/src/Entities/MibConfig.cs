@@ -118,6 +118,16 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Entities
         [XmlElement("listener")]
         public List<MibPortListener> PortListeners { get; set; }
 
+        // the first mib format wrote name, type and filter as attributes of the module (MibConfigUtil maps them)
+        [XmlAttribute("name")]
+        public string NameAttribute { get; set; }
+
+        [XmlAttribute("type")]
+        public string TypeAttribute { get; set; }
+
+        [XmlAttribute("filter")]
+        public string FilterAttribute { get; set; }
+
         public MibModule()
         {
             PortListeners = new List<MibPortListener>();

@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
 		public FtbInstaller(InstallContext installContext)
 			: base(installContext, false, GetZipPart(installContext, "FTBServer"), GetZipPart(installContext, "FTBClient"))
 		{
-			Log.TraceMsg(Log.LogEventType.Trace, "Initializing {0} {1}", "FtbInstaller", installContext.Package);
+			Log.TraceMsg(Common.Log.LogEventType.Trace, "Initializing {0} {1}", "FtbInstaller", installContext.Package);
 			InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Stop, TsbFilter), InstallationType.UpdateBetweenQaAndProdServers);
 			InstallActionHandler.Add(new FileExtractAction(installContext, ServerPart, ServerDefinitionFileUri), ServerRoleUtils.AllServerRoles, InstallationType.UpdateBetweenQaAndProdServers | InstallationType.UpdateOnQaServers | InstallationType.UpdateOnProdServers | InstallationType.UpdateOnTestServers | InstallationType.Upgrade);
 			InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Start, TsbFilter), InstallationType.UpdateBetweenQaAndProdServers);
@@ -43,7 +43,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
 			PostInstallActionHandler.Add(new DatabaseParametersAction(installContext, SubSystem.FtB, "FtB", "FtB"), ServerRole.Status | ServerRole.Primary, InstallationType.NewInstallation | InstallationType.Reconfigure);
 			PostInstallActionHandler.Add(new TcuAction(installContext, SubSystem.FtB, ClientPart, ClientDefinitionFileUri), ServerRole.Primary, InstallationType.InstallOnClient);
 			PostInstallActionHandler.Add(new ClassicInstallationPackageAction(installContext));
-			UninstallActionHandler.Add(new RegisterComServerAction(installContext, ServerDefinitionFileUri, registerOrUnregister: false), ActionImportance.Normal);
+			UninstallActionHandler.Add(new RegisterComServerAction(installContext, ServerDefinitionFileUri, register: false), ActionImportance.Normal);
 			ActivateFeaturesActionHandler.Add(new CopyScriptsAction(installContext));
 			ActivateFeaturesActionHandler.Add(new ActivateLicensedFeaturesAction(installContext, SubSystem.FtB));
 			ActivateFeaturesActionHandler.Add(new TssScriptPackageAction(installContext, ServerDefinitionFileUri, SubSystem.FtB, GetImpScriptPackagePath(installContext)));

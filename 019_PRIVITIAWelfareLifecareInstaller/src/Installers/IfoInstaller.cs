@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Installer.Data;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Actions;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.DependencyValidators;

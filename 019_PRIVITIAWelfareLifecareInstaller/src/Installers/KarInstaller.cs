@@ -1,7 +1,6 @@
 using PRIVITIA.Welfare.LifecareInstaller.Common;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Util;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Actions;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.DependencyValidators;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;

@@ -20,7 +20,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         /// Initializes a new instance of the <see cref="MigrateInstaller"/> class.
         /// </summary>
         /// <param name="installContext">The install context.</param>
-        public MigrateInstaller(Entities.InstallContext installContext) : base(installContext, skipBackup: true)
+        public MigrateInstaller(Entities.InstallContext installContext) : base(installContext, abortOnError: true)
         {
             Log.TraceMsg(LogEventType.Information, "Initializing {0} {1}", "MigrateInstaller", installContext.Package);
             this.PreInstallActionHandler.Add(new ChangeMetaServiceProtocolPreparationAction(installContext), InstallationType.Client | InstallationType.ClientRegistry, !this.HasPaasServerRole);

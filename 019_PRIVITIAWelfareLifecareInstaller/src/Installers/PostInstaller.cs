@@ -19,7 +19,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         /// Initializes a new instance of the <see cref="PostInstaller"/> class.
         /// </summary>
         /// <param name="installContext">The install context.</param>
-        public PostInstaller(Entities.InstallContext installContext) : base(installContext, skipBackup: false)
+        public PostInstaller(Entities.InstallContext installContext) : base(installContext, abortOnError: false)
         {
             Log.TraceMsg(LogEventType.Information, "Initializing {0} {1}", "PostInstaller", installContext.Package);
             this.PostInstallActionHandler.Add(new ReadMeAction(installContext, null), InstallationType.ClientUi | InstallationType.ClientRegistry | InstallationType.Script | InstallationType.Database | InstallationType.Setup | InstallationType.Server | InstallationType.Client | InstallationType.WebFrontend, ActionImportance.Important);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using PRIVITIA.Welfare.LifecareInstaller.Common;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Entities;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Actions;

@@ -1,4 +1,4 @@
-using PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Entities;
+using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Migrate.Interfaces
 {
