@@ -10,7 +10,7 @@ namespace PRIVITIA.Welfare.Titan.Tests
     public class CertificateHandlerTest
     {
         // A card certificate made with openssl: issuer CN and subject serial number as given.
-        private static X509Certificate2 MakeCertificate(string issuerCn, string serialNumber)
+        internal static X509Certificate2 MakeCertificate(string issuerCn, string serialNumber)
         {
             var file = Path.GetTempFileName();
             var openssl = Process.Start(new ProcessStartInfo("openssl",

@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Security.Principal;
 using WE.Deploy.Gateways;
+using Feature = PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models.Feature;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
 {

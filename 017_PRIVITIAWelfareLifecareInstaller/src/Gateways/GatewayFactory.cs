@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
-using PRIVITIA.Welfare.ClientCerts.Utilities;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.ServiceModel;
-using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Configuration;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST;
 using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.LifecareInstaller.Common;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Gateways;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.OS;
+using WE.Deploy.DAL;
 using WE.Deploy.Gateways;
 using IsApplicationGateway = PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways.IisApplicationGateway;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
@@ -225,6 +222,16 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                 return null;
             }
             return result;
+        }
+
+        /// <summary>
+        /// The artifact repository at the installation's ArtifactoryUri, read anonymously as the manifests are;
+        /// afRepositoryName picks a repository other than the server's default.
+        /// </summary>
+        public IArtifactRepository CreateArtifactRepository(IInstallationParameters installationParameters, string afRepositoryName = null)
+        {
+            var artifactoryUri = installationParameters.GetValue("ArtifactoryUri", "");
+            return new ArtifactoryRepository(new ArtifactoryConfiguration(artifactoryUri, string.Empty, string.Empty, afRepositoryName));
         }
 
         public IConfigurationReader2 GetReader(string domainId)

@@ -2,11 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.MVVM;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.ViewModels;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Registry;
 using NotificationType = PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models.NotificationType;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui;
 

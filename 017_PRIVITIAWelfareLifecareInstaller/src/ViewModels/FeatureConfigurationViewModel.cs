@@ -14,12 +14,13 @@ using System.Threading.Tasks;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
-using PRIVITIA.Welfare.Common.Feature.V1;
 using PRIVITIA.Welfare.Common.Log;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
 using System.Threading;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using Feature = PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models.Feature;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 {
@@ -462,7 +463,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             // AddValue sits outside the try, so an exception while queuing the value propagates to
             // the caller. Only flush failures become a failed result.
             var writer = ApplicationViewModel.GatewayFactory.GetWriter(_metadomainId);
-            writer.AddValue("*-*", State.Applied, $"Common.Features.{_feature.Id}", newState ? "True" : "False");
+            writer.AddValue("*-*", State.Default, $"Common.Features.{_feature.Id}", newState ? "True" : "False");
             
             try
             {

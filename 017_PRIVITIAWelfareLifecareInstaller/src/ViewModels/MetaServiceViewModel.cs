@@ -7,8 +7,6 @@ using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
-using ICSharpCode.AvalonEdit.Indentation;
-using ICSharpCode.AvalonEdit.Search;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -21,17 +21,12 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Installer.Tasks;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Options;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Options.Publishers;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways;
-using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Infrastructure.Event;
-using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Infrastructure.Event.Pages.MovableIisApplicationsPage;
 using WE.Deploy;
 using WE.Deploy.Entities;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Pages;
+using IisApplication = PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models.IisApplication;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 {
@@ -180,7 +175,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
                 _iisApplications.Clear();
                 iisApplications.Where(iisApplication => _iisApplications.All(existingIisApplication => existingIisApplication.Name != iisApplication.Name)).ForEach(_iisApplications.Add);
-                _iisApplications.Where(existingIisApplication => iisApplications.All(iisApplication => iisApplication.Name != existingIisApplication.Name)).ForEach(_iisApplications.Remove);
+                _iisApplications.Where(existingIisApplication => iisApplications.All(iisApplication => iisApplication.Name != existingIisApplication.Name)).ForEach(existingIisApplication => _iisApplications.Remove(existingIisApplication));
             }
             catch (Exception ex)
             {

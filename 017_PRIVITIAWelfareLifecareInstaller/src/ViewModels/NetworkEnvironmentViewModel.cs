@@ -12,7 +12,6 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateway;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 {

@@ -12,7 +12,6 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
-using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateway;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
 using Log = PRIVITIA.Welfare.LifecareInstaller.Common.Log.Log;
 

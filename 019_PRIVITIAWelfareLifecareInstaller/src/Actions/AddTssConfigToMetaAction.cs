@@ -50,36 +50,36 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 
             // Global keys are set to empty strings rather than removed, so blank global entries
             // exist beside the domain-specific ones.
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.Source", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.Name", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.Schema", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.ApplicationUser", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.ApplicationPassword", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.InstallationUser", "");
-            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned,
+            globalConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned,
                 "Common.Databases.TSS.InstallationPassword", "");
             
             globalConfigurationWriter.Flush();
             
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.Source", databaseSettings.Server);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.Name", databaseSettings.Name);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.Schema", databaseSettings.Schema);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.ApplicationUser", databaseSettings.ApplicationUser);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.ApplicationPassword", databaseSettings.ApplicationUserPassword);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.InstallationUser", databaseSettings.InstallationUser);
-            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.NotVersioned, 
+            domainConfigurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.NotVersioned, 
                 "Common.Databases.TSS.InstallationPassword", databaseSettings.InstallationUserPassword);
             
             domainConfigurationWriter.Flush();

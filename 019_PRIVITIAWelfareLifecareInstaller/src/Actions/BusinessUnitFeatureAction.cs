@@ -22,7 +22,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
                 }
             }
             var configurationWriter = InstallContext.ConfigurationManager.GetWriter(PRIVITIA.Welfare.Common.Configuration.ConfigurationManager.SystemDomainId);
-            configurationWriter.AddValue("*-*", Welfare.Common.Configuration.ServiceAgents.State.Enabled, "Common.Features.Welfare", showWelfare.ToString().ToLowerInvariant());
+            configurationWriter.AddValue("*-*", Welfare.Common.Contracts.MetaService.V1.State.Enabled, "Common.Features.Welfare", showWelfare.ToString().ToLowerInvariant());
             configurationWriter.Flush();
         }
         public string Description => "Setting Welfare feature";

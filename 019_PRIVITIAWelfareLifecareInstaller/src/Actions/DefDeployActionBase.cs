@@ -37,7 +37,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 
         public override int GetStepCount() => Math.Max(1, GetDefinitionObjects().Count);
 
-        public bool ShouldHandleStepCount => true;
+        public override bool ShouldHandleStepCount => true;
 
         protected List<DefinitionObject> GetDefinitionObjects()
         {

@@ -1,6 +1,7 @@
 using System;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V1; // State and ConfigurationValueType of IConfigurationWriter
 using PRIVITIA.Welfare.Common.OS;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Entities;

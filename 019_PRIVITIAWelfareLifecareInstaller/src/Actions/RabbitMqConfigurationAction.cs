@@ -1,4 +1,5 @@
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V1; // State and ConfigurationValueType of IConfigurationWriter
 using PRIVITIA.Welfare.Common.Security;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;

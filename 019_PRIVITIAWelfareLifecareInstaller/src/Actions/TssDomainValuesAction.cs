@@ -11,6 +11,7 @@
 using System;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V1; // State and ConfigurationValueType of IConfigurationWriter
 using PRIVITIA.Welfare.Common.Extensions;
 using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.TSS;

@@ -8,7 +8,7 @@ using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
 {
-    /// <summary>Installs the Velletec platform's server part: its files, meta and my messages system ini files, services and web settings.</summary>
+    /// <summary>Installs the Velletec platform's server part: its files, meta and my messages system ini files and services.</summary>
     public class VelletecInstaller : BaseSystemInstaller, ISystemInstaller
     {
         public VelletecInstaller(InstallContext installContext) : base(installContext, true, "VelletecServer", "VelletecClient")
@@ -24,7 +24,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
             InstallActionHandler.Add(new BatchAction(installContext, ServerDefinitionFileUri), ActionImportance.Normal);
             InstallActionHandler.Add(new ApplicationAction(installContext, ServerDefinitionFileUri));
 
-            PostInstallActionHandler.Add(new WebMetaConfigurationAction(installContext), ServerRole.WebServer, ActionImportance.Important);
             PostInstallActionHandler.Add(new PublicLocalhostAction(installContext), ActionImportance.Normal);
             PostInstallActionHandler.Add(new ClassicInstallationPackageAction(installContext));
 

@@ -8,6 +8,7 @@ using PRIVITIA.Welfare.Common.Data.Configuration;
 using PRIVITIA.Welfare.Common.Meta;
 using PRIVITIA.Welfare.Common.Security;
 using WE.Deploy.Entities;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace WE.Deploy.DAL;
 

@@ -37,6 +37,13 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         [EnumMember]
         User = 12,
         [EnumMember]
-        Local = 13
+        Local = 13,
+
+        // states the installer writes its own values with: Good for a value it has set and
+        // checked, CustomerAdmin for a value a customer's administrator may change
+        [EnumMember]
+        Good = 14,
+        [EnumMember]
+        CustomerAdmin = 15
     }
 }
