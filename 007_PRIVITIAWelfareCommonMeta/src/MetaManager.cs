@@ -7,7 +7,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 	/// <summary>
 	/// Saves, validates and exports meta keys through the meta service.
 	/// </summary>
-	public class MetaManager
+	public class MetaManager : IMetaManager
 	{
 		private ExecutionContext _executionContext;
 

@@ -104,9 +104,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
                 try
                 {
-                    Log.TraceMsg(LogEventType.StartMethod, "{0}", action.Description);
+                    Log.TraceMsg(LogEventType.Start, "{0}", action.Description);
                     action.Run(_installationAction, offset, total);
-                    Log.TraceMsg(LogEventType.EndMethod, "{0}", action.Description);
+                    Log.TraceMsg(LogEventType.Stop, "{0}", action.Description);
                 }
                 catch (Exception e)
                 {

@@ -97,7 +97,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
             var version = _installContext.ManifestReader.GetManifest().Version;
             var statusText = _statusText ?? GetStatusText(_installContext);
-            _installContext.Log.TraceMsg(LogEventType.START, "{0} version {1}", statusText, version);
+            _installContext.Log.TraceMsg(LogEventType.Start, "{0} version {1}", statusText, version);
 
             var numberOfDownloadedArtifacts = 0;
 
@@ -114,7 +114,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
             if (numberOfArtifactsToDownload == 0)
             {
-                _installContext.Log.TraceMsg(LogEventType.INFORM, "No artifacts to download");
+                _installContext.Log.TraceMsg(LogEventType.Information, "No artifacts to download");
                 _installContext.OnActionProgress?.Invoke("No artifacts to download",
                     InstallationAction.Install, 0, 0);
             }
@@ -139,7 +139,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                 }
             }
 
-            _installContext.Log.TraceMsg(LogEventType.END, "{0} artifacts", statusText);
+            _installContext.Log.TraceMsg(LogEventType.Stop, "{0} artifacts", statusText);
         }
 
         private void ExtractLifecareInstaller(string lifecareInstallerZipPath)
@@ -162,11 +162,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                 try
                 {
                     Directory.Delete(lifecareInstallerPath, true);
-                    _installContext.Log.TraceMsg(LogEventType.INFORM, "Deleted folder {0}", lifecareInstallerPath);
+                    _installContext.Log.TraceMsg(LogEventType.Information, "Deleted folder {0}", lifecareInstallerPath);
                 }
                 catch (Exception exception)
                 {
-                    _installContext.Log.TraceMsg(LogEventType.ERROR, exception,
+                    _installContext.Log.TraceMsg(LogEventType.Error, exception,
                         "Failed to delete folder {0} due to exception {1}", lifecareInstallerPath, exception.Message);
                 }
             }
@@ -317,7 +317,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                 _artifactRepository.SetDownloadUriAsync(artifact).GetAwaiter().GetResult();
                 if (!artifact.TryGetDownloadUri(out var source))
                 {
-                    _installContext.Log.TraceMsg(LogEventType.INFORM, "Skipping {0}", artifact.Id);
+                    _installContext.Log.TraceMsg(LogEventType.Information, "Skipping {0}", artifact.Id);
                     return;
                 }
                 string installTarget;
@@ -354,7 +354,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             }
             catch (Exception exception)
             {
-                _installContext.Log.TraceMsg(LogEventType.FAILED, exception,
+                _installContext.Log.TraceMsg(LogEventType.Error, exception,
                     "Failed to download {0} due to exception {1}", artifact.Id, exception.Message);
             }
         }
@@ -423,11 +423,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                     var throughput = size / stopWatch.Elapsed.TotalSeconds;
                     if (uri.Scheme.Equals("file", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        _installContext.Log.TraceMsg(LogEventType.SUCCESS, "Copied file {0}", file);
+                        _installContext.Log.TraceMsg(LogEventType.Information, "Copied file {0}", file);
                     }
                     else
                     {
-                        _installContext.Log.TraceMsg(LogEventType.SUCCESS,
+                        _installContext.Log.TraceMsg(LogEventType.Information,
                             "Downloaded {0} {1} MB ({2:N2} MB/s)", file, size, throughput);
                     }
                 }
@@ -439,7 +439,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                     throw;
                 }
 
-                _installContext.Log.TraceMsg(LogEventType.INFORM, "Failed to download {0} from {1}", file, uri.GetLeftPart(UriPartial.Path));
+                _installContext.Log.TraceMsg(LogEventType.Information, "Failed to download {0} from {1}", file, uri.GetLeftPart(UriPartial.Path));
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
 
                 DownloadWithRetry(uri, path, file, retry + 1);

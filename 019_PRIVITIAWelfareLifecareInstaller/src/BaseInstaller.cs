@@ -51,9 +51,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             var result = ActionHandlerResult.Success;
             if (!IsActionHandlerEmpty(InstallationAction.PreInstall))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.PreInstall");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.PreInstall");
                 result = OnPreInstall();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.PreInstall");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.PreInstall");
             }
 
             return result;
@@ -64,9 +64,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             var result = ActionHandlerResult.Success;
             if (!IsActionHandlerEmpty(InstallationAction.Install))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.Install");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.Install");
                 result = OnInstall();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.Install");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.Install");
             }
 
             return result;
@@ -77,9 +77,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             var result = ActionHandlerResult.Success;
             if (!IsActionHandlerEmpty(InstallationAction.PostInstall))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.PostInstall");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.PostInstall");
                 result = OnPostInstall();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.PostInstall");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.PostInstall");
             }
 
             return result;
@@ -89,9 +89,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         {
             if (!IsActionHandlerEmpty(InstallationAction.Uninstall))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.Uninstall");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.Uninstall");
                 OnUninstall();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.Uninstall");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.Uninstall");
             }
         }
 
@@ -99,9 +99,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         {
             if (!IsActionHandlerEmpty(InstallationAction.Rollback))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.Rollback");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.Rollback");
                 OnRollback();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.Rollback");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.Rollback");
             }
         }
 
@@ -109,18 +109,18 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         {
             if (!IsActionHandlerEmpty(InstallationAction.ActivateFeatures))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.ActivateFeatures");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.ActivateFeatures");
                 OnActivateFeatures();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.ActivateFeatures");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.ActivateFeatures");
             }
         }
         public void PostActivateFeatures()
         {
             if (!IsActionHandlerEmpty(InstallationAction.PostActivateFeatures))
             {
-                Log.TraceMsg(LogEventType.StartMethod, $"{GetType()}.PostActivateFeatures");
+                Log.TraceMsg(LogEventType.Start, $"{GetType()}.PostActivateFeatures");
                 OnPostActivateFeatures();
-                Log.TraceMsg(LogEventType.EndMethod, $"{GetType()}.PostActivateFeatures");
+                Log.TraceMsg(LogEventType.Stop, $"{GetType()}.PostActivateFeatures");
             }
         }
 

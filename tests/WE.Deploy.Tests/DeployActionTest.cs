@@ -79,7 +79,7 @@ namespace WE.Deploy.Tests
 
             var result = new DeployAction(context).Deploy(zip, operationalWs: false);
 
-            Assert.IsTrue(result.Success);
+            Assert.IsTrue(result.Success, result.Message);
             Assert.IsTrue(File.Exists(Path.Combine(physicalPath, "bin", "WE.Test.dll")));
             using (var serverManager = new ServerManager())
             {

@@ -93,6 +93,21 @@ namespace WE.Deploy.Tests
         }
 
         [TestMethod]
+        public void ServicesThumbprintIsTakenFromSitesOtherThanTheDefault()
+        {
+            var manager = new IisManager(null);
+            foreach (var name in new[] { "Default Web Site", "Services" })
+            {
+                var site = new IisSiteConfig { AppPool = "Pool", Path = Path.Combine(_folder, name) };
+                site.Bindings.Add(new IisSiteBindingConfig { Type = "https", BindingInformation = name == "Services" ? "8443" : "443", CertificateHash = new byte[] { (byte)name.Length, 0xAB } });
+                manager.WriteIisSiteConfig(name, site);
+            }
+
+            Assert.AreEqual("10AB", manager.GetThumbprint("Default Web Site"));
+            Assert.AreEqual("08AB", manager.GetThumbprintForServices());
+        }
+
+        [TestMethod]
         public void RecyclesOnlyMatchingPools()
         {
             var manager = new IisManager(null);

@@ -12,7 +12,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Extensions
 {
     public static class StringExtensions
     {
-        public static bool IsBool(this string source, bool value)
+        public static bool IsBool(this string source, bool value = true)
         {
             return !source.IsNull() && source.Equals(value.ToString(), StringComparison.InvariantCultureIgnoreCase);
         }

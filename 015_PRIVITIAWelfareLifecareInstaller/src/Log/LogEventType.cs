@@ -3,14 +3,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
 	public enum LogEventType
 	{
 		Verbose = 1, Information = 2, Start = 4, Stop = 8, Warning = 16, Error = 32, Critical = 64, Debug = 128,
-		All = Verbose | Information | Start | Stop | Warning | Error | Critical | Debug,
-
-		// names the setup engine (019) writes for the same kinds of entry
-		StartMethod = Start, Enter = Start, START = Start,
-		EndMethod = Stop, Exit = Stop, END = Stop,
-		Exception = Error, ERROR = Error, FAILED = Error,
-		INFORM = Information, SUCCESS = Information, Message = Information,
-		Warnings = Warning, Trace = Verbose
+		All = Verbose | Information | Start | Stop | Warning | Error | Critical | Debug
 	}
 
     public enum BusinessLogSubSystem { Ec, EcProvider, Fc, Kir, Iam, Deviation }

@@ -62,8 +62,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             }
         }, p => p is NavigationItem);
 
+        /// <summary>
+        /// The pages the old list created are disposed before the list is built again.
+        /// </summary>
         public override void OnShow()
         {
+            foreach (var item in ListItems)
+            {
+                (item.Page as System.IDisposable)?.Dispose();
+            }
             ListItems.Clear();
             OnUpdateCategories();
         }

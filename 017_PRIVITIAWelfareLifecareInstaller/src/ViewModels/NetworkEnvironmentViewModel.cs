@@ -12,6 +12,7 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Infrastructure;
 using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 {

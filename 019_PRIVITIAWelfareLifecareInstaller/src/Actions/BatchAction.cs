@@ -26,7 +26,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             }
             catch (Exception e)
             {
-                Log.TraceMsg(LogEventType.Exception, e, "Failed to create batch directory {0} due to: {1}", InstallContext.BatchesDirectory, e.Message);
+                Log.TraceMsg(LogEventType.Error, e, "Failed to create batch directory {0} due to: {1}", InstallContext.BatchesDirectory, e.Message);
             }
 
             base.Run();

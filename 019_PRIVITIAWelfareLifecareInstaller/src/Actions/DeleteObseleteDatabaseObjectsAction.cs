@@ -96,7 +96,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
                             }
                             catch (Exception exception)
                             {
-                                Log.TraceMsg(LogEventType.Warnings, "Failed to delete " + type.ToString().ToLower() + " " + name + "!", exception);
+                                Log.TraceMsg(LogEventType.Warning, "Failed to delete " + type.ToString().ToLower() + " " + name + "!", exception);
                                 returnValue = false;
                             }
                         }

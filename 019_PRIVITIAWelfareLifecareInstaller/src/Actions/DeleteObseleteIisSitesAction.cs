@@ -58,7 +58,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             }
             catch (Exception exception)
             {
-                Log.TraceMsg(LogEventType.Warnings, exception, name + " couldn't be deleted!");
+                Log.TraceMsg(LogEventType.Warning, exception, name + " couldn't be deleted!");
             }
         }
 

@@ -54,7 +54,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             {
                 if (!File.Exists(zipPath))
                     return;
-                Log.TraceMsg(Common.Log.LogEventType.Message, "Installing {0}", Path.GetFileName(zipPath));
+                Log.TraceMsg(Common.Log.LogEventType.Information, "Installing {0}", Path.GetFileName(zipPath));
                 var installationType = InstallationParametersUtil.GetInstallationType(InstallationParameters);
                 //We don't want Xtension to overwrite our tcm structure if Multifuste is enabled 
                 bool enableMultifuste =InstallationParametersUtil.IsEnabled(InstallationParameters, SubSystem.Multifuste);

@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
 		public FtbInstaller(InstallContext installContext)
 			: base(installContext, false, GetZipPart(installContext, "FTBServer"), GetZipPart(installContext, "FTBClient"))
 		{
-			Log.TraceMsg(Common.Log.LogEventType.Trace, "Initializing {0} {1}", "FtbInstaller", installContext.Package);
+			Log.TraceMsg(Common.Log.LogEventType.Verbose, "Initializing {0} {1}", "FtbInstaller", installContext.Package);
 			InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Stop, TsbFilter), InstallationType.UpdateBetweenQaAndProdServers);
 			InstallActionHandler.Add(new FileExtractAction(installContext, ServerPart, ServerDefinitionFileUri), ServerRoleUtils.AllServerRoles, InstallationType.UpdateBetweenQaAndProdServers | InstallationType.UpdateOnQaServers | InstallationType.UpdateOnProdServers | InstallationType.UpdateOnTestServers | InstallationType.Upgrade);
 			InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Start, TsbFilter), InstallationType.UpdateBetweenQaAndProdServers);

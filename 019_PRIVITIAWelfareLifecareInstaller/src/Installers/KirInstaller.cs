@@ -17,7 +17,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         public KirInstaller(InstallContext installContext)
             : base(installContext, false, "KIRServer", "KIRClient")
         {
-            Log.TraceMsg(LogEventType.Message, "Initializing {0} {1}", nameof(KirInstaller), installContext.Package);
+            Log.TraceMsg(LogEventType.Information, "Initializing {0} {1}", nameof(KirInstaller), installContext.Package);
 
             //Install Action handler
                 InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Stop, TsbFilter), InstallationType.Upgrade);

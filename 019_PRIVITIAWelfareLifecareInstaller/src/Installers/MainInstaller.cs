@@ -81,7 +81,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
                 Init(InstallationAction.Install);
                 UpdateStatus(_systemHandler.SystemCount, _systemHandler.InstallActionCount);
                 LogBaseInformation(InstallationAction.Install);
-                Log.TraceMsg(LogEventType.Enter, "{0} Install", GetType());
+                Log.TraceMsg(LogEventType.Start, "{0} Install", GetType());
 
                 _systemHandler.VerifyDependencies();
                 bool success = _systemHandler.Install();
@@ -89,7 +89,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
                 SaveManifest();
                 SaveLastSuccessfullLevel(success);
 
-                Log.TraceMsg(LogEventType.Exit, "{0} Install", GetType());
+                Log.TraceMsg(LogEventType.Stop, "{0} Install", GetType());
                 return success;
             }
             finally
@@ -122,12 +122,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
             Init(InstallationAction.Rollback);
             UpdateStatus(_systemHandler.SystemCount, _systemHandler.RollbackActionCount);
             LogBaseInformation(InstallationAction.Rollback);
-            Log.TraceMsg(LogEventType.Enter, "{0} Rollback", GetType());
+            Log.TraceMsg(LogEventType.Start, "{0} Rollback", GetType());
 
             _systemHandler.Rollback();
             DeleteInstallTempFolder();
 
-            Log.TraceMsg(LogEventType.Exit, "{0} Rollback", GetType());
+            Log.TraceMsg(LogEventType.Stop, "{0} Rollback", GetType());
         }
 
         /// <summary>
@@ -137,12 +137,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         {
             Init(InstallationAction.Uninstall);
             LogBaseInformation(InstallationAction.Uninstall);
-            Log.TraceMsg(LogEventType.Enter, "{0} Uninstall", GetType());
+            Log.TraceMsg(LogEventType.Start, "{0} Uninstall", GetType());
 
             _systemHandler.Uninstall();
             DeleteInstallTempFolder();
 
-            Log.TraceMsg(LogEventType.Exit, "{0} Uninstall", GetType());
+            Log.TraceMsg(LogEventType.Stop, "{0} Uninstall", GetType());
         }
 
         /// <summary>
@@ -153,13 +153,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
             Init(InstallationAction.ActivateFeatures);
             UpdateStatus(_systemHandler.SystemCount, _systemHandler.ActivateFeaturesActionCount);
             LogBaseInformation(InstallationAction.ActivateFeatures);
-            Log.TraceMsg(LogEventType.Enter, "{0} ActivateFeatures", GetType()); 
+            Log.TraceMsg(LogEventType.Start, "{0} ActivateFeatures", GetType()); 
 
             _systemHandler.VerifyDependencies();
             _systemHandler.ActivateFeatures();
             DeleteInstallTempFolder();
 
-            Log.TraceMsg(LogEventType.Exit, "{0} ActivateFeatures", GetType());
+            Log.TraceMsg(LogEventType.Stop, "{0} ActivateFeatures", GetType());
         }
 
         /// <summary>

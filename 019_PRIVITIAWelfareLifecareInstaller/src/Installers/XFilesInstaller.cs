@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         public XFilesInstaller(InstallContext installContext)
             : base(installContext, true, "XFilesServer", "XFilesClient")
         {
-            Log.TraceMsg(LogEventType.Trace, "Initializing {0} {1}", 
+            Log.TraceMsg(LogEventType.Verbose, "Initializing {0} {1}", 
                 nameof(XFilesInstaller), installContext.Package);
 
             InstallActionHandler.Add(new TsbAction(installContext, StoppedBrokers, ServiceHandlingType.Stop, TsbFilter), InstallationType.Upgrade);

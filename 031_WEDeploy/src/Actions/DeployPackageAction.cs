@@ -33,7 +33,7 @@ namespace WE.Deploy.Actions
             _deployAction = deployAction;
         }
 
-        public DeployResult Deploy(string packageName, string build, ICollection<string> applications = null, string version = "", bool operationalWs = true)
+        public DeployResult Deploy(string packageName, string build = null, ICollection<string> applications = null, string version = "", bool operationalWs = true)
         {
             using (var packageStream = DeployContext.PackageRepository.GetPackageStream(packageName, build))
             {

@@ -32,6 +32,7 @@ namespace WE.Deploy.Actions
         IEnumerable<string> RecycleApplicationPools(string namePattern);
         IEnumerable<string> RestartApplicationPools(string namePattern);
         string GetThumbprint(string siteName);
+        string GetThumbprintForServices();
     }
 
     public class IisManager : IIisManager
@@ -359,6 +360,19 @@ namespace WE.Deploy.Actions
             using (var serverManager = new ServerManager())
             {
                 var hash = serverManager.Sites[siteName]?.Bindings.FirstOrDefault(b => b.Protocol == "https" && b.CertificateHash != null)?.CertificateHash;
+                return hash == null ? null : string.Concat(hash.Select(b => b.ToString("X2")));
+            }
+        }
+
+        /// <returns>the certificate of the first https binding on a services' site (any site but Default Web Site), or null</returns>
+        public string GetThumbprintForServices()
+        {
+            using (var serverManager = new ServerManager())
+            {
+                var hash = serverManager.Sites
+                    .Where(s => !s.Name.Equals("Default Web Site", StringComparison.InvariantCultureIgnoreCase))
+                    .SelectMany(s => s.Bindings)
+                    .FirstOrDefault(b => b.Protocol == "https" && b.CertificateHash != null)?.CertificateHash;
                 return hash == null ? null : string.Concat(hash.Select(b => b.ToString("X2")));
             }
         }

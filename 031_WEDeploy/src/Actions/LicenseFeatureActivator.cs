@@ -21,14 +21,17 @@ using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using PRIVITIA.Welfare.Common.Contracts.Feature.V1;
 using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.Meta;
-using PRIVITIA.Welfare.Common.Meta.Entities;
 using WE.Deploy.Interfaces;
 using ConfigurationException = PRIVITIA.Welfare.Common.Configuration.ConfigurationException;
-using ConfigurationValueType = PRIVITIA.Welfare.Common.Configuration.ConfigurationValueType;
-using MetaConfigurationValueType = PRIVITIA.Welfare.Common.Meta.Entities.ConfigurationValueType;
+using ConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.ConfigurationValueType;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
+using MetaConfigurationValueType = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.ConfigurationValueType;
 using ExecutionContext = PRIVITIA.Welfare.Common.ExecutionContext;
-using MetaKey = PRIVITIA.Welfare.Common.Meta.Entities.MetaKey;
-using StateList = PRIVITIA.Welfare.Common.StateList;
+// the reader with the item indexer (reader[key]) used below
+using IConfigurationReader = PRIVITIA.Welfare.Common.Configuration.IConfigurationReader2;
+using MetaKey = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.MetaKey;
+using MetaBindingType = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.MetaBindingType;
+using ValueRealm = PRIVITIA.Welfare.Common.Contracts.MetaService.V3.ValueRealm;
 
 namespace WE.Deploy.Actions
 {

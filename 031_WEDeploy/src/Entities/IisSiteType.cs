@@ -4,6 +4,9 @@ namespace WE.Deploy.Entities
     {
         Any,
         NoSsl,
-        Ssl
+        Ssl,
+        // the names the installer (015) uses for the same two values
+        Http = NoSsl,
+        Https = Ssl
     }
 }

@@ -44,6 +44,9 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         [EnumMember]
         Good = 14,
         [EnumMember]
-        CustomerAdmin = 15
+        CustomerAdmin = 15,
+
+        // system values the deployment writes; its meta scripts write the same keys as Hidden
+        System = Hidden
     }
 }

@@ -17,6 +17,9 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
         [EnumMember]
         Domain = 8,
         [EnumMember]
-        Public = 16
+        Public = 16,
+        // a key bound to no typed contract (WE.Deploy's LicenseFeatureActivator derives feature keys so)
+        [EnumMember]
+        Untyped = 32
     }
 }

@@ -9,6 +9,8 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V3
     public enum ValueRealm
     {
         [EnumMember] System = 1,
-        [EnumMember] Domain = 2
+        [EnumMember] Domain = 2,
+        // values set per user (WE.Deploy's LicenseFeatureActivator keeps licence feature lists so)
+        [EnumMember] User = 4
     }
 }
