@@ -34,6 +34,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
                 Assert.AreEqual("fallback", parameters.GetValue("Missing", "fallback"));
                 CollectionAssert.AreEqual(new[] { "ALFA" }, parameters.DomainNames.ToArray());
                 Assert.AreEqual("sv-SE", parameters.GetDomainValue("ALFA", "Culture"));
+                Assert.AreEqual("sv-SE", parameters.GetWithGlobalFallback("ALFA", "Culture"));
+                Assert.AreEqual("https://meta.local/", parameters.GetWithGlobalFallback("ALFA", "MetaService"), "a value the domain lacks comes from the global ones");
                 Assert.IsTrue(parameters.IsEnabledDomain("ALFA", SubSystem.IFO));
                 Assert.IsTrue(parameters.IsEnabledDomain("ALFA", SubSystem.Ifo), "a name in another case is the same subsystem");
                 Assert.IsFalse(parameters.IsEnabledDomain("ALFA", SubSystem.KIR), "disabled system");

@@ -325,14 +325,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                 return defaultValue;
             }
 
-            return installationParameters.GetDomainValue(domain, subSystem, key) ??
-                installationParameters.GetDomainValue(domain, key) ??
+            return installationParameters.GetDomainValue(domain, subSystem, key, null) ??
+                installationParameters.GetDomainValue(domain, key, null) ??
                 installationParameters.GetValue(key, defaultValue);
         }
 
         public static string GetCustomerValueWithGlobalFallback(this IInstallationParameters installationParameters, string customerName, string key, string defaultValue = "")
         {
-            return installationParameters.GetCustomerValue(customerName, key) ?? installationParameters.GetValue(key, defaultValue);
+            return installationParameters.GetCustomerValue(customerName, key, null) ?? installationParameters.GetValue(key, defaultValue);
         }
 
         public static string GetCustomerPassword(this IInstallationParameters installationParameters, string customerName, string key, string defaultValue = "")
@@ -343,7 +343,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public static string GetCustomerPasswordWithGlobalFallback(this IInstallationParameters installationParameters, string customerName, string key, string defaultValue = "")
         {
-            var encrypted = installationParameters.GetCustomerValue(customerName, key) ?? installationParameters.GetValue(key, defaultValue);
+            var encrypted = installationParameters.GetCustomerValue(customerName, key, null) ?? installationParameters.GetValue(key, defaultValue);
             return EnsureDecrypted(encrypted);
         }
 
@@ -362,12 +362,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public static string GetHostValueWithGlobalFallback(this IInstallationParameters installationParameters, string hostname, string key, string defaultValue = "")
         {
-            return installationParameters.GetHostValue(hostname, key) ?? installationParameters.GetValue(key, defaultValue);
+            return installationParameters.GetHostValue(hostname, key, null) ?? installationParameters.GetValue(key, defaultValue);
         }
 
         public static string GetRoleValueWithGlobalFallback(this IInstallationParameters installationParameters, ServerRole serverRole, string key, string defaultValue = "")
         {
-            return installationParameters.GetRoleValue(serverRole, key) ?? installationParameters.GetValue(key, defaultValue);
+            return installationParameters.GetRoleValue(serverRole, key, null) ?? installationParameters.GetValue(key, defaultValue);
         }
 
         public static string GetRoleValueWithRoleFallback(this IInstallationParameters installationParameters, string key, string defaultValue = "")

@@ -9,7 +9,6 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;
 using WE.Deploy.Entities;
-using WE.Deploy.Common.Extensions;
 using WE.Deploy.DAL;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions

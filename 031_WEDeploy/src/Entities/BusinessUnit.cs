@@ -12,6 +12,15 @@ namespace WE.Deploy.Entities
         BOU = 7,
         CSI = 8,
         EcPlanning = 9,
-        NA = 10
+        NA = 10,
+        Lifecare = 11,
+        Combine = 12,
+        Messenger = 13,
+        Reminder = 14,
+        BsmServer = 15,
+        BsmWeb = 16,
+        Xcab = 17,
+        Schema = 18,
+        Velletec = 19
     }
 }

@@ -5,5 +5,10 @@ namespace WE.Deploy.Entities
         None,
         System,
         DomainSpecific,
+        Volatile,
+        // Names the installers use for the values above: Generic/Environment = System, Domain = DomainSpecific.
+        Generic = System,
+        Environment = System,
+        Domain = DomainSpecific,
     }
 }
