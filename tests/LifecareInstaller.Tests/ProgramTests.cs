@@ -47,7 +47,7 @@ namespace LifecareInstaller.Tests
         {
             string parameters = Path.Combine(_folder, "InstallationParameters.xml");
             File.WriteAllText(parameters, "<parameters><parameter key=\"Version\" value=\"1\" />" +
-                "<parameter key=\"Country\" value=\"se\" />" +
+                "<parameter key=\"Country\" value=\"se\" /><parameter key=\"ServerRole\" value=\"WebServer\" />" +
                 "<parameter key=\"TargetDir\" value=\"" + Path.Combine(_folder, "target") + "\" /></parameters>");
 
             string output;

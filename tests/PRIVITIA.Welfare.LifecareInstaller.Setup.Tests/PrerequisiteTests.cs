@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.OS;
@@ -35,6 +36,18 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Tests
             Assert.AreEqual(PrerequisiteStepStatus.Invalid, collection[0].Status);
             StringAssert.Contains(text, "Disk space");
             StringAssert.Contains(collection[0].Instructions, "20 GB");
+        }
+
+        [TestMethod]
+        public void FactoryReportsFailedDiskSpaceStep()
+        {
+            var drives = new Drives();
+            drives.FreeSpace[@"C:\"] = 5 * Gb; // no context, no previous installation: the default drive
+            var step = PrerequisiteStepCollectionFactory.Create(null, drives).OfType<DiskSpacePrerequisiteStep>().Single();
+
+            Assert.IsFalse(new PrerequisiteStepCollection { step }.Validate(out _, false));
+            Assert.AreEqual(PrerequisiteStepStatus.Invalid, step.Status);
+            StringAssert.Contains(step.Instructions, "20 GB");
         }
 
         [TestMethod]

@@ -20,7 +20,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
         bool IsInitialized { get; }
         string ApplicationKey { get; }
         string ApplicationDirectory { get; }
-        Uri MetaServiceUri { get; }
+        Uri MetaServiceUri { get; set; }
         Uri MetaServiceLocal { get; }
 
         IConfigurationDomain SystemDomain { get; }
@@ -72,7 +72,11 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
         public string ApplicationDirectory => ConfigurationManager.ApplicationDirectory;
 
-        public Uri MetaServiceUri => ConfigurationManager.MetaServiceUri;
+        public Uri MetaServiceUri
+        {
+            get => ConfigurationManager.MetaServiceUri;
+            set => ConfigurationManager.MetaServiceUri = value;
+        }
 
         public Uri MetaServiceLocal => ConfigurationManager.MetaServiceLocal;
 

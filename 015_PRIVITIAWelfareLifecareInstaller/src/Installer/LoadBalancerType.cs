@@ -3,6 +3,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
     public enum LoadBalancerType
     {
         None = 0,
-        SslTermination = 1
+        SslTermination = 1,
+        Planned = 2,
+        AFE = 3
     }
 }

@@ -9,7 +9,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Prerequisites
 {
     public static class PrerequisiteStepCollectionFactory
     {
-        public static PrerequisiteStepCollection Create(IInstallContext installContext)
+        public static PrerequisiteStepCollection Create(IInstallContext installContext, IDriveInfoHelper driveInfoHelper = null)
         {
             var parameters = installContext?.InstallationParameters;
             var installationDirectories = installContext?.InstallationDirectories;
@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Prerequisites
 
             var result = new PrerequisiteStepCollection
             {
-                new DiskSpacePrerequisiteStep(previousInstallationInfo, installationDirectories, new DriveInfoHelper())
+                new DiskSpacePrerequisiteStep(previousInstallationInfo, installationDirectories, driveInfoHelper ?? new DriveInfoHelper())
             };
 
             var country = installContext?.GetCountry() ?? string.Empty;
