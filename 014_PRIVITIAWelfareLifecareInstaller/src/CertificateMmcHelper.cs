@@ -170,7 +170,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ClientCertInstallerLibrary
             }
 
             script = script.Replace("@UserName@", QuotePowerShell(user))
-                .Replace("@Permission@", "\"" + permission.ToString() + "\"")
+                .Replace("@Permission@", "\"" + (permission == Permission.ACCESS_SSS_WEB_CERT ? Permission.Read : permission).ToString() + "\"")
                 .Replace("@Location@", "\"" + @"\LocalMachine\My" + "\"")
                 .Replace("@Thumprint@", "\"" + cert.Thumbprint + "\"");
 

@@ -108,10 +108,18 @@ namespace WE.Deploy
             return MovableRoles.Select(role => role.ToString());
         }
 
-        public static IEnumerable<string> FilterMovableRoles(IEnumerable<string> roles)
+        public static IEnumerable<string> FilterMovableRoles(this IEnumerable<string> roles)
         {
             return (roles ?? Enumerable.Empty<string>())
                 .Where(role => GetAllMovableRoles().Contains(role, StringComparer.OrdinalIgnoreCase))
+                .ToList();
+        }
+
+        /// <returns>the <paramref name="roles"/> also found in <paramref name="expectedRoles"/> (case ignored)</returns>
+        public static IEnumerable<string> MatchingRoles(this IEnumerable<string> roles, IEnumerable<string> expectedRoles)
+        {
+            return (roles ?? Enumerable.Empty<string>())
+                .Intersect(expectedRoles ?? Enumerable.Empty<string>(), StringComparer.OrdinalIgnoreCase)
                 .ToList();
         }
 

@@ -14,7 +14,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
             _basePath = basePath;
         }
 
-        public Stream GetPackageStream(string package, string build)
+        public Stream GetPackageStream(string package, string build = null)
         {
             string filePath = Path.Combine(_basePath, package);
             return new Uri(filePath).Open(FileMode.Open, FileAccess.Read, FileShare.Read);

@@ -92,6 +92,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         void HideSubSystems(bool hidePopulation, bool hideFamilyCare, bool hideEducation, bool hideElderlyCare, bool hideEcPlanning);
 
-        void Save(string path);
+        void Save(string path = null);
     }
 }

@@ -119,6 +119,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
             return installationParameters.IsEnabled(subSystem, installationParameters.GetThisServer());
         }
 
+        public static bool IsEnabled(this IInstallationParameters installationParameters, PRIVITIA.Welfare.LifecareInstaller.CountryAndSfk.Integrations.LmgIntegrations integration)
+        {
+            bool enabled;
+            return bool.TryParse(installationParameters.GetValue("Integrations." + integration, "false"), out enabled) && enabled;
+        }
+
         public static bool IsAnyEnabled(this IInstallationParameters installationParameters, params SubSystem[] subSystem)
         {
             return subSystem.Any(installationParameters.IsEnabled);

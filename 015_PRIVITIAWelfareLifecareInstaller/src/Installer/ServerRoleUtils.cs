@@ -39,7 +39,7 @@ public static ServerRole AllServerRoles => ServerRole.CoreServer
                                            | ServerRole.WebServer
                                            | ServerRole.ComputeServer;
 
-public static IEnumerable<string> GetDeploymentRoles(ServerRole serverRole)
+public static IEnumerable<string> GetDeploymentRoles(this ServerRole serverRole)
 {
     var deploymentRoles = new List<string>();
 

@@ -6,5 +6,5 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
 		All = Verbose | Information | Start | Stop | Warning | Error | Critical | Debug
 	}
 
-    public enum BusinessLogSubSystem { Ec, EcProvider, Fc, Kir, Iam, Deviation }
+    public enum BusinessLogSubSystem { Ec, EcProvider, Fc, Kir, Iam, Deviation, ElderlyCare }
 }

@@ -161,7 +161,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                     var deploymentRoles = new List<string>();
                     if (server.ServerRole.HasFlag(ServerRole.WebServer)) deploymentRoles.Add(ResourceHandler.GetString("WebServer"));
                     if (server.ServerRole.HasFlag(ServerRole.IntranetServer)) deploymentRoles.Add(ResourceHandler.GetString("IntranetServer"));
-                    deploymentRolesByServerName.Add(server.Name.SafeKey(), deploymentRoles);
+                    deploymentRolesByServerName.Add(ConfigurationItem.SafeKey(server.Name), deploymentRoles);
                 }
 
                 var gateway = ApplicationViewModel.GatewayFactory.GetIisApplicationGateway();
@@ -377,7 +377,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             var packageFileName = Path.GetFileName(iisApplication.Source);
             using (Stream packageXmlStream = new FilePackageRepository(InstallationDirectories.IisApplicationsDirectory).GetPackageStream(packageFileName))
             {
-                PackageApplication packageApplication = WE.Deploy.DAL.PackageXmlReader.Parse(packageXmlStream, iisApplication.Source).Applications.FirstOrDefault(a =>
+                PackageApplication packageApplication = WE.Deploy.Entities.XmlSerialization.PackageXmlReader.Parse(packageXmlStream, iisApplication.Source).Applications.FirstOrDefault(a =>
                 {
                     var fileName = Path.GetFileName(a.File);
                     return !string.IsNullOrWhiteSpace(fileName) && 

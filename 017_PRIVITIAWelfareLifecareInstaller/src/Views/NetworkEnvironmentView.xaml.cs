@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Views
 {
@@ -7,6 +9,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Views
         public NetworkEnvironmentView()
         {
             InitializeComponent();
+            // the page works on the control itself
+            DataContextChanged += (s, e) => (DataContext as NetworkEnvironmentViewModel)?.RegisterEnvironmentsGrid(EnvironmentsGrid);
         }
     }
 }

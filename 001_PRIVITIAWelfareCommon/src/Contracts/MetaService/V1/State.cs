@@ -47,6 +47,9 @@ namespace PRIVITIA.Welfare.Common.Contracts.MetaService.V1
         CustomerAdmin = 15,
 
         // system values the deployment writes; its meta scripts write the same keys as Hidden
-        System = Hidden
+        System = Hidden,
+
+        // the Control Center writes the environment's host roles as Active: a value shown, the same as Visible
+        Active = Visible
     }
 }
