@@ -26,20 +26,22 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Prerequisites
         {
             InstructionList.Clear();
 
-            var version = Environment.OSVersion;
-            if (version.Platform != PlatformID.Win32NT)
+            // Environment.OSVersion reports Windows 8 (6.2) to a .NET Framework program without a
+            // compatibility manifest, so the build is read where Windows keeps it.
+            var registry = new global::PRIVITIA.Welfare.LifecareInstaller.Common.OS.Registry();
+            if (!registry.TryReadString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\", "CurrentBuildNumber", out var buildString)
+                || !int.TryParse(buildString, out var build))
             {
                 InstructionList.Add("Lifecare must be installed on Windows Server.");
                 return PrerequisiteStepStatus.Invalid;
             }
 
-            var requiredBuild = _allowWindows2016 ? Windows2016Build : Windows2019Build;
-            if (version.Version.Major > 10 || version.Version.Major == 10 && version.Version.Build >= requiredBuild)
+            if (build >= (_allowWindows2016 ? Windows2016Build : Windows2019Build))
             {
                 return PrerequisiteStepStatus.Valid;
             }
 
-            InstructionList.Add($"Windows version {version.Version} is not supported." + Environment.NewLine + "Please install on " + (_allowWindows2016 ? "Windows Server 2016" : "Windows Server 2019") + " or newer.");
+            InstructionList.Add($"Windows build {build} is not supported." + Environment.NewLine + "Please install on " + (_allowWindows2016 ? "Windows Server 2016" : "Windows Server 2019") + " or newer.");
             return PrerequisiteStepStatus.Invalid;
         }
     }
