@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using PRIVITIA.Welfare.Common.Net;
 
 namespace PRIVITIA.Welfare.Common.TSS
@@ -10,23 +9,7 @@ namespace PRIVITIA.Welfare.Common.TSS
     {
         public ITcpClient Create(string hostName, int port)
         {
-            return new TcpClientWrapper(new TcpClient(hostName, port));
-        }
-
-        private class TcpClientWrapper : ITcpClient
-        {
-            private readonly TcpClient _client;
-
-            public TcpClientWrapper(TcpClient client)
-            {
-                _client = client;
-            }
-
-            public NetworkStream GetStream() => _client.GetStream();
-
-            public void Close() => _client.Close();
-
-            public void Dispose() => Close();
+            return new TcpClientIp46(hostName, port);
         }
     }
 }

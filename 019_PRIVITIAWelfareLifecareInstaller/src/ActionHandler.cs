@@ -90,13 +90,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         public ActionHandlerResult Run()
         {
             var result = ActionHandlerResult.Success;
-            var total = Count;
+            var stepCounts = _actions.Select(a => a.Key.GetStepCount()).ToList();
+            var total = stepCounts.Sum();
             var offset = 0;
 
-            foreach (var entry in _actions)
+            for (var i = 0; i < _actions.Count; i++)
             {
+                var entry = _actions[i];
                 var action = entry.Key;
-                var stepCount = action.GetStepCount();
+                var stepCount = stepCounts[i];
                 if (!action.ShouldHandleStepCount)
                 {
                     _installContext.OnActionProgress?.Invoke(action.Description, _installationAction, offset, total);

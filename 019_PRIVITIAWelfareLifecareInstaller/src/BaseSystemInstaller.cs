@@ -51,7 +51,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         private  string ServerDefinitionFileName => $"{ServerPart}.def";
         private  string ClientDefinitionFileName => $"{ClientPart}.def";
 
-        protected static string GetTssDomainUppercaseWithAtCharacter(string domain)
+        internal static string GetTssDomainUppercaseWithAtCharacter(string domain)
         {
             return !string.IsNullOrEmpty(domain) ? $"@{domain.ToUpper()}" : string.Empty;
         }

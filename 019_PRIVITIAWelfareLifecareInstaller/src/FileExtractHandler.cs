@@ -53,7 +53,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
                     }
 
                     var destination = Path.Combine(_targetDirectory, name.Replace('/', Path.DirectorySeparatorChar));
-                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
                     if (!zip.Extract(entry, destination))
                     {
                         errors.Add(entry.Name);

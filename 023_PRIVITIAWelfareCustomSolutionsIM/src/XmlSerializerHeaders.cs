@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -72,9 +73,14 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             }
         }
 
+        // A serializer built with an XmlRootAttribute is a new generated assembly each time: one per header shape.
+        private static readonly ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer> Serializers =
+            new ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer>();
+
         private static XmlSerializer CreateSerializer(MessageHeaderDescription header)
         {
-            return new XmlSerializer(header.Type, new XmlRootAttribute(header.Name) { Namespace = header.Namespace });
+            return Serializers.GetOrAdd(Tuple.Create(header.Type, header.Name, header.Namespace),
+                key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2) { Namespace = key.Item3 }));
         }
 
         private class Header : MessageHeader

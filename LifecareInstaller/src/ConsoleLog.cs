@@ -6,31 +6,27 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 namespace PRIVITIA.Welfare.LifecareInstaller
 {
     /// <summary>
-    /// Writes the installer's log to the log file and, without Verbose and Debug entries, to the
-    /// console; the log file answers for the log's contents and path.
+    /// Writes the installer's log, without Verbose and Debug entries, to the console. It is the second
+    /// log of a DuplexLog whose first, the log file, answers for the log's contents and path.
     /// </summary>
     public class ConsoleLog : ILog
     {
         private readonly IConsole _console;
-        private readonly ILog _file;
 
-        public ConsoleLog(IConsole console, ILog file)
+        public ConsoleLog(IConsole console)
         {
             _console = console;
-            _file = file;
         }
 
-        public string LogPath => _file.LogPath;
+        public string LogPath => null;
 
         public void TraceMsg(LogEventType logType, string fmt, params object[] args)
         {
-            _file.TraceMsg(logType, fmt, args);
             Write(logType, string.Format(fmt, args));
         }
 
         public void TraceMsg(LogEventType logType, Exception e, string fmt, params object[] args)
         {
-            _file.TraceMsg(logType, e, fmt, args);
             Write(logType, string.Format(fmt, args));
         }
 
@@ -40,19 +36,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller
                 _console.WriteLine(logType + ": " + text.Trim());
         }
 
-        public string GetHtmlLog()
-        {
-            return _file.GetHtmlLog();
-        }
+        public string GetHtmlLog() => string.Empty;
 
-        public string GetPlainTextLog()
-        {
-            return _file.GetPlainTextLog();
-        }
+        public string GetPlainTextLog() => string.Empty;
 
-        public List<LogItem> GetMessageList()
-        {
-            return _file.GetMessageList();
-        }
+        public List<LogItem> GetMessageList() => new List<LogItem>();
     }
 }

@@ -74,7 +74,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller
                     DatabasePrompt = interactive ? AskDatabase : (InstallContext.DatabasePromptDelegate)null,
                     PasswordPrompt = interactive ? AskPassword : (InstallContext.PasswordPromptDelegate)null
                 }.WithTargetDir(parameters.GetValue("TargetDir", "")).WithPackage(Path.GetDirectoryName(Path.GetFullPath(parametersFile)));
-                context.Log = new ConsoleLog(Out, new FileLog(LogEventType.Verbose, context.InstallLogDirectory, context.InstallId));
+                context.Log = new DuplexLog(new FileLog(LogEventType.Verbose, context.InstallLogDirectory, context.InstallId), new ConsoleLog(Out));
 
                 Out.WriteLine("Prerequisites:");
                 foreach (IPrerequisiteStep step in PrerequisiteStepCollectionFactory.Create(context))

@@ -32,13 +32,7 @@ namespace Microsoft.Web.Administration
 
         public ConfigurationElement GetChildElement(string elementName)
         {
-            var child = Element.Element(elementName);
-            if (child == null)
-            {
-                child = new XElement(elementName);
-                Element.Add(child);
-            }
-            return Wrap<ConfigurationElement>(child);
+            return Wrap<ConfigurationElement>(ServerManager.Child(Element, elementName));
         }
 
         public ConfigurationElementCollection GetCollection()
@@ -185,25 +179,10 @@ namespace Microsoft.Web.Administration
 
             foreach (var name in sectionPath.Split('/'))
             {
-                var child = parent.Element(name);
-                if (child == null)
-                {
-                    child = new XElement(name);
-                    parent.Add(child);
-                }
-                parent = child;
+                parent = ServerManager.Child(parent, name);
             }
 
             return ConfigurationElement.Wrap<ConfigurationSection>(parent);
-        }
-
-        /// <summary>Drops the sections kept for a location path and those below it.</summary>
-        internal void RemoveLocationPath(string locationPath)
-        {
-            _root.Elements("location")
-                .Where(l => ((string)l.Attribute("path") ?? string.Empty).Equals(locationPath, StringComparison.OrdinalIgnoreCase)
-                            || ((string)l.Attribute("path") ?? string.Empty).StartsWith(locationPath + "/", StringComparison.OrdinalIgnoreCase))
-                .ToList().ForEach(l => l.Remove());
         }
     }
 }

@@ -51,15 +51,15 @@ namespace PRIVITIA.Welfare.Common.Web.Services.V1
             {
                 if (assembly.IsDynamic)
                     continue;
-                AssemblyName name = assembly.GetName();
+                var properties = Common.Reflection.AssemblyProperties.LoadProperties(assembly);
                 Assemblies.Add(new AssemblyInfo
                 {
-                    AssemblyName = name.Name,
-                    AssemblyFullName = assembly.FullName,
-                    AssemblyVersion = name.Version == null ? string.Empty : name.Version.ToString(),
-                    AssemblyDescription = assembly.GetCustomAttribute<AssemblyDescriptionAttribute>()?.Description,
-                    AssemblyProduct = assembly.GetCustomAttribute<AssemblyProductAttribute>()?.Product,
-                    AssemblyCopyright = assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright
+                    AssemblyName = properties.Name,
+                    AssemblyFullName = properties.FullName,
+                    AssemblyVersion = properties.Version,
+                    AssemblyDescription = properties.Description,
+                    AssemblyProduct = properties.Product,
+                    AssemblyCopyright = properties.Copyright
                 });
             }
         }

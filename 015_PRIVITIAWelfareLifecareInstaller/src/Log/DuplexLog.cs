@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 
-namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter
+namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
 {
     /// <summary>
     /// Writes every entry to two logs: the first (the log file) also answers for the log's contents and path.

@@ -36,9 +36,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter
             }
         }
 
+        private List<Domain> _domains;
+
+        /// <summary>The customer domains, read once per helper.</summary>
         public IEnumerable<Domain> Domains
         {
-            get { return ConfigurationManager.ListDomains().Where(d => d.DomainId != ConfigurationManager.SystemDomainId).Select(Map).ToList(); }
+            get { return _domains ?? (_domains = ConfigurationManager.ListDomains().Where(d => d.DomainId != ConfigurationManager.SystemDomainId).Select(Map).ToList()); }
         }
 
         public Domain GetDomain(string metaDomainId)
@@ -105,15 +108,17 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter
         private Domain Map(ConfigurationDomain domain)
         {
             var culture = domain.DefaultCulture;
+            var reader = ConfigurationManager.GetReader(domain.DomainId);
+            Func<string, string> read = key => reader.TryGetString(key, out var value) ? value : null;
             return new Domain
             {
                 DisplayName = string.IsNullOrWhiteSpace(domain.DomainName) ? domain.DomainId : domain.DomainName,
                 MetaDomain = domain.DomainId,
-                TssDomain = ReadString(domain.DomainId, TssDomainKey, false),
-                NameServer = ReadString(domain.DomainId, NameServerKey, false),
-                SecurityServer = ReadString(domain.DomainId, SecurityServerKey, false),
-                IpServiceUri = ReadString(domain.DomainId, IpServiceKey, false),
-                CustomerName = ReadString(domain.DomainId, CustomerNameKey, false),
+                TssDomain = read(TssDomainKey),
+                NameServer = read(NameServerKey),
+                SecurityServer = read(SecurityServerKey),
+                IpServiceUri = read(IpServiceKey),
+                CustomerName = read(CustomerNameKey),
                 CountryCode = culture == null || culture.IsNeutralCulture || string.IsNullOrEmpty(culture.Name) ? null : new RegionInfo(culture.Name).TwoLetterISORegionName
             };
         }

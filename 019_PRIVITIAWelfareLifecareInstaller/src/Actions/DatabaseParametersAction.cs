@@ -53,14 +53,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
                     parameters[extra.Key] = extra.Value;
                 }
 
-                var section = _section + BaseSystemInstallerDomainSuffix(domain);
+                var section = _section + BaseSystemInstaller.GetTssDomainUppercaseWithAtCharacter(domain);
                 Log.TraceMsg(LogEventType.Information, "Writing database parameters of {0} for {1}", _product, domain);
                 new DbApi(InstallContext.InstallId, InstallContext.GetLicenseForDomain(domain), InstallationParameters.GetValue("TssServer", ""), domain,
                           tssCredentials.User, tssCredentials.Password, _product, login, password, InstallContext.ServerDirectory, section, InstallContext.InstallLogDirectory)
                     .AddValues(parameters);
             }
         }
-
-        private static string BaseSystemInstallerDomainSuffix(string domain) => string.IsNullOrEmpty(domain) ? string.Empty : "@" + domain.ToUpper();
     }
 }

@@ -632,7 +632,7 @@ namespace PRIVITIA.Welfare.Titan.Security
             return certificatesWithDigSig;
         }
 
-        private static bool IsHsaId(string id)
+        internal static bool IsHsaId(string id)
         {
             if (string.IsNullOrWhiteSpace(id))
                 return false;

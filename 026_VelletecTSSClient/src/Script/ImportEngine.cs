@@ -928,29 +928,6 @@ namespace Velletec.TSS.Client.Script
             }
         }
 
-        private ImportStatus CmdSetCurrentDirectory(IImportContext context, string[] arguments)
-        {
-            if ((arguments.Length < 1))
-            {
-                throw new ImportException("setcurrentdirectory", context.CurrentCommand);
-            }
-
-            string path = arguments[0];
-            Directory.SetCurrentDirectory(path);
-            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = $@"SetCurrentDirectory('{path}')" };
-        }
-
-        private ImportStatus CmdSetDomain(IImportContext context, string[] arguments)
-        {
-            if (arguments.Length < 1)
-            {
-                throw new ImportException("setdomain", context.CurrentCommand);
-            }
-
-            context.Domain = arguments[0];
-            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = string.Format("SetDomain('{0}')", context.Domain) };
-        }
-
         private async Task<ImportStatus> CmdSetLookInAsync(IImportContext context, string[] arguments)
         {
             if (arguments.Length < 1)
@@ -977,17 +954,6 @@ namespace Velletec.TSS.Client.Script
             }
 
             return new ImportStatus { Code = code, Command = $"SetLookIn('{objId}')" };
-        }
-
-        private static ImportStatus CmdSetServer(IImportContext context, string[] arguments)
-        {
-            if (arguments.Length < 1)
-            {
-                throw new ImportException("setserver", context.CurrentCommand);
-            }
-
-            context.Host = arguments[0];
-            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = $"SetServer('{context.Host}')" };
         }
 
         private async Task<ImportStatus> CmdWriteDataAsync(IImportContext context, string[] arguments, bool preserveExisting)

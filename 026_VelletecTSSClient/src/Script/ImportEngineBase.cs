@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 
 namespace Velletec.TSS.Client.Script
 {
+    using AbstractionsEnums = Velletec.TSS.Client.Abstractions;
+
     public class ImportEngineBase
     {
         #region Types
@@ -488,5 +490,38 @@ namespace Velletec.TSS.Client.Script
 
         protected Dictionary<string, FuncAndTransform> StringToCommand;
 
+        protected static ImportStatus CmdSetCurrentDirectory(IImportContext context, string[] arguments)
+        {
+            if ((arguments.Length < 1))
+            {
+                throw new ImportException("setcurrentdirectory", context.CurrentCommand);
+            }
+
+            string path = arguments[0];
+            Directory.SetCurrentDirectory(path);
+            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = $@"SetCurrentDirectory('{path}')" };
+        }
+
+        protected static ImportStatus CmdSetDomain(IImportContext context, string[] arguments)
+        {
+            if (arguments.Length < 1)
+            {
+                throw new ImportException("setdomain", context.CurrentCommand);
+            }
+
+            context.Domain = arguments[0];
+            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = string.Format("SetDomain('{0}')", context.Domain) };
+        }
+
+        protected static ImportStatus CmdSetServer(IImportContext context, string[] arguments)
+        {
+            if (arguments.Length < 1)
+            {
+                throw new ImportException("setserver", context.CurrentCommand);
+            }
+
+            context.Host = arguments[0];
+            return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = $"SetServer('{context.Host}')" };
+        }
     }
 }

@@ -306,38 +306,5 @@ namespace Velletec.TSS.Client.Script
 
             return new ImportStatus { Code = StatusCode.Success, Command = $"WriteLog('{text}', {type})" };
         }
-
-        private static ImportStatus CmdSetCurrentDirectory(IImportContext context, string[] arguments)
-        {
-            if (arguments.Length < 1)
-            {
-                throw new ImportException("setcurrentdirectory", context.CurrentCommand);
-            }
-
-            Directory.SetCurrentDirectory(arguments[0]);
-            return new ImportStatus { Code = StatusCode.Success, Command = $"SetCurrentDirectory('{arguments[0]}')" };
-        }
-
-        private static ImportStatus CmdSetDomain(IImportContext context, string[] arguments)
-        {
-            if (arguments.Length < 1)
-            {
-                throw new ImportException("setdomain", context.CurrentCommand);
-            }
-
-            context.Domain = arguments[0];
-            return new ImportStatus { Code = StatusCode.Success, Command = string.Format("SetDomain('{0}')", context.Domain) };
-        }
-
-        private static ImportStatus CmdSetServer(IImportContext context, string[] arguments)
-        {
-            if (arguments.Length < 1)
-            {
-                throw new ImportException("setserver", context.CurrentCommand);
-            }
-
-            context.Host = arguments[0];
-            return new ImportStatus { Code = StatusCode.Success, Command = $"SetServer('{context.Host}')" };
-        }
     }
 }

@@ -84,11 +84,6 @@ namespace WE.Deploy.Actions {
             return config;
         }
 
-        /// <summary>As SlotDeployAction reads it: the slot's configuration, or with alwaysReadFromMeta the one for creating the slot application.</summary>
-        protected IisAppConfig ReadIisAppConfig(IUnzipAction unzipAction, bool useOperationalServiceSlot, bool alwaysReadFromMeta = false) {
-            return ReadIisAppConfig(unzipAction, string.Empty, useOperationalServiceSlot, alwaysReadFromMeta);
-        }
-
         protected bool CheckRole(IisAppConfig appConfig, out OperationalWsResult operationalResult) {
             operationalResult = null;
             var skipReason = CheckRole(appConfig);
@@ -420,11 +415,6 @@ namespace WE.Deploy.Actions {
                 } };
                 }
             }
-        }
-
-        /// <summary>As SlotDeployAction calls it: up to <paramref name="retry"/> retries; this install never diagnoses, so diagnoseTimeout only names that.</summary>
-        protected OperationalWsResult OperationalInstall(IisAppConfig appConfig, int retry, int diagnoseTimeout) {
-            return OperationalInstall(appConfig, retry, 0, false);
         }
 
         private void TryChangeDatabaseSourceAndAdminCredentials(DatabaseSourceAndAdminCredentials databaseSourceAndAdminCredentials, string databaseFamily) {

@@ -37,7 +37,7 @@ namespace WE.Deploy.Actions
         {
             var result = new DeployResult();
 
-            var installationConfigSlot = ReadIisAppConfig(unzipAction, useOperationalServiceSlot: true);
+            var installationConfigSlot = ReadIisAppConfig(unzipAction, isSlot: true);
 
             OperationalWsResult operationalWsResult;
             if (!CheckRole(installationConfigSlot, out operationalWsResult))
@@ -68,12 +68,12 @@ namespace WE.Deploy.Actions
 
             if (install)
             {
-                var appConfig = ReadIisAppConfig(unzipAction, useOperationalServiceSlot: true, alwaysReadFromMeta: true);
+                var appConfig = ReadIisAppConfig(unzipAction, isSlot: true, createSlotApplication: true);
                 WriteIisConfig(appConfig, appConfig.SiteConfig, $", activating operational slot");
 
                 Thread.Sleep(250); // Wait some time for IIS to configure app pool before accessing it
 
-                result.InstallResult = OperationalInstall(appConfig, retry:2, diagnoseTimeout: 0); // Don't diagnose
+                result.InstallResult = OperationalInstall(appConfig, maxRetry: 2); // Don't diagnose
                 Diagnose(appConfig, result); // Collect db info, though wait until after app has been deployed
                 RemoveApplication(appConfig);
             }

@@ -97,7 +97,7 @@ namespace WE.Deploy.Actions
             return addWorkstationSuccess;
         }
 
-        private static ISecurityObject CreateOrOpenObject(ISecurityService securityService, string id, SecurityObjectType type, OpenAttribute attribute)
+        internal static ISecurityObject CreateOrOpenObject(ISecurityService securityService, string id, SecurityObjectType type, OpenAttribute attribute)
         {
             try
             {

@@ -41,7 +41,7 @@ namespace WE.Deploy.Actions
                 tss.Connect(tssAdmin, tssPassword);
                 tss.ActivateRole("SysRole");
 
-                using (var settings = OpenOrCreate(tss, _databaseIdentifier + ".Konfiguration"))
+                using (var settings = TssAction.CreateOrOpenObject(tss, _databaseIdentifier + ".Konfiguration", SecurityObjectType.Service, OpenAttribute.Update))
                 {
                     Write(settings, "Databas", "SERVERNAMN", dataSource.DataSource);
                     Write(settings, "Databas", "DBUSER", dataSource.UserId);
@@ -56,18 +56,6 @@ namespace WE.Deploy.Actions
             }
 
             _context.DeployContext.Log?.ReportInformation("Wrote database settings of " + _databaseIdentifier + " to TSS domain " + securityDomain);
-        }
-
-        private static ISecurityObject OpenOrCreate(ISecurityService tss, string id)
-        {
-            try
-            {
-                return tss.OpenObject(id, SecurityObjectType.Service, OpenAttribute.Update);
-            }
-            catch (System.Exception)
-            {
-                return tss.CreateObject(id, SecurityObjectType.Service);
-            }
         }
 
         private static void Write(ISecurityObject settings, string section, string key, string value)

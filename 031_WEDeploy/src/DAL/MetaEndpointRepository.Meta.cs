@@ -1,6 +1,6 @@
 /*
- * The rest of MetaEndpointRepository: with a command processor (007) it first declares the meta
- * keys the endpoints are kept under, as DatabaseSettingsRepository does for its settings.
+ * The rest of MetaEndpointRepository: with a command processor (007) it declares the meta keys
+ * the endpoints are kept under before it first saves one, as DatabaseSettingsRepository does for its settings.
  */
 using System.IO;
 using PRIVITIA.Welfare.Common.Configuration;
@@ -23,9 +23,17 @@ namespace WE.Deploy.DAL
         public MetaEndpointRepository(IConfigurationManager configurationManager, ICommandProcessor commandProcessor, string hostName)
             : this(configurationManager, hostName)
         {
-            if (Available)
+            _commandProcessor = commandProcessor;
+        }
+
+        private ICommandProcessor _commandProcessor;
+
+        private void DeclareMetaSchema()
+        {
+            if (_commandProcessor != null && Available)
             {
-                commandProcessor.Import(ConfigurationManager.SystemDomainId, new StringReader(MetaSchema), true);
+                _commandProcessor.Import(ConfigurationManager.SystemDomainId, new StringReader(MetaSchema), true);
+                _commandProcessor = null;
             }
         }
     }

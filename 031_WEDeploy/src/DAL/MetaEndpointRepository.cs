@@ -36,6 +36,7 @@ namespace WE.Deploy.DAL
 
         public void Save(IisAppConfig appConfig, string category = null)
         {
+            DeclareMetaSchema();
             var name = appConfig.ZipName;
             var endpoint = ReadEndpoint(name);
             var packages = endpoint?.Packages ?? new List<string>();
@@ -60,7 +61,7 @@ namespace WE.Deploy.DAL
             var endpoint = ReadEndpoint(appConfig.ZipName);
             if (endpoint != null && !endpoint.Hosts.Any())
             {
-                DeleteEndpoint(endpoint.Name);
+                Delete(endpoint);
             }
         }
 
@@ -82,12 +83,15 @@ namespace WE.Deploy.DAL
         public void DeleteEndpoint(string endpoint)
         {
             var current = ReadEndpoint(endpoint);
-            if (current == null)
+            if (current != null)
             {
-                return;
+                Delete(current);
             }
+        }
 
-            var key = EndpointKey(endpoint);
+        private void Delete(DiagnosticEndpoint current)
+        {
+            var key = EndpointKey(current.Name);
             var writer = Writer();
             foreach (var host in current.Hosts)
             {
@@ -120,7 +124,7 @@ namespace WE.Deploy.DAL
         {
             foreach (var endpoint in ReadEndpoints())
             {
-                DeleteEndpoint(endpoint.Name);
+                Delete(endpoint);
             }
         }
 

@@ -1,4 +1,4 @@
-using System.Text.RegularExpressions;
+using PRIVITIA.Welfare.Titan.Security;
 
 namespace PRIVITIA.Welfare.Titan.Misc.Container
 {
@@ -23,8 +23,7 @@ namespace PRIVITIA.Welfare.Titan.Misc.Container
 
         public override bool IsValid()
         {
-            // the pattern CertificateHandler.IsHsaId accepts
-            return Regex.IsMatch(Id(), @"^([A-Za-z]{2,3})([0-9]{6,8}-{0,1}[0-9]{4})-([0-9A-Za-z]+)$");
+            return CertificateHandler.IsHsaId(Id());
         }
     }
 }
