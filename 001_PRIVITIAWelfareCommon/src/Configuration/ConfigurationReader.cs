@@ -166,14 +166,6 @@ namespace PRIVITIA.Welfare.Common.Configuration
         }
 
         /// <summary>
-        /// Drops all cached configuration values.
-        /// </summary>
-        public static void Reset()
-        {
-            ConfigurationManager.ConfigurationRootFactory.Reset();
-        }
-
-        /// <summary>
         /// Drops the cached configuration values of a domain.
         /// </summary>
         public static void Reset(IConfigurationDomain domain)

@@ -131,7 +131,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
             }
 
             // a file holds all values: keep those below the cache key, as the service returns them
-            return arrValues.Where(v => v.Key == cacheKey || v.Key.StartsWith(cacheKey + ".")).ToArray();
+            return arrValues.Where(v => ConfigurationRootBulkCache.IsMatchOrPrefix(cacheKey, v.Key)).ToArray();
         }
 
 

@@ -341,6 +341,6 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			}
 		}
 
-		static bool IsMatchOrPrefix( string prefix, string key ) => prefix == key || key.StartsWith( prefix + "." );
+		internal static bool IsMatchOrPrefix( string prefix, string key ) => prefix == key || key.StartsWith( prefix + "." );
 	}
 }

@@ -163,29 +163,14 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
 
             using (Stream requestStream = httpWebRequest.GetRequestStream())
             {
-                GetSerializer<TRequest>().WriteObject(requestStream, request);
+                Meta.ServiceAgents.REST.AdministrationWSRestProxy.GetSerializer<TRequest>().WriteObject(requestStream, request);
             }
 
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             using (Stream responseStream = httpWebResponse.GetResponseStream())
             {
-                return (TResponse)GetSerializer<TResponse>().ReadObject(responseStream);
+                return (TResponse)Meta.ServiceAgents.REST.AdministrationWSRestProxy.GetSerializer<TResponse>().ReadObject(responseStream);
             }
-        }
-
-        private static DataContractJsonSerializer GetSerializer<T>()
-        {
-            IDataContractSurrogate surrogate;
-            var manager = ConfigurationManager.Instance as ConfigurationManagerImpl;
-            if (manager != null && manager.UseCoreMetaService)
-            {
-                surrogate = new RestJsonSerializerSurrogateCoreMetaService();
-            }
-            else
-            {
-                surrogate = new RestJsonSerializerSurrogate();
-            }
-            return new DataContractJsonSerializer(typeof(T), new DataContractJsonSerializerSettings { DataContractSurrogate = surrogate });
         }
     }
 }

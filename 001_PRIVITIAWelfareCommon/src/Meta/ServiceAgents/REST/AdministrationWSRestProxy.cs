@@ -333,7 +333,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             }
         }
 
-        private static DataContractJsonSerializer GetSerializer<T>()
+        internal static DataContractJsonSerializer GetSerializer<T>()
         {
             IDataContractSurrogate surrogate;
             var manager = ConfigurationManager.Instance as ConfigurationManagerImpl;
