@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web.Hosting;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
 using PRIVITIA.Welfare.Common.Configuration;
@@ -272,6 +274,41 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Tests
 
             Assert.IsFalse(diagnose.PerformDiagnostics(), string.Join("\n", log));
             CollectionAssert.Contains(log, "Diagnose FAILED");
+        }
+
+        [TestMethod]
+        public void AMemoryCacheWrapAsTheFirstUseOfConfigurationReadsItsConfiguration()
+        {
+            // a fresh ASP.NET application (its AppDomain reads MetaServiceUri from its Web.config, as under IIS)
+            string folder = Path.Combine(Path.GetTempPath(), "cachesite-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "bin"));
+            foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(dll, Path.Combine(folder, "bin", Path.GetFileName(dll)));
+            string meta = Path.Combine(folder, "meta.xml");
+            File.WriteAllText(meta, "<Meta><Common><Services><MemoryCache><Port>" + _configuration.Port + "</Port><Networks><Network>" +
+                "<Name>Unknown</Name><Hosts><Host>127.0.0.1</Host></Hosts></Network></Networks></MemoryCache></Services></Common></Meta>");
+            File.WriteAllText(Path.Combine(folder, "Web.config"),
+                "<configuration><appSettings><add key=\"MetaServiceUri\" value=\"" + new Uri(meta) + "\"/></appSettings></configuration>");
+            try
+            {
+                var application = (FirstUse)ApplicationHost.CreateApplicationHost(typeof(FirstUse), "/", folder);
+
+                CollectionAssert.AreEqual(new[] { "MemoryCache", "value" }, application.SetAndGet());
+            }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        public class FirstUse : MarshalByRefObject
+        {
+            public string[] SetAndGet()
+            {
+                var cache = new CacheWrap("cust1", false, CacheWrapType.MemoryCache);
+                cache.Set("key", "value", TimeSpan.FromMinutes(1));
+                return new[] { cache.Type.ToString(), (string)cache.Get("key") };
+            }
         }
     }
 }

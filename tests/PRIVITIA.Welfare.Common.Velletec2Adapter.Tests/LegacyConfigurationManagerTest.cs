@@ -75,5 +75,20 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Tests
             CollectionAssert.AreEqual(new[] { "alpha", "beta" }, items.Select(i => i.Value).ToArray());
             await Assert.ThrowsExactlyAsync<NotImplementedException>(() => reader.GetItemsAsync("Common.Test.Servers", 2, false));
         }
+
+        [TestMethod]
+        public async Task DomainsAreListedAndGotAsVelletecDomains()
+        {
+            IConfigurationManager manager = new LegacyConfigurationManager();
+
+            var domains = (await manager.ListDomainsAsync()).ToArray();
+            var domain = await manager.GetDomainAsync("cust1");
+            var (found, same) = await manager.TryGetDomainAsync("cust1");
+
+            CollectionAssert.AreEqual(new[] { manager.SystemDomainId }, domains.Select(d => d.DomainId).ToArray());
+            Assert.AreEqual("cust1", domain.DomainId);
+            Assert.IsTrue(found);
+            Assert.AreEqual("cust1", same.DomainId);
+        }
     }
 }

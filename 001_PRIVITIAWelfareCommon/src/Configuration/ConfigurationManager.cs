@@ -206,9 +206,9 @@ namespace PRIVITIA.Welfare.Common.Configuration
                     }
                 }
 
-                Reset();
-
                 s_metaServiceUri = value;
+
+                Reset();
             }
         }
 

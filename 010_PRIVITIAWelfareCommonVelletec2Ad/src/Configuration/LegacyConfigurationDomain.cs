@@ -4,6 +4,8 @@ using Velletec.MetaService.Client.Abstractions;
 
 namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration
 {
+    using IConfigurationDomain = Velletec.MetaService.Client.Abstractions.IConfigurationDomain;
+
     public class LegacyConfigurationDomain : IConfigurationDomain
     {
         private readonly global::PRIVITIA.Welfare.Common.IConfigurationDomain _domain;
