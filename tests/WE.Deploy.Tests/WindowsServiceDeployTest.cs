@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using PRIVITIA.Welfare.Common;
+using WE.Deploy.Actions;
+using WE.Deploy.DAL;
+using WE.Deploy.Entities;
+
+namespace WE.Deploy.Tests
+{
+    /// <summary>
+    /// WindowsService packages deployed by DeployAction.Deploy (as 015's IisManager calls it), with
+    /// ServiceManager.ScPath at the sc stand-in (stubs/Sc, copied beside the tests as sc.exe), whose
+    /// services live in a file under SC_STANDIN_FOLDER.
+    /// </summary>
+    [TestClass]
+    public class WindowsServiceDeployTest
+    {
+        private const string ServiceName = "WE.TestService";
+
+        private string _root;
+        private string _previousScPath;
+
+        [TestInitialize]
+        public void Init()
+        {
+            _root = Path.Combine(Path.GetTempPath(), "we-deploy-service-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_root);
+            Environment.SetEnvironmentVariable("SC_STANDIN_FOLDER", Path.Combine(_root, "scm"));
+            _previousScPath = ServiceManager.ScPath;
+            ServiceManager.ScPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sc.exe");
+        }
+
+        [TestCleanup]
+        public void Cleanup()
+        {
+            ServiceManager.ScPath = _previousScPath;
+            Environment.SetEnvironmentVariable("SC_STANDIN_FOLDER", null);
+            Directory.Delete(_root, true);
+        }
+
+        private DeployAction CreateDeployAction()
+        {
+            var environment = new XmlEnvironmentConfigRepository(new XDocument(new XElement("Configuration",
+                new XElement("Roles", new XElement("Role", "Core")),
+                new XElement("Path", new XElement("Root", _root), new XElement("WindowsService", Path.Combine(_root, "services"))))), "Domain1");
+            return new DeployAction(new DeployContext(new ExecutionContext())
+            {
+                EnvironmentConfigRepository = environment,
+                InstallationConfigParser = new InstallationConfigParser(environment, new IisConfigRepositoryXml(environment, Path.Combine(_root, "Configuration", "Iis")))
+            });
+        }
+
+        private string CreatePackage(string name, string binary, string oldName = null)
+        {
+            var zipPath = Path.Combine(_root, "WE.TestService.zip");
+            File.Delete(zipPath);
+            using (var zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
+            {
+                using (var writer = new StreamWriter(zip.CreateEntry("installation.config").Open()))
+                {
+                    writer.Write("<IisApp><Type>WindowsService</Type>" + (name == null ? "" : "<Name>" + name + "</Name>")
+                        + "<DisplayName>WE Test Service</DisplayName><Executable>WE.TestService.exe</Executable><Roles><Role>Core</Role></Roles>"
+                        + (oldName == null ? "" : "<OldNames><OldName>" + oldName + "</OldName></OldNames>") + "</IisApp>");
+                }
+                using (var writer = new StreamWriter(zip.CreateEntry("WE.TestService.exe").Open()))
+                {
+                    writer.Write(binary);
+                }
+            }
+            return zipPath;
+        }
+
+        private string Executable => Path.Combine(_root, "services", "WE.TestService", "WE.TestService.exe");
+
+        /// <summary>The stand-in's record of a service (what sc queryex would show on Windows).</summary>
+        private XElement StandInService(string name)
+        {
+            return XDocument.Load(Path.Combine(_root, "scm", "services.xml")).Root.Elements("service").SingleOrDefault(s => (string)s.Attribute("name") == name);
+        }
+
+        [TestMethod]
+        public void DeployUnzipsCreatesAndStartsTheService()
+        {
+            var result = CreateDeployAction().Deploy(CreatePackage(ServiceName, "v1"));
+
+            Assert.IsTrue(result.Success, result.Message);
+            Assert.AreEqual("v1", File.ReadAllText(Executable));
+            Assert.AreEqual(ServiceState.Running, new ServiceManager(ScmAccessRights.AllAccess).GetState(ServiceName));
+            Assert.AreEqual(Executable, (string)StandInService(ServiceName).Attribute("binPath"));
+            Assert.AreEqual("auto", (string)StandInService(ServiceName).Attribute("start"));
+        }
+
+        [TestMethod]
+        public void RedeployStopsReplacesTheFilesAndStartsAgain()
+        {
+            CreateDeployAction().Deploy(CreatePackage(ServiceName, "v1"));
+            var firstProcess = (int)StandInService(ServiceName).Attribute("pid");
+
+            var result = CreateDeployAction().Deploy(CreatePackage(ServiceName, "v2"));
+
+            Assert.IsTrue(result.Success, result.Message);
+            Assert.AreEqual("v2", File.ReadAllText(Executable));
+            Assert.AreEqual(ServiceState.Running, new ServiceManager(ScmAccessRights.AllAccess).GetState(ServiceName));
+            Assert.AreNotEqual(firstProcess, (int)StandInService(ServiceName).Attribute("pid"), "stopped and started again");
+        }
+
+        [TestMethod]
+        public void DeployUnderANewNameRemovesTheOldService()
+        {
+            CreateDeployAction().Deploy(CreatePackage("WE.OldService", "v1"));
+
+            CreateDeployAction().Deploy(CreatePackage(ServiceName, "v2", "WE.OldService"));
+
+            var manager = new ServiceManager(ScmAccessRights.AllAccess);
+            Assert.AreEqual(ServiceState.NotInstalled, manager.GetState("WE.OldService"));
+            Assert.AreEqual(ServiceState.Running, manager.GetState(ServiceName));
+        }
+
+        [TestMethod]
+        public void PackageWithoutServiceNameFails()
+        {
+            var error = Assert.ThrowsExactly<DeployWindowsServiceException>(() => CreateDeployAction().Deploy(CreatePackage(null, "v1")));
+
+            StringAssert.Contains(error.Message, "FAILED 123");
+            Assert.IsFalse(File.Exists(Executable), "nothing unzipped");
+        }
+    }
+}
