@@ -119,8 +119,6 @@ namespace IdentityProvider
                     return 200;
                 case "Authenticate":
                     var credentials = Values(body, "Credential_");
-                    if (query["Domain"] != null && !credentials.ContainsKey("Domain"))
-                        credentials["Domain"] = query["Domain"];
                     string method;
                     Values(body, "Property_").TryGetValue("Method", out method);
                     var authentication = _store.Authenticate(method, credentials);

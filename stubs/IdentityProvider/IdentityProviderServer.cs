@@ -32,7 +32,7 @@ namespace IdentityProvider
         {
             Store = store;
             Url = "http://127.0.0.1:" + port + "/" + ServicePath;
-            _host = new ServiceHost(new IdentityProviderServices(store), new Uri(Url + "/"));
+            _host = new ServiceHost(new IdentityProviderServices(store));
             // ArtifactService and ArtifactClient: mak://<mak>/ArtifactService2
             AddEndpoint(typeof(IArtifactService3), "ArtifactService2", null);
             // TokenService: <address>/TokenService, then /TokenService for the contract
@@ -50,7 +50,8 @@ namespace IdentityProvider
         {
             var binding = new BasicHttpBinaryBinding();
             binding.Elements.Find<HttpTransportBindingElement>().HostNameComparisonMode = HostNameComparisonMode.Exact;
-            var endpoint = _host.AddServiceEndpoint(contract, binding, path);
+            // absolute: Mono gives the binding (a CustomBinding filled after construction) no scheme to match a base address
+            var endpoint = _host.AddServiceEndpoint(contract, binding, Url + "/" + path);
             if (hmacKey != null)
                 endpoint.Behaviors.Add(new HmacVerificationEndpointBehavior(new ReplySigning(Convert.FromBase64String(hmacKey))));
         }
