@@ -39,6 +39,8 @@ namespace IdentityProvider
             AddEndpoint(typeof(ITokenService), "TokenService/TokenService", hmacKey);
             // IdentityFactory: <address>/IdentityFactory and, for ExistsIdentity, /IdentityFactory2
             AddEndpoint(typeof(IIdentityFactory), "IdentityFactory", hmacKey);
+            // 016's LoginHelper gives it mak://<mak>/IdentityFactory as its address
+            AddEndpoint(typeof(IIdentityFactory), "IdentityFactory/IdentityFactory", hmacKey);
             AddEndpoint(typeof(IIdentityFactory2), "IdentityFactory2", hmacKey);
             // IdentityAuthorityService: <address>/IdentityAuthority
             AddEndpoint(typeof(IIdentityAuthority), "IdentityAuthority", null);
