@@ -24,7 +24,8 @@ namespace ImsHost
         {
             Url = "http://127.0.0.1:" + port + "/";
             _host = new ServiceHost(new ImsServices(Store), new Uri(Url + ServicePath));
-            // one endpoint under .../PersonManagementServiceSync and .../GroupManagementServiceSync, on 127.0.0.1 only
+            // one endpoint under .../PersonManagementServiceSync, .../GroupManagementServiceSync,
+            // .../MembershipManagementServiceSync and .../ExtensionServiceSync, on 127.0.0.1 only
             var binding = new BasicHttpBinding { HostNameComparisonMode = HostNameComparisonMode.Exact };
             var endpoint = _host.AddServiceEndpoint(typeof(IImsManagement), binding, "");
             endpoint.Behaviors.Add(new AnyAddress());

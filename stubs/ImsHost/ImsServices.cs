@@ -1,6 +1,7 @@
 // Stand-in for the proprietary IMS integration host's SOAP services
-// (IISHost/V1/IMSBasicService.svc/PersonManagementServiceSync and .../GroupManagementServiceSync):
-// the operations of the generated IMS Person and Group management contracts that 023's ServiceAgent calls,
+// (IISHost/V1/IMSBasicService.svc/PersonManagementServiceSync, .../GroupManagementServiceSync,
+// .../MembershipManagementServiceSync and .../ExtensionServiceSync): the operations of the generated IMS Person,
+// Group and Membership management contracts and of the extension contract that 023's ServiceAgent calls,
 // over the in-memory ImsStore.
 using System;
 using System.ServiceModel;
@@ -9,11 +10,49 @@ using PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.IMSBasicService;
 namespace ImsHost
 {
     /// <summary>
-    /// The operations of the generated PersonManagementServiceSync and GroupManagementServiceSync contracts that
-    /// ServiceAgent calls, in one contract so that one listener (Mono's WCF) serves both; they are told apart by action.
+    /// The operations of the generated ExtensionServiceSync contract; its namespace names their body wrappers.
+    /// </summary>
+    [ServiceContract(Namespace = "http://www.bramezo.com/ims/extensions")]
+    public interface IImsExtension
+    {
+        [OperationContract(Action = "http://www.bramezo.com/soap/ims/extensions/readBatch", ReplyAction = "http://www.bramezo.com/ims/extensions/ExtensionServiceSync/extReadBatchResponse")]
+        [XmlSerializerFormat]
+        [ServiceKnownType(typeof(HeaderRequest))]
+        [ServiceKnownType(typeof(HeaderResponse))]
+        extReadBatchHeaderResponse extReadBatch(extReadBatchHeaderRequest request);
+
+        [OperationContract(Action = "http://www.bramezo.com/soap/ims/extensions/verifyDatabase", ReplyAction = "http://www.bramezo.com/ims/extensions/ExtensionServiceSync/extVerifySystemRunningResponse")]
+        [XmlSerializerFormat]
+        [ServiceKnownType(typeof(HeaderRequest))]
+        [ServiceKnownType(typeof(HeaderResponse))]
+        extVerifySystemRunningHeaderResponse extVerifySystemRunning(extVerifySystemRunningHeaderRequest request);
+
+        [OperationContract(Action = "http://www.bramezo.com/soap/ims/extensions/extReadAllMemberships", ReplyAction = "http://www.bramezo.com/ims/extensions/ExtensionServiceSync/extReadAllMembershipsResponse")]
+        [XmlSerializerFormat]
+        [ServiceKnownType(typeof(HeaderRequest))]
+        [ServiceKnownType(typeof(HeaderResponse))]
+        extReadAllMembershipsHeaderResponse extReadAllMemberships(extReadAllMembershipsHeaderRequest request);
+
+        [OperationContract(Action = "http://www.bramezo.com/soap/ims/extensions/extReadUpdatedMemberships", ReplyAction = "http://www.bramezo.com/ims/extensions/ExtensionServiceSync/extReadUpdatedMembershipsResponse")]
+        [XmlSerializerFormat]
+        [ServiceKnownType(typeof(HeaderRequest))]
+        [ServiceKnownType(typeof(HeaderResponse))]
+        extReadUpdatedMembershipsHeaderResponse extReadUpdatedMemberships(extReadUpdatedMembershipsHeaderRequest request);
+
+        [OperationContract(Action = "http://www.bramezo.com/soap/ims/extensions/extReadAllObjects", ReplyAction = "http://www.bramezo.com/ims/extensions/ExtensionServiceSync/extReadAllObjectsResponse")]
+        [XmlSerializerFormat]
+        [ServiceKnownType(typeof(HeaderRequest))]
+        [ServiceKnownType(typeof(HeaderResponse))]
+        extReadAllObjectsHeaderResponse extReadAllObjects(extReadAllObjectsHeaderRequest request);
+    }
+
+    /// <summary>
+    /// The operations of the generated PersonManagementServiceSync, GroupManagementServiceSync and
+    /// MembershipManagementServiceSync contracts that ServiceAgent calls, and (inherited) the extension ones, in one
+    /// contract so that one listener (Mono's WCF) serves them all; they are told apart by action.
     /// </summary>
     [ServiceContract(Namespace = "urn:ImsHost")]
-    public interface IImsManagement
+    public interface IImsManagement : IImsExtension
     {
         [OperationContract(Action = "http://www.imsglobal.org/soap/pms/readPerson", ReplyAction = "http://www.imsglobal.org/services/pms/wsdl/imsPersonManAbstractSync_v1p0/PersonManagementServiceSync/readPersonResponse")]
         [XmlSerializerFormat]
@@ -34,6 +73,14 @@ namespace ImsHost
         [OperationContract(Action = "http://www.imsglobal.org/soap/gms/readGroupsForPerson", ReplyAction = "http://www.imsglobal.org/services/gms/wsdl/imsGroupManAbstractSync_v1p0/GroupManagementServiceSync/readGroupsForPersonResponse")]
         [XmlSerializerFormat]
         readGroupsForPersonHeaderResponse readGroupsForPerson(readGroupsForPersonHeaderRequest request);
+
+        [OperationContract(Action = "http://www.imsglobal.org/soap/mms/readMembershipsForPerson", ReplyAction = "http://www.imsglobal.org/services/mms/wsdl/imsMemberManAbstractSync_v1p0/MembershipManagementServiceSync/readMembershipsForPersonResponse")]
+        [XmlSerializerFormat]
+        readMembershipsForPersonHeaderResponse readMembershipsForPerson(readMembershipsForPersonHeaderRequest request);
+
+        [OperationContract(Action = "http://www.imsglobal.org/soap/mms/readMembershipsForGroup", ReplyAction = "http://www.imsglobal.org/services/mms/wsdl/imsMemberManAbstractSync_v1p0/MembershipManagementServiceSync/readMembershipsForGroupResponse")]
+        [XmlSerializerFormat]
+        readMembershipsForGroupHeaderResponse readMembershipsForGroup(readMembershipsForGroupHeaderRequest request);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
@@ -49,6 +96,11 @@ namespace ImsHost
         /// <summary>The response header: success, or failure/error when the object asked for is unknown.</summary>
         private static syncResponseHeaderInfo1 Status(syncRequestHeaderInfo1 request, bool known)
         {
+            return Status(request?.messageIdentifier, known);
+        }
+
+        private static syncResponseHeaderInfo1 Status(string messageIdentifier, bool known)
+        {
             return new syncResponseHeaderInfo1
             {
                 messageIdentifier = Guid.NewGuid().ToString(),
@@ -56,7 +108,7 @@ namespace ImsHost
                 {
                     codeMajor = known ? StatusInfoDTypeCodeMajor.success : StatusInfoDTypeCodeMajor.failure,
                     severity = known ? StatusInfoDTypeSeverity.status : StatusInfoDTypeSeverity.error,
-                    messageIdRef = request?.messageIdentifier
+                    messageIdRef = messageIdentifier
                 }
             };
         }
@@ -94,6 +146,87 @@ namespace ImsHost
             var known = _store.GetPerson(id) != null;
             return new readGroupsForPersonHeaderResponse(Status(request.syncRequestHeaderInfo, known),
                 new readGroupsForPersonResponse { groupSet = known ? _store.GetGroupsForPerson(id) : null });
+        }
+
+        public readMembershipsForPersonHeaderResponse readMembershipsForPerson(readMembershipsForPersonHeaderRequest request)
+        {
+            var id = request.readMembershipsForPersonRequest?.personSourcedId?.identifier;
+            var known = _store.GetPerson(id) != null;
+            return new readMembershipsForPersonHeaderResponse(Status(request.syncRequestHeaderInfo, known),
+                new readMembershipsForPersonResponse { membershipSet = known ? _store.GetMembershipsForPerson(id) : null });
+        }
+
+        public readMembershipsForGroupHeaderResponse readMembershipsForGroup(readMembershipsForGroupHeaderRequest request)
+        {
+            var id = request.readMembershipsForGroupRequest?.groupSourcedId?.identifier;
+            var known = _store.GetGroup(id) != null;
+            return new readMembershipsForGroupHeaderResponse(Status(request.syncRequestHeaderInfo, known),
+                new readMembershipsForGroupResponse { membershipSet = known ? _store.GetMembershipsForGroup(id) : null });
+        }
+
+        /// <summary>The request's unit filter: include or exclude the units named; no filter excludes none.</summary>
+        private static bool Include(unitFilter filter, out string[] unitNames)
+        {
+            unitNames = filter?.UnitNames ?? new string[0];
+            return filter != null && filter.UnitFilterType == unitFilterType.Include;
+        }
+
+        /// <summary>The batch of the unit asked for, as at the search date; failure when no group is of that unit.</summary>
+        public extReadBatchHeaderResponse extReadBatch(extReadBatchHeaderRequest request)
+        {
+            var batch = _store.GetObjects(true, new[] { request.Unit }, request.SearchDate);
+            var known = batch.Groups.Length > 0;
+            return new extReadBatchHeaderResponse
+            {
+                syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, known),
+                Enterprice = known ? batch : null
+            };
+        }
+
+        public extVerifySystemRunningHeaderResponse extVerifySystemRunning(extVerifySystemRunningHeaderRequest request)
+        {
+            return new extVerifySystemRunningHeaderResponse { syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true) };
+        }
+
+        /// <summary>The memberships of the units asked for as at the search date.</summary>
+        public extReadAllMembershipsHeaderResponse extReadAllMemberships(extReadAllMembershipsHeaderRequest request)
+        {
+            var include = Include(request.UnitFilter, out var unitNames);
+            return new extReadAllMembershipsHeaderResponse
+            {
+                syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),
+                Memberships = _store.GetMemberships(include, unitNames, DateTime.MinValue, request.SearchDate)
+            };
+        }
+
+        /// <summary>
+        /// The memberships of the units asked for that changed between the two dates; the store only adds memberships,
+        /// so each change is a start.
+        /// </summary>
+        public extReadUpdatedMembershipsHeaderResponse extReadUpdatedMemberships(extReadUpdatedMembershipsHeaderRequest request)
+        {
+            var include = Include(request.UnitFilter, out var unitNames);
+            return new extReadUpdatedMembershipsHeaderResponse
+            {
+                syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),
+                StartedMemberships = _store.GetMemberships(include, unitNames, request.SearchFromDate, request.SearchToDate),
+                ChangedMemberships = new MembershipDType[0],
+                EndedMemberships = new MembershipDType[0]
+            };
+        }
+
+        /// <summary>The groups of the units asked for, their memberships as at the search date and those members.</summary>
+        public extReadAllObjectsHeaderResponse extReadAllObjects(extReadAllObjectsHeaderRequest request)
+        {
+            var include = Include(request.UnitFilter, out var unitNames);
+            var objects = _store.GetObjects(include, unitNames, request.SearchDate);
+            return new extReadAllObjectsHeaderResponse
+            {
+                syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),
+                Memberships = objects.Memberships,
+                Persons = objects.Persons,
+                Groups = objects.Groups
+            };
         }
     }
 }

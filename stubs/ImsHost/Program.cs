@@ -1,5 +1,5 @@
 // Stand-in for the proprietary IMS integration host: starts ImsServer.
-// Usage: mono ImsHost.exe [port] [seed file with lines "person id name", "group id description", "member groupId personId"]
+// Usage: mono ImsHost.exe [port] [seed file with lines "person id name", "group id description", "member groupId personId [changed]"]
 using System;
 using System.IO;
 

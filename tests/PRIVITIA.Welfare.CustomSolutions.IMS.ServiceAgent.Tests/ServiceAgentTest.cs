@@ -23,14 +23,13 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             _server = new ImsServer(port);
-            _server.Store.AddPerson("p1", "Anna Andersson");
-            _server.Store.AddPerson("p2", "Bo Berg");
-            _server.Store.AddPerson("p3", "Cecilia Carlsson");
-            _server.Store.AddGroup("g1", "Klass 7A");
-            _server.Store.AddGroup("g2", "Schackklubben");
-            _server.Store.AddMember("g1", "p1");
-            _server.Store.AddMember("g1", "p2");
-            _server.Store.AddMember("g2", "p1");
+            _server.Store.Load(new[]
+            {
+                "person p1 Anna Andersson", "person p2 Bo Berg", "person p3 Cecilia Carlsson", "person p4 David Dahl",
+                "group g1 Klass 7A", "group g2 Schackklubben", "group g3 Exempel testskola",
+                "member g1 p1 2025-08-15", "member g1 p2 2025-08-15", "member g2 p1 2025-09-01",
+                "member g2 p2 2026-02-10", "member g3 p3 2026-02-01", "member g3 p4 2026-03-02"
+            });
         }
 
         [ClassCleanup]
@@ -43,6 +42,13 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
         public void CreateAgent()
         {
             _agent = new ServiceAgent(_server.Url, "domain1");
+        }
+
+        private static readonly readOptions Students = new readOptions { Students = true };
+
+        private static unitFilter Units(unitFilterType type, params string[] names)
+        {
+            return new unitFilter { UnitFilterType = type, UnitNames = names };
         }
 
         private StatusInfoDType LastStatus()
@@ -119,6 +125,84 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
             var memberships = (MembershipDType[])EcomRest.MembershipsSerializer.Deserialize(new StringReader(xml));
             Assert.IsTrue(memberships.All(m => m.groupSourcedId.identifier == "g1"));
             CollectionAssert.AreEquivalent(new[] { "p1", "p2" }, memberships.Select(m => m.member.memberSourcedId.identifier).ToArray());
+        }
+
+        [TestMethod]
+        public void GetGroupMembersAndGetPersonGroupsReadTheMemberships()
+        {
+            var members = _agent.GetGroupMembers("g3");
+
+            Assert.AreEqual(StatusInfoDTypeCodeMajor.success, LastStatus().codeMajor);
+            CollectionAssert.AreEquivalent(new[] { "p3", "p4" }, members.Select(m => m.memberSourcedId.identifier).ToArray());
+
+            var memberships = _agent.GetPersonGroups("p2");
+
+            Assert.AreEqual(2, memberships.Count);
+            Assert.IsTrue(memberships.All(m => m.memberSourcedId.identifier == "p2" && m.idType == MemberDTypeIdType.Person));
+        }
+
+        [TestMethod]
+        public void MembershipReadsOfUnknownIdGiveFailureStatus()
+        {
+            Assert.AreEqual(0, _agent.GetGroupMembers("nogroup").Count);
+            Assert.AreEqual(StatusInfoDTypeCodeMajor.failure, LastStatus().codeMajor);
+
+            Assert.AreEqual(0, _agent.GetPersonGroups("nobody").Count);
+            Assert.AreEqual(StatusInfoDTypeCodeMajor.failure, LastStatus().codeMajor);
+        }
+
+        [TestMethod]
+        public void ReadBatchReadsTheUnitAsAtTheSearchDate()
+        {
+            var batch = _agent.ReadBatch(new DateTime(2026, 2, 15));
+
+            Assert.AreEqual("g3", batch.Groups.Single().sourcedId.identifier);
+            Assert.AreEqual("p3", batch.Memberships.Single().member.memberSourcedId.identifier);
+            Assert.AreEqual("p3", batch.Persons.Single().sourcedId.identifier);
+        }
+
+        [TestMethod]
+        public void ReadAllMembershipsReadsThoseStartedByTheSearchDate()
+        {
+            var memberships = _agent.ReadAllMemberships(new DateTime(2026, 1, 1), Students, Students, new readOptions(), Units(unitFilterType.Exclude));
+
+            CollectionAssert.AreEquivalent(new[] { "g1/p1", "g1/p2", "g2/p1" },
+                memberships.Select(m => m.groupSourcedId_identifier + "/" + m.memberSourcedId_identifier).ToArray());
+            Assert.IsTrue(memberships.All(m => m.TypeOfExt == "ALL"));
+        }
+
+        [TestMethod]
+        public void ReadAllObjectsReadsTheUnitsGroupsMembershipsAndMembers()
+        {
+            var objects = _agent.ReadAllObjects(new DateTime(2026, 6, 1), Students, Students, Students, Units(unitFilterType.Include, "Klass 7A", "Exempel testskola"));
+
+            CollectionAssert.AreEquivalent(new[] { "g1/p1", "g1/p2", "g3/p3", "g3/p4" },
+                objects.OfType<MembershipExtWrapper>().Select(m => m.groupSourcedId_identifier + "/" + m.memberSourcedId_identifier).ToArray());
+            CollectionAssert.AreEquivalent(new[] { "Anna Andersson", "Bo Berg", "David Dahl", _server.Store.GetPerson("p3").formatName },
+                objects.OfType<PersonExtWrapper>().Select(p => p.name).ToArray());
+            CollectionAssert.AreEquivalent(new[] { "Klass 7A", "Exempel testskola" }, objects.OfType<GroupExtWrapper>().Select(g => g.name).ToArray());
+
+            var xml = _agent.ReadAllObjectsByRestWebGet(new DateTime(2026, 2, 15), Students, Students, Students, Units(unitFilterType.Exclude, "Schackklubben"));
+
+            var rest = (Enterprise)EcomRest.ObjectsSerializer.Deserialize(new StringReader(xml));
+            CollectionAssert.AreEquivalent(new[] { "g1", "g3" }, rest.Groups.Select(g => g.sourcedId.identifier).ToArray());
+            CollectionAssert.AreEquivalent(new[] { "p1", "p2", "p3" }, rest.Memberships.Select(m => m.member.memberSourcedId.identifier).ToArray());
+            CollectionAssert.AreEquivalent(new[] { "p1", "p2", "p3" }, rest.Persons.Select(p => p.sourcedId.identifier).ToArray());
+        }
+
+        [TestMethod]
+        public void ReadUpdatedMembershipsReadsThoseChangedBetweenTheDates()
+        {
+            var updated = _agent.ReadUpdatedMemberships(new DateTime(2026, 2, 1), new DateTime(2026, 2, 28), Students, Students, Students, Units(unitFilterType.Exclude));
+
+            CollectionAssert.AreEquivalent(new[] { "g2/p2", "g3/p3" },
+                updated.Select(m => m.groupSourcedId_identifier + "/" + m.memberSourcedId_identifier).ToArray());
+            Assert.IsTrue(updated.All(m => m.TypeOfExt == "STARTED"));
+
+            var xml = _agent.ReadUpdatedMembershipsRestWebGet(new DateTime(2026, 2, 1), new DateTime(2026, 3, 2), Students, Students, Students, Units(unitFilterType.Include, "Exempel testskola"));
+
+            var rest = (MembershipDType[])EcomRest.MembershipsSerializer.Deserialize(new StringReader(xml));
+            CollectionAssert.AreEquivalent(new[] { "p3", "p4" }, rest.Select(m => m.member.memberSourcedId.identifier).ToArray());
         }
     }
 }

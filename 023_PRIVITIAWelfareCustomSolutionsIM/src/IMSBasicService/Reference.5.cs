@@ -3583,6 +3583,45 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.IMSBasicService {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.bramezo.com/ims/extensions")]
     public class Enterprise : object, System.ComponentModel.INotifyPropertyChanged {
         
+        private PersonIdPairDType[] personsField;
+        
+        private GroupIdPairDType[] groupsField;
+        
+        private MembershipDType[] membershipsField;
+        
+        [System.Xml.Serialization.XmlArrayAttribute(Order=0)]
+        public PersonIdPairDType[] Persons {
+            get {
+                return this.personsField;
+            }
+            set {
+                this.personsField = value;
+                this.RaisePropertyChanged("Persons");
+            }
+        }
+        
+        [System.Xml.Serialization.XmlArrayAttribute(Order=1)]
+        public GroupIdPairDType[] Groups {
+            get {
+                return this.groupsField;
+            }
+            set {
+                this.groupsField = value;
+                this.RaisePropertyChanged("Groups");
+            }
+        }
+        
+        [System.Xml.Serialization.XmlArrayAttribute(Order=2)]
+        public MembershipDType[] Memberships {
+            get {
+                return this.membershipsField;
+            }
+            set {
+                this.membershipsField = value;
+                this.RaisePropertyChanged("Memberships");
+            }
+        }
+        
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         
         protected void RaisePropertyChanged(string propertyName) {
