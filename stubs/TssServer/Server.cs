@@ -1,6 +1,7 @@
 // Stand-in for the TSS security server and its name service TNS (proprietary Windows programs):
 // one TCP listener on 127.0.0.1 that answers 011's simple requests (request codes of TssCommand)
-// and the TNS "Lookup" rpc with its own address as the "tss" server.
+// and the TNS "Lookup" rpc with its own address as the "tss" server. Of the codes 011 names,
+// 11 (GetObjectInfo) is sent by no client and is not served.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +21,9 @@ namespace TssServer
 
         private static readonly Dictionary<int, string> StatusText = new Dictionary<int, string>
         {
-            { 2, "object does not exist" }, { 11, "object could not be created" },
+            { 2, "object does not exist" }, { 3, "containment could not be added" }, { 5, "containment could not be removed" },
+            { 10, "object could not be deleted" }, { 11, "object could not be created" },
+            { 17, "authority could not be added" }, { 18, "authority could not be removed" },
             { 14, "no authority to create objects" }, { 22, "invalid password" }, { 35, "not a valid user" },
             { 36, "not a valid role" }, { 38, "object not opened for write" }, { 40, "unsupported request" },
             { 50, "invalid domain" },
@@ -264,6 +267,63 @@ namespace TssServer
                     });
                     w.Int32(Succeeded);
                     break;
+                case "10": // DeleteObject: the object opened for write, with its links and data (the delete flags aside)
+                {
+                    var h = s.Get(r.UInt32());
+                    if (h == null || (h.Access & 2) == 0 || !Store.Objects.Contains(h.Object))
+                    {
+                        Fail(s, w, 10);
+                        break;
+                    }
+                    Store.Remove(h.Object);
+                    foreach (var p in s.Handles.Where(p => p.Value.Object == h.Object).Select(p => p.Key).ToList())
+                    {
+                        s.Handles.Remove(p);
+                    }
+                    w.Int32(Succeeded);
+                    break;
+                }
+                case "12": // AddContainment: the second object becomes part of the first
+                case "13": // AddAuthority: the first object gets authority over the second
+                case "14": // RemoveContainment
+                case "15": // RemoveAuthority
+                {
+                    var owner = s.Get(r.UInt32());
+                    var other = s.Get(r.UInt32());
+                    var links = owner == null ? null : code == "12" || code == "14" ? owner.Object.Contains : owner.Object.Authorities;
+                    var add = code == "12" || code == "13";
+                    if (links == null || other == null || links.Contains(other.Object) == add)
+                    {
+                        Fail(s, w, code == "12" ? 3 : code == "13" ? 17 : code == "14" ? 5 : 18);
+                        break;
+                    }
+                    if (add)
+                    {
+                        links.Add(other.Object);
+                    }
+                    else
+                    {
+                        links.Remove(other.Object);
+                    }
+                    w.Int32(Succeeded);
+                    break;
+                }
+                case "16": // EnumContainment: the objects the object contains (Owner: that contain it)
+                case "17": // EnumAuthority: the objects it has authority over (Owner: that have it over it)
+                {
+                    var h = s.Get(r.UInt32());
+                    var offset = r.Int32();
+                    var flags = r.Int32();
+                    var type = r.Int32();
+                    r.Int32(); // chunk size: all are sent at once
+                    var id = r.LengthString().Split('|')[0]; // 17: "id|section|key|value", the data filter unused by 011's callers
+                    Func<SecurityObject, List<SecurityObject>> links = o => code == "16" ? o.Contains : o.Authorities;
+                    var items = h == null ? new List<SecurityObject>() : Linked(h.Object, links, (flags & 1) != 0, (flags & 4) != 0)
+                        .Where(o => (type == 0 || o.Type == type) && Match(o.Id, id)).Skip(offset).ToList();
+                    items.ForEach(o => w.LengthString(o.Id).Int32(o.Type).Int32(Succeeded));
+                    w.LengthString("").Int32(0).Int32(Failed);
+                    break;
+                }
                 case "18": // DeleteLog: the records whose time starts with the given time
                 {
                     var time = r.LengthString();
@@ -296,7 +356,10 @@ namespace TssServer
                     }
                     else
                     {
-                        w.UInt32(s.Open(Store.Add(id, type), 3));
+                        // the creating role gets authority over the new object, so it can list and manage it
+                        var obj = Store.Add(id, type);
+                        s.Role.Authorities.Add(obj);
+                        w.UInt32(s.Open(obj, 3));
                     }
                     break;
                 }
@@ -331,6 +394,16 @@ namespace TssServer
                     w.Int32(Succeeded);
                     break;
                 }
+                case "34": // LookupUserId (user, id type, id, host): the TSS user mapped to the id in the
+                           // id table TSS.TssIdTabell (section = id type, key = id, value = user), "" when none
+                {
+                    r.LengthString();
+                    var idType = r.LengthString();
+                    var id = r.LengthString();
+                    var table = Store.Find("TSS.TssIdTabell", 0);
+                    w.LengthString(table?.Data.FirstOrDefault(v => v.Scope == 16 && v.Section == idType && v.Key == id)?.Value ?? "");
+                    break;
+                }
                 default:
                     Fail(s, w, 40);
                     break;
@@ -354,6 +427,24 @@ namespace TssServer
 
         private static bool Match(string value, string pattern) =>
             pattern.Length == 0 || pattern == "*" || string.Equals(value, pattern, StringComparison.OrdinalIgnoreCase);
+
+        // The objects linked from obj (Owner: linking to obj), with Deep those linked from them in turn.
+        private IEnumerable<SecurityObject> Linked(SecurityObject obj, Func<SecurityObject, List<SecurityObject>> links, bool owners, bool deep)
+        {
+            var found = new List<SecurityObject>();
+            var next = new List<SecurityObject> { obj };
+            while (next.Count > 0)
+            {
+                next = next.SelectMany(o => owners ? Store.Objects.Where(x => links(x).Contains(o)) : links(o))
+                    .Distinct().Where(o => o != obj && !found.Contains(o)).ToList();
+                found.AddRange(next);
+                if (!deep)
+                {
+                    break;
+                }
+            }
+            return found;
+        }
 
         // Private values belong to the user, workstation values to the workstation, role values to the role.
         private static string Owner(Session s, int scope) =>

@@ -47,6 +47,14 @@ namespace TssServer
             Objects.Add(obj);
             return obj;
         }
+
+        /// <summary>Removes the object and every containment and authority link to it.</summary>
+        internal void Remove(SecurityObject obj)
+        {
+            Objects.Remove(obj);
+            Objects.ForEach(o => o.Contains.Remove(obj));
+            Objects.ForEach(o => o.Authorities.Remove(obj));
+        }
     }
 
     internal class SecurityObject
@@ -55,6 +63,8 @@ namespace TssServer
         public int Type;
         public string Password;
         public readonly List<SecurityObject> Contains = new List<SecurityObject>();
+        /// <summary>The objects this one has authority over (e.g. a role over its users).</summary>
+        public readonly List<SecurityObject> Authorities = new List<SecurityObject>();
         public readonly List<DataValue> Data = new List<DataValue>();
     }
 

@@ -147,7 +147,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad {
 		public bool UpdateUserCredentials(TssIdpUser tssIdpUser) {
 			using (var userPrincipal = this.UserOuPrincipalContext.UserPrincipal_FindByIdentity(
 				IdentityType.SamAccountName, tssIdpUser.SamAccountName)) {
-				if (userPrincipal == null) {
+				if (userPrincipal.IsNull) {
 					return false;
 				}
 
