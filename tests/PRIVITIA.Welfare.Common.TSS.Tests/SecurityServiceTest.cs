@@ -131,6 +131,39 @@ namespace PRIVITIA.Welfare.Common.TSS.Tests
         }
 
         [TestMethod]
+        public void ContainmentsAndAuthoritiesListWhatWasAdded()
+        {
+            using (var service = Connect())
+            {
+                service.ActivateRole("SysRole");
+                using (var group = service.CreateObject("Link.Group", SecurityObjectType.Role))
+                using (var role = service.CreateObject("Link.Role", SecurityObjectType.Role))
+                using (var user = service.CreateObject("Link.User", SecurityObjectType.User))
+                {
+                    Assert.IsTrue(user.AddContainment(role));
+                    Assert.IsTrue(role.AddContainment(group));
+                    Assert.IsFalse(user.AddContainment(role));
+                    Assert.IsTrue(role.AddAuthority(user));
+
+                    CollectionAssert.AreEqual(new[] { "Link.Role" }, user.GetContainments("", SecurityObjectType.All, EnumAttribute.Descendent).Select(c => c.Id).ToArray());
+                    CollectionAssert.AreEqual(new[] { "Link.Role", "Link.Group" }, user.GetContainments("", SecurityObjectType.Role, EnumAttribute.Descendent | EnumAttribute.Deep).Select(c => c.Id).ToArray());
+                    CollectionAssert.AreEqual(new[] { "Link.User" }, role.GetContainments("", SecurityObjectType.All, EnumAttribute.Owner).Select(c => c.Id).ToArray());
+                    CollectionAssert.AreEqual(new[] { "Link.User" }, role.GetAuthorities("Link.User", SecurityObjectType.User, EnumAttribute.Descendent).Select(a => a.Id).ToArray());
+                    // the creating role holds authority over what it created
+                    CollectionAssert.AreEqual(new[] { "SysRole", "Link.Role" }, user.GetAuthorities("", SecurityObjectType.Role, EnumAttribute.Owner).Select(a => a.Id).ToArray());
+
+                    Assert.IsTrue(user.RemoveContainment(role));
+                    Assert.IsTrue(role.RemoveAuthority(user));
+                    Assert.IsFalse(role.RemoveAuthority(user));
+                    Assert.AreEqual(0, user.GetContainments("", SecurityObjectType.All, EnumAttribute.Descendent).Count());
+                    Assert.AreEqual(0, role.GetAuthorities("", SecurityObjectType.All, EnumAttribute.Descendent).Count());
+                }
+                Assert.IsTrue(service.DeleteObject("Link.User", SecurityObjectType.User, DeleteAttribute.All));
+                Assert.IsFalse(service.IsObject("Link.User", SecurityObjectType.User));
+            }
+        }
+
+        [TestMethod]
         public void ImportScriptCreatesAndWritesObjects()
         {
             var script = new[]
