@@ -1,5 +1,5 @@
 // Stand-in for the TSS server's database (proprietary Windows program): users with passwords and
-// roles, security objects with their data, and the log, all in memory.
+// roles, security objects with their data and their containment and authority links, and the log, all in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
