@@ -1,5 +1,5 @@
 // Stand-in for the TSS server's database (proprietary Windows program): users with passwords and
-// roles, security objects with their data, and the log, all in memory.
+// roles, security objects with their data and their containment and authority links, and the log, all in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +47,14 @@ namespace TssServer
             Objects.Add(obj);
             return obj;
         }
+
+        /// <summary>Removes the object and every containment and authority link to it.</summary>
+        internal void Remove(SecurityObject obj)
+        {
+            Objects.Remove(obj);
+            Objects.ForEach(o => o.Contains.Remove(obj));
+            Objects.ForEach(o => o.Authorities.Remove(obj));
+        }
     }
 
     internal class SecurityObject
@@ -55,6 +63,8 @@ namespace TssServer
         public int Type;
         public string Password;
         public readonly List<SecurityObject> Contains = new List<SecurityObject>();
+        /// <summary>The objects this one has authority over (e.g. a role over its users).</summary>
+        public readonly List<SecurityObject> Authorities = new List<SecurityObject>();
         public readonly List<DataValue> Data = new List<DataValue>();
     }
 
