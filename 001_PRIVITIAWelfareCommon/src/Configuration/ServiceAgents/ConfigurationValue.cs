@@ -334,6 +334,20 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents
         }
 
 
+        // Binding and ValueRealm have no member for 0 (not set), which the XmlSerializer cannot write:
+        // an unset one is left out of the xml (the REST surrogate sends it empty)
+        [System.Xml.Serialization.XmlIgnore]
+        public bool BindingSpecified
+        {
+            get { return bindingField != 0; }
+        }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool ValueRealmSpecified
+        {
+            get { return valueRealmField != 0; }
+        }
+
         public ImportCriteria ImportCriteria
         {
             get { return importCriteriaField; }
