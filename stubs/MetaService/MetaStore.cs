@@ -59,8 +59,9 @@ namespace MetaService
                 {
                     V1.ConfigurationValueType v1Type;
                     ConfigurationValueType type;
-                    if (!Enum.TryParse(value.Type, out v1Type) || !Enum.TryParse(v1Type.ToString(), out type))
-                        type = ConfigurationValueType.String;
+                    // V3 has the first members of V1 (same numbers); V1's names include aliases ("Number" for Int)
+                    type = Enum.TryParse(value.Type, out v1Type) && Enum.IsDefined(typeof(ConfigurationValueType), (int)v1Type)
+                        ? (ConfigurationValueType)(int)v1Type : ConfigurationValueType.String;
                     if (!_keys.ContainsKey(value.Key))
                         _keys[value.Key] = new MetaKey { Key = value.Key, Type = type, Binding = MetaBindingType.Internal, ValueRealm = ValueRealm.System | ValueRealm.Domain, Digest = "0" };
                     Put(SystemDomainId, value.Key, AnyCulture, value.Value, V1.State.Hidden);
@@ -469,7 +470,7 @@ namespace MetaService
 
         static V1.ConfigurationValueType ToV1(ConfigurationValueType type)
         {
-            return (V1.ConfigurationValueType)Enum.Parse(typeof(V1.ConfigurationValueType), type.ToString());
+            return (V1.ConfigurationValueType)(int)type;
         }
 
         static void SetResult(StateListItem<MetaKey> item, ItemResult result, string message)
