@@ -11,7 +11,9 @@ namespace PRIVITIA.Welfare.Common.Tests
 {
     /// <summary>
     /// ConfigurationWriter saves values through the meta service (the stand-in stubs/MetaService, seeded from a
-    /// meta xml with API version 4, so reads go through the bulk cache, and SysLog to file://dev/null), and the next read sees them.
+    /// meta xml with API version 4, so reads go through the bulk cache, and SysLog to file://dev/null), and the
+    /// next read sees them. It runs in a new application domain, so that its configuration and SysLog
+    /// settings stay out of the other tests.
     /// </summary>
     [TestClass]
     public class ConfigurationWriterTest
@@ -23,6 +25,23 @@ namespace PRIVITIA.Welfare.Common.Tests
 
         [TestMethod]
         public void FlushSavesAChangedValueThatTheNextReadSees()
+        {
+            AppDomain domain = AppDomain.CreateDomain("ConfigurationWriterTest", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(WriteAndRead);
+                Assert.AreEqual("Welfare", domain.GetData("before"));
+                Assert.AreEqual("Changed 8081 (API 4)", domain.GetData("after"));
+                // a value the service refuses (no Int) fails the flush, and nothing is changed
+                Assert.AreEqual("CommonException 8081", domain.GetData("refused"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void WriteAndRead()
         {
             string seed = Path.GetTempFileName();
             File.WriteAllText(seed, Meta);
@@ -36,24 +55,28 @@ namespace PRIVITIA.Welfare.Common.Tests
 
             using (MetaServiceServer server = new MetaServiceServer(port, store))
             {
-                ConfigurationManager.MetaServiceLocal = null;
                 ConfigurationManager.MetaServiceUri = server.MetaServiceUri;
-                Assert.AreEqual("Welfare", ConfigurationManager.Instance.GetReader("*").ReadString("Common.Test.Name"));
+                AppDomain.CurrentDomain.SetData("before", ConfigurationManager.Instance.GetReader("*").ReadString("Common.Test.Name"));
 
                 IConfigurationWriter writer = ConfigurationManager.Instance.GetWriter("*");
                 writer.AddValue(State.Visible, "Common.Test.Name", "Changed");
                 writer.AddValue(State.Visible, "Common.Test.Port", "8081");
                 writer.Flush();
 
-                Assert.AreEqual(4, ConfigurationManager.ApiVersion);
                 IConfigurationReader2 reader = ConfigurationManager.Instance.GetReader("*");
-                Assert.AreEqual("Changed", reader.ReadString("Common.Test.Name"));
-                Assert.AreEqual(8081, reader.ReadInt("Common.Test.Port"));
+                AppDomain.CurrentDomain.SetData("after", reader.ReadString("Common.Test.Name") + " " + reader.ReadInt("Common.Test.Port") + " (API " + ConfigurationManager.ApiVersion + ")");
 
-                // a value the service refuses (no Int) fails the flush, and nothing is changed
                 writer.AddValue(State.Visible, "Common.Test.Port", "eighty");
-                Assert.ThrowsExactly<CommonException>(() => writer.Flush());
-                Assert.AreEqual(8081, ConfigurationManager.Instance.GetReader("*").ReadInt("Common.Test.Port"));
+                string failure = "none";
+                try
+                {
+                    writer.Flush();
+                }
+                catch (Exception e)
+                {
+                    failure = e.GetType().Name;
+                }
+                AppDomain.CurrentDomain.SetData("refused", failure + " " + ConfigurationManager.Instance.GetReader("*").ReadInt("Common.Test.Port"));
             }
         }
     }
