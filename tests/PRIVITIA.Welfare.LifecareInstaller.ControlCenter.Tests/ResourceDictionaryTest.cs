@@ -11,7 +11,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
 {
     /// <summary>
     /// Reads 016's and 017's sources and XAML as text (WPF does not load under Mono): every key the code
-    /// asks ResourceHandler for is in 017's resource dictionary, and every page has its view.
+    /// asks ResourceHandler for, or the XAML names as a resource, is in 017's resource dictionary, and every page
+    /// has its view.
     /// </summary>
     [TestClass]
     public class ResourceDictionaryTest
@@ -20,13 +21,22 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
         private const string ControlCenter = "017_PRIVITIAWelfareLifecareInstaller";
         private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
 
+        // The C# literals asked for through ResourceHandler, and the {DynamicResource}/{StaticResource} keys of the
+        // XAML that the file does not declare itself.
         [TestMethod]
-        public void EveryLiteralStringAndColorKeyOf016And017_IsInTheDictionary()
+        public void EveryLiteralStringAndColorKeyAndXamlResourceKeyOf016And017_IsInTheDictionary()
         {
             var keys = DictionaryKeys();
+            var xamlKeys = new[] { Gui, ControlCenter }
+                .SelectMany(p => Directory.GetFiles(Path.Combine(RepositoryRoot, p, "src"), "*.xaml", SearchOption.AllDirectories))
+                .Select(File.ReadAllText)
+                .SelectMany(x => Regex.Matches(x, @"\{(?:Dynamic|Static)Resource\s+(?:ResourceKey=)?([\w.]+)\s*\}").Cast<Match>()
+                    .Select(m => m.Groups[1].Value)
+                    .Where(k => !x.Contains("x:Key=\"" + k + "\"")));
             var missing = Sources(Gui, ControlCenter)
                 .SelectMany(s => Regex.Matches(s, @"\.Get(?:String|Color|ColorString)\(\s*""([^""]+)""").Cast<Match>())
                 .Select(m => m.Groups[1].Value)
+                .Concat(xamlKeys)
                 .Where(k => !keys.ContainsKey(k))
                 .Distinct().ToList();
 
