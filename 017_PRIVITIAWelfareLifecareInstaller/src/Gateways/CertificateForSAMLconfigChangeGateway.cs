@@ -34,6 +34,18 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
             return result;
         }
 
+        // Sets the thumbprint on the named profiles and writes the profiles back where they were read from.
+        public void ChangeCertificateThumbprint(IEnumerable<string> profileNames, string certificateThumbprint)
+        {
+            var configurationSerializer = new ConfigurationSerializer2(ConfigurationManager.Instance, ConfigurationManager.SystemDomainId);
+            var fedProfiles = configurationSerializer.Deserialize<FederationProfileConfiguration>("Common.Web.IDP.Federation");
+            foreach (var profile in fedProfiles.FederationProfileList.Where(p => profileNames.Contains(p.Name)))
+            {
+                profile.SamlSpMetadataConfig.CertificateThumbprint = certificateThumbprint;
+            }
+            configurationSerializer.Serialize("Common.Web.IDP.Federation", fedProfiles);
+        }
+
         private static string GetDefaultProfileOnString(string metaDomainId, string profileName)
         {
             var configurationSerializer = new ConfigurationSerializer2(ConfigurationManager.Instance, metaDomainId);

@@ -6,5 +6,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
     public interface ICertificateForSAMLconfigChangeGateway
     {
         IEnumerable<CertificateForSAMLconfigChange> GetFederationProfilesForCurrentDomain(string metaDomainId);
+
+        void ChangeCertificateThumbprint(IEnumerable<string> profileNames, string certificateThumbprint);
     }
 }
