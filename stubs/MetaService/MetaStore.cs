@@ -208,7 +208,7 @@ namespace MetaService
         // ---- values
 
         /// <summary>
-        /// Saves a change set in a domain. An added or changed value needs a meta key whose realm allows the domain,
+        /// Saves a change set in a domain. An added or changed value needs a meta key (else Failed_DoesNotExist) whose realm allows the domain,
         /// and a value its type reads; AddValueOnce keeps a value already there; SetValueState changes only the state.
         /// A deleted value with no culture deletes the key's values in all cultures.
         /// </summary>
@@ -232,7 +232,8 @@ namespace MetaService
             var metaKey = value == null ? null : FindKey(value.Key);
             if (metaKey == null)
             {
-                SetResult(item, ItemResult.RuleViolation, "No meta key for " + value?.Key);
+                // Failed_DoesNotExist: what 001's ConfigurationSerializer2 (ignoreMetaKeyDoesNotExist) skips
+                SetResult(item, ItemResult.Failed_DoesNotExist, "No meta key for " + value?.Key);
                 return;
             }
             var realm = domainId == SystemDomainId ? ValueRealm.System : ValueRealm.Domain;
