@@ -244,14 +244,19 @@ namespace MetaService
                 return;
             }
 
+            // ConfigurationSerializer2 deletes a list (type List) before it writes the list's items again
+            bool list = value.Type == V1.ConfigurationValueType.List;
             value.Type = ToV1(metaKey.Type);
             value.HasCulture = metaKey.HasCulture;
             string culture = metaKey.HasCulture && !string.IsNullOrEmpty(value.Culture) && value.Culture != "*" ? value.Culture : AnyCulture;
 
             if (item.State == Agents.ItemState.Deleted)
             {
-                int removed = _values.RemoveAll(v => Is(v, domainId, value.Key) && (string.IsNullOrEmpty(value.Culture) || v.Culture == culture));
-                SetResult(item, removed == 0 ? ItemResult.RuleViolation : ItemResult.Succeeded,
+                int removed = list
+                    ? _values.RemoveAll(v => Is(v, domainId, value.Key) || string.Equals(v.Domain, domainId, StringComparison.OrdinalIgnoreCase)
+                        && v.Key.StartsWith(value.Key + ".", StringComparison.OrdinalIgnoreCase))
+                    : _values.RemoveAll(v => Is(v, domainId, value.Key) && (string.IsNullOrEmpty(value.Culture) || v.Culture == culture));
+                SetResult(item, removed == 0 && !list ? ItemResult.RuleViolation : ItemResult.Succeeded,
                     removed == 0 ? "No value of " + value.Key + " to remove" : removed + " value(s) of " + value.Key + " removed");
                 return;
             }
