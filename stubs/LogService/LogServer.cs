@@ -310,7 +310,16 @@ namespace LogService
 
         private static T Read<T>(HttpListenerRequest request)
         {
-            var value = (T)Serializer(typeof(T)).ReadObject(request.InputStream);
+            T value;
+            try
+            {
+                value = (T)Serializer(typeof(T)).ReadObject(request.InputStream);
+            }
+            catch (Exception ex) when (!(ex is SerializationException))
+            {
+                // e.g. a date not in the round-trip ("o") form the clients write
+                throw new BadFilterException((ex.InnerException ?? ex).Message);
+            }
             if (value == null)
                 throw new BadFilterException("the body is empty");
             return value;
