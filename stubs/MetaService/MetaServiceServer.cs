@@ -219,6 +219,8 @@ namespace MetaService
             }
             using (var response = context.Response)
             {
+                // one request a connection: Mono's client may reuse a connection that the listener has closed
+                response.KeepAlive = false;
                 try
                 {
                     var path = context.Request.Url.AbsolutePath;
