@@ -109,13 +109,17 @@ namespace MetaService
         {
             Rest<GetConfigurationRequest>("configuration-tiny", r => Tiny(Store.Read(Known(r.Domain), r.Key, r.UiCulture, true)));
             Rest<GetConfigurationRequest>("configuration-values-tiny-for-key", r => Tiny(Store.Values(Known(r.Domain), r.Key, r.Culture)));
-            Rest<GetConfigurationRequest>("configuration-bulk", r => new BulkResponse
+            Rest<GetConfigurationRequest>("configuration-bulk", r =>
             {
-                // every domain's own values below the key (the client falls back to the system domain itself)
-                Domains = Store.DomainsWithValues(r.Key)
-                    .Where(d => Known(r.Domain) == MetaStore.SystemDomainId || d == MetaStore.SystemDomainId || string.Equals(d, r.Domain, StringComparison.OrdinalIgnoreCase))
-                    .Select(d => new BulkDomain { Domain = d, ConfigurationValues = Tiny(Store.Read(d, r.Key, r.UiCulture, false)).ConfigurationValues })
-                    .ToArray()
+                string domain = Known(r.Domain);
+                return new BulkResponse
+                {
+                    // every domain's own values below the key (the client falls back to the system domain itself)
+                    Domains = Store.DomainsWithValues(r.Key)
+                        .Where(d => domain == MetaStore.SystemDomainId || d == MetaStore.SystemDomainId || string.Equals(d, domain, StringComparison.OrdinalIgnoreCase))
+                        .Select(d => new BulkDomain { Domain = d, ConfigurationValues = Tiny(Store.Read(d, r.Key, r.UiCulture, false)).ConfigurationValues })
+                        .ToArray()
+                };
             });
             Rest<ListDomainsRequest>("domains", r => new ListDomainsResponse
             {

@@ -253,8 +253,7 @@ namespace MetaService
             if (item.State == Agents.ItemState.Deleted)
             {
                 int removed = list
-                    ? _values.RemoveAll(v => Is(v, domainId, value.Key) || string.Equals(v.Domain, domainId, StringComparison.OrdinalIgnoreCase)
-                        && v.Key.StartsWith(value.Key + ".", StringComparison.OrdinalIgnoreCase))
+                    ? _values.RemoveAll(v => string.Equals(v.Domain, domainId, StringComparison.OrdinalIgnoreCase) && IsMatchOrBelow(value.Key, v.Key))
                     : _values.RemoveAll(v => Is(v, domainId, value.Key) && (string.IsNullOrEmpty(value.Culture) || v.Culture == culture));
                 SetResult(item, removed == 0 && !list ? ItemResult.RuleViolation : ItemResult.Succeeded,
                     removed == 0 ? "No value of " + value.Key + " to remove" : removed + " value(s) of " + value.Key + " removed");
