@@ -771,7 +771,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 			if (statement.Length >= 5)
 				domainDescription = statement[4];
 
-			return this.CreateDomain(domain, domainName, domainDescription, String.Empty, cssDomain);
+			return this.CreateDomain(domain, domainName, domainDescription, cssDomain, String.Empty);
 		}
 
 		private void OnOpenValue(StateList<configurationValue> valueChangeSet, string[] statement)

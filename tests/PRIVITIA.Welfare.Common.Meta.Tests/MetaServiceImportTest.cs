@@ -49,7 +49,7 @@ second line";
         [TestMethod]
         public void ImportedScriptIsReadBackValueByValue()
         {
-            using (Start())
+            using (MetaServiceServer server = Start())
             {
                 CommandProcessor.ImportResult result = Import("D1", Script);
 
@@ -61,6 +61,7 @@ second line";
                 Assert.AreEqual(8080, reader.ReadInt("Common.Test.Port"));
                 Assert.AreEqual("first line second line", reader.ReadString("Common.Test.Title"));
                 Assert.AreEqual("Welfare", ConfigurationManager.GetReader("*").ReadString("Common.Test.Name"));
+                Assert.AreEqual("CSS1", server.Store.ListDomains().Single(d => d.Id == "D1").TssDomainId);
             }
         }
 
