@@ -4,7 +4,14 @@
 //   AdministrationWS proxies that the code calls; bodies are read and written with the XmlSerializer
 //   mapping those proxies use (the request parameter "request", the result "<Operation>Result");
 // - REST (JSON) at <root>/WS/V1/api/provider/<operation>, the reads of 001's ProviderWSRestProxy
-//   (configuration-tiny, configuration-bulk, domains).
+//   (configuration-tiny, configuration-bulk, domains);
+// - the value API of 007's ConfigurationValueRequest at <root>/api/Values/projection, api/schema/projection,
+//   api/Values/inject and <root>/REST/<domain>/<culture>/<key parts> (GET reads, POST or PUT injects), in its
+//   ConfigurationValueFormats: Xml (the XmlSerializer's array of 001's ConfigurationValue or MetaKey), Csv
+//   ("key,value" lines, UTF-32 as ConfigurationValueResponse reads them), Text (the value lines of an exported
+//   .meta file, AddSystemValue|state|culture|key|value in the system domain, else AddDomainValue) and
+//   MetaScript (the same after the AddMetaKey lines of their keys); an injected script is read by 007's
+//   CommandProcessor as its import reads it.
 // A refused request answers with a SOAP fault (HTTP 500) or HTTP 400, which the clients raise as
 // SoapException or WebException. Each answer is computed from the request and the MetaStore.
 using System;
@@ -19,7 +26,9 @@ using System.Xml;
 using System.Xml.Serialization;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
+using PRIVITIA.Welfare.Common.Meta;
 using Agents = PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using V1 = PRIVITIA.Welfare.Common.Contracts.MetaService.V1;
 
 namespace MetaService
 {
@@ -186,6 +195,145 @@ namespace MetaService
             };
         }
 
+        // ---- 007's value API
+
+        class ValueCall
+        {
+            public bool Schema, Inject, IncludeEmpty;
+            public string Domain, Key, Culture;
+            public ConfigurationValueFormat Format;
+            public ValueFilter Filter;
+        }
+
+        static readonly string[] ValueRoutes = { "/api/Values/projection", "/api/schema/projection", "/api/Values/inject" };
+
+        /// <summary>The call of the value API a request makes (null: none), as ConfigurationValueRequest's two url forms give it.</summary>
+        static ValueCall ValueCallOf(HttpListenerRequest request)
+        {
+            var path = request.Url.AbsolutePath;
+            var query = request.QueryString;
+            int route = Array.FindIndex(ValueRoutes, r => path.EndsWith(r, StringComparison.OrdinalIgnoreCase));
+            if (route >= 0)
+                return new ValueCall
+                {
+                    Schema = route == 1, Inject = route == 2, Domain = query["domain"], Key = query[route == 2 ? "key" : "searchKey"], Culture = query["uiculture"],
+                    Format = EnumOf(query["format"], ConfigurationValueFormat.Xml), Filter = EnumOf(query["filter"], ValueFilter.AllValues),
+                    IncludeEmpty = query["includeEmptyValues"] != "false"
+                };
+            int rest = path.IndexOf("/REST/", StringComparison.OrdinalIgnoreCase);
+            var parts = rest < 0 ? new string[0] : path.Substring(rest + "/REST/".Length).Split('/');
+            if (parts.Length < 2)
+                return null;
+            var key = string.Join(".", parts.Skip(2)).Trim('.');
+            return new ValueCall
+            {
+                Inject = request.HttpMethod != "GET", Domain = parts[0] == "System" ? MetaStore.SystemDomainId : parts[0], Culture = parts[1],
+                Key = key.Length == 0 ? "*" : key + ".*", Format = EnumOf(query["format"], ConfigurationValueFormat.Xml),
+                Filter = EnumOf(query["valuefilter"], ValueFilter.AllValues), IncludeEmpty = true
+            };
+        }
+
+        void AnswerValues(ValueCall call, HttpListenerRequest request, HttpListenerResponse response)
+        {
+            string answer;
+            try
+            {
+                if (!call.Schema)
+                    Known(call.Domain);
+                answer = call.Inject ? Inject(call, new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd())
+                    : call.Schema ? Schema(call) : Projection(call);
+            }
+            catch (RefusedException e)
+            {
+                Write(response, HttpStatusCode.BadRequest, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes(e.Message));
+                return;
+            }
+            var encoding = call.Format == ConfigurationValueFormat.CSV ? Encoding.UTF32 : new UTF8Encoding(false);
+            Write(response, HttpStatusCode.OK, (call.Format == ConfigurationValueFormat.Xml && !call.Inject ? "text/xml" : "text/plain") + "; charset=" + encoding.WebName,
+                encoding.GetBytes(answer));
+        }
+
+        string Projection(ValueCall call)
+        {
+            var values = Store.Projection(call.Domain, call.Key, call.Culture, call.Filter).Where(v => call.IncludeEmpty || v.Value.Length > 0).ToList();
+            if (call.Format == ConfigurationValueFormat.Xml)
+                return Xml(values.ToArray());
+            if (call.Format == ConfigurationValueFormat.CSV)
+                return Lines(values.Select(v => v.Key + "," + v.Value));
+            var verb = call.Domain == MetaStore.SystemDomainId ? "AddSystemValue" : "AddDomainValue";
+            var keys = call.Format == ConfigurationValueFormat.MetaScript ? values.Select(v => Store.MetaKeyOf(v.Key)).Distinct() : Enumerable.Empty<MetaKey>();
+            return Lines(keys.Select(AddMetaKey).Concat(values.Select(v => string.Join("|", verb, v.State, v.Culture, v.Key, v.Value))));
+        }
+
+        string Schema(ValueCall call)
+        {
+            var key = call.Key ?? "*";
+            var keys = Store.LoadMetaKeys(key == "*" ? null : key.EndsWith(".*") ? key.Substring(0, key.Length - 2) : key, ConfigurationValueType.Undefined, true);
+            if (call.Format == ConfigurationValueFormat.Xml)
+                return Xml(keys.ToArray());
+            return Lines(keys.Select(k => call.Format == ConfigurationValueFormat.CSV ? k.Key + "," + k.Type : AddMetaKey(k)));
+        }
+
+        /// <summary>
+        /// Saves the values of a script (Text, MetaScript), of "key,value" or tab-separated lines (Csv: in the call's culture,
+        /// Visible as the MetaService page's change scripts write them) or of a projection's XML; a line per meta key and
+        /// value tells its result.
+        /// </summary>
+        string Inject(ValueCall call, string body)
+        {
+            var lines = new List<string>();
+            if (call.Format == ConfigurationValueFormat.Xml || call.Format == ConfigurationValueFormat.CSV)
+            {
+                var values = call.Format == ConfigurationValueFormat.Xml
+                    ? (Agents.ConfigurationValue[])new XmlSerializer(typeof(Agents.ConfigurationValue[])).Deserialize(new StringReader(body))
+                    : body.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Split(new[] { ',', '\t' }, 2))
+                        .Select(p => new Agents.ConfigurationValue { Key = p[0], Value = p.Length > 1 ? p[1] : string.Empty, Culture = call.Culture, State = V1.State.Visible }).ToArray();
+                Save(call, call.Domain, values.Select(v => new StateListItem<Agents.ConfigurationValue> { Item = v, State = Agents.ItemState.New }), lines);
+                return Lines(lines);
+            }
+            // the script's domain operations (CreateDomain, ...) go through 007's managers to the meta service ConfigurationManager names
+            var script = new CommandProcessor(new ExecutionContext()).Parse(call.Domain, new StringReader(body));
+            lines.AddRange(script.OperationResult.Select(r => r.Code + " | " + r.Text));
+            lines.AddRange(Store.SaveMetaKeys(script.MetaChangeSet.RawList).Select(i => i.Result + " | " + i.Item.Key + " | " + i.ResultMessage));
+            Save(call, MetaStore.SystemDomainId, script.SystemValueChangeSet.RawList, lines);
+            Save(call, call.Domain, script.DomainValueChangeSet.RawList, lines);
+            foreach (var current in script.CurrentDomainResults)
+                Save(call, Known(current.Key), current.Value.ValueChangeSet.RawList, lines);
+            return Lines(lines);
+        }
+
+        /// <summary>Saves values in a domain; a value outside the call's key is refused.</summary>
+        void Save(ValueCall call, string domainId, IEnumerable<StateListItem<Agents.ConfigurationValue>> items, List<string> lines)
+        {
+            var inside = items.ToLookup(i => MetaStore.IsSearchMatch(call.Key, i.Item.Key));
+            lines.AddRange(inside[false].Select(i => Agents.ItemResult.RuleViolation + " | " + i.Item.Key + " | Not below " + call.Key));
+            lines.AddRange(Store.SaveChangeSet(domainId, inside[true].Select(i => new Agents.StateListItemOfConfigurationValue { Item = i.Item, State = i.State }))
+                .Select(i => i.Result + " | " + i.Item.Key + " | " + i.ResultMessage));
+        }
+
+        static string AddMetaKey(MetaKey k)
+        {
+            return string.Join("|", "AddMetaKey", k.Key, k.Type, k.Binding, k.HasCulture ? "Local" : "Global", k.ValueRealm);
+        }
+
+        static string Lines(IEnumerable<string> lines)
+        {
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        static string Xml<T>(T[] items)
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                new XmlSerializer(typeof(T[])).Serialize(writer, items);
+            return text.ToString();
+        }
+
+        static T EnumOf<T>(string text, T absent) where T : struct
+        {
+            return text == null ? absent : (T)Enum.Parse(typeof(T), text, true);
+        }
+
         // ---- hosting
 
         void Soap<TRequest, TResponse>(string service, string operation, Func<TRequest, TResponse> handle)
@@ -229,7 +377,10 @@ namespace MetaService
                 {
                     var path = context.Request.Url.AbsolutePath;
                     int rest = path.IndexOf(RestPath, StringComparison.OrdinalIgnoreCase);
-                    if (context.Request.HttpMethod != "POST")
+                    var valueCall = ValueCallOf(context.Request);
+                    if (valueCall != null)
+                        AnswerValues(valueCall, context.Request, response);
+                    else if (context.Request.HttpMethod != "POST")
                         response.StatusCode = (int)HttpStatusCode.MethodNotAllowed;
                     else if (rest >= 0)
                         AnswerRest(path.Substring(rest + RestPath.Length), context.Request.InputStream, response);

@@ -10,6 +10,7 @@ using System.Linq;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
+using PRIVITIA.Welfare.Common.Meta;
 using Agents = PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
 using V1 = PRIVITIA.Welfare.Common.Contracts.MetaService.V1;
 using ItemResult = PRIVITIA.Welfare.Common.Configuration.ServiceAgents.ItemResult;
@@ -334,6 +335,31 @@ namespace MetaService
                     .Select(ToValue).ToList();
         }
 
+        /// <summary>
+        /// The values a domain holds itself below the search key, as the value filter picks them for the UI culture:
+        /// Visible the value a reader in the culture sees per key, Culture the culture's values, Language the values of
+        /// the culture's language (any country), Country the culture-free values, AllValues and Ignore the culture-free
+        /// values and the culture's.
+        /// </summary>
+        public List<Agents.ConfigurationValue> Projection(string domainId, string searchKey, string uiCulture, ValueFilter filter)
+        {
+            if (filter == ValueFilter.Visible)
+                return Read(domainId, searchKey, uiCulture, false);
+            Func<string, string> language = c => c.Split('-')[0];
+            return Values(domainId, searchKey).Where(v =>
+                filter == ValueFilter.Country ? v.Culture == AnyCulture
+                : filter == ValueFilter.Culture ? string.Equals(v.Culture, uiCulture, StringComparison.OrdinalIgnoreCase)
+                : filter == ValueFilter.Language ? v.Culture != AnyCulture && uiCulture != null && string.Equals(language(v.Culture), language(uiCulture), StringComparison.OrdinalIgnoreCase)
+                : v.Culture == AnyCulture || string.Equals(v.Culture, uiCulture, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
+
+        /// <summary>The meta key a value key is stored under, or null.</summary>
+        public MetaKey MetaKeyOf(string key)
+        {
+            lock (_lock)
+                return FindKey(key);
+        }
+
         /// <summary>The domains with values below the search key (the system domain first).</summary>
         public List<string> DomainsWithValues(string searchKey)
         {
@@ -441,7 +467,7 @@ namespace MetaService
         }
 
         /// <summary>"A.*" finds A and everything below it, "*" everything, any other key itself.</summary>
-        static bool IsSearchMatch(string searchKey, string key)
+        public static bool IsSearchMatch(string searchKey, string key)
         {
             if (string.IsNullOrEmpty(searchKey) || searchKey == "*")
                 return true;

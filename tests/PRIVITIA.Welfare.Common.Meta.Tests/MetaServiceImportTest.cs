@@ -65,6 +65,67 @@ second line";
             }
         }
 
+        // the system domain's default culture, which a new ConfigurationValueRequest reads
+        const string DefaultCulture = "AddMetaKey|Common.Culture.DefaultCulture|String|Internal|Global\r\nAddSystemValue|*|Common.Culture.DefaultCulture|sv-SE\r\n";
+
+        // the request as the Control Center's MetaService page builds it (api url, meta script, culture item "All")
+        static ConfigurationValueRequest PageRequest(string domain)
+        {
+            return new ConfigurationValueRequest
+            {
+                Domain = domain, BaseKey = string.Empty, Format = ConfigurationValueFormat.MetaScript, CallFormat = RestCallFormat.Https,
+                UICulture = new CultureInfo("en-GB"), ValueFilter = ValueFilter.Visible
+            };
+        }
+
+        static string Call(ConfigurationValueRequest request, RequestMethod method, string content = null)
+        {
+            request.Method = method;
+            request.RequestContent = content;
+            using (ConfigurationValueResponse response = request.GetResponse())
+                return response.ReadToEnd();
+        }
+
+        [TestMethod]
+        public void ValuesInjectedThroughTheValueApiAreProjectedAndExportedAgain()
+        {
+            using (Start())
+            {
+                Import("D1", DefaultCulture + "CreateDomain|CSS2|D2|Domain two\r\n" + string.Join("\r\n", Script.Split('\n').Take(4)));
+                ConfigurationValueRequest request = PageRequest("D1");
+                Call(request, RequestMethod.Post, "AddDomainValue|Visible|*|Common.Test.Port|9090\r\nAddDomainValue|Visible|en-GB|Common.Test.Title|första rad");
+                string projection = Call(request, RequestMethod.Get);
+
+                Assert.AreEqual(string.Join(Environment.NewLine, "AddMetaKey|Common.Test.Port|Int|Internal|Global|System, Domain",
+                    "AddMetaKey|Common.Test.Title|String|Internal|Local|System, Domain", "AddDomainValue|Visible|*-*|Common.Test.Port|9090",
+                    "AddDomainValue|Visible|en-GB|Common.Test.Title|första rad"), projection);
+                StringAssert.Contains(Call(PageRequest("D2"), RequestMethod.Post, projection), "Succeeded | Common.Test.Title");
+                Assert.AreEqual(projection, Call(PageRequest("D2"), RequestMethod.Get));
+
+                // MetaServiceExport: the domain's values of one culture as text (its GetRequest("sv-SE"))
+                Call(PageRequest("D2"), RequestMethod.Post, "AddDomainValue|Visible|sv-SE|Common.Test.Title|andra rad");
+                ConfigurationValueRequest export = new ConfigurationValueRequest
+                {
+                    Format = ConfigurationValueFormat.Text, CallFormat = RestCallFormat.Rest, UICulture = new CultureInfo("sv-SE"),
+                    ValueFilter = ValueFilter.Culture, Schema = false, BaseKey = string.Empty, Method = RequestMethod.Get, RequestContent = null
+                };
+                export.Domain = "D2";
+                Assert.AreEqual("AddDomainValue|Visible|sv-SE|Common.Test.Title|andra rad", Call(export, RequestMethod.Get));
+            }
+        }
+
+        [TestMethod]
+        public void ValueApiRefusesAnUnknownDomain()
+        {
+            using (Start())
+            {
+                Import("*", DefaultCulture);
+                WebException refused = Assert.ThrowsExactly<WebException>(() => Call(PageRequest("D9"), RequestMethod.Get));
+
+                Assert.AreEqual(HttpStatusCode.BadRequest, ((HttpWebResponse)refused.Response).StatusCode);
+            }
+        }
+
         [TestMethod]
         public void ExportedValuesAndKeysImportAgainToTheSameKeys()
         {
