@@ -16,6 +16,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Text;
+using PRIVITIA.Welfare.Common.Diagnostics;
 using PRIVITIA.Welfare.Common.OS;
 using PRIVITIA.Welfare.LifecareInstaller.Common;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
@@ -42,6 +43,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller
             var silent = new CmdLineParameter("silent", false, "Unattended: nothing is asked.");
             var installationType = new CmdLineString("installationtype", false, "Installation type, e.g. NewCustomer.");
             var domain = new CmdLineString("domain", false, "Install this domain only.");
+            bool sysLogUsed = false;
+            SysLogBase.PreCreateLogItem += (sender, e) => sysLogUsed = true;
             try
             {
                 cmdLine.RegisterParameter(new CmdLineParameter[] { reinstall, silent, installationType, domain });
@@ -110,6 +113,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller
             {
                 Out.WriteLine(e.Message);
                 return 1;
+            }
+            finally
+            {
+                // 001's SysLog keeps the process alive with its dispatcher thread once anything was
+                // logged; StopLogging on a run that logged nothing would start that dispatcher.
+                if (sysLogUsed)
+                    SysLogBase.StopLogging();
             }
         }
 
