@@ -125,9 +125,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
             var domains = ConfigurationManager.ListDomains();
             foreach (var domain in domains)
             {
-                var configurationSerializer1 = new ConfigurationSerializer2(ConfigurationManager.Instance, domain.DomainName);
+                var configurationSerializer1 = new ConfigurationSerializer2(ConfigurationManager.Instance, domain.DomainId);
                 var fedProfile = configurationSerializer1.Deserialize<Federation>("Common.Web.IDP.Federation");
-                domainAllowedFederationProfiles[domain.DomainName] = fedProfile.AllowedFederationProfileList.Select(a => a.Name).ToList();
+                domainAllowedFederationProfiles[domain.DomainId] = fedProfile.AllowedFederationProfileList.Select(a => a.Name).ToList();
             }
 
             foreach (var profile in federationProfileConfiguration.FederationProfileList)
