@@ -34,7 +34,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                         Count = count,
                        Logs = auditLogs.Logs,
                        Offset = offset,
-                        TotalCount = auditLogs.Logs.Count()
+                        TotalCount = auditLogs.TotalCount
                     }
                 }
             };
