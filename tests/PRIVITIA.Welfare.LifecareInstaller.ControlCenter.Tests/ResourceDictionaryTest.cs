@@ -11,8 +11,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
 {
     /// <summary>
     /// Reads 016's and 017's sources and XAML as text (WPF does not load under Mono): every key the code
-    /// asks ResourceHandler for, or the XAML names as a resource, is in 017's resource dictionary, and every page
-    /// has its view.
+    /// asks ResourceHandler for, or the XAML names as a resource, is in 017's resource dictionary, every page
+    /// has its view, and every button whose command reads its parameter gives it one.
     /// </summary>
     [TestClass]
     public class ResourceDictionaryTest
@@ -89,6 +89,26 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
             var missing = viewModels.Where(vm => !templates.Any(t =>
                 t.StartsWith(PageName(vm) + "Page ") || Regex.IsMatch(t, @"[:\s]" + vm + @"\}?$"))).ToList();
             Assert.AreEqual(0, missing.Count, "no DataTemplate for: " + string.Join(", ", missing));
+        }
+
+        // A command that casts its parameter (or reads it) throws or does nothing with none: "<X>View.xaml"'s buttons
+        // against "<X>ViewModel.cs"'s command properties.
+        [TestMethod]
+        public void EveryButtonWhoseCommandReadsItsParameter_PassesOne()
+        {
+            var views = Directory.GetFiles(Path.Combine(RepositoryRoot, ControlCenter, "src", "Views"), "*View.xaml");
+            var missing = views.SelectMany(view =>
+            {
+                var viewModel = Read(ControlCenter, "src", "ViewModels", Path.GetFileNameWithoutExtension(view) + "Model.cs");
+                return Regex.Matches(File.ReadAllText(view), @"<Button [^>]*Command=""\{Binding (\w+)\}""[^>]*>").Cast<Match>()
+                    .Where(button => !button.Value.Contains("CommandParameter="))
+                    .Select(button => button.Groups[1].Value)
+                    .Where(command => Regex.IsMatch(Regex.Match(viewModel, @"ICommand " + command + @"\b(?:(?!\n\s*(?:public|private|protected)\s).)*", RegexOptions.Singleline).Value,
+                        @"\(\w+\)\s*(?:param|p)\b|\b(?:param|p)\.\w"))
+                    .Select(command => Path.GetFileName(view) + " " + command);
+            }).ToList();
+
+            Assert.AreEqual(0, missing.Count, "no CommandParameter: " + string.Join(", ", missing));
         }
 
         // The Name a page view model gives itself (its resource key, and "<Name>Page" its template's key).
