@@ -164,6 +164,9 @@ namespace ImsHost
                 new readMembershipsForGroupResponse { membershipSet = known ? _store.GetMembershipsForGroup(id) : null });
         }
 
+        /// <summary>The end of the day of a date, so that a read "as at" it gives what changed during that day too.</summary>
+        private static DateTime EndOfDay(DateTime date) => date.Date.AddDays(1).AddTicks(-1);
+
         /// <summary>The request's unit filter: include or exclude the units named; no filter excludes none.</summary>
         private static bool Include(unitFilter filter, out string[] unitNames)
         {
@@ -174,7 +177,7 @@ namespace ImsHost
         /// <summary>The batch of the unit asked for, as at the search date; failure when no group is of that unit.</summary>
         public extReadBatchHeaderResponse extReadBatch(extReadBatchHeaderRequest request)
         {
-            var batch = _store.GetObjects(true, new[] { request.Unit }, request.SearchDate);
+            var batch = _store.GetObjects(true, new[] { request.Unit }, EndOfDay(request.SearchDate));
             var known = batch.Groups.Length > 0;
             return new extReadBatchHeaderResponse
             {
@@ -195,7 +198,7 @@ namespace ImsHost
             return new extReadAllMembershipsHeaderResponse
             {
                 syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),
-                Memberships = _store.GetMemberships(include, unitNames, DateTime.MinValue, request.SearchDate)
+                Memberships = _store.GetMemberships(include, unitNames, DateTime.MinValue, EndOfDay(request.SearchDate))
             };
         }
 
@@ -219,7 +222,7 @@ namespace ImsHost
         public extReadAllObjectsHeaderResponse extReadAllObjects(extReadAllObjectsHeaderRequest request)
         {
             var include = Include(request.UnitFilter, out var unitNames);
-            var objects = _store.GetObjects(include, unitNames, request.SearchDate);
+            var objects = _store.GetObjects(include, unitNames, EndOfDay(request.SearchDate));
             return new extReadAllObjectsHeaderResponse
             {
                 syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),

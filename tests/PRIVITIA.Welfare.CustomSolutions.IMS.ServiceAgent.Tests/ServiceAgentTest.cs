@@ -27,7 +27,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
             {
                 "person p1 Anna Andersson", "person p2 Bo Berg", "person p3 Cecilia Carlsson", "person p4 David Dahl",
                 "group g1 Klass 7A", "group g2 Schackklubben", "group g3 Exempel testskola",
-                "member g1 p1 2025-08-15", "member g1 p2 2025-08-15", "member g2 p1 2025-09-01",
+                "member g1 p1 2025-08-15", "member g1 p2 2025-08-15", "member g2 p1 2025-09-01T08:00",
                 "member g2 p2 2026-02-10", "member g3 p3 2026-02-01", "member g3 p4 2026-03-02"
             });
         }
@@ -164,7 +164,8 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
         [TestMethod]
         public void ReadAllMembershipsReadsThoseStartedByTheSearchDate()
         {
-            var memberships = _agent.ReadAllMemberships(new DateTime(2026, 1, 1), Students, Students, new readOptions(), Units(unitFilterType.Exclude));
+            // g2/p1 changed at 08:00 on the search date: as at that date takes the whole day
+            var memberships = _agent.ReadAllMemberships(new DateTime(2025, 9, 1), Students, Students, new readOptions(), Units(unitFilterType.Exclude));
 
             CollectionAssert.AreEquivalent(new[] { "g1/p1", "g1/p2", "g2/p1" },
                 memberships.Select(m => m.groupSourcedId_identifier + "/" + m.memberSourcedId_identifier).ToArray());
