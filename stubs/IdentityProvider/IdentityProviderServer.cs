@@ -37,10 +37,11 @@ namespace IdentityProvider
             AddEndpoint(typeof(IArtifactService3), "ArtifactService2", null);
             // TokenService: <address>/TokenService, then /TokenService for the contract
             AddEndpoint(typeof(ITokenService), "TokenService/TokenService", hmacKey);
+            // 016's LoginHelper gives it mak://<mak>/IdentityFactory as its address; registered before the shorter
+            // address, as Mono hands a request to the first endpoint whose address is a prefix of it
+            AddEndpoint(typeof(IIdentityFactory), "IdentityFactory/IdentityFactory", hmacKey);
             // IdentityFactory: <address>/IdentityFactory and, for ExistsIdentity, /IdentityFactory2
             AddEndpoint(typeof(IIdentityFactory), "IdentityFactory", hmacKey);
-            // 016's LoginHelper gives it mak://<mak>/IdentityFactory as its address
-            AddEndpoint(typeof(IIdentityFactory), "IdentityFactory/IdentityFactory", hmacKey);
             AddEndpoint(typeof(IIdentityFactory2), "IdentityFactory2", hmacKey);
             // IdentityAuthorityService: <address>/IdentityAuthority
             AddEndpoint(typeof(IIdentityAuthority), "IdentityAuthority", null);

@@ -78,12 +78,18 @@ namespace IdentityProvider
             return Scrambler.Scramble(kind + "0" + Mak + "0" + Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Keeps the properties under a new identity key; a principal is the same, marked as such.</summary>
+        /// <summary>
+        /// Keeps the properties under a new identity key, with the domain it is made for as its Domain unless one is
+        /// given, so that its token names the domain; a principal is the same, marked as such.
+        /// </summary>
         public string CreateIdentity(string domainId, Dictionary<string, string> properties, bool principal)
         {
             var key = NewKey(principal ? "P" : "I");
+            var kept = new Dictionary<string, string>(properties ?? new Dictionary<string, string>());
+            if (!string.IsNullOrEmpty(domainId) && !kept.ContainsKey("Domain"))
+                kept["Domain"] = domainId;
             lock (_lock)
-                _identities[key] = new Identity { DomainId = domainId, IsPrincipal = principal, Properties = new Dictionary<string, string>(properties ?? new Dictionary<string, string>()) };
+                _identities[key] = new Identity { DomainId = domainId, IsPrincipal = principal, Properties = kept };
             return key;
         }
 
