@@ -1,7 +1,8 @@
 /*
  * Builds the claims of a user from an identity provider token: name and upn (the token's UserId,
- * else its identity key), identity key, domain, person id and roles, plus, unless left out, the
- * claims of the token's domain. All claims carry the factory's issuer and appear once.
+ * else its identity key), identity key (under 009's and 001's claim types, as their readers look for it),
+ * domain, person id and roles, plus, unless left out, the claims of the token's domain. All claims
+ * carry the factory's issuer and appear once.
  */
 using System.Collections.Generic;
 using System.Globalization;
@@ -92,6 +93,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
             yield return new Claim(ClaimTypes.Name, userId);
             yield return new Claim(ClaimTypes.Upn, userId);
             yield return new Claim(IdentityKeyClaimType, _token.IdentityKey);
+            yield return new Claim(WEClaimTypes.IdentityKey, _token.IdentityKey);
             yield return new Claim(WEClaimTypes.PersonId, Property(SecurityDefinitions.PersonId) ?? string.Empty);
             foreach (string role in _token.Roles)
             {
