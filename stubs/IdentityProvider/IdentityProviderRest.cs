@@ -101,11 +101,16 @@ namespace IdentityProvider
                 lines.AddRange(token.Roles.Select((r, i) => "Role_" + (i + 1) + "=" + r));
         }
 
+        private static readonly string[] Routes = { "Ping", "CreateArtifact", "ResolveArtifact", "Authenticate", "CreateAccessToken", "CreateRefreshToken",
+            "VerifyAccessToken", "VerifyRefreshToken", "CreateIdentity", "CreatePrincipal", "RemoveIdentity", "ExistsIdentity" };
+
         /// <summary>Fills the answer lines for the route and returns the HTTP status.</summary>
         private int Answer(string[] parts, HttpListenerRequest request, string body, List<string> lines)
         {
             var query = request.QueryString;
             lines.Add("Status=200");
+            // a route's name in any case, as the service's page takes it (001's AuthDataFactory asks for "createartifact")
+            parts[0] = Routes.FirstOrDefault(r => r.Equals(parts[0], StringComparison.OrdinalIgnoreCase)) ?? parts[0];
             switch (parts[0])
             {
                 case "Ping":

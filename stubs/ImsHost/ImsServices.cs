@@ -212,7 +212,7 @@ namespace ImsHost
             return new extReadUpdatedMembershipsHeaderResponse
             {
                 syncResponseHeaderInfo = Status(request.syncRequestHeaderInfo?.messageIdentifier, true),
-                StartedMemberships = _store.GetMemberships(include, unitNames, request.SearchFromDate, request.SearchToDate),
+                StartedMemberships = _store.GetMemberships(include, unitNames, request.SearchFromDate, EndOfDay(request.SearchToDate)),
                 ChangedMemberships = new MembershipDType[0],
                 EndedMemberships = new MembershipDType[0]
             };

@@ -6,7 +6,9 @@
 //   api/syslog/administration/v1/delete, api/auditlog/browse/v1/..., api/apilog/browse/v1/...;
 // - the identity provider's REST/V1/IdentityProvider.aspx/createartifact/<identityKey>/<n>, which the readers'
 //   AuthDataFactory calls (through the meta address mak://clyde) for the artifact they send as
-//   "Authorization: Artifact <a>"; the authenticated readers' routes accept only artifacts issued here (else 401).
+//   "Authorization: Artifact <a>"; the authenticated readers' routes accept only artifacts issued here (else 401),
+//   or, when it is given the identity provider's address (IdentityProvider), those that the identity provider
+//   resolves (its REST ResolveArtifact), so that mak://clyde may name the identity provider itself.
 // A filter or body that cannot be read answers 400 Bad Request, an unknown item 404 Not Found.
 using System;
 using System.Collections.Concurrent;
@@ -35,6 +37,9 @@ namespace LogService
 
         public LogStore Store { get; } = new LogStore();
         public string Url { get; }
+
+        /// <summary>The identity provider's root address (http://host:port/), or null: artifacts are issued here.</summary>
+        public string IdentityProvider { get; set; }
 
         public LogServer(int port)
         {
@@ -295,10 +300,28 @@ namespace LogService
         {
             var header = request.Headers["Authorization"] ?? string.Empty;
             string identityKey;
-            if (header.StartsWith("Artifact ") && _artifacts.TryGetValue(header.Substring("Artifact ".Length).Trim(), out identityKey))
+            var artifact = header.StartsWith("Artifact ") ? header.Substring("Artifact ".Length).Trim() : null;
+            if (artifact != null && (IdentityProvider == null ? _artifacts.TryGetValue(artifact, out identityKey) : Resolves(artifact)))
                 return true;
             Text(response, HttpStatusCode.Unauthorized, "an artifact issued by this service is needed");
             return false;
+        }
+
+        private bool Resolves(string artifact)
+        {
+            var request = WebRequest.Create(IdentityProvider.TrimEnd('/') + "/REST/V1/IdentityProvider.aspx/ResolveArtifact/" + Uri.EscapeDataString(artifact));
+            request.Method = "POST";
+            request.ContentLength = 0;
+            try
+            {
+                using (request.GetResponse())
+                    return true;
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                e.Response.Dispose();
+                return false;
+            }
         }
 
         // ---------------- reading and writing

@@ -19,8 +19,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Tests
     /// Public.Address.clyde, meta domain and PCC.Ciceron.SecurityDomain) against the IdentityProvider stand-in, found
     /// through a file:// meta source, over WCF and over REST (the feature System_UseRestIpService); then the context
     /// it gives to the log pages, whose browser (built as 017's GatewayFactory builds it) lists the LogService
-    /// stand-in's domains. That stand-in issues the artifacts it takes itself, so for the log pages
-    /// Public.Address.clyde points at it, as the Control Center's start points the configuration anew after the login.
+    /// stand-in's domains with an artifact of the identity provider, which the log service has it resolve.
     /// </summary>
     [TestClass]
     public class LoginHelperTest
@@ -48,19 +47,19 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Tests
             store.AddUser("anna", "secret", new[] { "Reader", Role });
             store.AddUser("bo", "secret", new[] { "Reader" });
             _idp = new IdentityProviderServer(FreePort(), store, hmacKey);
-            _logService = new LogServer(FreePort());
+            _logService = new LogServer(FreePort()) { IdentityProvider = new Uri(_idp.Url).GetLeftPart(UriPartial.Authority) };
             _logService.Store.AddSysLog(new[] { new SysLogItem { Domain = MetaDomain, Source = "Titan", Message = "started", LogTime = DateTime.Now } });
 
             _directory = Path.Combine(Path.GetTempPath(), "logintest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_directory);
-            foreach (var name in new[] { "wcf", "rest", "log" })
+            foreach (var name in new[] { "wcf", "rest" })
             {
                 File.WriteAllText(Path.Combine(_directory, name + ".xml"), @"<Meta>
   <Common><Services><SysLog><SysLogServiceUri>file://dev/null</SysLogServiceUri></SysLog>
     <IdentityProvider><Hmac><Key>" + hmacKey + @"</Key></Hmac></IdentityProvider></Services>
     <Features><System_UseRestIpService>" + (name == "rest" ? "true" : "false") + @"</System_UseRestIpService></Features></Common>
   <PCC><Ciceron><SecurityDomain>TSS</SecurityDomain></Ciceron></PCC>
-  <Public><Address><clyde>" + (name == "log" ? _logService.Url + IdentityProviderServer.ServicePath : _idp.Url) + "</clyde><log_service>" + _logService.Url + @"</log_service></Address></Public>
+  <Public><Address><clyde>" + _idp.Url + "</clyde><log_service>" + _logService.Url + @"</log_service></Address></Public>
 </Meta>");
             }
         }
@@ -99,7 +98,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Tests
             Assert.AreEqual("TSS", context.Properties["CiceronSecurityDomain"]);
             Assert.AreEqual(MetaDomain, context.CurrentDomain.DomainId);
 
-            UseMeta("log");
             var logService = ConfigurationManager.GetReader(context.CurrentDomain).ReadUri("Public.Address.log_service");
             var browser = new SysLogBrowserRestClient(logService, "PRIVITIA.Welfare.LifecareInstaller.LogBrowser.TSSIDP", context);
             CollectionAssert.AreEqual(new[] { MetaDomain }, browser.GetDomains());
