@@ -60,7 +60,7 @@ namespace ImsHost
                 }
                 var include = parts[3 + dates] == "inc";
                 var units = parts[4 + dates].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                var end = to.AddDays(1).AddTicks(-1);
+                var end = ImsServices.EndOfDay(to);
                 var body = new MemoryStream();
                 var writer = new StreamWriter(body, new UTF8Encoding(false));
                 if (kind == "all")

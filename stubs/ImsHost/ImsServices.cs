@@ -165,7 +165,7 @@ namespace ImsHost
         }
 
         /// <summary>The end of the day of a date, so that a read "as at" it gives what changed during that day too.</summary>
-        private static DateTime EndOfDay(DateTime date) => date.Date.AddDays(1).AddTicks(-1);
+        internal static DateTime EndOfDay(DateTime date) => date.Date.AddDays(1).AddTicks(-1);
 
         /// <summary>The request's unit filter: include or exclude the units named; no filter excludes none.</summary>
         private static bool Include(unitFilter filter, out string[] unitNames)
