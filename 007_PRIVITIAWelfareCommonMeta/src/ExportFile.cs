@@ -34,9 +34,15 @@ namespace PRIVITIA.Welfare.Common.Meta
 		{
 			List<string> lines = new List<string>();
 			foreach (MetaKey metaKey in metaKeys)
-				lines.Add(string.Join("|", "AddMetaKey", metaKey.Key, metaKey.Type.ToString(), metaKey.Binding.ToString(),
-					metaKey.HasCulture ? "Local" : "Global", metaKey.ValueRealm.ToString()));
+				lines.Add(MetaKeyLine(metaKey));
 			return Write(lines);
+		}
+
+		/// <summary>The script line that adds the meta key: "AddMetaKey|key|type|binding|Local or Global|realm".</summary>
+		public static string MetaKeyLine(MetaKey metaKey)
+		{
+			return string.Join("|", "AddMetaKey", metaKey.Key, metaKey.Type.ToString(), metaKey.Binding.ToString(),
+				metaKey.HasCulture ? "Local" : "Global", metaKey.ValueRealm.ToString());
 		}
 
 		private MetaServiceResult Write(List<string> lines)

@@ -262,7 +262,7 @@ namespace MetaService
                 return Lines(values.Select(v => v.Key + "," + v.Value));
             var verb = call.Domain == MetaStore.SystemDomainId ? "AddSystemValue" : "AddDomainValue";
             var keys = call.Format == ConfigurationValueFormat.MetaScript ? values.Select(v => Store.MetaKeyOf(v.Key)).Distinct() : Enumerable.Empty<MetaKey>();
-            return Lines(keys.Select(AddMetaKey).Concat(values.Select(v => string.Join("|", verb, v.State, v.Culture, v.Key, v.Value))));
+            return Lines(keys.Select(ExportFile.MetaKeyLine).Concat(values.Select(v => string.Join("|", verb, v.State, v.Culture, v.Key, v.Value))));
         }
 
         string Schema(ValueCall call)
@@ -271,7 +271,7 @@ namespace MetaService
             var keys = Store.LoadMetaKeys(key == "*" ? null : key.EndsWith(".*") ? key.Substring(0, key.Length - 2) : key, ConfigurationValueType.Undefined, true);
             if (call.Format == ConfigurationValueFormat.Xml)
                 return Xml(keys.ToArray());
-            return Lines(keys.Select(k => call.Format == ConfigurationValueFormat.CSV ? k.Key + "," + k.Type : AddMetaKey(k)));
+            return Lines(keys.Select(k => call.Format == ConfigurationValueFormat.CSV ? k.Key + "," + k.Type : ExportFile.MetaKeyLine(k)));
         }
 
         /// <summary>
@@ -309,11 +309,6 @@ namespace MetaService
             lines.AddRange(inside[false].Select(i => Agents.ItemResult.RuleViolation + " | " + i.Item.Key + " | Not below " + call.Key));
             lines.AddRange(Store.SaveChangeSet(domainId, inside[true].Select(i => new Agents.StateListItemOfConfigurationValue { Item = i.Item, State = i.State }))
                 .Select(i => i.Result + " | " + i.Item.Key + " | " + i.ResultMessage));
-        }
-
-        static string AddMetaKey(MetaKey k)
-        {
-            return string.Join("|", "AddMetaKey", k.Key, k.Type, k.Binding, k.HasCulture ? "Local" : "Global", k.ValueRealm);
         }
 
         static string Lines(IEnumerable<string> lines)
