@@ -101,28 +101,25 @@ namespace IdentityProvider
                 lines.AddRange(token.Roles.Select((r, i) => "Role_" + (i + 1) + "=" + r));
         }
 
-        private static readonly string[] Routes = { "Ping", "CreateArtifact", "ResolveArtifact", "Authenticate", "CreateAccessToken", "CreateRefreshToken",
-            "VerifyAccessToken", "VerifyRefreshToken", "CreateIdentity", "CreatePrincipal", "RemoveIdentity", "ExistsIdentity" };
-
         /// <summary>Fills the answer lines for the route and returns the HTTP status.</summary>
         private int Answer(string[] parts, HttpListenerRequest request, string body, List<string> lines)
         {
             var query = request.QueryString;
             lines.Add("Status=200");
             // a route's name in any case, as the service's page takes it (001's AuthDataFactory asks for "createartifact")
-            parts[0] = Routes.FirstOrDefault(r => r.Equals(parts[0], StringComparison.OrdinalIgnoreCase)) ?? parts[0];
-            switch (parts[0])
+            var route = parts[0].ToLowerInvariant();
+            switch (route)
             {
-                case "Ping":
+                case "ping":
                     return 200;
-                case "CreateArtifact":
+                case "createartifact":
                     var artifacts = _store.CreateArtifacts(Part(parts, 1), Number(parts, 2), parts.Length > 3 ? Number(parts, 3) : 0);
                     lines.AddRange(artifacts.Select((a, i) => "Artifact_" + (i + 1) + "=" + a));
                     return 200;
-                case "ResolveArtifact":
+                case "resolveartifact":
                     AddToken(lines, _store.ResolveArtifact(Part(parts, 1)), true);
                     return 200;
-                case "Authenticate":
+                case "authenticate":
                     var credentials = Values(body, "Credential_");
                     string method;
                     Values(body, "Property_").TryGetValue("Method", out method);
@@ -130,23 +127,23 @@ namespace IdentityProvider
                     lines[0] = "AuthStatus=" + authentication.Status;
                     lines.AddRange(authentication.UserProperties.Select(p => "Property_" + p.Key + "=" + p.Value));
                     return 200;
-                case "CreateAccessToken":
-                case "CreateRefreshToken":
+                case "createaccesstoken":
+                case "createrefreshtoken":
                     var lifetime = TimeSpan.FromSeconds(double.Parse(Part(parts, 2) ?? "0", CultureInfo.InvariantCulture));
-                    lines.Add("IdentityKey=" + _store.CreateToken(query["domain"], Part(parts, 1), lifetime, Values(body, "Property_"), Part(parts, 3), parts[0] == "CreateRefreshToken"));
+                    lines.Add("IdentityKey=" + _store.CreateToken(query["domain"], Part(parts, 1), lifetime, Values(body, "Property_"), Part(parts, 3), route == "createrefreshtoken"));
                     return 200;
-                case "VerifyAccessToken":
-                case "VerifyRefreshToken":
-                    AddToken(lines, _store.VerifyToken(body, query["Domain"], query["Token.Scope"], query["Token.ClientId"], parts[0] == "VerifyRefreshToken"), false);
+                case "verifyaccesstoken":
+                case "verifyrefreshtoken":
+                    AddToken(lines, _store.VerifyToken(body, query["Domain"], query["Token.Scope"], query["Token.ClientId"], route == "verifyrefreshtoken"), false);
                     return 200;
-                case "CreateIdentity":
-                case "CreatePrincipal":
-                    lines.Add("IdentityKey=" + _store.CreateIdentity(query["domain"], Values(body, "Property_"), parts[0] == "CreatePrincipal"));
+                case "createidentity":
+                case "createprincipal":
+                    lines.Add("IdentityKey=" + _store.CreateIdentity(query["domain"], Values(body, "Property_"), route == "createprincipal"));
                     return 200;
-                case "RemoveIdentity":
+                case "removeidentity":
                     _store.RemoveIdentity(Part(parts, 1));
                     return 200;
-                case "ExistsIdentity":
+                case "existsidentity":
                     if (_store.ExistsIdentity(Part(parts, 1)))
                         return 200;
                     lines.Clear();
