@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -109,6 +110,133 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
             }).ToList();
 
             Assert.AreEqual(0, missing.Count, "no CommandParameter: " + string.Join(", ", missing));
+        }
+
+        // Each view against its view model as 015's, 016's and 017's sources declare them: every step of a binding's
+        // path is a property of the type of the step before (inside an item template, of the item type), no DataGrid
+        // lists strings (its one generated column would show their Length) and every ComboBox sets what is chosen.
+        [TestMethod]
+        public void EveryViewBindsWhatItsViewModelHas_ShowsStringsAsText_AndItsComboBoxesSetTheChoice()
+        {
+            var types = SourceTypes("015_PRIVITIAWelfareLifecareInstaller", Gui, ControlCenter);
+            var faults = new List<string>();
+            var views = Directory.GetFiles(Path.Combine(RepositoryRoot, ControlCenter, "src", "Views"), "*View.xaml")
+                .Concat(new[] { Path.Combine(RepositoryRoot, ControlCenter, "src", "MainWindow.xaml") });
+            foreach (var view in views)
+            {
+                var name = Path.GetFileNameWithoutExtension(view);
+                var viewModel = name == "MainWindow" ? "ApplicationViewModel" : name + "Model";
+                CheckBindings(XDocument.Load(view).Root, viewModel, viewModel, types, Path.GetFileName(view), faults);
+            }
+
+            Assert.AreEqual(0, faults.Count, string.Join("; ", faults));
+        }
+
+        private static void CheckBindings(XElement element, string context, string viewModel, Dictionary<string, SourceType> types, string view, List<string> faults)
+        {
+            string itemType = null;
+            foreach (var attribute in element.Attributes())
+            {
+                var binding = Regex.Match(attribute.Value, @"^\{Binding\s*(?:Path=)?([\w.]*)(.*)\}$");
+                if (!binding.Success) continue;
+                var path = binding.Groups[1].Value;
+                var type = context;
+                if (binding.Groups[2].Value.Contains("RelativeSource"))
+                {
+                    if (!path.StartsWith("DataContext.") || !binding.Groups[2].Value.Contains("AncestorType=UserControl")) continue;
+                    type = viewModel;
+                    path = path.Substring("DataContext.".Length);
+                }
+                else if (Regex.IsMatch(binding.Groups[2].Value, @"\b(?:ElementName|Source)=")) continue;
+
+                foreach (var step in path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (type == null || !types.ContainsKey(type)) break;
+                    var next = PropertyType(types, type, step);
+                    if (next == string.Empty) faults.Add(view + ": " + type + " has no " + step);
+                    type = string.IsNullOrEmpty(next) ? null : next;
+                }
+
+                if (attribute.Name.LocalName != "ItemsSource") continue;
+                itemType = ItemType(type);
+                if (element.Name.LocalName == "DataGrid" && itemType == "string") faults.Add(view + ": DataGrid over strings " + path);
+                if (element.Name.LocalName == "ComboBox" && !element.Attributes().Any(a => Regex.IsMatch(a.Name.LocalName, "^(?:SelectedItem|SelectedValue|SelectedIndex|Text)$")))
+                    faults.Add(view + ": ComboBox sets nothing " + path);
+            }
+
+            var itemsHost = element.Attribute("ItemsSource") != null;
+            foreach (var child in element.Elements())
+            {
+                var inItems = itemsHost && child.Name.LocalName.StartsWith(element.Name.LocalName + ".");
+                CheckBindings(child, inItems ? itemType : context, viewModel, types, view, faults);
+            }
+        }
+
+        // A property's type as its declaration names it; "" when the type and every type it derives from are known and
+        // lack it; null when it may come from a type outside the sources.
+        private static string PropertyType(Dictionary<string, SourceType> types, string type, string property)
+        {
+            for (SourceType declared; types.TryGetValue(type, out declared); type = declared.Base)
+            {
+                string propertyType;
+                if (declared.Properties.TryGetValue(property, out propertyType)) return propertyType;
+                if (declared.Base == null) return string.Empty;
+            }
+            return Regex.IsMatch(type, "^I[A-Z]") ? string.Empty : null;
+        }
+
+        private static string ItemType(string collectionType)
+        {
+            var item = Regex.Match(collectionType ?? string.Empty, @"^(?:\w*(?:Collection|List|Enumerable)<(\w+)>|(\w+)\[\])$");
+            return item.Groups[1].Success ? item.Groups[1].Value : item.Groups[2].Success ? item.Groups[2].Value : null;
+        }
+
+        private class SourceType
+        {
+            public string Base;
+            public readonly Dictionary<string, string> Properties = new Dictionary<string, string>();
+        }
+
+        private static readonly Regex TypeDeclaration = new Regex(@"\bclass\s+(\w+)(?:<[^>{]*>)?\s*(?::\s*(?:[\w]+\.)*(\w+))?[^{;]*\{");
+
+        // The classes of the sources by name (partial ones joined): the first type each names after its colon,
+        // and its public properties outside its nested classes.
+        private static Dictionary<string, SourceType> SourceTypes(params string[] parts)
+        {
+            var types = new Dictionary<string, SourceType>();
+            foreach (var source in Sources(parts))
+            {
+                foreach (Match declaration in TypeDeclaration.Matches(source))
+                {
+                    var body = Block(source, declaration.Index + declaration.Length - 1);
+                    for (var nested = TypeDeclaration.Match(body, 1); nested.Success; nested = TypeDeclaration.Match(body, nested.Index + 1))
+                    {
+                        var open = nested.Index + nested.Length - 1;
+                        body = body.Remove(open, Block(body, open).Length).Insert(open, ";");
+                    }
+
+                    SourceType type;
+                    if (!types.TryGetValue(declaration.Groups[1].Value, out type)) types[declaration.Groups[1].Value] = type = new SourceType();
+                    if (declaration.Groups[2].Success) type.Base = declaration.Groups[2].Value;
+                    foreach (Match property in Regex.Matches(body, @"\bpublic\s+(?:(?:override|virtual|new|static|abstract)\s+)*(?:[\w]+\.)*([\w]+(?:<[\w.,\s<>]*>)?(?:\[\])?)\??\s+(\w+)\s*(?:\{|=>)"))
+                    {
+                        type.Properties[property.Groups[2].Value] = property.Groups[1].Value;
+                    }
+                }
+            }
+            return types;
+        }
+
+        // From an opening brace to the one that closes it.
+        private static string Block(string source, int open)
+        {
+            var depth = 0;
+            for (var i = open; i < source.Length; i++)
+            {
+                if (source[i] == '{') depth++;
+                else if (source[i] == '}' && --depth == 0) return source.Substring(open, i - open + 1);
+            }
+            return source.Substring(open);
         }
 
         // The Name a page view model gives itself (its resource key, and "<Name>Page" its template's key).
