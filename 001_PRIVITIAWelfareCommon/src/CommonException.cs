@@ -113,6 +113,7 @@ namespace PRIVITIA.Welfare.Common
 
 		protected CommonException(SerializationInfo info, StreamingContext context):base(info, context) {
 			ErrorId = info.GetInt32("ErrorCode");
+			m_correlationId = info.GetString("CorrelationId");
 		}
 		
 		public override void GetObjectData(SerializationInfo info, StreamingContext context) {
