@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace PRIVITIA.Welfare.Common.Configuration
 {
@@ -75,6 +76,13 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
 			host = uri.Host;
 
+			// An address chain that leads back to a host already visited cannot be resolved
+			if (depth == 0 && HasCycle(host))
+			{
+				resultUri = null;
+				return false;
+			}
+
 			if (uri.LocalPath != "/")
 				localPath = uri.LocalPath;
 
@@ -86,6 +94,25 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			}
 
 			return TryRead(new Uri(address, UriKind.RelativeOrAbsolute), out resultUri, ++depth);
+		}
+
+		private bool HasCycle(string host)
+		{
+			HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			string current = host;
+			while (current != null)
+			{
+				if (!seen.Add(current))
+					return true;
+
+				string address = m_reader.ReadString("Public.Address." + current);
+				Uri next;
+				if (string.IsNullOrEmpty(address) || !Uri.TryCreate(address, UriKind.Absolute, out next) || next.Scheme != "mak")
+					return false;
+
+				current = next.Host;
+			}
+			return false;
 		}
 	}
 }
