@@ -64,7 +64,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
 		public bool ContainsKey( string key )
 		{
-			return key == Key || _nodeStates.ContainsKey( key ) || _values.ContainsKey( key );
+			return string.Equals( key, Key, StringComparison.InvariantCultureIgnoreCase ) || _nodeStates.ContainsKey( key ) || _values.ContainsKey( key );
 		}
 
 		public bool ContainsNodeState(string key)
@@ -102,7 +102,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		{
 			string[] parts = name.Split( '.' );
 
-			if ( parts[ 0 ] != Key ) { return null; }
+			if ( ! string.Equals( parts[ 0 ], Key, StringComparison.InvariantCultureIgnoreCase ) ) { return null; }
 
 			if ( parts.Length == 1 ) { return _nodeStructure; }
 
@@ -134,7 +134,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 	{
 		string[] parts = key.Split( '.' );
 
-		if ( parts[ 0 ] != Key ) { return; }
+		if ( ! string.Equals( parts[ 0 ], Key, StringComparison.InvariantCultureIgnoreCase ) ) { return; }
 
 		BulkConfigurationTreeNode node = _nodeStructure;
 
