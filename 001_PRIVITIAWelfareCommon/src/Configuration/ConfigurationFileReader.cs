@@ -32,7 +32,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
         }
 
         private static bool MissedKeyMatch(MissedListKey missedListKey, string metaKey) {
-            return metaKey.StartsWith(missedListKey.Key);
+            return metaKey == missedListKey.Key || metaKey.StartsWith(missedListKey.Key + ".");
         }
         #endregion
     
