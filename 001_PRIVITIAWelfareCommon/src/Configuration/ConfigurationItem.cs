@@ -126,7 +126,23 @@ namespace PRIVITIA.Welfare.Common.Configuration
         IEnumerator<ConfigurationItem> IEnumerable<ConfigurationItem>.GetEnumerator()
         {
             Reset();
-            return this;
+            return EnumerateItems();
+        }
+
+        /// <summary>
+        /// enumerates the child items with its own index
+        /// </summary>
+        private IEnumerator<ConfigurationItem> EnumerateItems()
+        {
+            try
+            {
+                for (int i = 0; i < _items.Count; i++)
+                    yield return _items[i];
+            }
+            finally
+            {
+                Close();
+            }
         }
 
         /// <summary>
@@ -162,7 +178,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
         /// </summary>
         object IEnumerator.Current
         {
-            get { return this; }
+            get { return Current; }
         }
         /// <summary>
         /// increments the current item
