@@ -224,7 +224,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
         private bool MissedKeyMatch(MissedListKey missedListKey, string metaKey)
         {
-            if (metaKey.StartsWith(missedListKey.Key))
+            if (metaKey == missedListKey.Key || metaKey.StartsWith(missedListKey.Key + ".", StringComparison.Ordinal))
             {
                 return true;
             }
