@@ -41,8 +41,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		{
 			string prefix = GetPrefix(key);
 
-			Dictionary<string, BulkConfigurationNode> bulkNodes =
-				_cache.Get(prefix, p => ReadPrefix(domainId, p));
+			Dictionary<string, BulkConfigurationNode> bulkNodes = GetBulkNodes( domainId, prefix );
 
 			return bulkNodes.ContainsKey(domainId) && ContainsKey(bulkNodes[domainId], key, prefix) ||
 				   Fallback && bulkNodes.ContainsKey("*") && ContainsKey(bulkNodes["*"], key, prefix);
@@ -62,8 +61,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 		{
 			string prefix = GetPrefix( key );
 
-			Dictionary<string, BulkConfigurationNode> bulkNodes =
-				_cache.Get( prefix, p => ReadPrefix( domainId, p ) );
+			Dictionary<string, BulkConfigurationNode> bulkNodes = GetBulkNodes( domainId, prefix );
 
 			BulkConfigurationNode systemBulkNode = ( Fallback || domainId == "*" ) && bulkNodes.ContainsKey( "*" ) ?
 				bulkNodes[ "*" ] :
@@ -89,6 +87,23 @@ namespace PRIVITIA.Welfare.Common.Configuration
 				// undefined node state overrules everything!
 			       ? CreateConfigurationNodeItem( key, systemBulkNode, domainBulkNode )
 				   : domainBulkNode.TryGetValue( key, out IConfigurationItem item ) ? (ConfigurationItem)item : (ConfigurationItem)systemBulkNode[ key ];
+		}
+
+		Dictionary<string, BulkConfigurationNode> GetBulkNodes( string domainId, string prefix )
+		{
+			Dictionary<string, BulkConfigurationNode> bulkNodes =
+				_cache.Get( prefix, p => ReadPrefix( domainId, p ) );
+
+			// a file holds the same values for every domain, but the cache entry has only the domain that first read it
+			if ( ! bulkNodes.ContainsKey( domainId ) && ConfigurationClient.IsFileOrResource( MetaServiceUri.Scheme ) )
+			{
+				foreach ( KeyValuePair<string, BulkConfigurationNode> pair in ReadPrefix( domainId, prefix ) )
+				{
+					bulkNodes[ pair.Key ] = pair.Value;
+				}
+			}
+
+			return bulkNodes;
 		}
 
 		ConfigurationNodeItem CreateConfigurationNodeItem( string key, BulkConfigurationNode system,
@@ -150,7 +165,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
 			foreach ( string prefix in _cache.Keys )
 			{
-				systemNodes[ prefix ] = _cache.Get( prefix, p => ReadPrefix( domainId, p ) )[ "*" ];
+				if ( _cache.Get( prefix, p => ReadPrefix( domainId, p ) ).TryGetValue( "*", out BulkConfigurationNode systemNode ) )
+				{
+					systemNodes[ prefix ] = systemNode;
+				}
 			}
 
 			IEnumerable<ConfigurationNodeItem> children =
