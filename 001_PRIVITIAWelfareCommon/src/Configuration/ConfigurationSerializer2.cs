@@ -114,15 +114,26 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			ConfigurationSerializer2 reflectionSerializer = new ConfigurationSerializer2(_configurationManager, _domainId);
 			foreach (object item in collection) {
 				string listItemKey = string.Format("{0}.{1}", key, idx++);
-				reflectionSerializer.SerializeRaw(changeSet, listItemKey, item);
+				if (item is string) {
+					changeSet.Add(new ConfigurationValue {
+						Key = listItemKey,
+						Value = (string)item,
+						State = Contracts.MetaService.V1.State.Hidden,
+						Culture = "*-*"
+					});
+				} else {
+					reflectionSerializer.SerializeRaw(changeSet, listItemKey, item);
+				}
 			}
 		}
 		private static void SerializeValue(ICollection<ConfigurationValue> changeSet, string key, object t, PropertyInfo propertyInfo) {
 			object val = propertyInfo.GetValue(t, null);
 			if (val == null && propertyInfo.PropertyType == typeof(DateTime?)) {
 				val = string.Empty;
-			} else if (val != null && propertyInfo.PropertyType == typeof(DateTime)) {
+			} else if (val is DateTime) {
 				val = ((DateTime)val).ToString("o");
+			} else if (val is double) {
+				val = ((double)val).ToString(CultureInfo.InvariantCulture);
 			}
 			ConfigurationValue item = new ConfigurationValue {
 				Key = key,
