@@ -139,7 +139,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
             foreach (var o in collection)
             {
-                serializer.SerializeRaw(changeSet, key + '.' + listIndex.ToString(), o);
+                if (listItemType == typeof(string))
+                    changeSet.Add(new ServiceAgents.ConfigurationValue { Key = key + '.' + listIndex.ToString(), Value = (string)o, State = Contracts.MetaService.V1.State.Hidden, Culture = "*-*" });
+                else
+                    serializer.SerializeRaw(changeSet, key + '.' + listIndex.ToString(), o);
 
                 ++listIndex;
             }
@@ -150,7 +153,8 @@ namespace PRIVITIA.Welfare.Common.Configuration
             ServiceAgents.ConfigurationValue configurationValue = new ServiceAgents.ConfigurationValue();
 
             configurationValue.Key = key;
-            configurationValue.Value = propertyInfo.GetValue(t, null).ToString();
+            object value = propertyInfo.GetValue(t, null);
+            configurationValue.Value = value != null ? value.ToString() : null;
             configurationValue.State = Contracts.MetaService.V1.State.Hidden;
             configurationValue.Culture = "*-*";            
 
