@@ -216,6 +216,18 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
                 };
             }
 
+            if (obj is StateListItemOfConfigurationValueSurrogate)
+            {
+                var obj2 = (StateListItemOfConfigurationValueSurrogate)obj;
+                return new StateListItemOfConfigurationValue
+                {
+                    Item = obj2.Item,
+                    Result = (ItemResult)Enum.Parse(typeof(ItemResult), obj2.Result),
+                    ResultMessage = obj2.ResultMessage,
+                    State = (ItemState)Enum.Parse(typeof(ItemState), obj2.State),
+                };
+            }
+
             if (obj is ConfigurationValueTinySurrogate)
             {
                 var obj2 = (ConfigurationValueTinySurrogate)obj;
