@@ -222,6 +222,17 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
                     Value = configurationValueSurrogate.Value
                 };
             }
+            StateListItemOfConfigurationValueSurrogate stateListItemOfConfigurationValueSurrogate = obj as StateListItemOfConfigurationValueSurrogate;
+            if (stateListItemOfConfigurationValueSurrogate != null)
+            {
+                return new StateListItemOfConfigurationValue
+                {
+                    Item = stateListItemOfConfigurationValueSurrogate.Item,
+                    Result = (ItemResult)Enum.Parse(typeof(ItemResult), stateListItemOfConfigurationValueSurrogate.Result),
+                    ResultMessage = stateListItemOfConfigurationValueSurrogate.ResultMessage,
+                    State = (ItemState)Enum.Parse(typeof(ItemState), stateListItemOfConfigurationValueSurrogate.State)
+                };
+            }
             ConfigurationValueTinySurrogate configurationValueTinySurrogate = obj as ConfigurationValueTinySurrogate;
 
             if (configurationValueTinySurrogate != null)
