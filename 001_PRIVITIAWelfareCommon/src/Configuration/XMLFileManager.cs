@@ -195,7 +195,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
             {
                 // When the setting is absent, the new element always goes under the first
                 // installation beneath this fixed path, whatever prefix the key has; an existing
-                // setting is left unchanged and the file is not saved.
+                // setting has its value replaced and the file is saved.
                 XmlNode installations = doc.SelectSingleNode("//Configuration/Common/Web/Installations");
 
                 // A missing Installations node throws here. With no children, nothing is added but
@@ -214,23 +214,40 @@ namespace PRIVITIA.Welfare.Common.Configuration
                         XmlNode applications = doc.SelectSingleNode("//Configuration/Common/Web/Installations/" + instName + "/Applications"); ;
                         XmlElement newTopNode = doc.CreateElement(topAppName);
                         // appSetting can contain dots, for example "AppSettings.conStr", and then
-                        // becomes one element with that dotted name rather than nested elements.
-                        XmlElement newChildNode = doc.CreateElement(appSetting);
+                        // becomes nested elements, one per dotted segment.
+                        XmlNode newChildNode = EnsurePath(doc, newTopNode, appSetting);
                         newChildNode.InnerText = value;
 
-                        newTopNode.AppendChild(newChildNode);
                         applications.AppendChild(newTopNode);
                     }
                     else
                     {
-                        XmlElement newChildNode = doc.CreateElement(appSetting);
+                        XmlNode newChildNode = EnsurePath(doc, topNode, appSetting);
                         newChildNode.InnerText = value;
-                        topNode.AppendChild(newChildNode);
                     }
                 }
 
                 doc.Save(m_filePath);
             }
+            else
+            {
+                node.InnerText = value;
+                doc.Save(m_filePath);
+            }
+        }
+
+        private static XmlNode EnsurePath(XmlDocument doc, XmlNode parent, string path)
+        {
+            foreach (string name in path.Split('.'))
+            {
+                XmlNode child = parent.SelectSingleNode(name);
+                if (child == null)
+                {
+                    child = parent.AppendChild(doc.CreateElement(name));
+                }
+                parent = child;
+            }
+            return parent;
         }
 
         /// <summary>
