@@ -7,6 +7,7 @@ namespace PRIVITIA.Welfare.Common.Contracts.LogService.V1
     [MessageContract]
     public class ReceiveSysLogItemsRequest
     {
+        [MessageBodyMember]
         public List<SysLogItem> Items { get; set; }
 
         public ReceiveSysLogItemsRequest()
