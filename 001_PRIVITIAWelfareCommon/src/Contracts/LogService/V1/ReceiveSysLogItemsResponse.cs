@@ -7,6 +7,7 @@ namespace PRIVITIA.Welfare.Common.Contracts.LogService.V1
     [MessageContract]
     public class ReceiveSysLogItemsResponse
     {
+        [MessageBodyMember]
         public List<SysLogItem> FailedItems { get; set; }
     }
 }
