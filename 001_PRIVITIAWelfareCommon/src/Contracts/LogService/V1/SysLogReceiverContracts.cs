@@ -7,6 +7,7 @@ namespace PRIVITIA.Welfare.Common.Contracts.LogService.V1
     [ServiceContract(Namespace = "http://PRIVITIA.Welfare.Common.LogService/V1")]
     public interface ISysLogReceiver
     {
+        [OperationContract]
         ReceiveSysLogItemsResponse Receive(ReceiveSysLogItemsRequest request);
     }
 
