@@ -10,7 +10,7 @@ namespace PRIVITIA.Welfare.Common.DataEncoding
     {
         private const string EscapedEmptyValues = "\\[]";
         private const string EscapedNullValue = "\\null";
-        private const string EncodedValuesPattern = "(?<=,|^(?<!\\\\,))(.*?)(?:,(?<!\\\\,)|$)";
+        private const string EncodedValuesPattern = "(?<=,|^)((?:\\\\.|[^\\\\,])*)(?:,|$)";
 
         public static string Encode(IEnumerable<string> values)
         {
