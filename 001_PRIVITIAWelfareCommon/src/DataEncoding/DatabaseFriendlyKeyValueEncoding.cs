@@ -7,7 +7,7 @@ namespace PRIVITIA.Welfare.Common.DataEncoding
 {
     public static class DatabaseFriendlyKeyValueEncoding
     {
-        private const string EncodedKeyValuePattern = @"\|(.*?)(?:=(?<!\\=))(.*?)(?:\|(?<!\\\|))";
+        private const string EncodedKeyValuePattern = @"\|((?:\\.|[^\\=])*?)=((?:\\.|[^\\|])*?)\|";
 
         public static string Encode(IEnumerable<KeyValuePair<string, string>> values)
         {
