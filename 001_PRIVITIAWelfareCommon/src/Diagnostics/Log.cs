@@ -27,7 +27,11 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 				int time = 100000;				
 				if (ConfigurationManager.AppSettings["WSTimeOut"] != null)
 				{
-					Int32.TryParse(ConfigurationManager.AppSettings["WSTimeOut"], out time);
+					int parsed;
+					if (Int32.TryParse(ConfigurationManager.AppSettings["WSTimeOut"], out parsed))
+					{
+						time = parsed;
+					}
 				}
 
 				return time;
@@ -67,9 +71,6 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
 			m_ws.UseDefaultCredentials = true;
 			m_ws.Credentials = System.Net.CredentialCache.DefaultCredentials;
-
-
-			m_throwWsExceptions = false;
 		}
 
 		/// <summary>
