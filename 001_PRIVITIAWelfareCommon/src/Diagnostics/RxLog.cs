@@ -13,6 +13,8 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
 		ExecutionContext m_executionContext;
 
+		private static bool s_preCreateHooked;
+		private static readonly object s_preCreateLock = new object();
 
 		public RxLog(string source, ExecutionContext context, Facility facility)
 		{
@@ -25,7 +27,14 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 				throw new ApplicationException("Execution Context is null");
 			}
 
-            SysLogBase.PreCreateLogItem += new SysLogBase.PreCreateLogItemDelegate(SysLog_PreCreateLogItem);
+            lock (s_preCreateLock)
+            {
+                if (!s_preCreateHooked)
+                {
+                    SysLogBase.PreCreateLogItem += new SysLogBase.PreCreateLogItemDelegate(SysLog_PreCreateLogItem);
+                    s_preCreateHooked = true;
+                }
+            }
 
 			m_sysLog = new SysLog(source, m_executionContext, facility, "Rexnet");
 		}
