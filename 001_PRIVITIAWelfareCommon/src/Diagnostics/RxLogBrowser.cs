@@ -35,7 +35,8 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             CustomBrowseLogItemsCompletedHandler handler = this.CustomBrowseLogItemsCompleted;
             if (handler != null)
             {
-                handler(this, new List<SysLogItem>(e.Result));
+                List<SysLogItem> items = (e.Error == null && !e.Cancelled) ? new List<SysLogItem>(e.Result) : new List<SysLogItem>();
+                handler(this, items);
             }
         }
 
