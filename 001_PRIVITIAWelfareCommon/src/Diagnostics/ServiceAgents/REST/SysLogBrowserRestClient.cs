@@ -118,7 +118,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
                 {"correlationId", correlationId}
             });
 
-            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var response = _webProxy.GetHttpWebResponse(request))
             using (var responseStream = response.GetResponseStream())
             {
                 var jsonSerializerSettings = new DataContractJsonSerializerSettings()
