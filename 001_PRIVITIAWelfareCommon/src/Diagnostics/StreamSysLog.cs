@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 
 namespace PRIVITIA.Welfare.Common.Diagnostics
 {
@@ -41,7 +42,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
         protected override string Report(string message, SysLogAgent.LogLevel level, Dictionary<string, string> information)
         {
-            string logId = string.Format("{0}-{1} ", _sessionId, _logId++);
+            string logId = string.Format("{0}-{1} ", _sessionId, Interlocked.Increment(ref _logId) - 1);
             string dateTime = DateTime.Now.ToString(_dateTimeFormat) + " ";
             StringBuilder sb = new StringBuilder();
             if (_writeLogId)
