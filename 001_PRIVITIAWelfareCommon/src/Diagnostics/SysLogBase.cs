@@ -382,7 +382,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
 		public string ReportNotice(string message, string subDomain, string content)
 		{
-            return SysLogDispatcher.Singleton.Add(this.Domain, this.SubDomain,
+            return SysLogDispatcher.Singleton.Add(this.Domain, subDomain,
 				this.Source, this.Facility, LogLevel.Notice, message, content, this.m_infoList);
 		}
 
@@ -395,7 +395,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
 		public string ReportInformation(string message, string subDomain, string content)
 		{
-            return SysLogDispatcher.Singleton.Add(this.Domain, this.SubDomain, this.Source, 
+            return SysLogDispatcher.Singleton.Add(this.Domain, subDomain, this.Source, 
 				this.Facility, LogLevel.Information, message, content, this.m_infoList);
 		}
 
