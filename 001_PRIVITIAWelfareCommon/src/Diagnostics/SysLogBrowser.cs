@@ -38,7 +38,8 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             BrowseLogItemsCompletedHandler handler = BrowseLogItemsCompleted;
             if (handler != null)
             {
-                handler(this, new List<SysLogItem>(e.Result));
+                List<SysLogItem> items = (e.Error == null && !e.Cancelled) ? new List<SysLogItem>(e.Result) : new List<SysLogItem>();
+                handler(this, items);
             }
         }
 
