@@ -274,6 +274,8 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         private delegate void AsyncMethodCaller();
         private AsyncMethodCaller m_caller;
+        private static readonly Object m_eventLogLock = new Object();
+        private static System.Diagnostics.EventLog m_eventLog;
 
         /// <summary>
         /// The static initializer runs the constructor exactly once per AppDomain; the constructor
@@ -508,8 +510,14 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
                 // while 100 or more are logged and dropped.
                 if (sendlist.Count >= maxItemsForRetry)
                 {
-                    LogErrorToEventLog("Service call failed.Number of log items in the list were: " + sendlist.Count + ". Exception: " + e.Message + " Stacktrace: " + e.StackTrace);
-                    sendlist.Clear();
+                    try
+                    {
+                        LogErrorToEventLog("Service call failed.Number of log items in the list were: " + sendlist.Count + ". Exception: " + e.Message + " Stacktrace: " + e.StackTrace);
+                    }
+                    finally
+                    {
+                        sendlist.Clear();
+                    }
                 }
             }
         }
@@ -565,7 +573,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             }
             catch
             {
-                step.Messages.Add("Unknown LogLevel=" + GetCurrentLevel());
+                step.Messages.Add("Unknown LogLevel=" + System.Configuration.ConfigurationManager.AppSettings["LogLevel"]);
                 step.Succeeded = false;
                 result.IsOperational = false;
             }
@@ -673,14 +681,21 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             try
             {
 
-                System.Diagnostics.EventLog log = new System.Diagnostics.EventLog();
-                // EnableRaisingEvents with this handler makes written entries feed the in-memory
-                // list that ListMessages returns.
-                log.EntryWritten += new EntryWrittenEventHandler(_EntryWrittenHandler);
-                log.Log = "Application";
-                log.Source = "PRIVITIA.Welfare.SysLog";
-                log.EnableRaisingEvents = true;
-                log.WriteEntry(message, EventLogEntryType.Error);
+                lock (m_eventLogLock)
+                {
+                    if (m_eventLog == null)
+                    {
+                        System.Diagnostics.EventLog log = new System.Diagnostics.EventLog();
+                        // EnableRaisingEvents with this handler makes written entries feed the in-memory
+                        // list that ListMessages returns.
+                        log.EntryWritten += new EntryWrittenEventHandler(_EntryWrittenHandler);
+                        log.Log = "Application";
+                        log.Source = "PRIVITIA.Welfare.SysLog";
+                        log.EnableRaisingEvents = true;
+                        m_eventLog = log;
+                    }
+                    m_eventLog.WriteEntry(message, EventLogEntryType.Error);
+                }
             }
             catch (Exception e)
             {
@@ -722,12 +737,16 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         }
 
         /// <summary>
-        /// The static event handler goes through Singleton, so it forwards to the single instance's
+        /// The static event handler uses the single instance directly, so it forwards to the single instance's
         /// message list.
         /// </summary>
         private static void _EntryWrittenHandler(object sender, EntryWrittenEventArgs e)
         {
-            Singleton.EntryWrittenHandler(e);
+            SysLogDispatcher dispatcher = m_singleton;
+            if (dispatcher != null)
+            {
+                dispatcher.EntryWrittenHandler(e);
+            }
         }
     }
 }
