@@ -80,7 +80,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
                     if (m_list.Count > 0)
                     {
                         sendlist.AddRange(m_list);
-                        m_list = new List<SysLogItem>(m_list.Capacity);
+                        m_list.Clear();
                     }
                 }
                 // dispatch queue outside of locking regions. It prevents deadlock
@@ -97,7 +97,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
                     lock (m_list)
                     {
                         // unsent items should go first for chronological ordering
-                        m_list.AddRange(sendlist);
+                        m_list.InsertRange(0, sendlist);
                         sendlist.Clear();
                     }
                 }
@@ -186,6 +186,10 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
             if (!Activated(level))
             {
+                if (infoList != null)
+                {
+                    infoList.Clear();
+                }
                 return String.Empty;
             }
 
