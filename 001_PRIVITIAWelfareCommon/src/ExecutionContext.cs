@@ -33,6 +33,12 @@ namespace PRIVITIA.Welfare.Common
         public ExecutionContext(IExecutionContext context)
             : this(context.CurrentDomain, context.CurrentPrincipal, context.CurrentCulture, context.CurrentUICulture)
         {
+            _theme = context.CurrentTheme;
+            _fontSize = context.CurrentFontSize;
+            if (context.Properties != null)
+            {
+                _properties = new Dictionary<string, string>(context.Properties);
+            }
         }
 
         /// <summary>
@@ -146,6 +152,7 @@ namespace PRIVITIA.Welfare.Common
             _principal = principal;
             _culture = culture;
             _uiCulture = uiCulture;
+            _properties = new Dictionary<string, string>();
         }
 
         /// <summary>
@@ -160,6 +167,7 @@ namespace PRIVITIA.Welfare.Common
             _principal = new GenericPrincipal(new GenericIdentity(userName), roles);
             _culture = CultureInfo.CurrentCulture;
             _uiCulture = CultureInfo.CurrentUICulture;
+            _properties = new Dictionary<string, string>();
         }
 
         public string DomainId
