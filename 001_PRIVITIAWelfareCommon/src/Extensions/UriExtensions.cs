@@ -58,7 +58,7 @@ namespace PRIVITIA.Welfare.Common.Extensions
             if (query.Count > 0)
             {
                 uriString.Append("?");
-                uriString.Append(Uri.EscapeUriString(HttpUtility.UrlDecode(query.ToString())));
+                uriString.Append(query.ToString());
             }
 
             var fragment = split2.Length > 1 ? split2[1] : string.Empty;
@@ -164,7 +164,11 @@ namespace PRIVITIA.Welfare.Common.Extensions
 
         public static void ClearZipFileCache()
         {
-            ZipFileCache.Clear();
+            lock (ZipFileCache)
+            {
+                ZipFileCache.Clear();
+                _zipFileCacheSize = 0;
+            }
         }
 
         private static Stream OpenFileInZip(Uri zipUri, string fileInZip)
