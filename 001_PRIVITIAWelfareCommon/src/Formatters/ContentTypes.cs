@@ -18,7 +18,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
         /// <summary>
         /// Takes the extension with Path.GetExtension, which keeps the leading period and gives an
         /// empty string for a name without one, then lower-cases it and looks it up. Example:
-        /// "Report.final.PDF" gives ".PDF", then ".pdf", then "application/x-pdf". "data.tar.gz"
+        /// "Report.final.PDF" gives ".PDF", then ".pdf", then "application/pdf". "data.tar.gz"
         /// gives ".gz", which has no entry, so the fallback is returned, as it is for a name with
         /// no extension.
         /// </summary>
@@ -97,8 +97,8 @@ namespace PRIVITIA.Welfare.Common.Formatters
                 content_types.Add(".bin", "application/octet-stream");                
                 content_types.Add(".oda", "application/oda");
                 content_types.Add(".ogg", "application/ogg");
-                // FromFilename returns application/x-pdf, not application/pdf, for .pdf names.
-                content_types.Add(".pdf", "application/x-pdf");
+                // FromFilename returns application/pdf for .pdf names.
+                content_types.Add(".pdf", "application/pdf");
                 content_types.Add(".key", "application/pgp-keys");
                 content_types.Add(".pgp", "application/pgp-signature");
                 content_types.Add(".prf", "application/pics-rules");
