@@ -16,9 +16,9 @@ namespace PRIVITIA.Welfare.Common.Formatters
     class FinnishIban : Iban
     {
         private const int BBAN_LENGTH = 14;
-        private static readonly string m_domesticFormat = @"^(1\d{5}|2\d{5}|31\d{4}|32\d{4}|33\d{4}|34\d{4}|36\d{4}|37\d{4}|38\d{4}|39\d{4}|6\d{5}|8\d{5})-?(\d{2,7})|(4\d{5}|5\d{5})-?(\d)(\d{2,7})$";
+        private static readonly string m_domesticFormat = @"^(?:(1\d{5}|2\d{5}|31\d{4}|32\d{4}|33\d{4}|34\d{4}|36\d{4}|37\d{4}|38\d{4}|39\d{4}|6\d{5}|8\d{5})-?(\d{2,7})|(4\d{5}|5\d{5})-?(\d)(\d{2,7}))$";
         private static readonly string m_bbanFormat = @"^(?<bankBranchId>\d{6})(?<accountNr>\d{7})(?<nationalCheckDigit>\d{1})";
-        private static readonly string m_ibanFormat = @"^FI(?<checkDigits>\d{2})(?<bankBranchId>\d{6})(?<accountNr>\d{7})(?<nationalCheckDigit>\d{1})";
+        private static readonly string m_ibanFormat = @"^FI(?<checkDigits>\d{2})(?<bankBranchId>\d{6})(?<accountNr>\d{7})(?<nationalCheckDigit>\d{1})$";
         private static readonly string FINNISH_COUNTRY_CODE = "FI";
         private readonly string m_accountNumber;
         private string m_bban;
