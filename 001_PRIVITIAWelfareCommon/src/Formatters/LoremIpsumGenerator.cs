@@ -46,7 +46,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
             }
             else
             {
-                count = mincount + m_random.Next(maxcount - mincount);
+                count = mincount + m_random.Next(maxcount - mincount + 1);
             }
 
             switch (content)
