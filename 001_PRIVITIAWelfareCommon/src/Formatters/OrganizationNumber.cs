@@ -101,9 +101,9 @@ namespace PRIVITIA.Welfare.Common.Formatters
             // validate third separator
             if (leadsWith16)
             {
-                // For the 12-digit form the digit at index 5 is tested, and for the 10-digit form
+                // For the 12-digit form the digit at index 4 is tested, and for the 10-digit form
                 // the third digit at index 2. Either must be at least minimumDigit, 2.
-                if (int.Parse(number[5].ToString()) < minimumDigit)
+                if (int.Parse(number[4].ToString()) < minimumDigit)
                 {
                     return false;
                 }
