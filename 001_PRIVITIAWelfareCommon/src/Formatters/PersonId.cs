@@ -178,15 +178,15 @@ namespace PRIVITIA.Welfare.Common.Formatters
                 int m1 = int.Parse(pid.Substring(0, 1));
                 if (m1 > 3)
                 {
-                    int m2 = m1 - 3;
+                    int m2 = m1 - 4;
                     mypid = m2.ToString() + pid.Substring(1);
                 }
 
                 int d1 = int.Parse(pid.Substring(2, 1));
                 if (d1 > 3)
                 {
-                    int d2 = d1 - 3;
-                    mypid = d2.ToString() + pid.Substring(1);
+                    int d2 = d1 - 4;
+                    mypid = mypid.Substring(0, 2) + d2.ToString() + mypid.Substring(3);
                 }
 
                 int year = PersonId.GetYear(mypid);
@@ -409,7 +409,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
 
                 if (personId.IndexOf('+') != -1)
                 {
-                    if (yearFragment.CompareTo("50") > 0)
+                    if (yearFragment.CompareTo(dt.Year.ToString().Substring(2, 2)) > 0)
                     {
                         dt = dt.AddYears(-200);
                     }
@@ -465,7 +465,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
                         retVal = personId.Remove(dashIdx, 1);
                     }
 
-                    return retVal.Trim().ToUpper().Substring(2, 6);
+                    return retVal.Trim().ToUpper().Substring(retVal.Trim().Length - 10, 6);
                 }
             }
             else
@@ -569,6 +569,10 @@ namespace PRIVITIA.Welfare.Common.Formatters
                     personId = sbuilder.ToString();
                 }
                 catch (FormatException)
+                {
+                    personId = "Illegal format";
+                }
+                catch (ArgumentOutOfRangeException)
                 {
                     personId = "Illegal format";
                 }
@@ -802,7 +806,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
                 {
                     if (personId.Length > 8)
                     {
-                        int ic = Convert.ToInt16(personId.Substring(7, 1));
+                        int ic = Convert.ToInt16(personId.Substring(8, 1));
                         retVal = Gender.Male.ToString();
                         if (ic % 2 == 0)
                         {
