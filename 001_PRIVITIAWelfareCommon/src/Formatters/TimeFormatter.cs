@@ -1,6 +1,6 @@
 /*
- * Concatenates the floored integer part, a colon, and the last two characters of the fraction
- * formatted as 0.00.
+ * Rounds to two decimals, then concatenates the floored integer part, a colon, and the last two
+ * characters of the fraction formatted as 0.00.
  */
 using System.Linq;
 
@@ -10,7 +10,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
     {
         public static string ToTimeString(double time)
         {
-            return time.Floor().ToInt32() + ":" + time.DecimalPart().Round(2).Format("{0:0.00}").Last(2);
+            return time.Round(2).Floor().ToInt32() + ":" + time.Round(2).DecimalPart().Round(2).Format("{0:0.00}").Last(2);
         }
     }
 }
