@@ -24,6 +24,8 @@ namespace PRIVITIA.Welfare.Common
             }
         }
 
+        private static readonly object TokenLock = new object();
+
         public IEnumerator GetEnumerator()
         {
             return HttpRuntime.Cache.GetEnumerator();
@@ -103,13 +105,16 @@ namespace PRIVITIA.Welfare.Common
 
         public bool Set(string key, object value, TimeSpan slidingExpiration, object token)
         {
-            var pair = HttpRuntime.Cache[key] as ValueWithToken;
-            if (pair == null || pair.Token != (string)token)
+            lock (TokenLock)
             {
-                return false;
+                var pair = HttpRuntime.Cache[key] as ValueWithToken;
+                if (pair == null || pair.Token != (string)token)
+                {
+                    return false;
+                }
+                Set(key, value, slidingExpiration);
+                return true;
             }
-            Set(key, value, slidingExpiration);
-            return true;
         }
 
         public void Delete(string key)
