@@ -17,7 +17,10 @@ namespace PRIVITIA.Welfare.Common.IO
 
             if (verifyExists && mode == FileMode.Open)
             {
-                System.IO.File.Exists(path);
+                if (!System.IO.File.Exists(path))
+                {
+                    throw new FileNotFoundException("File not found: " + path, path);
+                }
             }
 
             while (true)
