@@ -96,7 +96,7 @@ namespace PRIVITIA.Welfare.Common.Installer
                                     if (string.IsNullOrEmpty(retVal.MachineId))
                                     {
                                         //fallback to be compatible with old setups
-                                        retVal.MachineId = webInstallationItem.Name + ":" + retVal.WebSitePort;
+                                        retVal.MachineId = string.IsNullOrEmpty(retVal.WebSitePort) ? webInstallationItem.Name : webInstallationItem.Name + ":" + retVal.WebSitePort;
                                     }
 
                                     //add as a new item into the list
