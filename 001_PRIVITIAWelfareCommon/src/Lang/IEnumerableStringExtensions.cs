@@ -9,7 +9,9 @@ namespace PRIVITIA.Welfare.Common.Lang {
         }
 
         public static void Remove(this List<string> list, string str, StringComparison stringComparison) {
-            list.RemoveAt(list.FindIndex(s => s.Equals(str, stringComparison)));
+            var index = list.FindIndex(s => s.Equals(str, stringComparison));
+            if (index >= 0)
+                list.RemoveAt(index);
         }
 
         public static void RemoveAll(this List<string> list, string str, StringComparison stringComparison) {
