@@ -17,6 +17,8 @@ namespace PRIVITIA.Welfare.Common.Reflection
             try
             {
                 an = asm.GetReferencedAssemblies().FirstOrDefault(a => String.Compare(a.Name, "mscorlib", true) == 0);
+                if (an == null)
+                    return AssemblyType.Unknown;
                 // BitConverter reads the eight token bytes in the machine's byte order, so the
                 // constants below must match that reading.
                 ulong PublicKeyToken = BitConverter.ToUInt64(an.GetPublicKeyToken(), 0);
