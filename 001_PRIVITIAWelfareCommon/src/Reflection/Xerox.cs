@@ -51,6 +51,11 @@ namespace PRIVITIA.Welfare.Common.Reflection
         static void SetCollection(PropertyInfo propertyInfo, object source, object dest)
         {
             IList destCollection = propertyInfo.GetValue(dest, null) as IList;
+            if (destCollection == null)
+            {
+                SetObject(propertyInfo, source, dest);
+                return;
+            }
             destCollection.Clear();
             IList sourceCollection = propertyInfo.GetValue(source, null) as IList;
             foreach (object obj in sourceCollection)
