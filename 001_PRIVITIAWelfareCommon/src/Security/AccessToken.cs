@@ -92,11 +92,20 @@ namespace PRIVITIA.Welfare.Common.Security
                 return false;
             }
 
-            string payloadAsJson = FromBase64(Get(match, PayloadGroupIndex));
+            string payloadAsJson;
+            try
+            {
+                payloadAsJson = FromBase64(Get(match, PayloadGroupIndex));
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+
             string signature = Get(match, SignatureGroupIndex);
 
             string calculatedSignature = ToBase64(CreateSignature(payloadAsJson, key));
-            if (!string.Equals(signature, calculatedSignature))
+            if (!FixedTimeEquals(signature, calculatedSignature))
             {
                 return false;
             }

@@ -78,6 +78,27 @@ namespace PRIVITIA.Welfare.Common.Security
             }
         }
 
+        protected static bool FixedTimeEquals(string a, string b)
+        {
+            if (a == null || b == null)
+            {
+                return a == b;
+            }
+
+            if (a.Length != b.Length)
+            {
+                return false;
+            }
+
+            int diff = 0;
+            for (int i = 0; i < a.Length; i++)
+            {
+                diff |= a[i] ^ b[i];
+            }
+
+            return diff == 0;
+        }
+
         protected static byte[] GetKeyFromConfiguration(string domainId)
         {
             return Convert.FromBase64String(ConfigurationManager.GetReader(domainId).ReadString(TokenKeyConfigurationKey));
