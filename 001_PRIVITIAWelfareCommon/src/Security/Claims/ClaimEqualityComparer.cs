@@ -54,7 +54,7 @@ namespace PRIVITIA.Welfare.Common.Security.Claims
         public int GetHashCode(Claim obj)
         {
             // Protect from null exceptions
-            var subject = obj.Subject != null ? obj.Subject.Name != null ? obj.Subject.Name.GetHashCode() : obj.Subject.GetHashCode() : 0;
+            var subject = obj.Subject != null ? obj.Subject.Name != null ? obj.Subject.Name.GetHashCode() : 1 : 0;
             return subject ^
                    obj.Issuer.GetHashCode() ^
                    obj.OriginalIssuer.GetHashCode() ^
