@@ -22,6 +22,7 @@ namespace PRIVITIA.Welfare.Common.Security.Publisher
         private ArtifactCleaner()
         {
             _thread = new Thread(new ThreadStart(ThreadMain));
+            _thread.IsBackground = true;
             _threadRunning = false;
         }
 
@@ -41,12 +42,21 @@ namespace PRIVITIA.Welfare.Common.Security.Publisher
 
         public void StartCleaner()
         {
-            // The flag check means repeated starts, such as one from every new Publisher, start
-            // the thread only once.
-            if (!_threadRunning)
+            // The locked flag check means repeated starts, such as one from every new Publisher, start
+            // the thread only once; a start after a stop waits for the old thread and runs a new one.
+            lock (_lock)
             {
-                _threadRunning = true;
-                _thread.Start();
+                if (!_threadRunning)
+                {
+                    if ((_thread.ThreadState & ThreadState.Unstarted) == 0)
+                    {
+                        _thread.Join();
+                        _thread = new Thread(new ThreadStart(ThreadMain));
+                        _thread.IsBackground = true;
+                    }
+                    _threadRunning = true;
+                    _thread.Start();
+                }
             }
         }
     }
