@@ -194,11 +194,13 @@ namespace PRIVITIA.Welfare.Common.Security
 		/// </returns>
 		public WindowsImpersonationContext Impersonate()
 		{
-			WindowsIdentity wID = Identity();
-			// The caller owns the returned context and must undo it to return to the previous
-			// identity.
-			WindowsImpersonationContext wCtx = wID.Impersonate();
-			return wCtx;
+			using (WindowsIdentity wID = Identity())
+			{
+				// The caller owns the returned context and must undo it to return to the previous
+				// identity.
+				WindowsImpersonationContext wCtx = wID.Impersonate();
+				return wCtx;
+			}
 		}
 	}
 }
