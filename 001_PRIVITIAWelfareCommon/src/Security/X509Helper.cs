@@ -68,17 +68,19 @@ namespace PRIVITIA.Welfare.Common.Security
 			if (issuer != null && !m_cert.Issuer.Equals(issuer, StringComparison.OrdinalIgnoreCase))
 				throw new SecurityException(m_cert.Issuer + " is not trusted, expected issuer is " + issuer + "!");
 
-			X509Chain chain = new X509Chain();
-			// The chain is built without revocation checks, and wrong key usage is ignored. On
-			// failure, the status flags are joined into the exception message.
-			chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-			chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreWrongUsage;
-			if(!chain.Build(m_cert))
+			using (X509Chain chain = new X509Chain())
 			{
-				StringBuilder builder = new StringBuilder();
-				for(int index = 0; index < chain.ChainStatus.Length; index++)
-					builder.Append(chain.ChainStatus[index].Status);
-				throw new Exception(m_cert.Subject + "  is not valid, " + builder.ToString());
+				// The chain is built without revocation checks, and wrong key usage is ignored. On
+				// failure, the status flags are joined into the exception message.
+				chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreWrongUsage;
+				if(!chain.Build(m_cert))
+				{
+					StringBuilder builder = new StringBuilder();
+					for(int index = 0; index < chain.ChainStatus.Length; index++)
+						builder.Append(chain.ChainStatus[index].Status);
+					throw new Exception(m_cert.Subject + "  is not valid, " + builder.ToString());
+				}
 			}
 		}
 
@@ -125,15 +127,17 @@ namespace PRIVITIA.Welfare.Common.Security
 
 		public static X509Certificate2Collection GetFromPKCS7Resource(Assembly assembly, string name)
 		{
-			Stream resourceStream = assembly.GetManifestResourceStream(name);
-			// The buffer is sized from the stream's Length.
-			byte[] bytesCertificate = new byte[resourceStream.Length];
-			resourceStream.Read(bytesCertificate, 0, bytesCertificate.Length);
-			SignedCms signedCms = new SignedCms();
-			// Decode parses the PKCS#7 data, and the certificates it carries are returned without
-			// checking any signature.
-			signedCms.Decode(bytesCertificate);
-			return signedCms.Certificates;
+			using (Stream resourceStream = assembly.GetManifestResourceStream(name))
+			{
+				// The buffer is sized from the stream's Length.
+				byte[] bytesCertificate = new byte[resourceStream.Length];
+				resourceStream.Read(bytesCertificate, 0, bytesCertificate.Length);
+				SignedCms signedCms = new SignedCms();
+				// Decode parses the PKCS#7 data, and the certificates it carries are returned without
+				// checking any signature.
+				signedCms.Decode(bytesCertificate);
+				return signedCms.Certificates;
+			}
 		}
 
 		public static X509Certificate2 GetFromP12Stream(Stream stream, SecureString password)
