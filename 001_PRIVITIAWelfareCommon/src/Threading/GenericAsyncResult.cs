@@ -17,10 +17,13 @@ namespace PRIVITIA.Welfare.Common.Threading
         }
         public void Complete()
         {
-            m_complete = true;
-            if (m_waithandle != null)
+            lock (m_guard)
             {
-                m_waithandle.Set();
+                m_complete = true;
+                if (m_waithandle != null)
+                {
+                    m_waithandle.Set();
+                }
             }
             if (m_callback != null)
             {
