@@ -44,23 +44,29 @@ namespace PRIVITIA.Welfare.Common.Threading
 
         private object GetOrAdd(string name)
         {
-            var result = _locks.GetOrAdd(name, _ => new LockCounter());
+            lock (_locks)
+            {
+                var result = _locks.GetOrAdd(name, _ => new LockCounter());
 
-            result.Increment();
+                result.Increment();
 
-            return result;
+                return result;
+            }
         }
 
         private void ReleaseOrRemove(string name)
         {
-            if (!_locks.TryGetValue(name, out LockCounter lockCounter))
+            lock (_locks)
             {
-                return;
-            }
+                if (!_locks.TryGetValue(name, out LockCounter lockCounter))
+                {
+                    return;
+                }
 
-            if (lockCounter.Decrement() <= 0)
-            {
-                _locks.TryRemove(name, out lockCounter);
+                if (lockCounter.Decrement() <= 0)
+                {
+                    _locks.TryRemove(name, out lockCounter);
+                }
             }
         }
 
