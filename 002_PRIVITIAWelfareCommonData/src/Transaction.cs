@@ -56,7 +56,19 @@ namespace PRIVITIA.Welfare.Common.Data
             }
 
             //do it to throw execption when it's closed
-            _dbTransaction = connection.Conn.BeginTransaction(isolation);
+            try
+            {
+                _dbTransaction = connection.Conn.BeginTransaction(isolation);
+            }
+            catch
+            {
+                if (_connectionOwner)
+                {
+                    Connection.Close();
+                    Connection.Dispose();
+                }
+                throw;
+            }
             if (_dbTransaction == null)
             {
                 throw new ApplicationException("BeginTransaction failed");
@@ -121,7 +133,20 @@ namespace PRIVITIA.Welfare.Common.Data
                 await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
             }
 
-            var transaction = connection.Conn.BeginTransaction(isolationLevel);
+            DbTransaction transaction;
+            try
+            {
+                transaction = connection.Conn.BeginTransaction(isolationLevel);
+            }
+            catch
+            {
+                if (connectionOwner)
+                {
+                    connection.Close();
+                    connection.Dispose();
+                }
+                throw;
+            }
             return new Transaction(connection, connectionOwner, transaction);
         }
         #endregion
@@ -130,38 +155,60 @@ namespace PRIVITIA.Welfare.Common.Data
         {
             if (!_closed)
             {
-                // Uncommitted work is rolled back here, for example when a using block is left by
-                // an exception.
-                if (this.InTransaction)
+                try
                 {
-                    Rollback();
+                    // Uncommitted work is rolled back here, for example when a using block is left by
+                    // an exception.
+                    if (this.InTransaction)
+                    {
+                        Rollback();
+                    }
                 }
-                if (_connectionOwner)
+                finally
                 {
-                    Connection.Close();
+                    try
+                    {
+                        if (_connectionOwner)
+                        {
+                            Connection.Close();
+                        }
+                    }
+                    finally
+                    {
+                        _closed = true;
+                    }
                 }
-
-                _closed = true;
             }
         }
         private void Dispose(bool disposing)
         {
             if (!_disposed)
             {
-                Close();
-
-                // Dispose always passes true; an instance without a DbTransaction skips this
-                // block.
-                if (disposing && _dbTransaction != null)
+                try
                 {
-                    _dbTransaction.Dispose();
-                    if (_connectionOwner)
-                    {
-                        Connection.Dispose();
-                    }
+                    Close();
                 }
+                finally
+                {
+                    // Dispose always passes true; an instance without a DbTransaction skips this
+                    // block.
+                    if (disposing && _dbTransaction != null)
+                    {
+                        try
+                        {
+                            _dbTransaction.Dispose();
+                        }
+                        finally
+                        {
+                            if (_connectionOwner)
+                            {
+                                Connection.Dispose();
+                            }
+                        }
+                    }
 
-                _disposed = true;
+                    _disposed = true;
+                }
             }
         }
         #endregion
