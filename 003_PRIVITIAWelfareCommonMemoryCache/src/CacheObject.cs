@@ -30,6 +30,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache
             Data = obj.Data;
             Size = obj.Size;
             Touched = obj.Touched;
+            Flags = obj.Flags;
+            ExpTime = obj.ExpTime;
+            Cas = obj.Cas;
         }
 
         public override string ToString()
