@@ -3,7 +3,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Command
     public class DecrCommand : IncrDecrCommandBase
     {
         public DecrCommand(ICacheContext cacheContext)
-            : base(cacheContext, (v, decr) => v - decr)
+            : base(cacheContext, (v, decr) => v < decr ? 0 : v - decr)
         {
         }
 
