@@ -11,12 +11,15 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Command
 
         protected override void EnsureCas(CacheObject obj)
         {
-            if (obj.Cas != 0)
-                return;
+            lock (obj)
+            {
+                if (obj.Cas != 0)
+                    return;
 
-            var g = Guid.NewGuid();
+                var g = Guid.NewGuid();
 
-            obj.Cas = BitConverter.ToInt64(g.ToByteArray(), 0);
+                obj.Cas = BitConverter.ToInt64(g.ToByteArray(), 0);
+            }
         }
 
         public override string ToString()
