@@ -101,7 +101,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Configuration
             {
                 return false;
             }
-            bool result = this.ClientRetryIntervalS == cacheConfiguration.ClientRetryIntervalS && this.ItemMaxSizeKb == cacheConfiguration.ItemMaxSizeKb && this.MaxSizeKb == cacheConfiguration.MaxSizeKb && this.ExpireIntervalS == cacheConfiguration.ExpireIntervalS && this.Listen == cacheConfiguration.Listen && this.Port == cacheConfiguration.Port && this.SyncListen == cacheConfiguration.SyncListen && this.SyncPort == cacheConfiguration.SyncPort && this.Networks.Count == cacheConfiguration.Networks.Count;
+            bool result = this.ClientRetryIntervalS == cacheConfiguration.ClientRetryIntervalS && this.ItemMaxSizeKb == cacheConfiguration.ItemMaxSizeKb && this.MaxSizeKb == cacheConfiguration.MaxSizeKb && this.ExpireIntervalS == cacheConfiguration.ExpireIntervalS && this.Listen == cacheConfiguration.Listen && this.Port == cacheConfiguration.Port && this.SyncListen == cacheConfiguration.SyncListen && this.SyncPort == cacheConfiguration.SyncPort && this.ConcurrentCache == cacheConfiguration.ConcurrentCache && this.Networks.Count == cacheConfiguration.Networks.Count;
             for (int i = 0; i < this.Networks.Count; i++)
             {
                 result = (result && this.Networks[i].Equals(cacheConfiguration.Networks[i]));
