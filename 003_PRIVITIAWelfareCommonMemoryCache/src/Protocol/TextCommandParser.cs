@@ -228,7 +228,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
                 case "crawl":
                     return new LruCrawlerCrawlCommand(cacheContext)
                     {
-                        ClassIds = parts.Skip(1).ToList()
+                        ClassIds = parts.Skip(2).ToList()
                     };
                 default:
                     return new UnsupportedCommand(cacheContext)
