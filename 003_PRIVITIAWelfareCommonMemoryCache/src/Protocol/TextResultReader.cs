@@ -121,7 +121,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             };
             string text = ReadLine(stream);
             int num = 1;
-            if (text.StartsWith("ERROR"))
+            if (text != null && text.StartsWith("ERROR"))
             {
                 result.Status = text;
                 return result;
