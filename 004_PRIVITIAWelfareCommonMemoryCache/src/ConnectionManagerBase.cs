@@ -14,7 +14,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
     /// </summary>
     protected ConnectionManagerBase()
     {
-      Id = _nextManagerId++;
+      Id = System.Threading.Interlocked.Increment(ref _nextManagerId) - 1;
     }
   }
 }
