@@ -200,9 +200,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
             // get the value
             lock (_cache)
             {
-                // Reads through the public Get, which takes the same lock again; the nesting works
-                // because the lock is re-entrant.
-                var data = Get(key);
+                // Reads through RawGet, which takes the same lock again; the nesting works because
+                // the lock is re-entrant.
+                var data = RawGet(key);
 
                 // remove the entry
                 _cache.Remove(key);
