@@ -47,7 +47,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
             try
             {
                 // Cleared before the attempt so a successful connect leaves no error; a failure
-                // sets it again below but leaves FailedOn unchanged.
+                // sets it again below along with FailedOn.
                 Exception = null;
                 _client = new TcpClientIp46(Host, Port);
                 Stream = new TcpConnectionStream(this, new BufferedStream(_client.GetStream()));
@@ -57,6 +57,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
             {
                 Stream = null;
                 Exception = e;
+                FailedOn = DateTime.UtcNow;
                 return false;
             }
         }
