@@ -174,7 +174,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
             lock (_connections)
             {
                 ((TcpConnection)connection).Busy = false;
-                Monitor.Pulse(_connections);
+                Monitor.PulseAll(_connections);
             }
         }
 
