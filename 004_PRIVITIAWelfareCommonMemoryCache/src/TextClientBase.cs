@@ -149,6 +149,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
                 _logFactory.CreateSysLog("PRIVITIA.Welfare.Common.MemoryCache.Client", ConfigurationManager.SystemDomain.DomainId).ReportWarning(msg, ex);
                 executeHistory.Add(msg);
                 _connectionManager.ReturnConnection(connection);
+                failedHosts.Add(host);
                 return ExecuteCommand(command, key, tryReconnectHosts, failedHosts, executeHistory);
             }
             catch (Exception ex)
