@@ -144,7 +144,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
         public bool IsEnabled()
         {
-            return !(String.IsNullOrEmpty(UserName) || String.IsNullOrEmpty(Password) || String.IsNullOrEmpty(WebAddress));
+            try
+            {
+                return !(String.IsNullOrEmpty(UserName) || String.IsNullOrEmpty(Password) || String.IsNullOrEmpty(_publicEndpoint ? WebAddress : InternalAddress));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }
