@@ -77,7 +77,8 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
 		public void SendMessage(Message message, string source, out string messageId)
         {
-	        using (var proxy = (IDisposable)CreateChannelFactory<IMessageGateway>().CreateChannel())
+	        var factory = CreateChannelFactory<IMessageGateway>();
+	        using (var proxy = (IDisposable)factory.CreateChannel())
 	        {
 		        var client = (IMessageGateway)proxy;
 		        var channel = (ICommunicationObject)client;
@@ -153,7 +154,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 				} 
 		        finally
 		        {
-			        channel.Close();
+			        try
+			        {
+				        channel.Close();
+			        }
+			        finally
+			        {
+				        factory.Abort();
+			        }
 		        }
 	        }
         }
@@ -220,7 +228,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 		        {
 			        if (ex.Detail.ErrorId == 1)
 			        {
-				        throw new CommonException(ex.Message);
+				        throw new CommonException(ex.Detail.ErrorMessage);
 			        }
 
 			        throw new Exception(ex.Message);
@@ -239,7 +247,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 		        }
 		        finally
 		        {
-			        communicationObject.Close();
+			        try
+			        {
+				        communicationObject.Close();
+			        }
+			        finally
+			        {
+				        factory.Abort();
+			        }
 		        }
 	        }
         }
