@@ -154,13 +154,14 @@ namespace PRIVITIA.Welfare.Common.Meta
             //content length needs to be set to the byte count
             request.ContentLength = Encoding.UTF8.GetByteCount(content);
 
-            request.ContentType = "text/plain";
+            request.ContentType = "text/plain; charset=" + Encoding.UTF8.WebName;
             
-            request.Headers.Add("Content-Encoding", Encoding.UTF8.HeaderName);
             request.Accept = "text/plain";
-            var stream = new StreamWriter(request.GetRequestStream());
-            stream.Write(Encoding.UTF8.GetString(bytes_content));
-            stream.Flush();
+            using (var stream = new StreamWriter(request.GetRequestStream()))
+            {
+                stream.Write(Encoding.UTF8.GetString(bytes_content));
+                stream.Flush();
+            }
         }
 
 
