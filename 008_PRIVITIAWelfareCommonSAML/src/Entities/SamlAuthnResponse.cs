@@ -473,6 +473,7 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
                 try
                 {
                     keyValue = EncryptedXml.DecryptKey(key.CipherData.CipherValue, rsaKey, isOaepPadding);
+                    break;
                 }
                 catch (CryptographicException) { }
             }
