@@ -28,7 +28,7 @@ public class SamlLogoutRequest : SamlRequestBase, ISamlLogoutRequest
 
     public override string Id => this._logoutReq.ID;
 
-    public string SessionIndex => this._logoutReq.SessionIndex[0];
+    public string SessionIndex => this._logoutReq.SessionIndex?[0];
 
     static SamlLogoutRequest()
     {
@@ -398,7 +398,7 @@ public class SamlLogoutResponse : SamlResponseBase
         {
             serializer.Serialize(memoryStream, value);
             var doc = new XmlDocument { PreserveWhitespace = false };
-            doc.LoadXml(Encoding.UTF8.GetString(memoryStream.GetBuffer()));
+            doc.Load(new MemoryStream(memoryStream.ToArray()));
             return doc;
         }
     }
