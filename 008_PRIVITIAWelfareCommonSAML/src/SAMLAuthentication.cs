@@ -311,7 +311,7 @@ namespace PRIVITIA.Welfare.Common.SAML
                                 foreach (var cookieKey in requestCookies.AllKeys)
                                 {
                                     var cookie = requestCookies[cookieKey];
-                                    securityLog.AddInformation("Cookie: " + cookie.Name, cookie.Value);
+                                    securityLog.AddInformation("Cookie: " + cookie.Name, "Length=" + (cookie.Value?.Length ?? 0));
                                 }
                             }
                             
@@ -319,7 +319,7 @@ namespace PRIVITIA.Welfare.Common.SAML
                             return false;
                         }
                     }
-                    userInfo.Add("Actor", actor);
+                    userInfo["Actor"] = actor;
                     var loa = GetLoa(configuration, domain, actor, federationProfile, samlAuthenticationResponse);
 
                     userInfo.Add("MethodTypeID", loa);
@@ -1041,7 +1041,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 
                 // Force UTF8-encoding. Normal deserialization methodes (XmlDocument.Load etc.) will default to UTF16 if not declared in the document itself
                 // and our signing logic doesn't take UTF16 into consideration, causing invalid signatures
-                d.LoadXml(Encoding.UTF8.GetString(memoryStream.GetBuffer()));
+                d.LoadXml(Encoding.UTF8.GetString(memoryStream.ToArray()));
                 return d;
             }
         }
