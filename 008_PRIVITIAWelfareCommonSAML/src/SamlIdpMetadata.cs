@@ -189,7 +189,12 @@ namespace PRIVITIA.Welfare.Common.SAML
 				XmlNodeList idpDescriptors;
 				
 				if (!string.IsNullOrEmpty(_entityId))
-					idpDescriptors = _doc.SelectSingleNode("//md:EntitiesDescriptor/md:EntityDescriptor[@entityID='" + _entityId + "']", _nsMgr).SelectNodes("md:IDPSSODescriptor", _nsMgr);
+				{
+					var entityNode = _doc.SelectSingleNode("//md:EntitiesDescriptor/md:EntityDescriptor[@entityID='" + _entityId + "']", _nsMgr);
+					if (entityNode == null)
+						throw new SecurityException("EntityDescriptor for " + _entityId + " is missing.");
+					idpDescriptors = entityNode.SelectNodes("md:IDPSSODescriptor", _nsMgr);
+				}
 				else
 					idpDescriptors = _doc.GetElementsByTagName("IDPSSODescriptor", "urn:oasis:names:tc:SAML:2.0:metadata");
 				
@@ -301,7 +306,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 			// Takes the text of the first X509Certificate under KeyInfo/X509Data, and its base64
 			// bytes become the certificate. Missing or blank text returns null, so the caller
 			// skips that descriptor.
-			var str = node.SelectSingleNode("ds:KeyInfo/ds:X509Data/ds:X509Certificate", _nsMgr)?.FirstChild.Value;
+			var str = node.SelectSingleNode("ds:KeyInfo/ds:X509Data/ds:X509Certificate", _nsMgr)?.FirstChild?.Value;
 			if (string.IsNullOrWhiteSpace(str))
 			{
 				return null;
