@@ -184,7 +184,7 @@ namespace PRIVITIA.Welfare.Common.SAML
         {
             try
             {
-                return !string.IsNullOrEmpty(IdpMetadata.HttpPostResponseLogoutServiceUri);
+                return !string.IsNullOrEmpty(IdpMetadata.HttpPostRequestLogoutServiceUri);
             }
             catch (Exception)
             {
