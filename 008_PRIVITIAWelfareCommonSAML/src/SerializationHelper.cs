@@ -41,7 +41,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 
             serializer.Serialize(memoryStream, rspType);
             doc.PreserveWhitespace = false;
-            doc.LoadXml(encoding.GetString(memoryStream.GetBuffer()));
+            doc.LoadXml(encoding.GetString(memoryStream.ToArray()));
 
             return doc;
         }
