@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Security;
 using System.ServiceModel;
@@ -56,7 +58,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 throw new Exception("ApplicationAuthentication: AuthorizationKey is missing");
             }
-            clientOperation.Parent.MessageInspectors.Add(new ApplicationAuthorizationInspector(AuthorizationKey));
+            ApplicationAuthorizationInspector inspector = clientOperation.Parent.MessageInspectors.OfType<ApplicationAuthorizationInspector>().FirstOrDefault(i => i.AuthorizationKey == AuthorizationKey);
+            if (inspector == null)
+            {
+                inspector = new ApplicationAuthorizationInspector(AuthorizationKey);
+                inspector.Actions = new HashSet<string>();
+                clientOperation.Parent.MessageInspectors.Add(inspector);
+            }
+            if (inspector.Actions != null)
+            {
+                inspector.Actions.Add(clientOperation.Action);
+            }
         }
 
         void IOperationBehavior.ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
@@ -65,7 +77,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 throw new Exception("ApplicationAuthentication: AuthorizationKey is missing");
             }
-            dispatchOperation.Parent.MessageInspectors.Add(new ApplicationAuthorizationInspector(AuthorizationKey));
+            ApplicationAuthorizationInspector inspector = dispatchOperation.Parent.MessageInspectors.OfType<ApplicationAuthorizationInspector>().FirstOrDefault(i => i.AuthorizationKey == AuthorizationKey);
+            if (inspector == null)
+            {
+                inspector = new ApplicationAuthorizationInspector(AuthorizationKey);
+                inspector.Actions = new HashSet<string>();
+                dispatchOperation.Parent.MessageInspectors.Add(inspector);
+            }
+            if (inspector.Actions != null)
+            {
+                inspector.Actions.Add(dispatchOperation.Action);
+            }
         }
 
         void IOperationBehavior.Validate(OperationDescription operationDescription)
@@ -88,6 +110,13 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
     {
         private string m_authorizationKey;
 
+        internal HashSet<string> Actions;
+
+        internal string AuthorizationKey
+        {
+            get { return m_authorizationKey; }
+        }
+
         public ApplicationAuthorizationInspector(string authorizationKey)
         {
             m_authorizationKey = authorizationKey;
@@ -99,6 +128,10 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 
         public object BeforeSendRequest(ref Message request, IClientChannel channel)
         {
+            if (Actions != null && !Actions.Contains(request.Headers.Action))
+            {
+                return null;
+            }
             ApplicationAuthorizationData data = new ApplicationAuthorizationData();
             string digest;
             string nonce;
@@ -122,6 +155,11 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             int index2 = -1;
             string domainId;
             ApplicationAuthorizationData data = null;
+
+            if (Actions != null && !Actions.Contains(request.Headers.Action))
+            {
+                return null;
+            }
 
             index = request.Headers.FindHeader("ApplicationAuthorization", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
             if (index != -1)
