@@ -121,6 +121,13 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             return factory;
         }
 
+        private static TContract CreateOwnedChannel<TContract>(System.ServiceModel.ChannelFactory<TContract> factory, string uri)
+        {
+            TContract channel = factory.CreateChannel(new EndpointAddress(uri));
+            ((ICommunicationObject)channel).Closed += (sender, args) => factory.Abort();
+            return channel;
+        }
+
         private void SetupBasicAuthentication(Binding binding)
         {
             BasicHttpBinding basicBinding = binding as BasicHttpBinding;
@@ -171,6 +178,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             if (_factory == null)
             {
                 factory = Initialize<TContract>(context);
+                return CreateOwnedChannel(factory, uri);
             }
             else
             {
@@ -186,6 +194,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             if (_factory == null)
             {
                 factory = Initialize<TContract>(context);
+                return CreateOwnedChannel(factory, uri);
             }
             else
             {
