@@ -75,7 +75,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 else
                 {
                     IEndpointBehavior[] behaviours = factory.Endpoint.EndpointBehaviors
-                        .Where(b => b.GetType().BaseType == typeof(ChannelFactoryManagerBase))
+                        .Where(b => b.GetType().IsSubclassOf(typeof(ChannelFactoryManagerBase)))
                         .ToArray();
 
                     if (behaviours.Any())
@@ -113,7 +113,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 
         protected virtual string ToKey<T>(EndpointAddress address)
         {
-            return address.Uri.Scheme + "://" + address.Uri.Authority + address.Uri.AbsolutePath + "|" + typeof(T).Name;
+            return address.Uri.Scheme + "://" + address.Uri.Authority + address.Uri.AbsolutePath + "|" + typeof(T).FullName;
         }
 
         static private void ChannelFaulted(object sender, EventArgs e)
@@ -550,6 +550,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 if (needAbort && !IsRestIpService)
                 {
                     ((Services.ICommunicationObject)client).Abort();
+                }
+                else if (!IsRestIpService)
+                {
+                    try
+                    {
+                        ((Services.ICommunicationObject)client).Close();
+                    }
+                    catch
+                    {
+                        ((Services.ICommunicationObject)client).Abort();
+                    }
                 }
             }
 
