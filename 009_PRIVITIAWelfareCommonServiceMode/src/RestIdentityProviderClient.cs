@@ -51,9 +51,9 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 writer.Write("=");
                 writer.WriteLine(userInfo.Value);                    
             }
-            writer.Flush();
+            writer.Close();
 
-            using (var response = (HttpWebResponse)webRequest.GetResponse())
+            using (var response = GetHttpResponse(webRequest))
             {
                 Exception exception;
                 if (response.StatusCode == HttpStatusCode.BadRequest &&
@@ -89,9 +89,9 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 writer.Write("=");
                 writer.WriteLine(property.Value);
             }
-            writer.Flush();
+            writer.Close();
 
-            using (var response = (HttpWebResponse)webRequest.GetResponse())
+            using (var response = GetHttpResponse(webRequest))
             {
                 Exception exception;
                 if (response.StatusCode == HttpStatusCode.BadRequest &&
@@ -121,7 +121,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             webRequest.Method = "POST";
             webRequest.ContentLength = 0;
 
-            using (var response = (HttpWebResponse)webRequest.GetResponse())
+            using (var response = GetHttpResponse(webRequest))
             {
                 Exception exception;
                 if (response.StatusCode == HttpStatusCode.BadRequest &&
@@ -219,11 +219,26 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 
         #endregion
 
-        #region Private Methods (2)
+        #region Private Methods (3)
 
         Uri GetRequestUri(string apiUrl)
         {
             return new Uri(_baseAddress, "REST/V1/IdentityProvider.aspx/" + apiUrl);
+        }
+
+        private static HttpWebResponse GetHttpResponse(HttpWebRequest webRequest)
+        {
+            try
+            {
+                return (HttpWebResponse)webRequest.GetResponse();
+            }
+            catch (WebException e)
+            {
+                var response = e.Response as HttpWebResponse;
+                if (response == null || response.StatusCode != HttpStatusCode.BadRequest)
+                    throw;
+                return response;
+            }
         }
 
         private static string DeserializeIdentityKey(HttpWebResponse response)
