@@ -30,6 +30,21 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             return new Uri(_baseAddress, "REST/V1/IdentityProvider.aspx/" + apiUrl);
         }
 
+        private static HttpWebResponse GetResponseOrError(HttpWebRequest request)
+        {
+            try
+            {
+                return (HttpWebResponse) request.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                var errorResponse = ex.Response as HttpWebResponse;
+                if (errorResponse == null)
+                    throw;
+                return errorResponse;
+            }
+        }
+
         #endregion
 
         #region Implementation of IPing
@@ -46,7 +61,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             webRequest.Method = "POST";
             webRequest.ContentLength = 0;            
 
-            using (var response = (HttpWebResponse) webRequest.GetResponse())
+            using (var response = GetResponseOrError(webRequest))
             {
                 Exception exception;
                 if (response.StatusCode == HttpStatusCode.BadRequest &&
