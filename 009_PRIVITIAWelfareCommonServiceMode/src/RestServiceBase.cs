@@ -19,7 +19,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                     string status = null;
                     while((line = reader.ReadLine()) != null)
                     {
-                        var keyValue = line.Split('=');
+                        var keyValue = line.Split(new[] { '=' }, 2);
                         if(keyValue.Length == 2)
                         {
                             switch (keyValue[0])
