@@ -118,7 +118,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 			if (FeatureControl.HasFeature(ConfigurationManager.SystemDomain, "System_UseRestIpService"))
 			{
 				var artifactSevice = new RestArtifactService(new Uri(ToBaseAddress(identityKey)));
-				return artifactSevice.CreateArtifacts(new CreateArtifactsRequest { IdentityKey = identityKey }).Artifacts;
+				return artifactSevice.CreateShortLivedArtifacts(new CreateShortLivedArtifactsRequest { IdentityKey = identityKey, Number = number, TimespanMilliseconds = timespanMilliseconds }).Artifacts;
 			}
 			IArtifactService3 client = new IntranetChannelFactoryManager().CreateChannel<IArtifactService3>(new EndpointAddress(ToAddress(identityKey)), null);
 			try
