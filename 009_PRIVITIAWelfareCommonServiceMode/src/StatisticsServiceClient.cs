@@ -50,7 +50,9 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 return null;
             }
             System.ServiceModel.ChannelFactory<IIDPStatisticsStorage> factory = new System.ServiceModel.ChannelFactory<IIDPStatisticsStorage>(GetBinding(serviceUri), new System.ServiceModel.EndpointAddress(serviceUri));
-            return new Service<IIDPStatisticsStorage>(factory.CreateChannel());
+            IIDPStatisticsStorage channel = factory.CreateChannel();
+            ((ICommunicationObject)channel).Closed += (sender, args) => factory.Close();
+            return new Service<IIDPStatisticsStorage>(channel);
         }
 
         private static Binding GetBinding(Uri uri)
