@@ -46,13 +46,13 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration
 
         public Task<IEnumerable<T>> GetCollectionAsync<T>(string rootKey = null)
         {
-            var list = GetAsync<List<T>>(rootKey).ConfigureAwait(false).GetAwaiter().GetResult();
+            var list = GetAsync<List<T>>(rootKey ?? typeof(T).Name).ConfigureAwait(false).GetAwaiter().GetResult();
             return Task.FromResult(list ?? Enumerable.Empty<T>());
         }
 
         public Task<(bool finded, IEnumerable<T> value)> TryGetCollectionAsync<T>(string rootKey = null)
         {
-            var (finded, value) = TryGetAsync<List<T>>(rootKey).ConfigureAwait(false).GetAwaiter().GetResult();
+            var (finded, value) = TryGetAsync<List<T>>(string.IsNullOrEmpty(rootKey) ? typeof(T).Name : rootKey).ConfigureAwait(false).GetAwaiter().GetResult();
             if (finded == false)
             {
                 return Task.FromResult((false, Enumerable.Empty<T>()));
