@@ -31,6 +31,8 @@ namespace PRIVITIA.Welfare.Common.TSS
                         string.Format("Failed to create TssConnection({0}, {1}, {2}, '********', {3}) due to: {4}",
                             host, port, username, domain, x.Message), x);
                 }
+                IDisposable disposableClient = tcpClient as IDisposable;
+                if (disposableClient != null) disposableClient.Dispose();
                 throw;
             }
         }
@@ -51,6 +53,8 @@ namespace PRIVITIA.Welfare.Common.TSS
                     log.ReportWarning(
                         string.Format("Failed to create TnsConnection({0}, {1}) due to: {2}", host, port, x.Message), x);
                 }
+                IDisposable disposableClient = tcpClient as IDisposable;
+                if (disposableClient != null) disposableClient.Dispose();
                 throw;
             }
         }
