@@ -161,7 +161,7 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
 
                 // actual loop to get until end of data
                 // resonse can hold MULTIPLE items, we need to chek the TssResult *after* the item is read
-                while (tssResult == TssResult.Succeeded)
+                do
                 {
                     // read the data item
                     string s = response.ReadLengthString();
@@ -178,7 +178,7 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
                             Key = k,
                             Value = v,
                         });
-                }
+                } while (tssResult == TssResult.Succeeded && !response.EndOfData);
 
                 range++;
             }
