@@ -205,7 +205,7 @@ namespace PRIVITIA.Welfare.Common.TSS
                         // Import each file separately, then append the commands of each set to the result
                         // so the list of commands stays one-dimensional rather than a tree
                         var nestedCommands = ImportEngine.Parse(File.ReadAllLines(path,
-                            encoding ?? Encoding.GetEncoding(DefaultEncoding)), basePath);
+                            encoding ?? Encoding.GetEncoding(DefaultEncoding)), basePath, encoding);
                         result.Commands.Add(CreateEchoCommand(string.Format("\n// BEGIN - {0}\n", path)));
                         result.Commands.AddRange(nestedCommands.Commands);
                         result.Commands.Add(CreateEchoCommand(string.Format("\n// END - {0}\n", path)));
@@ -428,13 +428,13 @@ namespace PRIVITIA.Welfare.Common.TSS
 						contents.Append("\r\n// Authority\r\n");
 						foreach (var a in authorities)
 						{
-							contents.AppendFormat("AddAuthority|{0}|{1}|{2}\r\n", id, SecurityObjectTypeUtil.ToString(type), a.Id);
+							contents.AppendFormat("AddAuthority|{0}|{1}|{2}\r\n", id, a.Id, SecurityObjectTypeUtil.ToString(a.Type));
 						}
 					}
 				}
 
 				// 4. Data of object
-				if (objectId != "" && objectId != "*")
+				if (objectId != "" && objectId != "*" && !BrowseObjectOptions.Contains(objectId.ToLowerInvariant()))
 				{
 					using (var contextObj = context.SecurityService.OpenObject(objectId, objectType, OpenAttribute.Read | OpenAttribute.Authority))
 					{
@@ -565,12 +565,13 @@ namespace PRIVITIA.Welfare.Common.TSS
 			try
 			{
 				var port = 2100;
+				var host = context.Host;
 				if (context.Host.Contains("]:"))
 				{
 					// IPV6 with port number
 					var address = context.Host.Split(':');
 					port = Convert.ToInt32(address[address.Length - 1]);
-					context.Host = context.Host.Substring(0, context.Host.LastIndexOf("]", StringComparison.Ordinal));
+					host = context.Host.Substring(0, context.Host.LastIndexOf("]", StringComparison.Ordinal) + 1);
 				}
 				else if (context.Host.Split(':').Length == 2)
 				{
@@ -579,10 +580,10 @@ namespace PRIVITIA.Welfare.Common.TSS
 					// It should be only one ':' in the string if a port id also there.
 					var address = context.Host.Split(':');
 					port = Convert.ToInt32(address[1]);
-					context.Host = context.Host.Substring(0, context.Host.LastIndexOf(":", StringComparison.Ordinal));
+					host = context.Host.Substring(0, context.Host.LastIndexOf(":", StringComparison.Ordinal));
 				}
 
-				context.SecurityService = new SecurityService(context.Host, port, context.Domain);
+				context.SecurityService = new SecurityService(host, port, context.Domain);
 				context.CloseSecurityService = true;
 				context.SecurityService.Connect(id, password);
 				context.IsConnected = true;
