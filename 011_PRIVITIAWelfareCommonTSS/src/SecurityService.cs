@@ -507,7 +507,7 @@ namespace PRIVITIA.Welfare.Common.TSS
                     break;
             }
 
-            Password = Password;
+            Password = password;
             // Both connect paths set SecurityId before returning normally, so its Host is
             // available here.
             RealServer = SecurityId.Host;
