@@ -84,9 +84,10 @@ namespace PRIVITIA.Welfare.Common.Web
             m_response.ContentType = ContentTypes.FromFilename( m_fileName );
 
             // On 404 nothing is written, so the missing file is never opened.
-            if ( GetResponseStatusCode() != 404 )
+            int nStatus = GetResponseStatusCode();
+            m_response.StatusCode = nStatus;
+            if ( nStatus == 200 )
             {
-                m_response.StatusCode = GetResponseStatusCode();
                 m_response.WriteFile( m_fileName );
             }
 
