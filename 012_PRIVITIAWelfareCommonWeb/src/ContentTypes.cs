@@ -2,7 +2,8 @@
  * Looks up a MIME content type string for a file name by its extension. The static field m_types
  * holds one Types instance, built once by its field initializer before the table is first read,
  * and the Types constructor fills a Hashtable keyed by dotted, lowercase extensions. FromFilename
- * takes the text after the last dot with Path.GetExtension, lowercases it, and returns the stored
+ * first tries the last two extensions together, then the text after the last dot from
+ * Path.GetExtension, lowercased, and returns the stored
  * value, or application/octet-stream when no key matches. A null name makes Path.GetExtension
  * return null, so the ToLower call throws a NullReferenceException. An extension assigned twice
  * keeps its last value, so the order of assignments decides results.
@@ -24,6 +25,11 @@ namespace PRIVITIA.Welfare.Common.Web {
     public static string FromFilename(string filename) {
       //Get the extension of the file
       string ext = Path.GetExtension(filename);
+      //Two-part extension such as .pcf.z
+      string ext2 = (Path.GetExtension(Path.GetFileNameWithoutExtension(filename)) + ext).ToLower();
+      if (m_types.content_types.Contains(ext2)) {
+        return m_types.content_types[ext2].ToString();
+      }
       //Make sure it is in our table
       if (m_types.content_types.Contains(ext.ToLower())) {
         //Return the content type
@@ -218,7 +224,7 @@ namespace PRIVITIA.Welfare.Common.Web {
       content_types[".pfb"] = "application/x-font";
       content_types[".gsf"] = "application/x-font";
       content_types[".pcf"] = "application/x-font";
-      content_types[".pcf.Z"] = "application/x-font";
+      content_types[".pcf.z"] = "application/x-font";
       content_types[".mm"] = "application/x-freemind";
       // This second assignment to .spl overwrites the application/futuresplash value set earlier,
       // so application/x-futuresplash is what .spl lookups return.
