@@ -85,7 +85,7 @@ namespace PRIVITIA.Welfare.Common.Web
                     catch (FormatException)
                     {
                         string errString = "Column " + colIx.ToString() + " in row " + rowIx.ToString() + " contains an invalid value";
-                        throw new TransferException(errString, dataGrid.Items[rowIx], colIx, rowIx);
+                        throw new TransferException(errString, (DataGridItem)cell.Parent, colIx, rowIx);
                     }
                 }
             }
@@ -134,9 +134,9 @@ namespace PRIVITIA.Welfare.Common.Web
             else if (control is RadioButton)
                 return ((RadioButton)control).Checked;
             else if (control is DropDownList)
-                return ((DropDownList)control).SelectedItem.Value;
+                return ((DropDownList)control).SelectedValue;
             else if (control is ListBox)
-                return ((ListBox)control).SelectedItem.Value;
+                return ((ListBox)control).SelectedValue;
             else
             {
                 throw new NotSupportedException("Controls of type " + control.GetType().ToString() + " isn't supported");
