@@ -81,7 +81,7 @@ namespace PRIVITIA.Welfare.Common.Web
 
             // custom stylesheet
             
-            if (!String.IsNullOrEmpty(HCtx.Request.QueryString["CustomCssFileUrl"]))
+            if (!String.IsNullOrEmpty(HCtx.Request.QueryString["CustomCssFileUrl"]) && IsLocalCssUrl(HCtx.Request.QueryString["CustomCssFileUrl"]))
                 HCtx.Session["CustomCssFileUrl"] = HCtx.Request.QueryString["CustomCssFileUrl"];
 
             if (HCtx.Session["CustomCssFileUrl"] != null)
@@ -96,6 +96,13 @@ namespace PRIVITIA.Welfare.Common.Web
                 }
             }
             return sb.ToString();
+        }
+
+        private static bool IsLocalCssUrl(string url)
+        {
+            if (url.Length > 1 && (url[0] == '/' || url[0] == '\\') && (url[1] == '/' || url[1] == '\\'))
+                return false;
+            return Uri.IsWellFormedUriString(url, UriKind.Relative);
         }
 
         private static string CreateCssFileLink(string cssUrl)
