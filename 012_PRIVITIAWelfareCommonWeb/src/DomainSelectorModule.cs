@@ -31,7 +31,7 @@ namespace PRIVITIA.Welfare.Common.Web
                     foreach (var domain in domains)
                     {
                         app.Context.Response.Write(
-                            "<a href=" + app.Context.Request.RawUrl + "?Domain=" + domain.DomainId + ">"
+                            "<a href=\"" + HttpUtility.HtmlAttributeEncode(app.Context.Request.RawUrl + (app.Context.Request.RawUrl.Contains("?") ? "&" : "?") + "Domain=" + domain.DomainId) + "\">"
                             );
                         app.Context.Response.Write(domain.DomainName);
                         app.Context.Response.Write("</a>");
