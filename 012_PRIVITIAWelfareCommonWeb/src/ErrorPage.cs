@@ -119,10 +119,10 @@ namespace PRIVITIA.Welfare.Common.Web
             screenmessage.Append(" <a href='#' style='float:right;' onclick='document.getElementById(\"StackPanel\").style.display=\"none\"; return false;'>Close</a>");
             try
             {
-                if (e != null)
+                if (e != null && HttpContext.Current != null && HttpContext.Current.IsDebuggingEnabled)
                 {
-                    screenmessage.Append(" <p>" + e.StackTrace.ToString() + "</p>");
-                    screenmessage.Append(" <p>Source: " + e.Source.ToString() + "</p>");
+                    screenmessage.Append(" <p>" + HttpUtility.HtmlEncode(e.StackTrace.ToString()) + "</p>");
+                    screenmessage.Append(" <p>Source: " + HttpUtility.HtmlEncode(e.Source.ToString()) + "</p>");
                 }
             }
             catch
