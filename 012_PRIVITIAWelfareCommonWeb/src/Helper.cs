@@ -44,10 +44,13 @@ namespace PRIVITIA.Welfare.Common.Web
         public static string PopHeader(this NameValueCollection headers, string header)
         {
             string retval = headers[header];
-            if (!string.IsNullOrEmpty(headers["stacked_" + header]))
+            string[] stacked = headers.GetValues("stacked_" + header);
+            if (stacked != null && stacked.Length > 0)
             {
-                headers[header] = headers["stacked_" + header];
+                headers[header] = stacked[stacked.Length - 1];
                 headers.Remove("stacked_" + header);
+                foreach (string previous in stacked.Take(stacked.Length - 1))
+                    headers.Add("stacked_" + header, previous);
             }
             return retval;
         }
