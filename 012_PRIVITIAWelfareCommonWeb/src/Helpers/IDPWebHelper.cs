@@ -59,7 +59,7 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
                 HttpContext ctx = HttpContext.Current;
 
                 // does the cookie already exist with the correct value? then don't create it again (silly as that sounds)
-                if (ctx.Request.Cookies.Get("domain") != null && ctx.Request.Cookies.Get("domain").Value == value)
+                if (ctx.Request.Cookies.Get("metadomain") != null && ctx.Request.Cookies.Get("metadomain").Value == value)
                     return;
 
                 // create the cookie...
