@@ -63,7 +63,7 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
                 var xff = request.Headers["X-Forwarded-For"];
                 if (!string.IsNullOrEmpty(xff))
                 {
-                    return xff;
+                    return GetClientAddressFromXff(xff);
                 }
             }
 
