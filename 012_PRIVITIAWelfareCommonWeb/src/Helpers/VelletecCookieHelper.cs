@@ -61,7 +61,7 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
             {
                 return true;
             }
-            return !string.IsNullOrEmpty(context.Request.Headers["X-Forwarded-Proto"]);
+            return string.Equals(context.Request.Headers["X-Forwarded-Proto"], "https", StringComparison.OrdinalIgnoreCase);
         }
     }
 }
