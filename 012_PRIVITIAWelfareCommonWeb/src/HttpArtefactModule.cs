@@ -41,7 +41,8 @@ namespace PRIVITIA.Welfare.Common.Web
                     }
                 }
 
-                if (context.Request["logout"] != null && context.Request["logout"].Length > 0 && Convert.ToBoolean(context.Request["logout"]))
+                bool logout;
+                if (context.Request["logout"] != null && context.Request["logout"].Length > 0 && bool.TryParse(context.Request["logout"], out logout) && logout)
                 {
                     context.Session.Abandon();
                     app.CompleteRequest();
