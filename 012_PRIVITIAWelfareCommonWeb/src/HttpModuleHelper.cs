@@ -118,23 +118,27 @@ namespace PRIVITIA.Welfare.Common.Web {
         public CultureInfo GetCurrentUICulture(UserContextSettings settings) {
             if (settings == null)
                 settings = new UserContextSettings();
-            if (!string.IsNullOrEmpty(CurrentHttpContext.Request.QueryString["UICulture"])) {
-                // QueryString override
-                settings.UICulture = CurrentHttpContext.Request.QueryString["UICulture"];
-                return new CultureInfo(settings.UICulture);
+            try {
+                if (!string.IsNullOrEmpty(CurrentHttpContext.Request.QueryString["UICulture"])) {
+                    // QueryString override
+                    var culture = new CultureInfo(CurrentHttpContext.Request.QueryString["UICulture"]);
+                    settings.UICulture = CurrentHttpContext.Request.QueryString["UICulture"];
+                    return culture;
+                }
+                else if (!string.IsNullOrEmpty(settings.UICulture)) {
+                    // From saved settings
+                    return new CultureInfo(settings.UICulture);
+                }
+                else if (CurrentHttpContext.Request.Cookies.Get("UICulture") != null) {
+                    // Cookie
+                    return new CultureInfo(CurrentHttpContext.Request.Cookies.Get("UICulture").Value);
+                }
             }
-            else if (!string.IsNullOrEmpty(settings.UICulture)) {
-                // From saved settings
-                return new CultureInfo(settings.UICulture);
+            catch (ArgumentException) {
+                // Unknown culture name, use ConfigSettings
             }
-            else if (CurrentHttpContext.Request.Cookies.Get("UICulture") != null) {
-                // Cookie
-                return new CultureInfo(CurrentHttpContext.Request.Cookies.Get("UICulture").Value);
-            }
-            else {
-                // ConfigSettings
-                return new CultureInfo(GetUserConfigurationDomain().DefaultCulture.Name);
-            }
+            // ConfigSettings
+            return new CultureInfo(GetUserConfigurationDomain().DefaultCulture.Name);
         }
 
         public void AddToInfinityCache(string key, object value) {
