@@ -25,12 +25,14 @@ namespace PRIVITIA.Welfare.Common.Web
             {
                 m_beginRequest += value;
                 // The event must be double wrapped
+                m_application.BeginRequest -= OnBeginRequest;
                 m_application.BeginRequest += OnBeginRequest;
             }
             remove
             {
-                m_application.BeginRequest -= OnBeginRequest;
                 m_beginRequest -= value;
+                if (m_beginRequest == null)
+                    m_application.BeginRequest -= OnBeginRequest;
             }
         }
         private void OnBeginRequest(Object sender, EventArgs e)
