@@ -53,8 +53,13 @@ namespace PRIVITIA.Welfare.Common.Web {
             string culture = context.Request.QueryString["uiCulture"];
             if (string.IsNullOrEmpty(culture))
                 return ConfigurationManager.GetReader(domain);
-            else
-                return ConfigurationManager.GetReader(domain, new System.Globalization.CultureInfo(culture));
+            System.Globalization.CultureInfo cultureInfo;
+            try {
+                cultureInfo = new System.Globalization.CultureInfo(culture);
+            } catch (ArgumentException) {
+                return ConfigurationManager.GetReader(domain);
+            }
+            return ConfigurationManager.GetReader(domain, cultureInfo);
         }
     }
 }
