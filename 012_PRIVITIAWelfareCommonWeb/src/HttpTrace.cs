@@ -45,6 +45,10 @@ namespace PRIVITIA.Welfare.Common.Web
                 throw new Exception("No request id!");
             }
             var path = string.Format("C:\\Source\\Velletec_dev_2009\\Common.Main\\Components\\Services\\ServiceBus\\Trace_{0}.txt", m_id);
+            if (!Directory.Exists(Path.GetDirectoryName(path)))
+            {
+                path = Path.Combine(Path.GetTempPath(), Path.GetFileName(path));
+            }
             for (var attempt = 0; attempt < 10; attempt++)
             {
                 try
