@@ -35,8 +35,9 @@ namespace PRIVITIA.Welfare.Common.Web
             m_triggerValue = GetModuleConfiguration("InitModule.trigger.value", "true");
 
             string moduleConfigurationFile = GetModuleConfiguration("InitModule.path", "InitModule.html");
+            moduleConfigurationFile = Path.Combine(HttpRuntime.AppDomainAppPath, moduleConfigurationFile);
 
-            // File.Exists resolves a relative path against the process's current directory.
+            // A relative path is taken against the application folder, not the process's current directory.
             if (!File.Exists(moduleConfigurationFile))
             {
                 throw new Exception("Could not load " + moduleConfigurationFile + ", please check configuration!");
