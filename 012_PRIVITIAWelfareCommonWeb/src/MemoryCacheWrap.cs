@@ -97,9 +97,12 @@ namespace PRIVITIA.Welfare.Common.Web
 
         public object Remove(string key)
         {
-            var value = Get(key);
-            Delete(key);
-            return value;
+            lock (_items)
+            {
+                var value = Get(key);
+                Delete(key);
+                return value;
+            }
         }
 
         public System.TimeSpan DefaultExpiration
