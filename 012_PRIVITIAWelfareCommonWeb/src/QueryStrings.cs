@@ -40,7 +40,7 @@ namespace PRIVITIA.Welfare.Common.Web
                 if ( !this.TryGetValue(key, out value) ) value = null;
                 return value;
             }
-            set { this.Add( key, value ); }
+            set { base[key] = value; }
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace PRIVITIA.Welfare.Common.Web
             foreach (string item in arr)
                 if (!String.IsNullOrEmpty(item))
                 {
-                    string[] kvarr = item.Split(SEPARATOR_VALUE);
+                    string[] kvarr = item.Split(new char[] { SEPARATOR_VALUE }, 2);
                     if (kvarr.Length == 2)
                     {
                         try
@@ -154,7 +154,7 @@ namespace PRIVITIA.Welfare.Common.Web
         {
             List<string> remove = new List<string>();
             foreach (string key in this.Keys)
-                if (key.StartsWith(s)) remove.Add(key);
+                if (key.StartsWith(s, StringComparison.OrdinalIgnoreCase)) remove.Add(key);
             foreach (string key in remove)
                 this.Remove(key);
         }
