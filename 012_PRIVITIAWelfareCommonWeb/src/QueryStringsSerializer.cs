@@ -45,7 +45,12 @@ namespace PRIVITIA.Welfare.Common.Web
                     continue;
                 }
                 var itemName = GetItemName(pi);
-                qs[itemName] = pi.GetValue(t, null).ToString();
+                var value = pi.GetValue(t, null);
+                if (value == null)
+                {
+                    continue;
+                }
+                qs[itemName] = value.ToString();
             }
             return qs;
         }
@@ -56,11 +61,11 @@ namespace PRIVITIA.Welfare.Common.Web
 
             var arrayAttribute = (XmlArrayAttribute)Attribute.GetCustomAttribute(propertyInfo, typeof(XmlArrayAttribute));
             var elementAttribute = (XmlElementAttribute)Attribute.GetCustomAttribute(propertyInfo, typeof(XmlElementAttribute));
-            if (arrayAttribute != null)
+            if (arrayAttribute != null && !string.IsNullOrEmpty(arrayAttribute.ElementName))
             {
                 itemName = arrayAttribute.ElementName;
             }
-            else if (elementAttribute != null)
+            else if (elementAttribute != null && !string.IsNullOrEmpty(elementAttribute.ElementName))
             {
                 itemName = elementAttribute.ElementName;
             }
