@@ -101,6 +101,9 @@ namespace PRIVITIA.Welfare.Common.Web
 
         private void ReturnWebException(WebResponse webResponse)
         {
+            var httpResponse = webResponse as HttpWebResponse;
+            if (httpResponse != null)
+                Response.StatusCode = (int)httpResponse.StatusCode;
             Response.ContentType = webResponse.ContentType;
             Response.ContentEncoding = Encoding.UTF8;
             var buffer = BufferManager.Allocate();
@@ -132,6 +135,8 @@ namespace PRIVITIA.Welfare.Common.Web
 
         public void Dispose()
         {
+            _newRequestStreamEvent.Close();
+            _newResponseStreamEvent.Close();
             DoneHandle.Close();
         }
 
@@ -316,6 +321,10 @@ namespace PRIVITIA.Welfare.Common.Web
                 return;
             }
 
+            Response.StatusCode = (int)NewResponse.StatusCode;
+            var location = NewResponse.Headers[HttpResponseHeader.Location];
+            if (location != null)
+                Response.RedirectLocation = location;
             Response.ContentType = NewResponse.ContentType;
             Response.ContentEncoding = Encoding.UTF8;
             BeginReadResponse();
@@ -483,6 +492,16 @@ namespace PRIVITIA.Welfare.Common.Web
                 _response = response;
             }
 
+            public int StatusCode
+            {
+                set => _response.StatusCode = value;
+            }
+
+            public string RedirectLocation
+            {
+                set => _response.RedirectLocation = value;
+            }
+
             public string ContentType
             {
                 set => _response.ContentType = value;
@@ -520,6 +539,16 @@ namespace PRIVITIA.Welfare.Common.Web
             public HttpListenerResponseWrapper(HttpListenerResponse response)
             {
                 _response = response;
+            }
+
+            public int StatusCode
+            {
+                set => _response.StatusCode = value;
+            }
+
+            public string RedirectLocation
+            {
+                set => _response.RedirectLocation = value;
             }
 
             public string ContentType
@@ -648,6 +677,8 @@ namespace PRIVITIA.Welfare.Common.Web
 
         public interface IResponse
         {
+            int StatusCode { set; }
+            string RedirectLocation { set; }
             string ContentType { set; }
             Encoding ContentEncoding { set; }
             Stream Stream { get; }
