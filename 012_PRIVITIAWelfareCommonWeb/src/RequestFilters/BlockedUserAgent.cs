@@ -60,7 +60,7 @@ namespace PRIVITIA.Welfare.Common.Web.RequestFilters
                     return true;
             }
 
-            return !Major.Equals(other.Major) && ShouldBeBlockedFromMinor(other);
+            return Major.Equals(other.Major) && ShouldBeBlockedFromMinor(other);
         }
 
         private bool ShouldBeBlockedFromMinor(BlockedUserAgent other)
@@ -83,7 +83,7 @@ namespace PRIVITIA.Welfare.Common.Web.RequestFilters
                     return true;
             }
 
-            return !Minor.Equals(other.Minor) && ShouldBeBlockedFromPatch(other);
+            return Minor.Equals(other.Minor) && ShouldBeBlockedFromPatch(other);
         }
 
         private bool ShouldBeBlockedFromPatch(BlockedUserAgent other)
@@ -101,7 +101,7 @@ namespace PRIVITIA.Welfare.Common.Web.RequestFilters
                     return true;
             }
 
-            return !Patch.Equals(other.Patch);
+            return Patch.Equals(other.Patch);
         }
 
         public bool ShouldBeBlockedBy(BlockedUserAgentList list)
