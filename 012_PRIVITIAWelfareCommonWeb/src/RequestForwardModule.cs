@@ -158,6 +158,11 @@ namespace PRIVITIA.Welfare.Common.Web
             }
             catch (WebException ex)
             {
+                if (ex.Response == null)
+                {
+                    throw;
+                }
+
                 using (var reader = new StreamReader(ex.Response.GetResponseStream()))
                 {
                     newResponse = (HttpWebResponse)ex.Response;
