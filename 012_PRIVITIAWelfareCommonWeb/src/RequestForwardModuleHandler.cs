@@ -232,6 +232,7 @@ namespace PRIVITIA.Welfare.Common.Web
                 else
                 {
                     errorMessage = string.Format("{0} returned Exception: {1}, Url: {2}", errorMessage, ex.Message, path);
+                    app.Response.StatusCode = 500;
                 }
                 
                 new SysLog("RequestForwardModule", GetDomainId()).
@@ -316,6 +317,8 @@ namespace PRIVITIA.Welfare.Common.Web
                     ReportError($"Response returned WebException: {ex.Message}, Url: {url}, Status: {ex.Status}", ex);
                 
                 newResponse = (HttpWebResponse)ex.Response;
+                if (newResponse == null)
+                    throw;
                 _mHelper.CurrentHttpContext.Response.StatusCode = (int)newResponse.StatusCode;
             }
             catch (Exception ex)
