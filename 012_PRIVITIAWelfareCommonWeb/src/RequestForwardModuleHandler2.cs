@@ -261,7 +261,7 @@ namespace PRIVITIA.Welfare.Common.Web
         private string GetServiceUrl(Mapping mapUrl, string rawUrl)
         {
             var startIndex = rawUrl.IndexOf(mapUrl.Identifier, StringComparison.InvariantCultureIgnoreCase);
-            var path = rawUrl.Substring(startIndex + mapUrl.Identifier.Length);
+            var path = startIndex == -1 ? rawUrl : rawUrl.Substring(startIndex + mapUrl.Identifier.Length);
             var url = _reader.ReadUri(mapUrl.RedirectUri);
             return url + mapUrl.AppendToUri + path;
         }
@@ -287,7 +287,7 @@ namespace PRIVITIA.Welfare.Common.Web
                         string.Format("Response returned WebException: {0}, Url: {1}, Status: {2}", ex.Message, url,
                             ex.Status), ex);
                 response = (HttpWebResponse) ex.Response;
-                _mHelper.CurrentHttpContext.Response.StatusCode = (int) response.StatusCode;
+                _mHelper.CurrentHttpContext.Response.StatusCode = response != null ? (int) response.StatusCode : 500;
             }
             catch (Exception ex)
             {
