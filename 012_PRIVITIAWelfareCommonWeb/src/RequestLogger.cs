@@ -14,6 +14,7 @@ namespace PRIVITIA.Welfare.Common.Web
         private static string _filePath;
         private static bool _append;
         private static string _software;
+        private static readonly object _sync = new object();
         public static RequestLogger Instance => _singleton ?? (_singleton = new RequestLogger());
 
         public void Open(string filePath, bool append, string software)
@@ -89,20 +90,23 @@ namespace PRIVITIA.Welfare.Common.Web
 
         public void LogEntry(Entry entry)
         {
-            if (_logWriter == null)
-                throw new InvalidOperationException("Logger is not open");
-            if (DateTime.UtcNow.Date != _logDate)
+            lock (_sync)
             {
-                Close();
-                Open(_filePath, _append, _software);
+                if (_logWriter == null)
+                    throw new InvalidOperationException("Logger is not open");
+                if (DateTime.UtcNow.Date != _logDate)
+                {
+                    Close();
+                    Open(_filePath, _append, _software);
+                }
+                _logWriter.WriteLine("{0}", FormatEntry(entry, DateTime.UtcNow));
             }
-            _logWriter.WriteLine("{0}", FormatEntry(entry, DateTime.UtcNow));
         }
 
         internal static string FormatEntry(Entry entry, DateTime utcNow)
         {
             const DateTimeStyles styles = DateTimeStyles.AdjustToUniversal;
-            var format = "yyyyMMddhhmmss";
+            var format = "yyyyMMddHHmmss";
             var dt = entry.PrivitiaWsbChannelSignatureTimestamp;
             DateTime time;
             if (string.IsNullOrEmpty(dt) || !DateTime.TryParseExact(dt, format, DateTimeFormatInfo.InvariantInfo, styles, out time))
