@@ -40,7 +40,7 @@ namespace PRIVITIA.Welfare.Common.Web.Resources
         /// </summary>
         public static string RemoveComments(string input)
         {
-            return Regex.Replace(input, @"(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(//.*)", string.Empty);
+            return Regex.Replace(input, @"(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(^[ \t]*//.*)", string.Empty, RegexOptions.Multiline);
         }
 
         /// <summary>
