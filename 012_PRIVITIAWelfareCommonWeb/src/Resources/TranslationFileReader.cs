@@ -158,12 +158,12 @@ namespace PRIVITIA.Welfare.Common.Web.Resources
                               {
                                   // Reading the subtree leaves the outer reader at the end of this
                                   // Data element, so its text never reaches case 6. ReadInnerXml
-                                  // keeps any markup inside Data. Hashtable.Add throws on a
-                                  // keyword that appears twice.
+                                  // keeps any markup inside Data. A keyword that appears twice
+                                  // keeps the text of its last row.
                                   XmlReader nestedReader = reader.ReadSubtree();
                                   if (nestedReader.Read())
                                   {
-                                      result.Add(keyword, nestedReader.ReadInnerXml());
+                                      result[keyword] = nestedReader.ReadInnerXml();
                                   }
                                   nestedReader.Close();
                               }
