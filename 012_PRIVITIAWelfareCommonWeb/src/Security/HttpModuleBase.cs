@@ -34,10 +34,13 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
         /// </returns>
         public static bool IsServiceCall(Uri request) {
             if (request.LocalPath.Contains(".asmx") || request.LocalPath.Contains(".svc")) {
-                if (request.LocalPath.EndsWith(".asmx")) { // Wsdl
+                if (request.LocalPath.EndsWith(".asmx") || request.LocalPath.EndsWith(".svc")) { // Wsdl
                     return true;
                 }
                 if (request.LocalPath.IndexOf(".asmx/") + 5 == request.LocalPath.LastIndexOf('/')) { // Soap api
+                    return true;
+                }
+                if (request.LocalPath.IndexOf(".svc/") + 4 == request.LocalPath.LastIndexOf('/')) { // Soap api
                     return true;
                 }
             }
@@ -126,15 +129,19 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
             if (settings == null) {
                 settings = new UserContextSettings();
             }
-            if (!string.IsNullOrEmpty(HttpContext.Current.Request.QueryString["UICulture"])) {
-                settings.UICulture = HttpContext.Current.Request.QueryString["UICulture"];
-                return new CultureInfo(settings.UICulture);
-            }
-            if (!string.IsNullOrEmpty(settings.UICulture)) {
-                return new CultureInfo(settings.UICulture);
-            }
-            if (HttpContext.Current.Request.Cookies.Get("UICulture") != null) {
-                return new CultureInfo(HttpContext.Current.Request.Cookies.Get("UICulture").Value);
+            try {
+                if (!string.IsNullOrEmpty(HttpContext.Current.Request.QueryString["UICulture"])) {
+                    settings.UICulture = HttpContext.Current.Request.QueryString["UICulture"];
+                    return new CultureInfo(settings.UICulture);
+                }
+                if (!string.IsNullOrEmpty(settings.UICulture)) {
+                    return new CultureInfo(settings.UICulture);
+                }
+                if (HttpContext.Current.Request.Cookies.Get("UICulture") != null) {
+                    return new CultureInfo(HttpContext.Current.Request.Cookies.Get("UICulture").Value);
+                }
+            } catch (ArgumentException) {
+                // Unknown culture name; use the domain default below.
             }
             return new CultureInfo(GetUserConfigurationDomain().DefaultCulture.Name);
         }
