@@ -195,7 +195,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
                 log.AddInformation("PersonId", items["PersonId"]);
                 log.ReportDebug("Logged off");
 
-				if (m_helper.TryGetCacheValue(action.ToString(), out url))
+				if (m_helper.TryGetCacheValue(action.ToString(), out url) && IsLocalUrl(url, context))
 				{
 					context.Response.Redirect(url, false);
 				}
@@ -206,6 +206,18 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 				SecurityLog log = new SecurityLog(m_helper.ApplicationKey + "/" + m_helper.CurrentModule, m_helper.SafeDomain);
 				log.ReportWarning("Unknown IdpAction " + query["idpaction"]);
 			}
+		}
+
+		private static bool IsLocalUrl(string url, IHttpContext context)
+		{
+			if (string.IsNullOrEmpty(url) || url.StartsWith("//") || url.StartsWith("\\\\") || url.StartsWith("/\\") || url.StartsWith("\\/"))
+				return false;
+			Uri absolute;
+			if (Uri.TryCreate(url, UriKind.Absolute, out absolute))
+				return (absolute.Scheme == Uri.UriSchemeHttp || absolute.Scheme == Uri.UriSchemeHttps)
+					&& string.Equals(absolute.Host, context.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
+			Uri relative;
+			return Uri.TryCreate(url, UriKind.Relative, out relative);
 		}
 
 		private string getActor(string role)
