@@ -70,6 +70,8 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			{
                 if (exceptionRaised && !IsRestIpServiceMethod)
 					((ICommunicationObject)client).Abort();
+				else if (!exceptionRaised)
+					CloseClient(client);
 			}
 			return status == AuthenticationResponseStatus.Success;
 		}
@@ -80,6 +82,25 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			log.AddInformation("Uri", _uri.ToString());
 			log.AddInformation("Method", _methodKey);
 			log.ReportError(message, e);
+		}
+
+		private static void CloseClient(IIdentityAuthority client)
+		{
+			ICommunicationObject channel = client as ICommunicationObject;
+			if (channel == null)
+				return;
+			try
+			{
+				channel.Close();
+			}
+			catch (CommunicationException)
+			{
+				channel.Abort();
+			}
+			catch (TimeoutException)
+			{
+				channel.Abort();
+			}
 		}
 
 		private static string AppendEndpoint(string uri)
@@ -134,6 +155,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			try
 			{
 				AuthenticationResponse response = client.Authenticate(new AuthenticationMessage { Method = _methodKey, UserCredentials = userCredentials });
+				CloseClient(client);
 				switch (response.Status)
 				{
 					case AuthenticationResponseStatus.Success:
@@ -161,7 +183,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			}
 			catch (Exception error)
 			{
-				((ICommunicationObject)client).Close();
+				((ICommunicationObject)client).Abort();
 				Log("IAuthenticationEx, Failed to authenticate", error);
 				return AuthenticationResult.UnexpectedError;
 			}
@@ -175,6 +197,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			{
 				ChangePasswordResponse response = client.ChangePassword(new ChangePasswordMessage { NewPassword = newPassword, Method = _methodKey, UserProperties = userProperties });
 				status = response.Status;
+				CloseClient(client);
 			}
 			catch (CommunicationException error)
 			{
@@ -188,7 +211,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			}
 			catch (Exception error)
 			{
-				((ICommunicationObject)client).Close();
+				((ICommunicationObject)client).Abort();
 				Log("IAuthenticationEx, Failed to change password", error);
 			}
 			if (status != ChangePasswordResponseStatus.Success)
