@@ -184,6 +184,9 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
             if (context.Request.QueryString["idpaction"] == "beginlogout") {
                 new SecurityLog(m_helper.ApplicationKey + "/" + m_helper.CurrentModule, m_helper.SafeDomain).ReportDebug("Begin Logout");
                 qs.Remove("idpaction");
+                if (!IsIdentityPortalInitialized) {
+                    return;
+                }
                 if (IdentityPortalUri.ToString().EndsWith("start.aspx")) {
                     int index = IdentityPortalUri.ToString().IndexOf("start.aspx");
                     string baseURL = IdentityPortalUri.ToString().Remove(index);
