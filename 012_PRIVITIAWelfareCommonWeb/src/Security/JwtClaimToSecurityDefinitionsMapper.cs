@@ -88,7 +88,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
             if (!string.IsNullOrEmpty(value_UserId))
                 userProperties["UserId"] = value_UserId;
 
-            if (string.IsNullOrEmpty(value_PersonId) && string.IsNullOrEmpty(value_UserId) && String.Equals(value_Domain, "Houston", StringComparison.OrdinalIgnoreCase))
+            if (!userProperties.ContainsKey("PersonId") && string.IsNullOrEmpty(value_UserId) && String.Equals(value_Domain, "Houston", StringComparison.OrdinalIgnoreCase))
             {
                 string value_Email = claims?.FirstOrDefault(c => c.Type == "email")?.Value;
                 if (!string.IsNullOrEmpty(value_Email))
