@@ -19,7 +19,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 
             public bool IsValid(string uri, int level)
             {
-                if (path.isValid(uri) && this.level <= level)
+                if (!path.isValid(uri) || this.level <= level)
                     return true;
                 return false;
             }
