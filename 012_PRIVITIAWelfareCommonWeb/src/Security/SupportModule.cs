@@ -146,7 +146,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
                 throw new CommonException("Subject in cert is null", log.ReportError("Subject in cert is null"));
             }
 
-            string[] userStringArray = user.Split('=');
+            string[] userStringArray = user.Split(',')[0].Split(new[] { '=' }, 2);
 
             if (userStringArray.Length < 2)
             {
