@@ -391,7 +391,7 @@ namespace PRIVITIA.Welfare.Common.Web
                 UserContextSettings.Save(storedSettings, userContext);
 
             //Store the domain in the httpcontext for use by httpmodules
-            _helper.Domain = _helper.Domain;
+            _helper.Domain = domain.DomainId;
 
             //Trigger any subscribers of the CreateUserContext event.
 			if (CreateUserContext != null)
@@ -537,9 +537,9 @@ namespace PRIVITIA.Welfare.Common.Web
                     httpContext.Items[UserContextModule.PropertiesContextKey];
             
             //Add the requriested role
-            string requestedRole;
+            string requestedRole = null;
             
-            if (!properties.TryGetValue("Actor", out requestedRole))
+            if (properties != null && !properties.TryGetValue("Actor", out requestedRole))
             {
                 SecurityLog log = new SecurityLog(string.Format("{0}/{1}", _helper.ApplicationKey, _helper.CurrentModule), _helper.SafeDomain);
                 log.ReportError("Failed to create role list, actor is missing.");
@@ -559,7 +559,8 @@ namespace PRIVITIA.Welfare.Common.Web
 
             // Add changes the list held in Items itself, and WriteUserContext later lists that
             // same list under ApplicationRoles.
-            roles.Add(requestedRole);
+            if (properties != null)
+                roles.Add(requestedRole);
 
             return roles.ToArray();
         }
