@@ -65,7 +65,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
             info.ProductName = productInfo.Product;
 
             AssemblyFileVersionAttribute versionInfo = (AssemblyFileVersionAttribute)assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false)[0];
-            info.ServiceVersion = assembly.GetName().Version.ToString();
+            info.ServiceVersion = versionInfo.Version;
 
             if (ConfigurationManager.AppSettings["Environment"] != null)
             {
