@@ -18,6 +18,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Diagnostics
 		private string m_WebMethodName;
 		private string m_WebServiceUrl;
 		private const string LOG_FOLDER_PATH_CONFIGURATION_KEY = "WebServiceLogFolderPath";
+		private static readonly object s_FileNameLock = new object();
 		#endregion Fields
 
 		#region Overridden Methods
@@ -114,8 +115,9 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Diagnostics
 				return string.Empty;
 			}
 
-			string serviceNameWithExtension = serviceUri.Segments[serviceUri.Segments.Length - 1];
-			return serviceNameWithExtension.Remove(serviceNameWithExtension.LastIndexOf(".asmx"));
+			string serviceNameWithExtension = serviceUri.Segments[serviceUri.Segments.Length - 1].TrimEnd('/');
+			int extensionIndex = serviceNameWithExtension.LastIndexOf(".asmx");
+			return extensionIndex < 0 ? serviceNameWithExtension : serviceNameWithExtension.Remove(extensionIndex);
 		}
 
 		private void WriteSoapMessages()
@@ -176,29 +178,32 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Diagnostics
 			}
 		}
 
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		private string GetNewUniqueFileName(string filePath)
 		{
-			string newUniqueFileName = filePath;
-			int divider = 1;
-			while (File.Exists(newUniqueFileName))
+			lock (s_FileNameLock)
 			{
-				int dotIndex = newUniqueFileName.LastIndexOf(".");
-				if (newUniqueFileName.Contains("__"))
+				string newUniqueFileName = filePath;
+				int divider = 1;
+				while (File.Exists(newUniqueFileName))
 				{
-					int startIndex = newUniqueFileName.LastIndexOf("__") + 2;
-					int length = dotIndex - startIndex;
-					divider = int.Parse(newUniqueFileName.Substring(startIndex, length));
-					divider++;
-					newUniqueFileName = newUniqueFileName.Remove(startIndex, length);
-					newUniqueFileName = newUniqueFileName.Insert(startIndex, divider.ToString());
+					int dotIndex = newUniqueFileName.LastIndexOf(".");
+					if (newUniqueFileName.Contains("__"))
+					{
+						int startIndex = newUniqueFileName.LastIndexOf("__") + 2;
+						int length = dotIndex - startIndex;
+						divider = int.Parse(newUniqueFileName.Substring(startIndex, length));
+						divider++;
+						newUniqueFileName = newUniqueFileName.Remove(startIndex, length);
+						newUniqueFileName = newUniqueFileName.Insert(startIndex, divider.ToString());
+					}
+					else
+					{
+						newUniqueFileName = newUniqueFileName.Insert(dotIndex, "__" + divider.ToString());
+					}
 				}
-				else
-				{
-					newUniqueFileName = newUniqueFileName.Insert(dotIndex, "__" + divider.ToString());
-				}
+				File.Create(newUniqueFileName).Dispose();
+				return newUniqueFileName;
 			}
-			return newUniqueFileName;
 		}
 
 		private void Copy(Stream from, Stream to)
