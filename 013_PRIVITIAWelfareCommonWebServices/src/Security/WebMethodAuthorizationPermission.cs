@@ -99,7 +99,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Security
                     WindowsUser user = ( WindowsUser )System.Web.HttpRuntime.Cache[ authorization ];
                     if ( user == null )
                     {
-                        string[] credentials = Encoding.GetEncoding( "iso-8859-1" ).GetString( Convert.FromBase64String( authorization ) ).Split( new char[] { ':' } );
+                        string[] credentials = Encoding.GetEncoding( "iso-8859-1" ).GetString( Convert.FromBase64String( authorization ) ).Split( new char[] { ':' }, 2 );
 
                         if ( credentials.Length != 2 )
                         {
