@@ -7,7 +7,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
 {
     public static class SoapComparer
     {
-        private const string SOAP_BODY_NODE_NAME = "soap:Body";
+        private const string SOAP_BODY_LOCAL_NAME = "Body";
         private const string DEFAULT_XML_NAMESPACE_PREFIX = "DEF_NAM_PRE";
 
         /// <summary>
@@ -25,8 +25,8 @@ namespace PRIVITIA.Welfare.Common.Web.Services
             var actual = new XmlDocument();
             actual.LoadXml(actualMessage);
 
-            var soapExpected = expected.GetElementsByTagName(SOAP_BODY_NODE_NAME)[0];
-            var soapActual = actual.GetElementsByTagName(SOAP_BODY_NODE_NAME)[0];
+            var soapExpected = expected.GetElementsByTagName(SOAP_BODY_LOCAL_NAME, expected.DocumentElement.NamespaceURI)[0];
+            var soapActual = actual.GetElementsByTagName(SOAP_BODY_LOCAL_NAME, actual.DocumentElement.NamespaceURI)[0];
 
             if (compareMode == SoapComparisonMode.Identical)
             {
@@ -251,7 +251,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
 
             foreach (XmlNode expectedChildNode in childNodes)
             {
-                subsetCheckXPath = string.Format("{0}:{1}", expectedNameSpaces.LookupPrefix(expectedChildNode.NamespaceURI), expectedChildNode.LocalName);
+                subsetCheckXPath = string.Format("{0}:{1}", actualNameSpaces.LookupPrefix(expectedChildNode.NamespaceURI), expectedChildNode.LocalName);
 
                 for (XmlNode parent = expectedChildNode.ParentNode; parent != null; parent = parent.ParentNode)
                 {
@@ -265,7 +265,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
                     else
                     {
                         subsetCheckXPath = string.Format("{0}:{1}/{2}",
-                            expectedNameSpaces.LookupPrefix(parent.NamespaceURI),
+                            actualNameSpaces.LookupPrefix(parent.NamespaceURI),
                             parent.LocalName,
                             subsetCheckXPath);
                     }
