@@ -50,6 +50,15 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
         }
     }
 
+    /// <summary>An application whose diagnostics of a domain throw.</summary>
+    public class FailingDomainOperationalService : OperationalService
+    {
+        protected override bool PerformCommonDiagnostics(CommonDiagnostics.DiagnosticsResult result) => true;
+
+        public override bool OnPerformDiagnosticsForEachDomain(CommonDiagnostics.DiagnosticsResult result, string domain) =>
+            throw new InvalidOperationException("no database");
+    }
+
     [TestClass]
     public partial class OperationalServiceTest
     {
@@ -124,6 +133,25 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
             Assert.IsTrue(result.Steps.Single(s => s.Source == "Diagnostic for Domain D1").Succeeded);
             Assert.IsTrue(result.Steps.Any(s => s.Description == "Settings of D1"));
             Assert.IsFalse(result.Steps.Any(s => s.Description == "Queue"));
+        }
+
+        [TestMethod]
+        public void PerformDiagnosticsForAllDomainsFailsWhenADomainThrows()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(
+                new System.Web.HttpRequest("", "http://127.0.0.1/OperationalService.asmx", "domain=AllDomains"), new System.Web.HttpResponse(TextWriter.Null));
+            try
+            {
+                DiagnosticsResult result = new FailingDomainOperationalService().PerformDiagnostics();
+
+                Assert.IsFalse(result.IsOperational);
+                Assert.AreEqual("Unhandled exception", result.StatusText);
+                Assert.IsTrue(result.Steps.Any(s => !s.Succeeded && s.Messages.Contains("no database")));
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
         }
 
         [TestMethod]

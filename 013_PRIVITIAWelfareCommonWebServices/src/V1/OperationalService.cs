@@ -325,6 +325,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.V1
             {
                 result.IsOperational = true;
                 result.StatusText = "OK";
+                bool domainFailed = false;
 
                 PerformCommonDiagnostics(result);
 
@@ -364,6 +365,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.V1
                                 var domainConfigDiag = new DiagnosticStep();
                                 serviceResult.IsOperational = false;
                                 serviceResult.StatusText = "Unhandled exception";
+                                domainFailed = true;
                                 domainConfigDiag.Succeeded = false;
                                 domainConfigDiag.Description = string.Format("Perform Diagnostics for Domain: {0} failed", dom.DomainId);
                                 domainConfigDiag.Messages.Add("unhandled exception");
@@ -386,6 +388,11 @@ namespace PRIVITIA.Welfare.Common.Web.Services.V1
                 }
 
                 CopyResultToServiceResult(result, serviceResult);
+                if (domainFailed)
+                {
+                    serviceResult.IsOperational = false;
+                    serviceResult.StatusText = "Unhandled exception";
+                }
             }
             catch (Exception e)
             {
