@@ -64,7 +64,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.IO
                     throw new ArgumentException("Unsupported ZipArchiveMode", "mode");
             }
 
-            Open(stream, mode, false, encoding);
+            try
+            {
+                Open(stream, mode, false, encoding);
+            }
+            catch
+            {
+                stream.Dispose();
+                throw;
+            }
         }
 
         public ZipArchive(Stream zip, ZipArchiveMode mode, bool leaveOpen, Encoding encoding = null, ILog log = null, Func<string, bool> handleFileLocked = null, PromptDelegate prompt = null)
