@@ -183,7 +183,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                 case "MYMESSAGES_CUSTOMER_DATABASE_SCHEMA": return "MyMessages_Schema";
 
                 case "TRUSTED_NETWORKS":
-                    return InstallationParameters.GetValue("TrustedNetworks", "0.0.0.0/0,::1");
+                    return InstallationParameters.GetValue("TrustedNetworks", "127.0.0.1,::1");
 
                 case "ProductionMode":
                 case "PRODUCTION_MODE":
