@@ -47,6 +47,23 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         }
 
         [TestMethod]
+        public void CustomerValuesAreListedUnderTheNameTheyAreStoredWith()
+        {
+            string stored = null, listed = null;
+            _writer.Setup(w => w.AddValue("*-*", State.Good, It.IsAny<string>(), "CUSTDB"))
+                .Callback<string, State, string, string>((culture, state, key, value) => stored = key);
+            var reader = new Mock<IConfigurationReader2>();
+            reader.Setup(r => r.ContainsKey(It.IsAny<string>())).Callback<string>(key => listed = key).Returns(false);
+            _manager.Setup(m => m.GetDomainReader("SYSTEM")).Returns(reader.Object);
+            var parameters = new Parameters(_manager.Object);
+
+            parameters.AddCustomerValue("Acme AB", "Database", "CUSTDB");
+            parameters.GetCustomerValues("Acme AB");
+
+            Assert.AreEqual(listed + ".Database", stored);
+        }
+
+        [TestMethod]
         public void CombinedRolesAndUnknownDomainsAreRefused()
         {
             var parameters = new Parameters(_manager.Object);

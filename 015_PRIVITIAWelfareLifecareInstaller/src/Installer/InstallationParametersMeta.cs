@@ -187,7 +187,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public IEnumerable<KeyValuePair<string, string>> GetCustomerValues(string customerName)
         {
-            customerName = ConfigurationItem.SafeKey(customerName.ToLower());
             return GetValues(_configurationManager.GetDomainReader(_configurationManager.SystemDomain.DomainId), "LifecareInstaller.Configuration.Customers." + customerName + ".General");
         }
 
