@@ -59,6 +59,23 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         }
 
         [TestMethod]
+        public void APublicAddressThatIsAPlainHostNameIsReturnedAsItIs()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "params-" + Guid.NewGuid().ToString("N"));
+            var path = Path.Combine(dir, "installationparameters.xml");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(path, "<parameters><environment><system name=\"web\"><publicaddress key=\"WeServicesBase\" value=\"web01\" /></system></environment></parameters>");
+            try
+            {
+                Assert.AreEqual("web01", new InstallationParametersXml(new Uri(path)).GetPublicAddress("WeServicesBase"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [TestMethod]
         public void AFileThatCannotBeReadIsReported()
         {
             var missing = Path.Combine(Path.GetTempPath(), "params-missing", "installationparameters.xml");

@@ -265,7 +265,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                         if (string.IsNullOrWhiteSpace(publicAddress))
                             continue;
 
-                        var mak = new Uri(publicAddress);
+                        Uri mak;
+                        if (!Uri.TryCreate(publicAddress, UriKind.Absolute, out mak))
+                            return publicAddress;
 
                         if (!mak.Scheme.Equals("mak", StringComparison.InvariantCultureIgnoreCase))
                             return publicAddress;
@@ -277,7 +279,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                         if (string.IsNullOrWhiteSpace(actualPublicAddress))
                             return publicAddress;
 
-                        var resolved = new Uri(actualPublicAddress);
+                        Uri resolved;
+                        if (!Uri.TryCreate(actualPublicAddress, UriKind.Absolute, out resolved))
+                            return publicAddress;
                         var makBuilder = new UriBuilder(publicAddress)
                         {
                             Scheme = resolved.Scheme,
