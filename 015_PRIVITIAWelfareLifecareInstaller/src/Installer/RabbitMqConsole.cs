@@ -95,7 +95,7 @@ private bool RunConsole(out string result)
     {
         if (!string.IsNullOrEmpty(e.Data))
         {
-            output.AppendLine(e.Data);
+            lock (output) { output.AppendLine(e.Data); }
         }
     };
 
@@ -103,7 +103,7 @@ private bool RunConsole(out string result)
     {
         if (!string.IsNullOrEmpty(e.Data))
         {
-            output.AppendLine(e.Data);
+            lock (output) { output.AppendLine(e.Data); }
         }
     };
 
