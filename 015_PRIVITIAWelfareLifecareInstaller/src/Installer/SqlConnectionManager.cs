@@ -15,10 +15,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public SqlConnectionManager(string server, string user, string password)
         {
-            var connectionString = "user id=" + user
-                                   + ";password='" + password
-                                   + "';server=" + server
-                                   + ";TrustServerCertificate=True";
+            var connectionString = new SqlConnectionStringBuilder
+            {
+                UserID = user ?? string.Empty,
+                Password = password ?? string.Empty,
+                DataSource = server ?? string.Empty,
+                TrustServerCertificate = true
+            }.ConnectionString;
 
             _connection = new SqlConnection(connectionString);
             _connection.Open();
@@ -26,11 +29,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public SqlConnectionManager(string server, string database, string user, string password)
         {
-            var connectionString = "user id=" + user
-                                   + ";password='" + password
-                                   + "';server=" + server
-                                   + ";database=" + database
-                                   + ";TrustServerCertificate=True";
+            var connectionString = new SqlConnectionStringBuilder
+            {
+                UserID = user ?? string.Empty,
+                Password = password ?? string.Empty,
+                DataSource = server ?? string.Empty,
+                InitialCatalog = database ?? string.Empty,
+                TrustServerCertificate = true
+            }.ConnectionString;
 
             _connection = new SqlConnection(connectionString);
             _connection.Open();
