@@ -64,6 +64,28 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         }
 
         [TestMethod]
+        public void ExportsLogTimesReadAsDateValues()
+        {
+            // the database returns the LogTime column as a date value
+            var rows = new List<Dictionary<string, object>> { new Dictionary<string, object> { { "LogTime", new DateTime(2024, 1, 5, 10, 0, 0, 123) }, { "Text", "login" } } };
+            var sqlConnection = new Mock<ISqlConnectionManager>();
+            sqlConnection.Setup(c => c.State).Returns(ConnectionState.Open);
+            sqlConnection.Setup(c => c.Open()).Returns(true);
+            sqlConnection.Setup(c => c.Close()).Returns(true);
+            sqlConnection.Setup(c => c.ExecuteReader(It.IsAny<string>(), It.IsAny<int>())).Returns(rows);
+            var dir = Path.Combine(Path.GetTempPath(), "activitylog-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.AreEqual(1, new ActivityLogHandler(sqlConnection.Object, "ActivityLog", ";").Export("202401", dir, false));
+                Assert.IsTrue(File.Exists(Path.Combine(dir, "2024-01.ActivityLog.csv")));
+            }
+            finally
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+
+        [TestMethod]
         public void AClosedConnectionIsRefused()
         {
             var sqlConnection = Database(new List<Dictionary<string, object>>());

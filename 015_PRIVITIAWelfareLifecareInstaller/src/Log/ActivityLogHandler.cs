@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Interfaces;
 
@@ -44,8 +45,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
 
       this.EnsureOpen();
-      var result = _sqlConnectionManager.ExecuteReader(@"SELECT TOP 1 * FROM ActivityLogs WHERE LogTime < '" + sMonth + "'  ORDER BY LogTime", CommandTimeout).ToList();
-      this.Close();
+      List<Dictionary<string, object>> result;
+      try
+      {
+        result = _sqlConnectionManager.ExecuteReader(@"SELECT TOP 1 * FROM ActivityLogs WHERE LogTime < '" + sMonth + "'  ORDER BY LogTime", CommandTimeout).ToList();
+      }
+      finally
+      {
+        this.Close();
+      }
       if (result.Any())
         return result.First();
       else
@@ -60,8 +68,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
 
       this.Open();
-      var result = _sqlConnectionManager.ExecuteReader(@"SELECT * FROM ActivityLogs WHERE LogTime < '" + sMonth + "'  ORDER BY LogTime", CommandTimeout).ToList();
-      this.Close();
+      List<Dictionary<string, object>> result;
+      try
+      {
+        result = _sqlConnectionManager.ExecuteReader(@"SELECT * FROM ActivityLogs WHERE LogTime < '" + sMonth + "'  ORDER BY LogTime", CommandTimeout).ToList();
+      }
+      finally
+      {
+        this.Close();
+      }
       return result;
     }
 
@@ -72,8 +87,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
 
       this.Open();
-      _sqlConnectionManager.ExecuteNonQuery(@"DELETE FROM ActivityLogs WHERE LogTime < '" + sMonth + "'", CommandTimeout);
-      this.Close();
+      try
+      {
+        _sqlConnectionManager.ExecuteNonQuery(@"DELETE FROM ActivityLogs WHERE LogTime < '" + sMonth + "'", CommandTimeout);
+      }
+      finally
+      {
+        this.Close();
+      }
     }
 
     private static string GetMonthFromItem(IReadOnlyDictionary<string, object> item)
@@ -81,11 +102,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       if (!item.ContainsKey("LogTime"))
         throw new Exception("Invalid data format");
 
+      if (item["LogTime"] is DateTime)
+        return ((DateTime)item["LogTime"]).ToString("yyyyMM");
+
       var timeTxt = item["LogTime"].ToString();
       if (string.IsNullOrWhiteSpace(timeTxt) || timeTxt.Length < 6)
         throw new Exception("Invalid data format");
 
-      var time = DateTime.ParseExact(timeTxt, "yyyy-MM-dd HH:mm:ss", null);
+      var time = DateTime.ParseExact(timeTxt, new[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.FFFFFFF" }, null, DateTimeStyles.None);
       return time.ToString("yyyyMMdd HHmmss").Substring(0, 6);
     }
 
