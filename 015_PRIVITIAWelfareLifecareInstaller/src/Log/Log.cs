@@ -70,9 +70,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
         }
         catch (Exception ex)
         {
-          if(_failedLogItems.Count == 0)
-            _failedLogItems.Add(GetLogRowWithCurrentDateTime(LogEventType.Verbose, "Failed to log! Exception: " + ex.Message));
-          _failedLogItems.Add(GetLogRowWithCurrentDateTime(logEventType, text));
+          lock (LockObject)
+          {
+            if(_failedLogItems.Count == 0)
+              _failedLogItems.Add(GetLogRowWithCurrentDateTime(LogEventType.Verbose, "Failed to log! Exception: " + ex.Message));
+            _failedLogItems.Add(GetLogRowWithCurrentDateTime(logEventType, text));
+          }
           LogToEventLog("LifecareInstaller failed to write to installation log " + LogPath + Environment.NewLine + "Exception: " + ex.Message + Environment.NewLine + "LogText: " + text);
         }
       }
