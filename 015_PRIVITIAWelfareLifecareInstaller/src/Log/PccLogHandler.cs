@@ -36,8 +36,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     private Dictionary<string, object> GetFirstItem(string lastMonth)
     {
       this.EnsureOpen();
-      var result = _sqlConnectionManager.ExecuteReader(@"SELECT TOP 1 * FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM <= '" + lastMonth + "31' AND DATUM <> '' ORDER BY DATUM, KLOCKSLAG;", CommandTimeout).ToList();
-      this.Close();
+      List<Dictionary<string, object>> result;
+      try
+      {
+        result = _sqlConnectionManager.ExecuteReader(@"SELECT TOP 1 * FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM <= '" + lastMonth + "31' AND DATUM <> '' ORDER BY DATUM, KLOCKSLAG;", CommandTimeout).ToList();
+      }
+      finally
+      {
+        this.Close();
+      }
       if (result.Any())
         return result.First();
       else
@@ -47,17 +54,29 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     public override List<Dictionary<string, object>> GetItems(string month)
     {
       this.Open();
-      var result =
-      _sqlConnectionManager.ExecuteReader(@"SELECT * FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM LIKE '" + month + "%' ORDER BY DATUM, KLOCKSLAG;", CommandTimeout).ToList();
-      this.Close();
-      return result;
+      try
+      {
+        var result =
+        _sqlConnectionManager.ExecuteReader(@"SELECT * FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM LIKE '" + month + "%' ORDER BY DATUM, KLOCKSLAG;", CommandTimeout).ToList();
+        return result;
+      }
+      finally
+      {
+        this.Close();
+      }
     }
 
     public override void DeleteItems(string month)
     {
       this.Open();
-      _sqlConnectionManager.ExecuteNonQuery(@"DELETE FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM LIKE '" + month + "%';", CommandTimeout);
-      this.Close();
+      try
+      {
+        _sqlConnectionManager.ExecuteNonQuery(@"DELETE FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM LIKE '" + month + "%';", CommandTimeout);
+      }
+      finally
+      {
+        this.Close();
+      }
     }
 
     private static string GetMonthFromItem(IReadOnlyDictionary<string, object> item)
