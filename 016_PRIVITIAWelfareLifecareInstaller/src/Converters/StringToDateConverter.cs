@@ -53,7 +53,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Converters
             if (value is not DateTime strValue)
                 strValue = DateTime.MinValue;
             // Only the date part is written, so any time of day set in the control is lost.
-            return strValue.ToString("yyyy-MM-dd");
+            return strValue.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
         }
     }
 }
