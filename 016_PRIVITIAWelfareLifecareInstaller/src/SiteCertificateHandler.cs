@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.RegularExpressions;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Infrastructure;
@@ -76,16 +77,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
                     var asnData = new AsnEncodedData(ex.Oid, ex.RawData);
                     if (asnData.Oid.Value.Equals("2.5.29.17")) // NID_subject_alt_name
                     {
-                        var reader = new StringReader(asnData.Format(true));
-                        string line;
-                        while ((line = reader.ReadLine()) != null)
-                        {
-                            var matches = Regex.Match(line, "^DNS Name=(.*)").Groups;
-                            if (matches.Count > 0 && !string.IsNullOrEmpty(matches[1].Value))
-                            {
-                                dnsNames.Add(matches[1].Value);
-                            }
-                        }
+                        dnsNames.AddRange(GetSanDnsNames(asnData.RawData));
                     }
                 }
             }
@@ -140,15 +132,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
                             AsnEncodedData asnData = new AsnEncodedData(ex.Oid, ex.RawData);
                             if (asnData.Oid.Value.Equals("2.5.29.17"))   //NID_subject_alt_name)
                             {
-                                StringReader reader = new StringReader(asnData.Format(true));
-                                string line;
-                                while ((line = reader.ReadLine()) != null)
+                                if (GetSanDnsNames(asnData.RawData).Count > 0)
                                 {
-                                    GroupCollection matches = Regex.Match(line, "^DNS Name=(.*)").Groups;
-                                    if (matches.Count > 0 && !string.IsNullOrEmpty(matches[1].Value))
-                                    {
-                                        info = "";
-                                    }
+                                    info = "";
                                 }
                             }
                         }
@@ -178,6 +164,56 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
             converted2regex = @"^(" + converted2regex + @")$";
             var regExPattern = new Regex(converted2regex, RegexOptions.IgnoreCase, TimeSpan.FromSeconds(10));
             return regExPattern.IsMatch(text);
+        }
+
+        private static List<string> GetSanDnsNames(byte[] data)
+        {
+            var names = new List<string>();
+            var pos = 0;
+            if (data == null || data.Length < 2 || data[pos++] != 0x30)
+            {
+                return names;
+            }
+            var end = ReadDerLength(data, ref pos) + pos;
+            while (pos < end && pos < data.Length)
+            {
+                var tag = data[pos++];
+                var length = ReadDerLength(data, ref pos);
+                if (length < 0 || pos + length > data.Length)
+                {
+                    break;
+                }
+                if (tag == 0x82 && length > 0) // dNSName
+                {
+                    names.Add(Encoding.ASCII.GetString(data, pos, length));
+                }
+                pos += length;
+            }
+            return names;
+        }
+
+        private static int ReadDerLength(byte[] data, ref int pos)
+        {
+            if (pos >= data.Length)
+            {
+                return -1;
+            }
+            int first = data[pos++];
+            if (first < 0x80)
+            {
+                return first;
+            }
+            var count = first & 0x7F;
+            if (count == 0 || count > 3 || pos + count > data.Length)
+            {
+                return -1;
+            }
+            var length = 0;
+            for (var i = 0; i < count; i++)
+            {
+                length = (length << 8) | data[pos++];
+            }
+            return length;
         }
     }
 }
