@@ -29,7 +29,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                 return Enumerable.Empty<AccessDnsService>();
             }
 
-            return _reader["Public.Address"].Select(Map).Where(dns => dns != null);
+            return _reader["Public.Address"].Select((item, index) => { i = index; return Map(item); }).Where(dns => dns != null);
         }
 
         private AccessDnsService Map(IConfigurationItem item)
