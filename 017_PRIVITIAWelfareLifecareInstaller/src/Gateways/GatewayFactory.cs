@@ -26,6 +26,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
         private ICertificateForSAMLconfigChangeGateway _changeThumbprintGateway = null;
         private IGemFlagGateway _gemFlagGateway = null;
         private IWorkstationGateway _workstationGateway = null;
+        private Tuple<string, string, string, string, string> _gemFlagGatewayKey = null;
+        private Tuple<string, string, string, string, string> _workstationGatewayKey = null;
 
         public string TssUser { get; set; }
 
@@ -162,10 +164,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
         public IGemFlagGateway GetGemFlagGateway(string nameServer, string login, string tssPassword, string tssDomainId,
             string tssRole)
         {
-            if (_gemFlagGateway == null)
+            var key = Tuple.Create(nameServer, login, tssPassword, tssDomainId, tssRole);
+            if (_gemFlagGateway == null || !Equals(_gemFlagGatewayKey, key))
             {
                 var gateway = new GemFlagGateway(nameServer, login, tssPassword, tssDomainId, tssRole);
                 _gemFlagGateway = gateway;
+                _gemFlagGatewayKey = key;
             }
             return _gemFlagGateway;
         }
@@ -174,11 +178,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
             string tssDomainId,
             string tssRole)
         {
-            if (_workstationGateway == null)
+            var key = Tuple.Create(nameServer, login, tssPassword, tssDomainId, tssRole);
+            if (_workstationGateway == null || !Equals(_workstationGatewayKey, key))
             {
                 var gateway = new WorkstationGateway(new InstallationParametersMeta(null, null, null), 
                     nameServer, login,tssPassword ,tssDomainId,tssRole);
                 _workstationGateway = gateway;
+                _workstationGatewayKey = key;
             }
             return _workstationGateway;
         }
