@@ -105,6 +105,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                     _fileHelper.DownloadFile(downloadUri.AbsoluteUri, destPath);
                     return;
                 }
+
+                throw new Exception($"Failed to find download uri for package id {path}");
             }
             else
             {
