@@ -64,6 +64,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models
             var field = _fieldValueObject.Fields.FirstOrDefault(f => f.Name == name);
             if (field == null)
             {
+                if (value == null)
+                {
+                    return true;
+                }
                 switch (value.GetType().Name)
                 {
                     case "Boolean":
@@ -84,7 +88,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Models
                 _fieldValueObject.Fields.Add(field);
             }
 
-            field.Value = value == null ? null : value.ToString();
+            field.Value = value == null ? null : value is DateTime ? ((DateTime)value).ToString("o") : value.ToString();
             return true;
         }
     }
