@@ -182,6 +182,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         {
             CloseAllNotifications();
             IsValidatingCredentials = true;
+            try
+            {
             var errorList = new List<string>();
 
             using (new MinimumWorkerTime())
@@ -249,7 +251,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 }
             }
 
-            IsValidatingCredentials = false;
+            }
+            finally
+            {
+                IsValidatingCredentials = false;
+            }
         }
 
         [DependsOnProperty("CoreConfiguration.IsValid", "DatabaseConfiguration.IsValid", "IsReadingInstallationParameters", "IsValidatingCredentials")]
