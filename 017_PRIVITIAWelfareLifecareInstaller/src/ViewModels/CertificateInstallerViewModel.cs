@@ -144,6 +144,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         private void LoadCertificates()
         {
             IsLoadingCertificates = true;
+            _productsList.Clear();
+            _originalCertificateList.Clear();
+            _installedCertificatesList.Clear();
             LoadProductSettingsFromMeta();
             LoadInstalledCertificates();
             IsLoadingCertificates = false;
