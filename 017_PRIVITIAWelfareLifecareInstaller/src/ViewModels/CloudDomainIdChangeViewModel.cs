@@ -111,10 +111,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         private void InitCloudDomainId()
         {
             IsLoading = true;
-
-            CloudDomainId = _configurationManagerHelper.ReadString(MetaDomainId, CloudDomainIdMetaKey, false);
-
-            IsLoading = false;
+            try
+            {
+                CloudDomainId = _configurationManagerHelper.ReadString(MetaDomainId, CloudDomainIdMetaKey, false);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         /// <summary>
