@@ -415,6 +415,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                     // Either one becomes the argument of the activation failure message.
                     if (!installResult.Success)
                     {
+                        featureWs.DeactivateFeature(_metadomainId, _feature.Id, "en-GB");
                         var message = ResourceHandler.GetString("FailedToRunOperationalWsInstall");
 
                         if (installResult.Messages.Any())
