@@ -429,7 +429,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 }
             }
 
-            SaveMetaKeys(domainsChecked, timeStamp, systemDomainMeta);
+            try
+            {
+                SaveMetaKeys(domainsChecked, timeStamp, systemDomainMeta);
+            }
+            catch
+            {
+                IsExporting = false;
+                throw;
+            }
 
             if (domainsString.Any())
             {
