@@ -147,7 +147,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isInitialized = value;
-                SetCursorType(value ? CursorType.Wait : null);
+                SetCursorType(value ? null : CursorType.Wait);
                 RaisePropertyChanged(nameof(IsInitialized));
             }
         }
@@ -391,6 +391,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             catch (Exception e)
             {
                 EventLog.WriteError(e, "{0}", e.Message);
+                SetCursorType(null);
                 AddNotification(NotificationType.Error, ResourceHandler.GetString("FailedToLoadMetaDomains"), false);
             }
         }
