@@ -36,7 +36,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             }
         }
 
-        [DependsOnProperty("IsLoadingEnvironment")]
+        [DependsOnProperty("IsLoadingEnvironments")]
         public bool EnableUserInterface
         {
             get
@@ -64,7 +64,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 {
                     _isLoadingEnvironments = value;
                     SetCursorType(value ? Cursors.Wait : null);
-                    RaisePropertyChanged("IsLoadingEnvironment");
+                    RaisePropertyChanged("IsLoadingEnvironments");
                 }
             }
         }
