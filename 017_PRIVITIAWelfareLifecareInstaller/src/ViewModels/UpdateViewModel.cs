@@ -184,7 +184,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 {
                     if (_migrateToEdlevoInstaller)
                     {
-                        DownloadEdlevoInstaller();
+                        Task.Factory.StartNew(DownloadEdlevoInstaller).ContinueWith(OnTaskException, TaskContinuationOptions.OnlyOnFaulted);
                         return;
                     }
 
@@ -230,7 +230,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         {
             if (!_versions.Any())
             {
-                Task.Factory.StartNew(InitVersions).ContinueWith(OnTaskException, TaskContinuationOptions.OnlyOnFaulted);
+                Task.Factory.StartNew(InitVersions).Unwrap().ContinueWith(OnTaskException, TaskContinuationOptions.OnlyOnFaulted);
             }
         }
 
@@ -247,36 +247,42 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 return;
             }
             IsDownloading = true;
-            UpdateStatusNotification(NotificationType.Information, ResourceHandler.GetString("CheckingVersions"));
-            var artifactRepository = ApplicationViewModel.GatewayFactory.CreateArtifactRepository(ApplicationViewModel.InstallationParameters, null);
-            var versions = await artifactRepository.GetManifestVersionsAsync();
-            foreach (var version in versions.Where(version => string.CompareOrdinal(version, InstallationInformation.LevelString) >= 0))
+            try
             {
-                if (version == InstallationInformation.LevelString || VersionUtil.IsFullVersion(version) || InstallUpdateOverCurrentVersion(version))
+                UpdateStatusNotification(NotificationType.Information, ResourceHandler.GetString("CheckingVersions"));
+                var artifactRepository = ApplicationViewModel.GatewayFactory.CreateArtifactRepository(ApplicationViewModel.InstallationParameters, null);
+                var versions = await artifactRepository.GetManifestVersionsAsync();
+                foreach (var version in versions.Where(version => string.CompareOrdinal(version, InstallationInformation.LevelString) >= 0))
                 {
-                    _versions.Add(version);
+                    if (version == InstallationInformation.LevelString || VersionUtil.IsFullVersion(version) || InstallUpdateOverCurrentVersion(version))
+                    {
+                        _versions.Add(version);
+                    }
                 }
-            }
 
-            var manifestRepository = new WE.Deploy.DAL.ManifestRepository();
-            if (File.Exists(Path.Combine(InstallationDirectories.MediaDirectory, manifestRepository.GetFileName())))
-            {
-                var manifestReader = manifestRepository.Load(InstallationDirectories.MediaDirectory);
-                manifestReader = await DownloadManifestAsync(artifactRepository, manifestReader.GetManifest().Version);
-                if (CreateArtifactsDownloader(manifestReader, InstallationDirectories.MediaDirectory, artifactRepository).IsDownloaded()
-                    && _versions.Contains(manifestReader.GetManifest().Version))
+                var manifestRepository = new WE.Deploy.DAL.ManifestRepository();
+                if (File.Exists(Path.Combine(InstallationDirectories.MediaDirectory, manifestRepository.GetFileName())))
                 {
-                    DownloadedVersion = manifestReader.GetManifest().Version;
+                    var manifestReader = manifestRepository.Load(InstallationDirectories.MediaDirectory);
+                    manifestReader = await DownloadManifestAsync(artifactRepository, manifestReader.GetManifest().Version);
+                    if (CreateArtifactsDownloader(manifestReader, InstallationDirectories.MediaDirectory, artifactRepository).IsDownloaded()
+                        && _versions.Contains(manifestReader.GetManifest().Version))
+                    {
+                        DownloadedVersion = manifestReader.GetManifest().Version;
+                    }
                 }
-            }
 
-            SelectedVersion = _versions.FirstOrDefault();
-            if(string.IsNullOrEmpty(SelectedVersion))
-            {
-                UpdateStatusNotification(NotificationType.Information, "Current version is " + InstallationInformation.LevelString);
+                SelectedVersion = _versions.FirstOrDefault();
+                if(string.IsNullOrEmpty(SelectedVersion))
+                {
+                    UpdateStatusNotification(NotificationType.Information, "Current version is " + InstallationInformation.LevelString);
+                }
+                UpdateInfo = await GetUpdateInfoAsync(artifactRepository, SelectedVersion);
             }
-            UpdateInfo = await GetUpdateInfoAsync(artifactRepository, SelectedVersion);
-            IsDownloading = false;
+            finally
+            {
+                IsDownloading = false;
+            }
         }
 
         private bool ShouldMigrateToEdlevoInstaller()
@@ -322,7 +328,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                         Directory.Delete(InstallationDirectories.EdlevoInstallerMediaDirectory);
                         return false;
                     }
-                    ZipFile.ExtractToDirectory(zipPath, InstallationDirectories.EdlevoInstallerMediaDirectory);
+                    try
+                    {
+                        ZipFile.ExtractToDirectory(zipPath, InstallationDirectories.EdlevoInstallerMediaDirectory);
+                    }
+                    catch
+                    {
+                        Directory.Delete(InstallationDirectories.EdlevoInstallerMediaDirectory, true);
+                        throw;
+                    }
                     UpdateStatusNotification(NotificationType.Information,
                     "Edlevo installer downloaded and extracted successfully to " + InstallationDirectories.EdlevoInstallerMediaDirectory + ".", false);
                 }
