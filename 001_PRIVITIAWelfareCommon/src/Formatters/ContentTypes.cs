@@ -26,9 +26,12 @@ namespace PRIVITIA.Welfare.Common.Formatters
         {
             string contentType;
             // Only the part from the last period onward comes back, so a table key containing two
-            // periods is never matched here. A null filename makes GetExtension return null, and
-            // the ToLower call below then throws NullReferenceException.
+            // periods, such as ".pcf.z", is looked up first with the extension before it added. A
+            // null filename makes GetExtension return null, and the ToLower call below then throws
+            // NullReferenceException.
             string ext = Path.GetExtension(filename);
+            if (m_types.content_types.TryGetValue((Path.GetExtension(Path.GetFileNameWithoutExtension(filename)) + ext).ToLower(), out contentType))
+                return contentType;
 
             // The dictionary uses the default ordinal, case-sensitive comparer, so lower-casing
             // here is what makes ".JPG" and ".jpg" match. New keys must therefore be written in
@@ -198,7 +201,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
                 content_types.Add(".pfb", "application/x-font");
                 content_types.Add(".gsf", "application/x-font");
                 content_types.Add(".pcf", "application/x-font");
-                content_types.Add(".pcf.Z", "application/x-font");
+                content_types.Add(".pcf.z", "application/x-font");
                 content_types.Add(".mm", "application/x-freemind");
                 // Replaces the application/futuresplash value added near the top, so .spl resolves
                 // to application/x-futuresplash. An Add here would throw because .spl already
