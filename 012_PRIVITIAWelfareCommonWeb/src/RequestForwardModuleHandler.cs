@@ -296,7 +296,7 @@ namespace PRIVITIA.Welfare.Common.Web
         private string GetServiceUrl(Mapping mapUrl, string rawUrl)
         {
             var indexOf = rawUrl.IndexOf(mapUrl.Identifier, StringComparison.InvariantCultureIgnoreCase);
-            var substring = rawUrl.Substring(indexOf + mapUrl.Identifier.Length);
+            var substring = indexOf == -1 ? rawUrl : rawUrl.Substring(indexOf + mapUrl.Identifier.Length);
             return (_reader.ReadString(mapUrl.RedirectUri) + mapUrl.AppendToUri + substring);
         }
 
