@@ -88,7 +88,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         [DependsOnProperty("SelectedYearMonth")]
         public string YearMonthString
         {
-            get { return SelectedYearMonth.ToString("yyyyMM"); }
+            get { return SelectedYearMonth.ToString("yyyyMM", CultureInfo.InvariantCulture); }
         }
 
         public DateTime SelectedYearMonth
