@@ -68,7 +68,7 @@ namespace PRIVITIA.Welfare.Common.Security
             }
 
             string signature = ToBase64Url(CreateSignature(parts[0] + "." + parts[1], key));
-            if (!string.Equals(signature, parts[2]))
+            if (!FixedTimeEquals(signature, parts[2]))
             {
                 return false;
             }
