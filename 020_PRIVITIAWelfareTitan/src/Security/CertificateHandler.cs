@@ -496,21 +496,23 @@ namespace PRIVITIA.Welfare.Titan.Security
 
         private static bool Verify(X509Certificate2 cert, out string err)
         {
-            X509Chain chain = new X509Chain();
-            chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
-            bool valid = chain.Build(cert);
-            err = null;
-            if (!valid)
+            using (X509Chain chain = new X509Chain())
             {
-                StringBuilder msg = new StringBuilder();
-                int index = 1;
-                foreach (X509ChainStatus status in chain.ChainStatus)
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
+                bool valid = chain.Build(cert);
+                err = null;
+                if (!valid)
                 {
-                    msg.Append(string.Format("{0}. {1}\r\n", index++, status.StatusInformation));
+                    StringBuilder msg = new StringBuilder();
+                    int index = 1;
+                    foreach (X509ChainStatus status in chain.ChainStatus)
+                    {
+                        msg.Append(string.Format("{0}. {1}\r\n", index++, status.StatusInformation));
+                    }
+                    err = msg.ToString();
                 }
-                err = msg.ToString();
+                return valid;
             }
-            return valid;
         }
 
         public bool CacheRevocationInfo()
