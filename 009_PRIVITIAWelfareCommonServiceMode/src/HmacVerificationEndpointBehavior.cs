@@ -107,11 +107,21 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 Fail("HMAC header has expired: " + parts[0]);
             }
-            else if (parts[1] != ComputeDigest(message.Headers.Action, parts[0]))
+            else if (!FixedTimeEquals(parts[1], ComputeDigest(message.Headers.Action, parts[0])))
             {
                 Fail("HMAC of " + message.Headers.Action + " does not match.");
             }
             _helper.ReportDebug("HMAC verified for " + message.Headers.Action);
+        }
+
+        private static bool FixedTimeEquals(string a, string b)
+        {
+            int diff = a.Length ^ b.Length;
+            for (int i = 0; i < a.Length && i < b.Length; i++)
+            {
+                diff |= a[i] ^ b[i];
+            }
+            return diff == 0;
         }
 
         private string ComputeDigest(string action, string timestamp)
