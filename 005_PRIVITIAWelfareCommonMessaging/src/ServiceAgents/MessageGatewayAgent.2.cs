@@ -115,7 +115,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
@@ -170,7 +177,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
@@ -299,7 +313,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
@@ -354,7 +375,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
@@ -519,7 +547,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
@@ -590,7 +625,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 {
                     if (e.Detail.ErrorId == 1)
                     {
-                        throw new CommonException(e.Message, e);
+                        throw new CommonException(e.Detail.ErrorMessage, e);
                     }
 
                     throw new Exception(e.Message, e);
@@ -610,7 +645,14 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                 }
                 finally
                 {
-                    communicationObject.Close();
+                    try
+                    {
+                        communicationObject.Close();
+                    }
+                    finally
+                    {
+                        channelFactory.Abort();
+                    }
                 }
             }
         }
