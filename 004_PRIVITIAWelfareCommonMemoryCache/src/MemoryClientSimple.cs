@@ -462,7 +462,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
                 var numberValue = GetNumber(key);
                 var partValue = value;
                 // Example: a stored "10" and a value of 4 give 6, written back as "6".
-                var result = numberValue - partValue;
+                var result = numberValue < partValue ? 0 : numberValue - partValue;
                 SetNumber(key, result, 0);
                 return result;
             }
