@@ -211,6 +211,19 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Tests
         }
 
         [TestMethod]
+        public void DecrementBelowZeroStopsAtZero()
+        {
+            using (var client = NewClient())
+            {
+                var key = NewKey();
+                client.SetNumber(key, 3);
+
+                Assert.AreEqual(0UL, client.Decrement(key, 5));
+                Assert.AreEqual(0UL, client.GetNumber(key));
+            }
+        }
+
+        [TestMethod]
         public void AppendAndPrependExtendTheStoredValue()
         {
             using (var client = NewClient())
