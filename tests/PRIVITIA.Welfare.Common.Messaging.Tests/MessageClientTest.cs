@@ -118,5 +118,25 @@ namespace PRIVITIA.Welfare.Common.Messaging.Tests
         {
             Assert.ThrowsExactly<CommonException>(() => Client().SendSms(new List<string>(), "nobody to send to"));
         }
+
+        [TestMethod]
+        public void ClientWithoutAPasswordIsNotEnabled()
+        {
+            Assert.IsTrue(Client().IsEnabled());
+
+            var meta = Path.Combine(_directory, "nopassword.xml");
+            File.WriteAllText(meta, "<Meta><Common><Services><MessageGateway><Agent><Configuration><Username>welfare</Username>" +
+                "</Configuration></Agent></MessageGateway></Services></Common></Meta>");
+            var configured = ConfigurationManager.MetaServiceUri;
+            ConfigurationManager.MetaServiceUri = new Uri(meta);
+            try
+            {
+                Assert.IsFalse(Client().IsEnabled());
+            }
+            finally
+            {
+                ConfigurationManager.MetaServiceUri = configured;
+            }
+        }
     }
 }
