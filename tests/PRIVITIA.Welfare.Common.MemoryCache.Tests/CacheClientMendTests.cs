@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.Common.MemoryCache.Client;
 using PRIVITIA.Welfare.Common.MemoryCache.Command;
@@ -32,6 +35,19 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Tests
 
             Assert.AreEqual(0UL, client.Decrement("key", 5));
             Assert.AreEqual(0UL, client.GetNumber("key"));
+        }
+
+        [TestMethod]
+        public void FailedConnectWaitsForTheRetryInterval()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var connection = new TcpConnection(0, "127.0.0.1", port, TimeSpan.FromMinutes(1));
+
+            Assert.IsFalse(connection.Connect());
+            Assert.IsFalse(connection.IsAvailable);
         }
 
         [TestMethod]
