@@ -70,7 +70,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			BulkConfigurationNode domainBulkNode =
 				domainId != "*" && bulkNodes.ContainsKey( domainId ) ? bulkNodes[ domainId ] : new BulkConfigurationNode( prefix );
 
-			if ( systemBulkNode.Key == key )
+			if ( string.Equals( systemBulkNode.Key, key, StringComparison.InvariantCultureIgnoreCase ) )
 			{
 				return domainBulkNode.IsEmpty && systemBulkNode.IsEmpty ?
 					null : // if empty, return null to indicate that node does not exist, instead of creating full empty tree
