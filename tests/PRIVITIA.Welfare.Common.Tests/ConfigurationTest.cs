@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.Common.Configuration;
+using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
+using State = PRIVITIA.Welfare.Common.Contracts.MetaService.V1.State;
 
 namespace PRIVITIA.Welfare.Common.Tests
 {
@@ -126,6 +130,138 @@ namespace PRIVITIA.Welfare.Common.Tests
             Assert.AreEqual("Welfare", domainReader.ReadString("Common.Test.Name"));
             CollectionAssert.AreEqual(new[] { "alpha", "beta" }, domainReader["Common.Test.Servers"].Items.Select(i => i.GetString()).ToArray());
             Assert.IsFalse(domainReader.ContainsKey("Common.Test.Missing"));
+        }
+
+        [TestMethod]
+        public void MakAddressThatLeadsBackToItselfIsNotResolved()
+        {
+            ConfigurationManager.MetaServiceUri = WriteMeta("loop.xml",
+                "<Meta><Public><Address><a>mak://b/</a><b>mak://a/</b></Address></Public></Meta>");
+
+            Assert.IsFalse(ConfigurationManager.Instance.GetReader("*").TryReadUri("mak://a/home", out Uri uri));
+        }
+
+        [TestMethod]
+        public void SiblingOfARepeatedElementKeepsItsKey()
+        {
+            string meta = Meta.Replace("</Servers>", "<ServerPort>9</ServerPort></Servers>");
+            ConfigurationManager.MetaServiceUri = WriteMeta("sibling.xml", meta);
+
+            IConfigurationReader2 reader = ConfigurationManager.Instance.GetReader("*");
+
+            Assert.AreEqual(9, reader.ReadInt("Common.Test.Servers.ServerPort"));
+            Assert.AreEqual("alpha", reader.ReadString("Common.Test.Servers.1"));
+
+            ConfigurationManager.MetaServiceUri = WriteMeta("sibling4.xml", meta.Replace("<Common>",
+                "<Common><Services><MetaService><ApiVersion>4</ApiVersion></MetaService></Services>"));
+
+            Assert.AreEqual(9, ConfigurationManager.Instance.GetDomainReader("customer").ReadInt("Common.Test.Servers.ServerPort"));
+        }
+
+        [TestMethod]
+        public void NestedLoopsOverOneItemSeeEveryPair()
+        {
+            ConfigurationItem servers = ConfigurationManager.GetReader("*")["Common.Test.Servers"];
+
+            var pairs = (from a in servers from b in servers select a.GetString() + b.GetString()).ToArray();
+
+            CollectionAssert.AreEqual(new[] { "alphaalpha", "alphabeta", "betaalpha", "betabeta" }, pairs);
+        }
+
+        [TestMethod]
+        public void BulkCacheOfAFileServesEveryDomainInAnyLetterCase()
+        {
+            ConfigurationManager.MetaServiceUri = WriteMeta("meta4.xml", Meta.Replace("<Common>",
+                "<Common><Services><MetaService><ApiVersion>4</ApiVersion></MetaService></Services>"));
+
+            Assert.AreEqual("Welfare", ConfigurationManager.Instance.GetDomainReader("customer").ReadString("Common.Test.Name"));
+            IConfigurationReader2 other = ConfigurationManager.Instance.GetDomainReader("other");
+
+            Assert.IsTrue(other.ContainsKey("Common.Test.Port"));
+            Assert.AreEqual("Welfare", other.ReadString("Common.Test.Name"));
+            Assert.AreEqual(2, other["common.Test.Servers"].Items.Count);
+        }
+
+        [TestMethod]
+        public void FileWriterReplacesASettingAndAddsANestedOneOnce()
+        {
+            string name = "cfgtest-" + Guid.NewGuid().ToString("N") + ".xml";
+            string path = Path.GetTempPath() + name;
+            File.WriteAllText(path, "<Configuration><Common><Web><Installations><Welfare><Applications><Portal>" +
+                "<AppSettings><conStr>old</conStr></AppSettings></Portal></Applications></Welfare></Installations></Web></Common></Configuration>");
+            const string app = "Common.Web.Installations.Welfare.Applications.Portal.AppSettings.";
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var writer = new ConfigurationWriter(ConfigurationManager.GetDomain("*"));
+                    writer.AddValue(State.Visible, app + "conStr", "new");
+                    writer.AddValue(State.Visible, app + "Mail.Host", "smtp" + i);
+                    Assert.IsTrue(writer.FlushToFileWithReturn(name).RawList.All(r => r.Result == ItemResult.Succeeded));
+                }
+
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(path);
+                string settings = "//Configuration/" + app.TrimEnd('.').Replace('.', '/');
+                Assert.AreEqual("new", doc.SelectSingleNode(settings + "/conStr").InnerText);
+                Assert.AreEqual(1, doc.SelectNodes(settings + "/Mail/Host").Count);
+                Assert.AreEqual("smtp1", doc.SelectSingleNode(settings + "/Mail/Host").InnerText);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        public class Settings
+        {
+            public string Name { get; set; }
+            public double Ratio { get; set; }
+            public DateTime? Since { get; set; }
+            [MetaList(typeof(string))] public List<string> Hosts { get; set; }
+        }
+
+        class Serializer2 : ConfigurationSerializer2
+        {
+            public Serializer2() : base(null, "*") { }
+            public void Write(StateList<ConfigurationValue> changeSet, object value) { SerializeRaw(changeSet, "Root", value); }
+        }
+
+        class SerializerBase : ConfigurationSerializerBase
+        {
+            public SerializerBase() : base(typeof(Settings), null) { }
+            public void Write(StateList<ConfigurationValue> changeSet, object value) { SerializeRaw(changeSet, "Root", value); }
+        }
+
+        [TestMethod]
+        public void SerializersWriteStringListsUnsetValuesAndInvariantNumbers()
+        {
+            var since = new DateTime(2024, 5, 6, 7, 8, 9);
+            var settings = new Settings { Ratio = 1.5, Since = since, Hosts = new List<string> { "alpha", "beta" } };
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                var changeSet = new StateList<ConfigurationValue>();
+                new Serializer2().Write(changeSet, settings);
+                Dictionary<string, string> values = changeSet.ToDictionary(v => v.Key, v => v.Value);
+
+                Assert.AreEqual("1.5", values["Root.Ratio"]);
+                Assert.AreEqual(since.ToString("o"), values["Root.Since"]);
+                Assert.AreEqual("alpha,beta", values["Root.Hosts.1"] + "," + values["Root.Hosts.2"]);
+
+                changeSet = new StateList<ConfigurationValue>();
+                new SerializerBase().Write(changeSet, settings);
+                values = changeSet.ToDictionary(v => v.Key, v => v.Value);
+
+                Assert.IsNull(values["Root.Name"]);
+                Assert.AreEqual("1.5", values["Root.Ratio"]);
+                Assert.AreEqual("alpha,beta", values["Root.Hosts.1"] + "," + values["Root.Hosts.2"]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [TestMethod]
