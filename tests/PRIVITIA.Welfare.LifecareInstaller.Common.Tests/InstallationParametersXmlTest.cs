@@ -82,5 +82,21 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
             var x = Assert.ThrowsExactly<Exception>(() => new InstallationParametersXml(new Uri(missing)));
             StringAssert.StartsWith(x.Message, "Couldn't load parameters from");
         }
+
+        [TestMethod]
+        public void PublicAddressThatLeadsBackToItselfIsLeftUnresolved()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "params-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<parameters><environment><system name=\"velletec\">" +
+                "<publicaddress key=\"a\" value=\"mak://b/x\" /><publicaddress key=\"b\" value=\"mak://a/y\" /></system></environment></parameters>");
+            try
+            {
+                StringAssert.StartsWith(new InstallationParametersXml(new Uri(path)).GetPublicAddress("a"), "mak://");
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -252,6 +252,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
 		public string GetPublicAddress(string key)
 		{
+			return GetPublicAddress(key, new HashSet<string>(StringComparer.InvariantCultureIgnoreCase));
+		}
+
+		private string GetPublicAddress(string key, HashSet<string> visited)
+		{
+			// an address chain that leads back to a key already visited is not resolved
+			if (!visited.Add(key))
+				return string.Empty;
+
             // Return the public address by the provided key
             var publicAddressNodes = _xmlDoc.SelectNodes("/parameters/environment/system[@name]/publicaddress[@key='" + key + "']");
 
@@ -275,7 +284,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                         var index = publicAddress.IndexOf(mak.Host, StringComparison.InvariantCultureIgnoreCase);
                         var refKey = publicAddress.Substring(index, mak.Host.Length);
 
-                        var actualPublicAddress = GetPublicAddress(refKey);
+                        var actualPublicAddress = GetPublicAddress(refKey, visited);
                         if (string.IsNullOrWhiteSpace(actualPublicAddress))
                             return publicAddress;
 
