@@ -154,6 +154,8 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
             configurationValue.Key = key;
             object value = propertyInfo.GetValue(t, null);
+            if (value is double)
+                value = ((double)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
             configurationValue.Value = value != null ? value.ToString() : null;
             configurationValue.State = Contracts.MetaService.V1.State.Hidden;
             configurationValue.Culture = "*-*";            
