@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -61,6 +62,26 @@ namespace PRIVITIA.Welfare.Common.Tests
 
             Assert.IsFalse(string.IsNullOrEmpty(id));
             StringAssert.Contains(WaitForLog("disk is full"), "SysLogTest\tError\tdisk is full");
+        }
+
+        [TestMethod]
+        public void ReportsWithASubDomainAreFiledUnderIt()
+        {
+            var subDomains = new List<string>();
+            SysLogBase.PreCreateLogItemDelegate2 handler = (sender, args) => { if (args.Source == "SysLogSubDomainTest") subDomains.Add(args.SubDomain); };
+            SysLogBase.PreCreateLogItem2 += handler;
+            try
+            {
+                var log = new SysLog("SysLogSubDomainTest", "test");
+                log.ReportNotice("noticed", "billing", "content");
+                log.ReportInformation("informed", "payroll", "content");
+            }
+            finally
+            {
+                SysLogBase.PreCreateLogItem2 -= handler;
+            }
+
+            CollectionAssert.AreEqual(new[] { "billing", "payroll" }, subDomains);
         }
 
         [TestMethod]
