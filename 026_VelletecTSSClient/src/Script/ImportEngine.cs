@@ -502,12 +502,12 @@ namespace Velletec.TSS.Client.Script
                         output.Append("\r\n// Authority\r\n");
                         foreach (IObjectInfo o in auths)
                         {
-                            output.AppendFormat("AddAuthority|{0}|{1}|{2}\r\n", objId, SecurityObjectTypeUtil.ToString(objSecurityType), o.Id);
+                            output.AppendFormat("AddAuthority|{0}|{1}|{2}\r\n", objId, o.Id, SecurityObjectTypeUtil.ToString(o.Type));
                         }
                     }
                 }
 
-                if ((secondId != "") && (secondId != "*"))
+                if ((secondId != "") && (secondId != "*") && !_browseObjectOptions.Contains(secondId.ToLowerInvariant()))
                 {
                     using (ISecurityObject obj2 = await context.SecurityService.OpenObjectAsync(secondId, secondSecrityType, OpenAttribute.OpenForRead))
                     {
@@ -623,19 +623,20 @@ namespace Velletec.TSS.Client.Script
             try
             {
                 int port = context.SecurityService.Port;
+                string host = context.Host;
                 if (context.Host.Contains("]:"))
                 {
                     var ipv6Parts = context.Host.Split(new[] { ':' });
                     port = Convert.ToInt32(ipv6Parts[ipv6Parts.Length - 1]);
-                    context.Host = context.Host.Substring(0, context.Host.LastIndexOf("]", StringComparison.Ordinal));
+                    host = context.Host.Substring(0, context.Host.LastIndexOf("]", StringComparison.Ordinal) + 1);
                 }
                 else if (context.Host.Split(new[] { ':' }).Length == 2)
                 {
                     port = Convert.ToInt32(context.Host.Split(new[] { ':' })[1]);
-                    context.Host = context.Host.Substring(0, context.Host.LastIndexOf(":", StringComparison.Ordinal));
+                    host = context.Host.Substring(0, context.Host.LastIndexOf(":", StringComparison.Ordinal));
                 }
 
-                context.SecurityService = new SecurityServiceEx(_securityServiceFactory.CreateSecurityService(context.Host, port, context.Domain), null);
+                context.SecurityService = new SecurityServiceEx(_securityServiceFactory.CreateSecurityService(host, port, context.Domain), null);
                 context.CloseSecurityService = true;
                 await context.SecurityService.ConnectAsync(user, password);
                 context.IsConnected = true;
