@@ -357,7 +357,7 @@ namespace Velletec.TSS.Client.Script
                         {
                             importFile = System.IO.Path.Combine(basePath, arguments[1]);
                             var currentLines = System.IO.File.ReadAllLines(importFile, encoding != null ? encoding : System.Text.Encoding.GetEncoding(DefaultEncoding));
-                            var currentCommands = this.Parse(currentLines, basePath);
+                            var currentCommands = this.Parse(currentLines, basePath, encoding);
                             result.Commands.Add(this.CreateEchoCommand(string.Format("\n// BEGIN - {0}\n", importFile)));
                             result.Commands.AddRange(currentCommands.Commands);
                             result.Commands.Add(this.CreateEchoCommand(string.Format("\n// END - {0}\n", importFile)));
