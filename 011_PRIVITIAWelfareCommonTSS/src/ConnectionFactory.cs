@@ -75,6 +75,8 @@ namespace PRIVITIA.Welfare.Common.TSS
                     log.ReportWarning(
                         string.Format("Failed to create TevConnection({0}, {1}) due to: {2}", host, port, x.Message), x);
                 }
+                IDisposable disposableClient = tcpClient as IDisposable;
+                if (disposableClient != null) disposableClient.Dispose();
                 throw;
             }
         }
