@@ -464,7 +464,7 @@ namespace PRIVITIA.Welfare.Common.TSS
             // Calls ConnectUserPassword directly, which skips the non-empty password check in
             // Connect. It still needs a configured host and domain.
             ConnectUserPassword("LocalUser", string.Empty);
-            Password = Password;
+            Password = string.Empty;
             // RealServer comes from the host inside the SecurityId the server returned, not from
             // the configured host.
             RealServer = SecurityId.Host;
