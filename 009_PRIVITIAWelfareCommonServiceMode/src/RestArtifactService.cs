@@ -73,7 +73,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             var httpWebRequest = (HttpWebRequest) WebRequest.Create(url.Uri);
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentLength = 0;
-            using (var httpWebResponse = (HttpWebResponse) httpWebRequest.GetResponse())
+            using (var httpWebResponse = GetHttpResponse(httpWebRequest))
             {
                 Exception exception;
                 if (httpWebResponse.StatusCode == HttpStatusCode.BadRequest &&
@@ -149,7 +149,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             var httpWebRequest = (HttpWebRequest) WebRequest.Create(url.Uri);
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentLength = 0;
-            using (var httpWebResponse = (HttpWebResponse) httpWebRequest.GetResponse())
+            using (var httpWebResponse = GetHttpResponse(httpWebRequest))
             {
                 Exception exception;
                 if (httpWebResponse.StatusCode == HttpStatusCode.BadRequest && DeserializeException(httpWebResponse, out exception))

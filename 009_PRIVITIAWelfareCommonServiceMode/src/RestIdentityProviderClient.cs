@@ -219,26 +219,11 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 
         #endregion
 
-        #region Private Methods (3)
+        #region Private Methods (2)
 
         Uri GetRequestUri(string apiUrl)
         {
             return new Uri(_baseAddress, "REST/V1/IdentityProvider.aspx/" + apiUrl);
-        }
-
-        private static HttpWebResponse GetHttpResponse(HttpWebRequest webRequest)
-        {
-            try
-            {
-                return (HttpWebResponse)webRequest.GetResponse();
-            }
-            catch (WebException e)
-            {
-                var response = e.Response as HttpWebResponse;
-                if (response == null || response.StatusCode != HttpStatusCode.BadRequest)
-                    throw;
-                return response;
-            }
         }
 
         private static string DeserializeIdentityKey(HttpWebResponse response)

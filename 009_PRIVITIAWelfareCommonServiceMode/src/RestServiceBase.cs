@@ -6,6 +6,21 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 {
     public class RestServiceBase
     {
+        protected static HttpWebResponse GetHttpResponse(HttpWebRequest webRequest)
+        {
+            try
+            {
+                return (HttpWebResponse)webRequest.GetResponse();
+            }
+            catch (WebException e)
+            {
+                var response = e.Response as HttpWebResponse;
+                if (response == null || response.StatusCode != HttpStatusCode.BadRequest)
+                    throw;
+                return response;
+            }
+        }
+
         protected static bool DeserializeException(HttpWebResponse response, out Exception exception)
         {
             exception = null;
