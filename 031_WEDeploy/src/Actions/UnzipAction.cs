@@ -49,8 +49,17 @@ namespace WE.Deploy.Actions
             }
             
             // leaveOpen is false here, so disposing the archive also closes the file stream opened
-            // on this line.
-            _zipFile = new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read, false, encoding);
+            // on this line; a file the archive cannot read is closed here.
+            var stream = File.OpenRead(path);
+            try
+            {
+                _zipFile = new ZipArchive(stream, ZipArchiveMode.Read, false, encoding);
+            }
+            catch
+            {
+                stream.Dispose();
+                throw;
+            }
             Path = path;
             Log = log;
             // Substituting a no-op keeps _onFileLocked non-null, so Extract can call it without
