@@ -288,8 +288,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         {
             if (!string.IsNullOrEmpty(outLine.Data))
             {
-                output.AppendFormat("{0}", Environment.NewLine);
-                output.AppendFormat("  {0}", outLine.Data);
+                lock (output)
+                {
+                    output.AppendFormat("{0}", Environment.NewLine);
+                    output.AppendFormat("  {0}", outLine.Data);
+                }
             }
         }
 
