@@ -60,7 +60,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
         private void DataHandler(string data)
         {
-            _consoleOutput.AppendLine(data);
+            lock (_consoleOutput) { _consoleOutput.AppendLine(data); }
         }
 
         /// <summary>
