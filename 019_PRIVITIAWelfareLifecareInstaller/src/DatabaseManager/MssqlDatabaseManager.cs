@@ -407,10 +407,14 @@ select
 
         protected virtual DbConnection DbConnect(string databaseName = null, string login = null, string password = null)
         {
-            DbConnection conn = new SqlConnection($"user id={login ?? DatabaseConfiguration.AdminLogin};" +
-                                      $"password='{password ?? DatabaseConfiguration.AdminPassword}';" +
-                                      $"server={DatabaseConfiguration.Host};" +
-										$"database={databaseName ?? DatabaseConfiguration.Name};TrustServerCertificate=True");
+            DbConnection conn = new SqlConnection(new SqlConnectionStringBuilder
+            {
+                UserID = login ?? DatabaseConfiguration.AdminLogin ?? string.Empty,
+                Password = password ?? DatabaseConfiguration.AdminPassword ?? string.Empty,
+                DataSource = DatabaseConfiguration.Host ?? string.Empty,
+                InitialCatalog = databaseName ?? DatabaseConfiguration.Name ?? string.Empty,
+                TrustServerCertificate = true
+            }.ConnectionString);
 
             conn.Open();
             return conn;
