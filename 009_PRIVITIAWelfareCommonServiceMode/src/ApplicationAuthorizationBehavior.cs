@@ -58,17 +58,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 throw new Exception("ApplicationAuthentication: AuthorizationKey is missing");
             }
-            ApplicationAuthorizationInspector inspector = clientOperation.Parent.MessageInspectors.OfType<ApplicationAuthorizationInspector>().FirstOrDefault(i => i.AuthorizationKey == AuthorizationKey);
-            if (inspector == null)
-            {
-                inspector = new ApplicationAuthorizationInspector(AuthorizationKey);
-                inspector.Actions = new HashSet<string>();
-                clientOperation.Parent.MessageInspectors.Add(inspector);
-            }
-            if (inspector.Actions != null)
-            {
-                inspector.Actions.Add(clientOperation.Action);
-            }
+            AddInspector(clientOperation.Parent.MessageInspectors, clientOperation.Action);
         }
 
         void IOperationBehavior.ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
@@ -77,16 +67,21 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
             {
                 throw new Exception("ApplicationAuthentication: AuthorizationKey is missing");
             }
-            ApplicationAuthorizationInspector inspector = dispatchOperation.Parent.MessageInspectors.OfType<ApplicationAuthorizationInspector>().FirstOrDefault(i => i.AuthorizationKey == AuthorizationKey);
+            AddInspector(dispatchOperation.Parent.MessageInspectors, dispatchOperation.Action);
+        }
+
+        private void AddInspector<T>(ICollection<T> inspectors, string action) where T : class
+        {
+            ApplicationAuthorizationInspector inspector = inspectors.OfType<ApplicationAuthorizationInspector>().FirstOrDefault(i => i.AuthorizationKey == AuthorizationKey);
             if (inspector == null)
             {
                 inspector = new ApplicationAuthorizationInspector(AuthorizationKey);
                 inspector.Actions = new HashSet<string>();
-                dispatchOperation.Parent.MessageInspectors.Add(inspector);
+                inspectors.Add(inspector as T);
             }
             if (inspector.Actions != null)
             {
-                inspector.Actions.Add(dispatchOperation.Action);
+                inspector.Actions.Add(action);
             }
         }
 

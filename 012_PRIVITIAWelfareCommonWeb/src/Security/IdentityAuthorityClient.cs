@@ -7,6 +7,7 @@ using System.ServiceModel;
 using PRIVITIA.Welfare.Common.ServiceModel;
 using PRIVITIA.Welfare.Common.Configuration;
 using System.Linq;
+using PRIVITIA.Welfare.Common.Net;
 
 namespace PRIVITIA.Welfare.Common.Web.Security
 {
@@ -71,7 +72,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
                 if (exceptionRaised && !IsRestIpServiceMethod)
 					((ICommunicationObject)client).Abort();
 				else if (!exceptionRaised)
-					CloseClient(client);
+					new WcfClient<IIdentityAuthority>(client).Dispose();
 			}
 			return status == AuthenticationResponseStatus.Success;
 		}
@@ -82,25 +83,6 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			log.AddInformation("Uri", _uri.ToString());
 			log.AddInformation("Method", _methodKey);
 			log.ReportError(message, e);
-		}
-
-		private static void CloseClient(IIdentityAuthority client)
-		{
-			ICommunicationObject channel = client as ICommunicationObject;
-			if (channel == null)
-				return;
-			try
-			{
-				channel.Close();
-			}
-			catch (CommunicationException)
-			{
-				channel.Abort();
-			}
-			catch (TimeoutException)
-			{
-				channel.Abort();
-			}
 		}
 
 		private static string AppendEndpoint(string uri)
@@ -155,7 +137,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			try
 			{
 				AuthenticationResponse response = client.Authenticate(new AuthenticationMessage { Method = _methodKey, UserCredentials = userCredentials });
-				CloseClient(client);
+				new WcfClient<IIdentityAuthority>(client).Dispose();
 				switch (response.Status)
 				{
 					case AuthenticationResponseStatus.Success:
@@ -197,7 +179,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 			{
 				ChangePasswordResponse response = client.ChangePassword(new ChangePasswordMessage { NewPassword = newPassword, Method = _methodKey, UserProperties = userProperties });
 				status = response.Status;
-				CloseClient(client);
+				new WcfClient<IIdentityAuthority>(client).Dispose();
 			}
 			catch (CommunicationException error)
 			{
