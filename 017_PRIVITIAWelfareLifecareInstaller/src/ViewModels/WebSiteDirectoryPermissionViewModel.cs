@@ -151,6 +151,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         {
             if (!IsSettingWebSiteDirectoryPermissions)
             {
+                IsSettingWebSiteDirectoryPermissions = true;
                 Task.Factory.StartNew(SetWebSiteDirectoryPermissions).ContinueWith(OnTaskException, TaskContinuationOptions.OnlyOnFaulted);
             }
             else
