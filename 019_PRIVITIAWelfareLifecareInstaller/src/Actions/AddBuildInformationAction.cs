@@ -125,9 +125,9 @@ AddMetaKey|LifecareInstaller.Installation.Current.Level|String|Internal|Global|1
             // under the two roots is a candidate for removal.
             var installHostKeys = GetChildKeys(reader, "LifecareInstaller.Configuration.Hosts");
 
-            // Current and Company sit beside the host nodes under the installation root but are
-            // not hosts, so they are excluded from the walk.
-            CleanMetaKeys(reader, writer, "LifecareInstaller.Installation", installHostKeys, "Current", "Company");
+            // Current, Company, Manifest and Hosts sit beside the host nodes under the installation
+            // root but are not hosts, so they are excluded from the walk.
+            CleanMetaKeys(reader, writer, "LifecareInstaller.Installation", installHostKeys, "Current", "Company", "Manifest", "Hosts");
             CleanMetaKeys(reader, writer, "LifecareInstaller.Server", installHostKeys);
         }
 
@@ -568,11 +568,13 @@ AddMetaKey|LifecareInstaller.Installation.Current.Level|String|Internal|Global|1
         /// </summary>
         private static string GetOsInfo(string key)
         {
-            var passwordSearcher = new ManagementObjectSearcher(
-                $"SELECT {key} FROM Win32_OperatingSystem");
-
-            return passwordSearcher.Get().OfType<ManagementObject>().Select(x => x.GetPropertyValue(key))
-                .FirstOrDefault()?.ToString() ?? "Unknown";
+            using (var passwordSearcher = new ManagementObjectSearcher(
+                $"SELECT {key} FROM Win32_OperatingSystem"))
+            using (var results = passwordSearcher.Get())
+            {
+                return results.OfType<ManagementObject>().Select(x => x.GetPropertyValue(key))
+                    .FirstOrDefault()?.ToString() ?? "Unknown";
+            }
         }
 
         /// <summary>
