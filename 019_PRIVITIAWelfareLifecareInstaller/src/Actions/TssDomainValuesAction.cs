@@ -343,11 +343,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
                 {
                     // There was an existing value, and the value was the default installed by PRIVITIA.Welfare.LifecareInstaller
                     if (!InstallationParametersUtil.IsAnyEnabled(InstallContext.InstallationParameters, SubSystem.BoU) && InstallContext.InstallationParameters.DomainNames.ToArray().Length == 1 &&
-                        value.Equals(Path.Combine(InstallationDirectories.TargetDirectory, "Integrationer\\" + domain), StringComparison.InvariantCultureIgnoreCase))
+                        value.Equals("Gem Integration root#Gem#" + Path.Combine(InstallationDirectories.TargetDirectory, "Integrationer\\" + domain), StringComparison.InvariantCultureIgnoreCase))
                     {
                         // Reached when the install is single-domain without BoU and the stored
                         // value equals TargetDirectory\Integrationer\<domain>, compared without
-                        // regard to case with the bare path; the value is then reset to the shared
+                        // regard to case with the labelled path; the value is then reset to the shared
                         // folder.
                         var integrationDirectory = Path.Combine(InstallationDirectories.TargetDirectory, "Integrationer");
                         Write(konfiguration, "Entries", "Gem.Integration", "Gem Integration root#Gem#" + integrationDirectory);
