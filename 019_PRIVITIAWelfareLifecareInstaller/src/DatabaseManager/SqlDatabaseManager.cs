@@ -40,7 +40,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.DatabaseManager
                 base.GetDatabaseVersion();
             }
             var sqlQuery = string.Format(
-                "SELECT STATUS FROM {0} WHERE FUNKTION = 'VERSION' ORDER BY UPDDAT, UPDTID", Parameters.ProductInfoTable);
+                "SELECT STATUS FROM {0} WHERE FUNKTION = 'VERSION' ORDER BY UPDDAT DESC, UPDTID DESC", Parameters.ProductInfoTable);
             string version;
             using (var conn = Connect(false))
             {
