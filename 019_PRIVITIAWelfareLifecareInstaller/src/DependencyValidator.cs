@@ -153,7 +153,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
             if (value.Length == 0)
             {
-                AddParameterError(parameterName, InstallationParameters.GetDomainValue(domain, parameterName, ""), string.Format("Missing parameter for domain {0} system {1}", domain, subSystem));
+                AddParameterError(parameterName, value, string.Format("Missing parameter for domain {0} system {1}", domain, subSystem));
                 isValid = false;
             }
             return isValid;           
