@@ -76,8 +76,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller
                     Prompt = interactive ? Ask : (PromptDelegate)null,
                     DatabasePrompt = interactive ? AskDatabase : (InstallContext.DatabasePromptDelegate)null,
                     PasswordPrompt = interactive ? AskPassword : (InstallContext.PasswordPromptDelegate)null
-                }.WithTargetDir(parameters.GetValue("TargetDir", "")).WithPackage(Path.GetDirectoryName(Path.GetFullPath(parametersFile)));
+                }.WithTargetDir(parameters.GetValue("TargetDir", ""));
                 context.Log = new DuplexLog(new FileLog(LogEventType.Verbose, context.InstallLogDirectory, context.InstallId), new ConsoleLog(Out));
+                context.WithPackage(Path.GetDirectoryName(Path.GetFullPath(parametersFile)));
 
                 Out.WriteLine("Prerequisites:");
                 foreach (IPrerequisiteStep step in PrerequisiteStepCollectionFactory.Create(context))

@@ -60,6 +60,20 @@ namespace LifecareInstaller.Tests
         }
 
         [TestMethod]
+        public void AManifestThatCannotBeLoadedIsLogged()
+        {
+            string parameters = Path.Combine(_folder, "InstallationParameters.xml");
+            File.WriteAllText(parameters, "<parameters><parameter key=\"Version\" value=\"1\" />" +
+                "<parameter key=\"ServerRole\" value=\"WebServer\" /><parameter key=\"TargetDir\" value=\"" + Path.Combine(_folder, "target") + "\" /></parameters>");
+            File.WriteAllText(Path.Combine(_folder, "manifest.json"), "{ \"Version\": ");
+
+            string output;
+            Run(out output, "Install", parameters, "-silent");
+
+            StringAssert.Contains(output, "Error: Unable to load manifest");
+        }
+
+        [TestMethod]
         public void MissingParametersFileEndsWithTheInstallersMessage()
         {
             string output;

@@ -316,8 +316,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Entities
                     using (var m = manifestBuildInfo.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
                         ManifestReader = _manifestReaderRepository.Load(m, artifactoryUri);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Log.TraceMsg(LogEventType.Error, "Unable to load manifest {0}: {1}", manifestBuildInfo, ex.Message);
                 }
             }
             if (ManifestReader == null)
