@@ -93,7 +93,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Entities
                     {
                         return true;
                     }
-                    if (newModule.Filter.Equals(existingModule.Filter))
+                    if (newModule.Filter != null && newModule.Filter.Equals(existingModule.Filter))
                     {
                         return true;
                     }
