@@ -395,6 +395,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
                 }
                 catch (Exception)
                 {
+                    country = string.Empty;
                     if (action.Equals(InstallationAction.Install) || action.Equals(InstallationAction.ActivateFeatures))
                     {
                         throw;
