@@ -318,7 +318,7 @@ public class MetaTask : IScriptTask
 
     private void RunProcess(string arguments)
     {
-        var info = new System.Diagnostics.Process();
+        using var info = new System.Diagnostics.Process();
         const string metaConsolePath = "\\Applications\\PRIVITIA.Welfare.Common.MetaConsole\\privitia.welfare.common.metaconsole.exe";
         var fileName = Path.GetFullPath(InstallContext.TargetDirectory + metaConsolePath);
         var fallbackPath = Path.GetFullPath(InstallContext.ServerDirectory + "\\Xtensions\\PRIVITIA.Welfare.Common.MetaConsole\\privitia.welfare.common.metaconsole.exe");
