@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.OS;
@@ -82,6 +84,22 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Tests
             Assert.IsFalse(step.Validate());
             Assert.AreEqual(PrerequisiteStepStatus.Invalid, step.Status);
             Assert.IsInstanceOfType(step.Exception, typeof(KeyNotFoundException));
+        }
+
+        [TestMethod]
+        public void FailedDatabaseLoginKeepsItsException()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var server = "127.0.0.1," + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop(); // nothing listens there: opening the connection fails
+
+            var step = new MssqlConnectPrerequisiteStep(server, "sa", "secret");
+
+            Assert.IsFalse(step.Validate());
+            Assert.AreEqual(PrerequisiteStepStatus.Invalid, step.Status);
+            StringAssert.Contains(step.Instructions, "Failed to log in");
+            Assert.IsNotNull(step.Exception);
         }
     }
 }
