@@ -234,54 +234,56 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
         private bool RunProcessRedirectStd(string workingDir, string executable, string arguments, bool log = false)
         {
-            Process process = new Process();
-            StringBuilder processStdout = new StringBuilder();
-            StringBuilder processStderr = new StringBuilder();
-            if (!string.IsNullOrEmpty(workingDir) && workingDir != ".")
+            using (Process process = new Process())
             {
-                process.StartInfo.WorkingDirectory = workingDir;
+                StringBuilder processStdout = new StringBuilder();
+                StringBuilder processStderr = new StringBuilder();
+                if (!string.IsNullOrEmpty(workingDir) && workingDir != ".")
+                {
+                    process.StartInfo.WorkingDirectory = workingDir;
+                }
+
+                process.StartInfo.FileName = @"""" + workingDir + executable + @"""";
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.Arguments = arguments;
+
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+
+                process.OutputDataReceived += (sendingProcess, outLine) =>
+                                                          {
+                                                              DataHandler(processStdout, outLine);
+                                                          };
+                process.ErrorDataReceived += (sendingProcess, errLine) =>
+                                                          {
+                                                              DataHandler(processStderr, errLine);
+                                                          };
+
+                process.Start();
+
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+
+                process.WaitForExit();
+
+                string message = "Process.ExitCode: " + process.ExitCode.ToString() + "\r\n";
+                message += "Process.StdOut:" + processStdout?.ToString();
+                if (process.ExitCode != 0)
+                {
+                    message += "Process.StdErr:" + processStderr?.ToString() + "\r\n";
+
+                    throw new Exception(message);
+                }
+
+                if(log)
+                {
+                    _log.TraceMsg(LogEventType.Verbose, message);
+                }
+
+                return true;
             }
-
-            process.StartInfo.FileName = @"""" + workingDir + executable + @"""";
-            process.StartInfo.CreateNoWindow = true;
-            process.StartInfo.Arguments = arguments;
-
-            process.StartInfo.UseShellExecute = false;
-            process.StartInfo.RedirectStandardOutput = true;
-            process.StartInfo.RedirectStandardError = true;
-            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-
-            process.OutputDataReceived += (sendingProcess, outLine) =>
-                                                      {
-                                                          DataHandler(processStdout, outLine);
-                                                      };
-            process.ErrorDataReceived += (sendingProcess, errLine) =>
-                                                      {
-                                                          DataHandler(processStdout, errLine);
-                                                      };
-
-            process.Start();
-
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-
-            process.WaitForExit();
-
-            string message = "Process.ExitCode: " + process.ExitCode.ToString() + "\r\n";
-            message += "Process.StdOut:" + processStdout?.ToString();
-            if (process.ExitCode != 0)
-            {
-                message += "Process.StdErr:" + processStderr?.ToString() + "\r\n";
-
-                throw new Exception(message);
-            }
-
-            if(log)
-            {
-                _log.TraceMsg(LogEventType.Verbose, message);
-            }
-
-            return true;
         }
 
         static void DataHandler(StringBuilder output, DataReceivedEventArgs outLine)
