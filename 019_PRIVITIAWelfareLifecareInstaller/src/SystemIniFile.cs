@@ -35,8 +35,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
         public string GetObjectValue(string section, string key)
         {
-            var keyValues = _sections[section];
-            return keyValues?[key];
+            Dictionary<string, string> keyValues;
+            string value;
+            if (!_sections.TryGetValue(section, out keyValues))
+            {
+                return null;
+            }
+            return keyValues.TryGetValue(key, out value) ? value : null;
         }
 
         public IEnumerable<SystemIniFileObject> GetObjects()
