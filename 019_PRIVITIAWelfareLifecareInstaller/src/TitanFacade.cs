@@ -24,6 +24,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             }
             catch (Exception e)
             {
+                _securityService.Dispose();
                 throw new Exception("Failed to connect to tss (domain=" + domain + ", user=" + user + ") due to " + e.Message);
             }
 
@@ -33,6 +34,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             }
             catch (Exception e)
             {
+                _securityService.Dispose();
                 throw new Exception("Failed to activate role in tss (domain=" + domain + ", user=" + user + ") due to " + e.Message);
             }
         }
