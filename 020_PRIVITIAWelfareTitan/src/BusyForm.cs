@@ -21,6 +21,7 @@ namespace PRIVITIA.Welfare.Titan
         private static BusyForm _instance;
         private static Thread _openDialogThread;
         private static Stopwatch _stopWatch = new Stopwatch();
+        private static readonly object _sync = new object();
         private const int DialogDelayTime = 1000;      
         private const double MinimumOpenTime = 1500;
 
@@ -35,14 +36,23 @@ namespace PRIVITIA.Welfare.Titan
             _openDialogThread = new Thread(() =>
             {
                 Thread.Sleep(DialogDelayTime);
-                if (!_destroyed)
+                BusyForm form = null;
+                lock (_sync)
                 {
-                    _stopWatch.Start();
-                    _instance = new BusyForm();
-                    _instance.FormClosed += (s, e) => _instance = null;
-                    _instance.StartPosition = FormStartPosition.CenterScreen;
-                    _instance.Icon = PRIVITIA.Welfare.Titan.Properties.Resources.CCC;
-                    Application.Run(_instance);
+                    if (!_destroyed)
+                    {
+                        _stopWatch.Start();
+                        _instance = new BusyForm();
+                        _instance.FormClosed += (s, e) => _instance = null;
+                        _instance.StartPosition = FormStartPosition.CenterScreen;
+                        _instance.Icon = PRIVITIA.Welfare.Titan.Properties.Resources.CCC;
+                        IntPtr handle = _instance.Handle;
+                        form = _instance;
+                    }
+                }
+                if (form != null)
+                {
+                    Application.Run(form);
                 }
             });
                                                      
@@ -53,7 +63,10 @@ namespace PRIVITIA.Welfare.Titan
 
         public static void Destroy()
         {
-            _destroyed = true;
+            lock (_sync)
+            {
+                _destroyed = true;
+            }
             if (_openDialogThread != null)
             {                
                 // While the thread sleeps it is in WaitSleepJoin rather than Running, so it is not
