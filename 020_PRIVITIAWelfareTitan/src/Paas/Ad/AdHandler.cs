@@ -20,9 +20,10 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 	  /// <exception cref="Exception">Raises Exception when fails to find entry</exception>
 	  public static DirectoryEntry GetDirectoryEntry(string path, string domain, string username, string password)
 	  {
+		 DirectoryEntry entry = null;
 		 try
 		 {
-			var entry = new DirectoryEntry(path)
+			entry = new DirectoryEntry(path)
 			{
 			   Username = string.IsNullOrEmpty(domain) ? username : string.Format(@"{0}\{1}", domain, username),
 			   Password = password
@@ -32,6 +33,10 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 		 }
 		 catch (Exception ex)
 		 {
+			if (entry != null)
+			{
+			   entry.Dispose();
+			}
 			throw new Exception(string.Format("Couldn't login to AD<{0}>: {1}", path, ex.Message), ex);
 		 }
 	  }
@@ -97,7 +102,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 	  {
 		 try
 		 {
-			entry.Children.Find(string.Format("OU={0}", name), "OrganizationalUnit");
+			entry.Children.Find(string.Format("OU={0}", name), "OrganizationalUnit").Dispose();
 			return true;
 		 }
 		 catch (Exception)
@@ -153,7 +158,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 	  {
 		 try
 		 {
-			entry.Children.Find(string.Format("CN={0}", name), "Group");
+			entry.Children.Find(string.Format("CN={0}", name), "Group").Dispose();
 			return true;
 		 }
 		 catch (Exception)
@@ -243,14 +248,15 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 			   }
 			}
 			newEntry.CommitChanges();
+			newEntry.Dispose();
 			newEntry = GetUser(entry, name);
+			// Can only chage password on new user after it's added to directory
+			newEntry.Invoke("SetPassword", new object[] { password });
 			// Password must not expire
 			newEntry.Properties["userAccountControl"].Value = (int)newEntry.Properties["userAccountControl"].Value | PASSWORD_NEVER_EXPIRES;
 			// Remove disable if exist (Must be after first CommitChanges - else set's it back to disable mode)
 			newEntry.Properties["userAccountControl"].Value = (int)newEntry.Properties["userAccountControl"].Value & DISABLE_USER;
 			newEntry.CommitChanges();
-			// Can only chage password on new user after it's added (active) to directory
-			newEntry.Invoke("SetPassword", new object[] { password });
 			return newEntry;
 		 }
 		 catch (Exception ex)
@@ -284,7 +290,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 	  {
 		 try
 		 {
-			entry.Children.Find(string.Format("CN={0}", name), "User");
+			entry.Children.Find(string.Format("CN={0}", name), "User").Dispose();
 			return true;
 		 }
 		 catch (Exception)
