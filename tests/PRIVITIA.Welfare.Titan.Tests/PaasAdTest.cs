@@ -46,5 +46,13 @@ namespace PRIVITIA.Welfare.Titan.Tests
             Assert.AreEqual("OU=Kommunen,OU=Customers,DC=ad,DC=se", settings.GetParentOu());
             Assert.AreEqual("Prod", new AdSettings { DomainContainer = "OU=Users,OU=K,DC=ad" }.EnvironmentType);
         }
+
+        [TestMethod]
+        public void AdSettings_IsCompleteWithoutProvisioningVersion()
+        {
+            Assert.IsFalse(new AdSettings().IsComplete());
+            Assert.IsTrue(new AdSettings { DnsConnectString = "ad.se", DomainContainer = "OU=Users,OU=K,DC=ad", User = "u", Password = "p",
+                HomeDirectoryRoot = @"\\fs\home", HomeDrive = "H:", Company = "K" }.IsComplete());
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
                            !string.IsNullOrEmpty(HomeDrive) &&
                            !string.IsNullOrEmpty(Company);
 
-            if (Convert.ToInt32(ProvisioningVersion) == 1)
+            if (!string.IsNullOrEmpty(ProvisioningVersion) && Convert.ToInt32(ProvisioningVersion) == 1)
             {
                 complete &= !string.IsNullOrEmpty(TemplateUser);
             }
