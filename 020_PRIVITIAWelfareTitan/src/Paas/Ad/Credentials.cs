@@ -63,7 +63,10 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
             while (!Base64ConformingToPasswordRules(base64Pwd))
             {
-                RNGCryptoServiceProvider.Create().GetBytes(data);
+                using (var rng = RNGCryptoServiceProvider.Create())
+                {
+                    rng.GetBytes(data);
+                }
                 base64Pwd = Convert.ToBase64String(data).Remove(size);
             }
             return base64Pwd;
