@@ -5,6 +5,7 @@ using System.Reflection;
 using System.DirectoryServices;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
+using System.Security.Principal;
 using System.Text;
 
 namespace PRIVITIA.Welfare.Titan.Paas.Ad
@@ -184,9 +185,17 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
         private static void SavePassword(string userName, string password)
         {
             var assemblyFolderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            var passwordFilePath = string.Format("{0}\\{1}.txt", assemblyFolderPath, userName);
+
+            var fileSecurity = new FileSecurity();
+            fileSecurity.SetAccessRuleProtection(true, false);
+            fileSecurity.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
+
+            File.Open(passwordFilePath, FileMode.OpenOrCreate).Dispose();
+            File.SetAccessControl(passwordFilePath, fileSecurity);
 
             using (StreamWriter outputFile = new StreamWriter(
-                File.Open(string.Format("{0}\\{1}.txt", assemblyFolderPath, userName), FileMode.OpenOrCreate), Encoding.Default))
+                File.Open(passwordFilePath, FileMode.OpenOrCreate), Encoding.Default))
             {
                 outputFile.WriteLine(password);
             }
