@@ -89,6 +89,26 @@ namespace PRIVITIA.Welfare.Titan.Tests
         }
 
         [TestMethod]
+        public void GetUsableUsers_KeepsAUserWithABlankLastLogonTime()
+        {
+            using (var tss = new TssHandlerFactoryImpl().CreateTssHandler(_server.Address, "admin", "secret", "TSS"))
+            {
+                CreateWithAdUser(tss, "logon01", "VoO");
+                using (var admin = new Tss.SecurityService("127.0.0.1", _server.Port, "TSS"))
+                {
+                    admin.Connect("admin", "secret");
+                    using (var user = admin.OpenObject("logon01", SecurityObjectType.User, OpenAttribute.Write))
+                    {
+                        user.Write("Logon", "LastLogonTime", "              ", WriteAttribute.Global);
+                    }
+                }
+
+                Assert.AreEqual("adlogon01", tss.GetUsableUsers()["logon01"]);
+                tss.DeleteAccount("logon01");
+            }
+        }
+
+        [TestMethod]
         public void SetUserIdpState_RefusesAnHsaIdMappedToAnotherUser()
         {
             using (var tss = new TssHandlerFactoryImpl().CreateTssHandler(_server.Address, "admin", "secret", "TSS"))

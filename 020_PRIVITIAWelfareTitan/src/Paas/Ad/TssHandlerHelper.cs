@@ -37,7 +37,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 			{
 				return false;
 			}
-			return CreateDateTime(userData["Logon"]["LastLogonTime"]).AddDays(maxNoLogonPeriod) < now;
+			return (now - CreateDateTime(userData["Logon"]["LastLogonTime"])).TotalDays > maxNoLogonPeriod;
 		}
 
 		public static bool IsExpired(Dictionary<string, Dictionary<string, string>> userData, DateTime now)
