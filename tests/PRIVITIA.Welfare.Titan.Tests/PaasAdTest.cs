@@ -54,5 +54,14 @@ namespace PRIVITIA.Welfare.Titan.Tests
             Assert.IsTrue(new AdSettings { DnsConnectString = "ad.se", DomainContainer = "OU=Users,OU=K,DC=ad", User = "u", Password = "p",
                 HomeDirectoryRoot = @"\\fs\home", HomeDrive = "H:", Company = "K" }.IsComplete());
         }
+
+        [TestMethod]
+        public void TssIdpUser_CopyKeepsEnvironmentTypeAndDomainIdentifier()
+        {
+            var copy = new TssIdpUser(new TssIdpUser("T", "0180", "A", "tolv01", "Tolvan Tolvansson",
+                new Credentials { User = "u", Password = "p", Domain = "ad.se" }));
+            Assert.AreEqual("T0180A_tolv01", copy.SamAccountName);
+            Assert.AreEqual("All_0180A_ProdUtb", copy.AdGroupName);
+        }
     }
 }

@@ -40,7 +40,9 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         public TssIdpUser(TssIdpUser tssIdpUser)
         {
+            EnvironmentType   = tssIdpUser.EnvironmentType;
             MunicipalityCode  = tssIdpUser.MunicipalityCode;
+            DomainIdentifier  = tssIdpUser.DomainIdentifier;
             TssId             = tssIdpUser.TssId;
             Name              = tssIdpUser.Name;
             Credentials       = new Credentials
