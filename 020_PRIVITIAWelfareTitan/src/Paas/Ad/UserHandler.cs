@@ -78,34 +78,39 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad {
 				conString += ":636";
 			}
 
-			this.UserOuPrincipalContext = principalContextFactory.CreatePrinicipalContext(ContextType.Domain,
-				conString,
-				adSettings.DomainContainer,
-				cOptions,
-				adSettings.User + "@" + adSettings.DnsConnectString,
-				adSettings.Password);
+			try {
+				this.UserOuPrincipalContext = principalContextFactory.CreatePrinicipalContext(ContextType.Domain,
+					conString,
+					adSettings.DomainContainer,
+					cOptions,
+					adSettings.User + "@" + adSettings.DnsConnectString,
+					adSettings.Password);
 
-			// Parent OU of the user OU.
-			this.CustomerMainOuPrincipalContext =
-				principalContextFactory.CreatePrinicipalContext(ContextType.Domain,
-				conString,
-				DomainContainer.GetParentOu(adSettings.DomainContainer),
-				cOptions,
-				adSettings.User + "@" + adSettings.DnsConnectString,
-				adSettings.Password);
+				// Parent OU of the user OU.
+				this.CustomerMainOuPrincipalContext =
+					principalContextFactory.CreatePrinicipalContext(ContextType.Domain,
+					conString,
+					DomainContainer.GetParentOu(adSettings.DomainContainer),
+					cOptions,
+					adSettings.User + "@" + adSettings.DnsConnectString,
+					adSettings.Password);
 
-			RootOuPrincipalContext = principalContextFactory.CreatePrinicipalContext(
-				ContextType.Domain,
-				conString,
-				DomainContainer.GetRootOu(adSettings.DomainContainer),
-				cOptions,
-				adSettings.User + "@" + adSettings.DnsConnectString,
-				adSettings.Password);
+				RootOuPrincipalContext = principalContextFactory.CreatePrinicipalContext(
+					ContextType.Domain,
+					conString,
+					DomainContainer.GetRootOu(adSettings.DomainContainer),
+					cOptions,
+					adSettings.User + "@" + adSettings.DnsConnectString,
+					adSettings.Password);
 
-			// Forca connect!
-			var dummyRead = this.UserOuPrincipalContext.ConnectedServer;
-			dummyRead = this.CustomerMainOuPrincipalContext.ConnectedServer;
-			dummyRead = this.RootOuPrincipalContext.ConnectedServer;
+				// Forca connect!
+				var dummyRead = this.UserOuPrincipalContext.ConnectedServer;
+				dummyRead = this.CustomerMainOuPrincipalContext.ConnectedServer;
+				dummyRead = this.RootOuPrincipalContext.ConnectedServer;
+			} catch {
+				Dispose();
+				throw;
+			}
 			this.AdSettings = adSettings;
 		}
 		#endregion
