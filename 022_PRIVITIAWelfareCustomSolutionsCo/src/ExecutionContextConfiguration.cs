@@ -55,7 +55,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.Configuration
                 return null;
             }
 
-            int baseIndex = ctx.Request.RawUrl.ToLower().IndexOf("/rest/");
+            int baseIndex = ctx.Request.Path.IndexOf("/rest/", StringComparison.OrdinalIgnoreCase);
             if (baseIndex == -1)
             {
                 return null;

@@ -29,6 +29,14 @@ namespace PRIVITIA.Welfare.CustomSolutions.Configuration.Tests
         }
 
         [TestMethod]
+        public void RestMarkerInQueryStringIsNoRestPath()
+        {
+            Config.CustomConfiguration["DomainId"] = "settings-domain";
+            Request("http://localhost/app/page.aspx", "ReturnUrl=/rest/persons/query-domain/list");
+            Assert.AreEqual("settings-domain", new ExecutionContextConfiguration().DomainId);
+        }
+
+        [TestMethod]
         public void DomainIdFromSettingsWithoutRequest()
         {
             Config.CustomConfiguration["DomainId"] = "settings-domain";
