@@ -144,7 +144,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
                 + (secondarySchoolReadOptions.ReadSome ? "Sec;" : "")
                 + (adultEducationReadOptions.ReadSome ? "Adu;" : "") + "/"
                 + ((int)unitFilter.UnitFilterType == 0 ? "inc" : "exl")+ "/"
-                + String.Join(";", unitFilter.UnitNames.ToArray());
+                + String.Join(";", unitFilter.UnitNames.Select(Uri.EscapeDataString).ToArray());
             return url;
         }
 
@@ -322,7 +322,8 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             if (resp != null)
             {
                 var res = new List<IMSBasicService.PersonIdPairDType>();
-                res.AddRange(resp.personIdPairSet);
+                if (resp.personIdPairSet != null)
+                    res.AddRange(resp.personIdPairSet);
                 return res;
             }
             return null;

@@ -48,8 +48,9 @@ namespace ImsHost
             using (var response = context.Response)
             {
                 // domain / kind / date (from [/ to]) / schools / inc|exl / units
-                var path = context.Request.Url.AbsolutePath;
-                var parts = Uri.UnescapeDataString(path.Substring(path.IndexOf(Path, StringComparison.Ordinal) + Path.Length)).Split('/');
+                // the raw path, split before unescaping: Mono's Url is built from the unescaped path (an escaped '#' ends it)
+                var path = context.Request.RawUrl;
+                var parts = path.Substring(path.IndexOf(Path, StringComparison.Ordinal) + Path.Length).Split('/').Select(Uri.UnescapeDataString).ToArray();
                 var kind = parts.Length > 1 ? parts[1] : null;
                 var dates = kind == "updatedM" ? 2 : 1;
                 if (!(kind == "allM" || kind == "updatedM" || kind == "all") || context.Request.HttpMethod != (kind == "all" ? "POST" : "GET")

@@ -128,6 +128,15 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
         }
 
         [TestMethod]
+        public void ReadAllMembershipsByRestWebGetKeepsUnitNamesWithReservedCharacters()
+        {
+            var xml = _agent.ReadAllMembershipsByRestWebGet(new DateTime(2026, 1, 1), Students, Students, new readOptions(), Units(unitFilterType.Include, "C#-programmering", "Klass 7A"));
+
+            var memberships = (MembershipDType[])EcomRest.MembershipsSerializer.Deserialize(new StringReader(xml));
+            CollectionAssert.AreEquivalent(new[] { "p1", "p2" }, memberships.Select(m => m.member.memberSourcedId.identifier).ToArray());
+        }
+
+        [TestMethod]
         public void GetGroupMembersAndGetPersonGroupsReadTheMemberships()
         {
             var members = _agent.GetGroupMembers("g3");
@@ -148,6 +157,13 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
             Assert.AreEqual(StatusInfoDTypeCodeMajor.failure, LastStatus().codeMajor);
 
             Assert.AreEqual(0, _agent.GetPersonGroups("nobody").Count);
+            Assert.AreEqual(StatusInfoDTypeCodeMajor.failure, LastStatus().codeMajor);
+        }
+
+        [TestMethod]
+        public void GetPersonsForGroupWithoutPersonSetGivesEmptyList()
+        {
+            Assert.AreEqual(0, _agent.GetPersonsForGroup("nogroup").Count);
             Assert.AreEqual(StatusInfoDTypeCodeMajor.failure, LastStatus().codeMajor);
         }
 
