@@ -151,6 +151,7 @@ public class CachedTssDbOps : ITssDbOps
     {
         // Invalidate related cache entries
         InvalidateObjCache(domain, newObjId);
+        InvalidateAllCachesForObject(domain, newObjId);
         return _inner.CloneObject(connection, domain, objId, newObjId);
     }
 
@@ -175,7 +176,7 @@ public class CachedTssDbOps : ITssDbOps
         string key,
         string defaultValue)
     {
-        var cacheKey = GetCacheKey(domain, objId, user.ToString(), accessString, section, key);
+        var cacheKey = GetCacheKey(domain, objId, user.ToString(), accessString, section, key, defaultValue);
         if (!_readDataDataCache.TryGetValue(cacheKey, out var result))
         {
             result = _inner.ReadDataData(connection, domain, objId, user, accessString, section, key, defaultValue);
@@ -326,6 +327,7 @@ public class CachedTssDbOps : ITssDbOps
         // Also invalidate the object data cache
         var objDataKey = GetCacheKey(domain, objectId, access, section);
         _readObjectDataCache.Remove(objDataKey);
+        _readUserPwdCache.Remove(GetCacheKey(domain, objectId));
     }
 
     private void InvalidateAllCachesForObject(string domain, string objId)
@@ -335,7 +337,9 @@ public class CachedTssDbOps : ITssDbOps
         RemoveMatchingKeys(_hasAuthCache, key => key.Contains("|" + objId));
         RemoveMatchingKeys(_readDataDataCache, key => key.StartsWith($"{domain}|{objId}|"));
         RemoveMatchingKeys(_readObjectDataCache, key => key.StartsWith($"{domain}|{objId}|"));
-        RemoveMatchingKeys(_readContainmentsCache, key => key.StartsWith($"{domain}|{objId}"));
+        RemoveMatchingKeys(_readContainmentsCache, key => key.StartsWith($"{domain}|{objId}")
+            || (key.StartsWith($"{domain}|") && _readContainmentsCache[key].Contains(objId)));
+        _readUserPwdCache.Remove(GetCacheKey(domain, objId));
     }
 
     private static void RemoveMatchingKeys<TValue>(Dictionary<string, TValue> cache, Func<string, bool> predicate)
