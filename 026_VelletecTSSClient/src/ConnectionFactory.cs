@@ -23,7 +23,15 @@ internal class ConnectionFactory : IConnectionFactory
         var connection = new TssConnection(_tcpClientFactory, hostName, port);
 
         // login
-        await connection.SendLoginRequestAsync(userId, password, tssDomain);
+        try
+        {
+            await connection.SendLoginRequestAsync(userId, password, tssDomain);
+        }
+        catch
+        {
+            connection.Dispose();
+            throw;
+        }
         
         // success - return connection
         return connection;
