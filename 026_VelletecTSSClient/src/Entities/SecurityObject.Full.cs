@@ -630,7 +630,15 @@ namespace Velletec.TSS.Client.Entities
             // Backslashes are doubled before quotes are escaped; in the reverse order the
             // backslash added in front of each quote would be doubled again. For example, a"b\c
             // becomes a\"b\\c.
-            return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            var escaped = new StringBuilder(text.Length);
+            foreach (char c in text.Replace("\\", "\\\\").Replace("\"", "\\\""))
+            {
+                if (c < ' ')
+                    escaped.Append("\\u").Append(((int)c).ToString("x4"));
+                else
+                    escaped.Append(c);
+            }
+            return escaped.ToString();
         }
 
         #region IDisposable
