@@ -33,7 +33,15 @@ namespace Velletec.TSS.Client
             if (!_useIp46)
             {
                 TcpClient directClient = new TcpClient();
-                await directClient.ConnectAsync(hostName, port);
+                try
+                {
+                    await directClient.ConnectAsync(hostName, port);
+                }
+                catch
+                {
+                    directClient.Dispose();
+                    throw;
+                }
                 return directClient;
             }
 
@@ -41,9 +49,10 @@ namespace Velletec.TSS.Client
 
             foreach (IPAddress address in hostAddresses)
             {
+                TcpClient client = null;
                 try
                 {
-                    TcpClient client = new TcpClient();
+                    client = new TcpClient();
 
                     await client.ConnectAsync(address.ToString(), port);
 
@@ -51,6 +60,7 @@ namespace Velletec.TSS.Client
                 }
                 catch
                 {
+                    client?.Dispose();
                 }
             }
 
