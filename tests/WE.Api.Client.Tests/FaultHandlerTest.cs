@@ -70,5 +70,17 @@ namespace WE.Api.Client.Tests
             Assert.AreEqual("{0}: hello, {1}: {2}", bundle.FormatString);
             CollectionAssert.AreEqual(new[] { "Meta.Name", "Meta.Code", "NotFound" }, bundle.MetaKeys);
         }
+
+        [TestMethod]
+        public void MetaPropertyPresenter_ValueKeyResolvedToNull()
+        {
+            var presenter = new MetaPropertyPresenter();
+            presenter.AddMap(new KeyPropertyMap { KeyName = "Meta.Code", PropertyName = "Code", ValueIsMetaKey = true, Resolver = code => null });
+
+            var bundle = presenter.GenerateMetaBundle(new ApiFault(0, "NotFound", "hello", null));
+
+            Assert.AreEqual("{0}: {1}", bundle.FormatString);
+            CollectionAssert.AreEqual(new[] { "Meta.Code", null }, bundle.MetaKeys);
+        }
     }
 }

@@ -54,7 +54,7 @@ namespace WE.Meta
                         {
                             formatPlaceholders.Add(string.Concat("{", i++, "}: {", i++, "}"));
                             metaKeys.Add(map.KeyName);
-                            metaKeys.Add(propVal.ToString());
+                            metaKeys.Add(propVal != null ? propVal.ToString() : null);
                         }
                         else
                         {
