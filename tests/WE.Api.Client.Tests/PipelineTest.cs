@@ -136,6 +136,32 @@ namespace WE.Api.Client.Tests
             }
         }
 
+        private static async Task TwoErrorAnswersOnOneConnection(Func<HttpClient, Task> call, params DelegatingHandler[] handlers)
+        {
+            using (var server = new TestServer(400, "text/html", "<h1>bad</h1>"))
+            {
+                HttpMessageHandler inner = new HttpClientHandler { MaxConnectionsPerServer = 1 };
+                foreach (var handler in handlers)
+                {
+                    handler.InnerHandler = inner;
+                    inner = handler;
+                }
+                using (var client = new HttpClient(inner) { BaseAddress = server.BaseUri })
+                {
+                    for (var i = 0; i < 2; i++)
+                    {
+                        var task = call(client);
+                        Assert.AreSame(task, await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(10))), "the first answer still holds the connection");
+                        await Assert.ThrowsExactlyAsync<ApiFaultException>(() => task);
+                    }
+                }
+            }
+        }
+
+        [TestMethod]
+        public Task FailedGetString_ReleasesTheConnection()
+            => TwoErrorAnswersOnOneConnection(c => c.AsAbstraction().GetStringAsync(c.BaseAddress, HttpCompletionOption.ResponseHeadersRead));
+
         [TestMethod]
         public void CachedAccessToken_IsReusedUntilItsLifetimeEnds()
         {

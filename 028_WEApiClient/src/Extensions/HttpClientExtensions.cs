@@ -66,13 +66,15 @@ namespace WE.Api.Client.Extensions
 
         public static async Task<string> GetStringAsync(this IHttpClient client, Uri requestUri, HttpCompletionOption completionOption, CancellationToken cancellationToken, params Action<HttpRequestMessage>[] configure)
         {
-            var response = await GetAsync(client, requestUri, completionOption, cancellationToken, configure).ConfigureAwait(false);
-            if (response.IsSuccessStatusCode)
+            using (var response = await GetAsync(client, requestUri, completionOption, cancellationToken, configure).ConfigureAwait(false))
             {
-                return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-            }
+                if (response.IsSuccessStatusCode)
+                {
+                    return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                }
 
-            throw new ApiFaultException(await response.ReadAsApiFaultAsync().ConfigureAwait(false));
+                throw new ApiFaultException(await response.ReadAsApiFaultAsync().ConfigureAwait(false));
+            }
         }
 
 
