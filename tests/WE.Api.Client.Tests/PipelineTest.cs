@@ -136,6 +136,18 @@ namespace WE.Api.Client.Tests
             }
         }
 
+        [TestMethod]
+        public async Task EmptyJsonErrorAnswer_GivesFaultOfTheStatus()
+        {
+            using (var server = new TestServer(500, "application/json", ""))
+            using (var client = CreateClient(Tokens()))
+            {
+                var ex = await Assert.ThrowsExactlyAsync<ApiFaultException>(() => client.AsAbstraction().GetStringAsync(server.BaseUri.ToString()));
+
+                Assert.AreEqual(500, ex.ApiFault.Status);
+            }
+        }
+
         private static async Task TwoErrorAnswersOnOneConnection(Func<HttpClient, Task> call, params DelegatingHandler[] handlers)
         {
             using (var server = new TestServer(400, "text/html", "<h1>bad</h1>"))

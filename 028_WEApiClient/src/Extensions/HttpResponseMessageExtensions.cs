@@ -17,7 +17,7 @@ namespace WE.Api.Client.Extensions
 
             var apiFault = Helpers.JsonHelper.FromJson<ApiFault>(content);
 
-            if ((int)response.StatusCode != apiFault.Status)
+            if (apiFault == null || (int)response.StatusCode != apiFault.Status)
             {
                 apiFault = new ApiFault(response.StatusCode, response.ReasonPhrase);
             }
