@@ -175,6 +175,10 @@ namespace WE.Api.Client.Tests
             => TwoErrorAnswersOnOneConnection(c => c.AsAbstraction().GetStringAsync(c.BaseAddress, HttpCompletionOption.ResponseHeadersRead));
 
         [TestMethod]
+        public Task ErrorAnswerInApiFaultHandler_ReleasesTheConnection()
+            => TwoErrorAnswersOnOneConnection(c => c.GetAsync(c.BaseAddress, HttpCompletionOption.ResponseHeadersRead), new ApiFaultHandler());
+
+        [TestMethod]
         public void CachedAccessToken_IsReusedUntilItsLifetimeEnds()
         {
             var cache = new MemoryCache();

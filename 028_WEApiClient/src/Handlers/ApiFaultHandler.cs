@@ -31,7 +31,15 @@ namespace WE.Api.Client.Handlers
 		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 		{
 			var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
-			await this.EnsureSuccessStatusCodeAsync(response).ConfigureAwait(false);
+			try
+			{
+				await this.EnsureSuccessStatusCodeAsync(response).ConfigureAwait(false);
+			}
+			catch
+			{
+				response.Dispose();
+				throw;
+			}
 			return response;
 		}
 
