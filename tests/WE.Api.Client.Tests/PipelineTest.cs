@@ -179,6 +179,18 @@ namespace WE.Api.Client.Tests
             => TwoErrorAnswersOnOneConnection(c => c.GetAsync(c.BaseAddress, HttpCompletionOption.ResponseHeadersRead), new ApiFaultHandler());
 
         [TestMethod]
+        public void CachedAccessTokens_OfDifferentClientsAreKeptApart()
+        {
+            var cache = new MemoryCache();
+            var cacheProvider = new Mock<IProvider<IGlobalCache<string>, IConfigurationDomain>>();
+            cacheProvider.Setup(x => x.Get(It.IsAny<IConfigurationDomain>())).Returns(cache);
+
+            Assert.AreEqual("tok-1", new CachedAccessTokenProvider(cacheProvider.Object, _context, TokenServices(), "lcc", TimeSpan.FromMinutes(20)).Get());
+            Assert.AreEqual("tok-2", new CachedAccessTokenProvider(cacheProvider.Object, _context, TokenServices(), "export", TimeSpan.FromMinutes(20)).Get());
+            Assert.AreEqual("export", _tokenRequests[1].ClientId);
+        }
+
+        [TestMethod]
         public void CachedAccessToken_IsReusedUntilItsLifetimeEnds()
         {
             var cache = new MemoryCache();

@@ -13,6 +13,8 @@ namespace WE.Api.Client.Providers.AccessToken
 		private readonly IProvider<IGlobalCache<string>, IConfigurationDomain> _cacheProvider;
 		private readonly IProvider<IExecutionContext> _contextProvider;
 		private readonly Func<TimeSpan> _lifetimeProvider;
+		private readonly string _clientId;
+		private readonly string _scope;
 
 		public CachedAccessTokenProvider(string clientId, TimeSpan lifetime, string scope = null)
 			: this(new DefaultCacheProvider(), new ExecutionContextProvider(), new TokenServiceProvider(), clientId, lifetime, scope)
@@ -26,6 +28,8 @@ namespace WE.Api.Client.Providers.AccessToken
 			: this(cacheProvider, contextProvider, new AccessTokenProvider(contextProvider, tokenServiceProvider, clientId, lifetime, scope))
 		{
 			_lifetimeProvider = () => lifetime;
+			_clientId = clientId;
+			_scope = scope;
 		}
 
 		public CachedAccessTokenProvider(IProvider<IGlobalCache<string>, IConfigurationDomain> cacheProvider, IProvider<IExecutionContext> contextProvider, IAccessTokenProvider accessTokenProvider)
@@ -81,7 +85,7 @@ namespace WE.Api.Client.Providers.AccessToken
 			var personId = context.GetValueOrEmpty("http://schemas.zaltaria.net/2013/03/identity/claims/personid", "PersonId");
 			var userId = context.GetValueOrEmpty("http://schemas.zaltaria.net/2013/03/identity/claims/tssuserid", "UserId");
 
-			return $"=={accessTokenType},{ToBase64String($"{domainId}|{actor}|{levelOfAssurance}|{personId}|{userId}")}";
+			return $"=={accessTokenType},{ToBase64String($"{domainId}|{actor}|{levelOfAssurance}|{personId}|{userId}|{_clientId}|{_scope}")}";
 		}
 
 		protected static string ToBase64String(string value)
