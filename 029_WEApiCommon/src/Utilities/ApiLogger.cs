@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.ServiceModel;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Configuration;
@@ -107,7 +108,7 @@ namespace WE.Api.Common.Utilities
 
             if (exception != null)
             {
-                throw exception;
+                ExceptionDispatchInfo.Capture(exception).Throw();
             }
 
             return result;
