@@ -72,10 +72,10 @@ namespace WE.Api.Models.Utilities
             if (string.IsNullOrWhiteSpace(firstName) && string.IsNullOrWhiteSpace(lastName))
                 return string.Empty;
 
-            if (string.IsNullOrEmpty(firstName))
+            if (string.IsNullOrWhiteSpace(firstName))
                 return lastName.Trim();
 
-            if (string.IsNullOrEmpty(lastName))
+            if (string.IsNullOrWhiteSpace(lastName))
                 return firstName.Trim();
 
             if (!lastNameFirst)
