@@ -145,6 +145,11 @@ namespace WE.Deploy.Actions
             // copy the owner's database settings to the non-owner domains
             foreach (var domain in domains.Where(d => !DeployContext.EnvironmentConfigRepository.IsOwnerOfDatabase(d.DomainId, Config.DatabaseIdentifier)))
             {
+                if (!_featureControl.HasFeature(domain, Config.FeatureTrigger))
+                {
+                    continue;
+                }
+
                 // Non-owner domains are handled outside any try, so an exception here leaves
                 // Install at once, before the failure total is checked.
                 var ownerDomain = DeployContext.EnvironmentConfigRepository.GetDatabaseOwnerDomain(domain.DomainId, Config.DatabaseIdentifier);
@@ -660,6 +665,10 @@ namespace WE.Deploy.Actions
                 else
                 {
                     InstallScript(context, new SqlScriptCommand(path));
+                    if (task.RunOnce)
+                    {
+                        prmLogRepository.AddTask(task.Script, PrmLogFunction.FixOnce);
+                    }
                 }
             }
             else InstallPrm(context, task.Script, task.RunOnce ? PrmLogFunction.FixOnce : PrmLogFunction.Fix);
