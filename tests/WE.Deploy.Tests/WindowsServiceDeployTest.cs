@@ -4,7 +4,9 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Moq;
 using PRIVITIA.Welfare.Common;
+using PRIVITIA.Welfare.Common.Configuration;
 using WE.Deploy.Actions;
 using WE.Deploy.DAL;
 using WE.Deploy.Entities;
@@ -12,7 +14,7 @@ using WE.Deploy.Entities;
 namespace WE.Deploy.Tests
 {
     /// <summary>
-    /// WindowsService packages deployed by DeployAction.Deploy (as 015's IisManager calls it), with
+    /// WindowsService and TopShelfService packages deployed by DeployAction.Deploy (as 015's IisManager calls it), with
     /// ServiceManager.ScPath at the sc stand-in (stubs/Sc, copied beside the tests as sc.exe), whose
     /// services live in a file under SC_STANDIN_FOLDER.
     /// </summary>
@@ -42,19 +44,27 @@ namespace WE.Deploy.Tests
             Directory.Delete(_root, true);
         }
 
-        private DeployAction CreateDeployAction()
+        /// <summary>Without domains, the configuration service is the one not set up; with them, one that lists them.</summary>
+        private DeployAction CreateDeployAction(params string[] domains)
         {
             var environment = new XmlEnvironmentConfigRepository(new XDocument(new XElement("Configuration",
                 new XElement("Roles", new XElement("Role", "Core")),
                 new XElement("Path", new XElement("Root", _root), new XElement("WindowsService", Path.Combine(_root, "services"))))), "Domain1");
-            return new DeployAction(new DeployContext(new ExecutionContext())
+            var context = new DeployContext(new ExecutionContext())
             {
                 EnvironmentConfigRepository = environment,
                 InstallationConfigParser = new InstallationConfigParser(environment, new IisConfigRepositoryXml(environment, Path.Combine(_root, "Configuration", "Iis")))
-            });
+            };
+            if (domains.Length > 0)
+            {
+                var configuration = new Mock<IConfigurationManager>();
+                configuration.Setup(c => c.ListDomains()).Returns(domains.Select(id => Mock.Of<IConfigurationDomain>(d => d.DomainId == id)).ToList());
+                context.ConfigurationManager = configuration.Object;
+            }
+            return new DeployAction(context);
         }
 
-        private string CreatePackage(string name, string binary, string oldName = null)
+        private string CreatePackage(string name, string binary, string oldName = null, bool multiDomainTopShelf = false)
         {
             var zipPath = Path.Combine(_root, "WE.TestService.zip");
             File.Delete(zipPath);
@@ -62,13 +72,20 @@ namespace WE.Deploy.Tests
             {
                 using (var writer = new StreamWriter(zip.CreateEntry("installation.config").Open()))
                 {
-                    writer.Write("<IisApp><Type>WindowsService</Type>" + (name == null ? "" : "<Name>" + name + "</Name>")
+                    writer.Write("<IisApp>" + (multiDomainTopShelf ? "<Type>TopShelfService</Type><MultiDomain>true</MultiDomain>" : "<Type>WindowsService</Type>") + (name == null ? "" : "<Name>" + name + "</Name>")
                         + "<DisplayName>WE Test Service</DisplayName><Executable>WE.TestService.exe</Executable><Roles><Role>Core</Role></Roles>"
                         + (oldName == null ? "" : "<OldNames><OldName>" + oldName + "</OldName></OldNames>") + "</IisApp>");
                 }
                 using (var writer = new StreamWriter(zip.CreateEntry("WE.TestService.exe").Open()))
                 {
                     writer.Write(binary);
+                }
+                if (multiDomainTopShelf)
+                {
+                    using (var writer = new StreamWriter(zip.CreateEntry("local.config").Open()))
+                    {
+                        writer.Write("<appSettings><add key=\"Domain\" value=\"\" /></appSettings>");
+                    }
                 }
             }
             return zipPath;
@@ -118,6 +135,27 @@ namespace WE.Deploy.Tests
             var manager = new ServiceManager(ScmAccessRights.AllAccess);
             Assert.AreEqual(ServiceState.NotInstalled, manager.GetState("WE.OldService"));
             Assert.AreEqual(ServiceState.Running, manager.GetState(ServiceName));
+        }
+
+        [TestMethod]
+        public void RedeployOfAMultiDomainTopShelfServiceConfiguresAndStartsEachInstance()
+        {
+            var manager = new ServiceManager(ScmAccessRights.AllAccess);
+            var domains = new[] { "Domain1", "Domain2" };
+            foreach (var domain in domains)
+            {
+                // as an earlier deploy left them: TopShelf names each instance name$instance
+                manager.Install(ServiceName + "$" + domain, "WE Test Service", Path.Combine(_root, "services", domain, "WE.TestService", "WE.TestService.exe"), ServiceBootFlag.AutoStart);
+            }
+
+            var result = CreateDeployAction(domains).Deploy(CreatePackage(ServiceName, "v2", multiDomainTopShelf: true), operationalWs: false);
+
+            Assert.IsTrue(result.Success, result.Message);
+            foreach (var domain in domains)
+            {
+                Assert.AreEqual(ServiceState.Running, manager.GetState(ServiceName + "$" + domain));
+                Assert.AreEqual("WE Test Service (Instance: " + domain + ")", (string)StandInService(ServiceName + "$" + domain).Attribute("displayName"));
+            }
         }
 
         [TestMethod]

@@ -421,6 +421,9 @@ namespace WE.Deploy.Actions
                 }
                 else
                 {
+                    var operationalWsPath = appConfig.OperationalWs?.Path;
+                    var netshOldPaths = appConfig.Netsh?.OldPaths?.ToList();
+                    var netshPaths = appConfig.Netsh?.Paths?.ToList();
                     foreach (var domain in DeployContext.ConfigurationManager.ListDomains())
                     {
                         var serviceName = appConfig.Name;
@@ -453,7 +456,7 @@ namespace WE.Deploy.Actions
                         Log.ReportDebug("Updating service configuration for " + serviceNameInstance);
                         var config = new ServiceConfig
                         {
-                            ServiceName = serviceName,
+                            ServiceName = serviceNameInstance,
                             DisplayName = displayName,
                             FileName = fileName,
                             ServiceUser = user,
@@ -464,19 +467,19 @@ namespace WE.Deploy.Actions
 
                         if (operationalWs && appConfig.OperationalWs.Path != null)
                         {
-                            appConfig.OperationalWs.Path = appConfig.OperationalWs.Path.Replace("[Domain]", domain.DomainId);
+                            appConfig.OperationalWs.Path = operationalWsPath.Replace("[Domain]", domain.DomainId);
                             if (appConfig.Netsh.OldPaths != null && appConfig.Netsh.OldPaths.Any())
                             {
                                 for (var i = 0; i < appConfig.Netsh.OldPaths.Count; i++)
                                 {
-                                    appConfig.Netsh.OldPaths[i] = appConfig.Netsh.OldPaths[i].Replace("[Domain]", domain.DomainId);
+                                    appConfig.Netsh.OldPaths[i] = netshOldPaths[i].Replace("[Domain]", domain.DomainId);
                                 }
                             }
                             if (appConfig.Netsh.Paths != null && appConfig.Netsh.Paths.Any())
                             {
                                 for (var i = 0; i < appConfig.Netsh.Paths.Count; i++)
                                 {
-                                    appConfig.Netsh.Paths[i] = appConfig.Netsh.Paths[i].Replace("[Domain]", domain.DomainId);
+                                    appConfig.Netsh.Paths[i] = netshPaths[i].Replace("[Domain]", domain.DomainId);
                                 }
                             }
 
@@ -869,19 +872,19 @@ namespace WE.Deploy.Actions
                 var requiredScheme = string.IsNullOrWhiteSpace(requiredCertificateThumbprint) ? Uri.UriSchemeHttp : Uri.UriSchemeHttps;
                 if (currentScheme.Equals(requiredScheme) && currentCertificateThumbprint.Equals(requiredCertificateThumbprint, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return;
+                    continue;
                 }
 
                 _netshAction.SetSslCertificateForPort(requiredCertificateThumbprint, uri.Port);
                 if (requiredScheme != Uri.UriSchemeHttps)
                 {
-                    return;
+                    continue;
                 }
 
                 var ipPort = $"0.0.0.0:{uri.Port}";
                 if (existingCertificates.Any(c => c.IpPort.Equals(ipPort, StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    return;
+                    continue;
                 }
 
                 _netshAction.AddSslCertificate(requiredCertificateThumbprint, ipPort);                
