@@ -155,12 +155,12 @@ namespace WE.Deploy.Actions
             }
 
             Log.ReportInformation("Executing PowerShell script from package XML");
-            using (var tempFile = new DisposableFile())
+            using (var tempFile = new DisposableFile(null, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ps1"), package.PowerShellScript))
             {
                 var startInfo = new ProcessStartInfo
                 {
                     FileName = @"C:\Windows\System32\WindowsPowerShell\v1.0\powershell.exe",
-                    Arguments = "-ExecutionPolicy Unrestricted -File '" + tempFile.Path + "'",
+                    Arguments = "-ExecutionPolicy Unrestricted -File \"" + tempFile.Path + "\"",
                     CreateNoWindow = true,
                     UseShellExecute = false,
                     RedirectStandardError = true,
