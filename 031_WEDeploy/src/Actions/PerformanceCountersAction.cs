@@ -27,7 +27,9 @@ namespace WE.Deploy.Actions {
             }
 
             var principal = new WindowsPrincipal(windowsIdentity);
-            if (!principal.IsInRole(WindowsBuiltInRole.Administrator)) {
+            var isAdministrator = principal.IsInRole(WindowsBuiltInRole.Administrator);
+            windowsIdentity.Dispose();
+            if (!isAdministrator) {
                 _log.ReportInformation("Skipping performance counter creation, WindowsIdentity not in Administrator role");
                 return;
             }
