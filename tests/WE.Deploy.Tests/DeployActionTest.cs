@@ -4,10 +4,12 @@ using System.IO.Compression;
 using System.Xml.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Microsoft.Web.Administration;
+using Moq;
 using PRIVITIA.Welfare.Common;
 using WE.Deploy.Actions;
 using WE.Deploy.DAL;
 using WE.Deploy.Entities;
+using WE.Deploy.Gateways;
 
 namespace WE.Deploy.Tests
 {
@@ -97,6 +99,20 @@ namespace WE.Deploy.Tests
                 Assert.IsNull(serverManager.Sites["Test.Site"].Applications["/App"]);
                 Assert.IsNotNull(serverManager.ApplicationPools["TestPool"], "the site's root application still runs in it");
             }
+        }
+
+        [TestMethod]
+        public void RemoveThatFailsToRemoveTheApplicationKeepsItsPackageInformation()
+        {
+            var iis = new Mock<IIisManager>();
+            iis.Setup(m => m.RemoveIisApp(It.IsAny<IisAppConfig>())).Throws(new IOException("The process cannot access the file because it is being used by another process."));
+            var installations = new Mock<IInstallationRepository>();
+
+            var removed = new RemoveAction(CreateContext(), iis.Object, Mock.Of<IEndpointRepository>(), installations.Object, Mock.Of<IOperationalWsGateway>())
+                .Remove(CreatePackage());
+
+            Assert.IsFalse(removed.Success);
+            installations.Verify(r => r.RemovePackage(It.IsAny<string>(), It.IsAny<string>()), Times.Never());
         }
     }
 }

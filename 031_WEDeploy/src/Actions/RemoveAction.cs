@@ -60,6 +60,11 @@ namespace WE.Deploy.Actions
             {
                 RemoveVisibleInRuntimeContext(appConfig, DeployContext.EnvironmentConfigRepository.MovableRoles);
                 removeResult = RemoveIisApplicationInternal(appConfig);
+                if (!removeResult.Success)
+                {
+                    return removeResult;
+                }
+
                 endpointsToReset.AddRange(IisApplicationResetEndpoints);
             }
             else
