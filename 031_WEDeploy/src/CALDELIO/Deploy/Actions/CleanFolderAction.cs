@@ -148,7 +148,7 @@ namespace WE.Deploy.Actions
 						// The move action works on locked files - this means that we don't have to
 						// wait for files to be unlocked!
 						_log.ReportDebug($"Moving locked file {fileName} to {fullToBeDeletedFolder}");
-						File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + DateTime.Now.Ticks.GetHashCode().ToString("x").ToUpper() + "_" + fileName);
+						File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + Guid.NewGuid().ToString("N").ToUpper() + "_" + fileName);
 						return;
 					}
 					catch
@@ -156,12 +156,12 @@ namespace WE.Deploy.Actions
 						// If above move fails, let's wait even longer - then it should work!
 						_log.ReportDebug("Failed moving file. Wait even longer and try a final time.");
 						Thread.Sleep(2000 * 15);
-						File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + DateTime.Now.Ticks.GetHashCode().ToString("x").ToUpper() + "_" + fileName);
+						File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + Guid.NewGuid().ToString("N").ToUpper() + "_" + fileName);
 						return;
 					}
 				}
 				// For subsequent attempts, move the file directly without delays
-				File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + DateTime.Now.Ticks.GetHashCode().ToString("x").ToUpper() + "_" + fileName);
+				File.Move(fullFilePath, fullToBeDeletedFolder + "\\" + Guid.NewGuid().ToString("N").ToUpper() + "_" + fileName);
 			}
 		}
 		
