@@ -17,6 +17,8 @@ namespace WE.Deploy.DAL
 	{
 		private readonly IArtifactoryConfiguration _configuration;
 
+		private static readonly HttpClient SharedHttpClient = new HttpClient();
+
 		private class SearchCheckSumResults
 		{
 			public SearchCheckSumResults()
@@ -124,7 +126,7 @@ namespace WE.Deploy.DAL
 		public async Task<IEnumerable<ArtifactSearchResult>> SearchBuildArtifactsAsync(
 			string buildName, string promotionStatus)
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var uri = new Uri(_configuration.Uri + "/api/search/aql");
 			var json = $@"items.find(
             {{
@@ -210,7 +212,7 @@ namespace WE.Deploy.DAL
 
 		public async Task<IEnumerable<string>> GetBuildVersionsAsync(string buildId)
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var uri = new Uri(_configuration.Uri + "/api/build/" + buildId);
 			var requestMessage = CreateRequestMessage(HttpMethod.Get, uri);
 			var response = await SendWithRetryAsync(httpClient, requestMessage);
@@ -222,20 +224,21 @@ namespace WE.Deploy.DAL
 
 		public async Task<Uri> PublishManifestAsync(Manifest manifest)
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var putUri = new Uri(_configuration.Uri + "/" + manifest.Repository + "/manifest/" + manifest.Version + "/" +
 								 ManifestFileName);
 			var requestMessage = CreateRequestMessage(HttpMethod.Put, putUri);
 			var json = JsonConvert.SerializeObject(manifest);
 			requestMessage.Content = new StringContent(json, Encoding.ASCII, "application/json");
-			await SendWithRetryAsync(httpClient, requestMessage);
+			var response = await SendWithRetryAsync(httpClient, requestMessage);
+			await ThrowIfArtifactoryError(response);
 			return putUri;
 		}
 
 		public async Task<string> PromoteBuildAsync(string buildName, string buildNumber, string promotionStatus, string comment,
 			bool dryRun)
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var getUri = new Uri(_configuration.Uri + "/api/build/" + buildName + "/" + buildNumber);
 			var requestMessage = CreateRequestMessage(HttpMethod.Get, getUri);
 			var response = await SendWithRetryAsync(httpClient, requestMessage);
@@ -282,7 +285,7 @@ namespace WE.Deploy.DAL
 		public async Task<IBuild> GetBuildAsync(string buildId, string version)
 		{
 			var builder = new ManifestBuilder();
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var uri = new Uri(_configuration.Uri + "/api/search/aql");
 			var json = $@"items.find(
             {{
@@ -319,7 +322,7 @@ namespace WE.Deploy.DAL
 
 		public async Task<IEnumerable<string>> GetManifestVersionsAsync()
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var uri = new Uri(_configuration.Uri + "/api/storage/" + _configuration.Repository + "/manifest");
 
 			var requestMessage = CreateRequestMessage(HttpMethod.Get, uri);
@@ -339,7 +342,7 @@ namespace WE.Deploy.DAL
 			try
 			{
 				var uri = $"{url}!/installation.config";
-				var httpClient = new HttpClient();
+				var httpClient = SharedHttpClient;
 				var requestMessage = CreateRequestMessage(HttpMethod.Head, new Uri(uri));
 
 				var response = await SendWithRetryAsync(httpClient, requestMessage);
@@ -352,6 +355,10 @@ namespace WE.Deploy.DAL
 				using (var client = new WebClient())
 				{
 					client.Encoding = Encoding.Default;
+					if (requestMessage.Headers.Authorization != null)
+					{
+						client.Headers[HttpRequestHeader.Authorization] = requestMessage.Headers.Authorization.ToString();
+					}
 					var content = await client.DownloadStringTaskAsync(uri);
 					return IisConfigRepositoryXml.DeserializeIisAppConfig(artifactId, content, version);
 				}
@@ -371,7 +378,7 @@ namespace WE.Deploy.DAL
 
 		private async Task<SearchCheckSumResults> GetArtifactByCheckSumAsync(IArtifact artifact)
 		{
-			var httpClient = new HttpClient();
+			var httpClient = SharedHttpClient;
 			var uri = new Uri(_configuration.Uri + "/api/search/checksum?sha1=" + artifact.Sha1);
 			var requestMessage = CreateRequestMessage(HttpMethod.Get, uri);
 			requestMessage.Headers.Add("X-Result-Detail", "info");
