@@ -47,7 +47,7 @@ namespace WE.Deploy.DAL
                         {
                             // We're not reading the beginning of a section, 
                             // so we expect a value pair separated by '='.
-                            var valuePairs = line.Split('=');
+                            var valuePairs = line.Split(new[] { '=' }, 2);
                             // If we do not have a key value pair, a non-blank line is written into the section without a key.
                             if (valuePairs.Length == 2)
                             {
