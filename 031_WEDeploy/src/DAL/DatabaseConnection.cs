@@ -27,14 +27,20 @@ public class DatabaseConnection : IDatabaseConnection
     using (DbCommand cmd = CreateCommand(_connection, sql, parameters))
     {
       _connection.Open();
-      using (DbDataReader reader = cmd.ExecuteReader())
+      try
       {
-        while (reader.Read())
+        using (DbDataReader reader = cmd.ExecuteReader())
         {
-          yield return Map(reader);
+          while (reader.Read())
+          {
+            yield return Map(reader);
+          }
         }
       }
-      _connection.Close();
+      finally
+      {
+        _connection.Close();
+      }
     }
   }
 
@@ -43,8 +49,14 @@ public class DatabaseConnection : IDatabaseConnection
     using (DbCommand cmd = CreateCommand(_connection, sql, parameters))
     {
       _connection.Open();
-      cmd.ExecuteNonQuery();
-      _connection.Close();
+      try
+      {
+        cmd.ExecuteNonQuery();
+      }
+      finally
+      {
+        _connection.Close();
+      }
     }
   }
 
@@ -58,10 +70,16 @@ public class DatabaseConnection : IDatabaseConnection
     using (DbCommand cmd = CreateCommand(_connection, sql, parameters))
     {
       _connection.Open();
-      object result = cmd.ExecuteScalar();
-      _connection.Close();
+      try
+      {
+        object result = cmd.ExecuteScalar();
 
-      return result;
+        return result;
+      }
+      finally
+      {
+        _connection.Close();
+      }
     }
   }
 
