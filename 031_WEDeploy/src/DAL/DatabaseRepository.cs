@@ -198,7 +198,7 @@ public class DatabaseRepository : IDatabaseRepository
         allRoles.AddRange(roles!);
       }
 
-      CreateDatabaseUser(database, user, null);
+      CreateDatabaseUser(database, user, defaultSchema);
       AddRoles(database, user, allRoles.ToArray());
     }
   }
@@ -301,7 +301,7 @@ public class DatabaseRepository : IDatabaseRepository
             and users.name=@User
             and roles.name=@Role";
 
-    var res = _masterDatabaseConnection.ExecuteReader(roleCheckSql, new Dictionary<string, string> { { "User", user }, { "Role", role } }).ToArray();
+    var res = _applicationDatabaseConnection!.ExecuteReader(roleCheckSql, new Dictionary<string, string> { { "User", user }, { "Role", role } }).ToArray();
 
     if (!res.Any())
     {
