@@ -124,6 +124,10 @@ namespace WE.Deploy.Entities
 			{
 				return level.Substring(0, 3) + "_" + level.Substring(3);
 			}
+			if (level.Length == 10 && !level.Contains("_"))
+			{
+				return level.Substring(0, 4) + "_" + level.Substring(4);
+			}
 			return level;
 		}
 
@@ -132,9 +136,10 @@ namespace WE.Deploy.Entities
 			if (!string.IsNullOrWhiteSpace(levelStr))
 			{
 				string retVal = string.Format("{0}.{1}", levelStr[0], levelStr[1]);
-				string micro = levelStr.Substring(4, 3);
-				string type = levelStr.Substring(7, 1);
-				int majorMicro = Convert.ToInt32(levelStr.Substring(8, 2)) + 1;
+				int offset = levelStr.Length - 6;
+				string micro = levelStr.Substring(offset, 3);
+				string type = levelStr.Substring(offset + 3, 1);
+				int majorMicro = Convert.ToInt32(levelStr.Substring(offset + 4, 2)) + 1;
 
 				// Normal Version with format x.x.x00 is set as Major/Minor version eg. 10.1, 10.2, 13.1, ...
 				if (micro.EndsWith("00"))
