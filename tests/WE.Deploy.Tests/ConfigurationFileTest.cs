@@ -22,5 +22,15 @@ namespace WE.Deploy.Tests
             Assert.AreEqual("Server=srv;Database=KI0", file.Read("KI0", "Connection"));
             CollectionAssert.AreEqual(new[] { "[KI0]", "Connection=Server=srv;Database=KI0" }, file.Lines.ToArray());
         }
+
+        [TestMethod]
+        public void LinesBeforeTheFirstSectionAreWrittenBack()
+        {
+            var file = Parse("; written by the installer\r\n[KI0]\r\nUser=ki0\r\n");
+            file.Write("KI0", "Password", "pw");
+            file.WriteLine("; end");
+
+            CollectionAssert.AreEqual(new[] { "; written by the installer", "[KI0]", "User=ki0", "Password=pw", "", "; end" }, file.Lines.ToArray());
+        }
     }
 }

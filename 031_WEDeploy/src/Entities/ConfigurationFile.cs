@@ -131,7 +131,11 @@ namespace WE.Deploy.Entities
 				{
 					Section sec = _sections[i];
 
-					if (String.IsNullOrWhiteSpace(sec.Name)) { continue; }
+					if (String.IsNullOrWhiteSpace(sec.Name))
+					{
+						lines.AddRange(sec.Items.Select(item => item.Line));
+						continue;
+					}
 
 					lines.Add("[" + sec.Name + "]");
 					foreach (Item item in sec.Items)
