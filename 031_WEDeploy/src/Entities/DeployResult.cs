@@ -25,7 +25,10 @@ public class DeployResult
                     return failedStep.Message;
                 }
 
-                return "";
+                if (UnzipResult == null || UnzipResult.FilesFailed.Count == 0)
+                {
+                    return "";
+                }
             }
 
             if (UnzipResult != null)
@@ -71,6 +74,7 @@ public class DeployResult
         {
             Name = name,
             Steps = installResult.Steps,
+            Message = installResult.Steps.FirstOrDefault(step => step.State == OperationalWsResultState.Failed)?.Message,
             State = installResult.Success ? OperationalWsResultState.Success : OperationalWsResultState.Failed
         };
         InstallResult.Steps.Add(installStep);
