@@ -25,7 +25,7 @@ namespace WE.Deploy.Entities
             {
                 Name = name,
                 Steps = result.Steps,
-                State = result.Success ? OperationalWsResultState.Completed : OperationalWsResultState.Failed
+                State = result.Success ? OperationalWsResultState.Success : OperationalWsResultState.Failed
             });
 
             StatusText = result.StatusText;
