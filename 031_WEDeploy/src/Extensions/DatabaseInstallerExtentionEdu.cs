@@ -12,14 +12,15 @@ namespace WE.Deploy.Extensions
     {
         public IEnumerable<string> GetDataselectionScripts(DatabaseInstallContext context, ILicenseFile license)
         {
-            var result = context.Database.ExecuteReader(CommandType.Text, "SELECT FUNKTION, STATUS FROM KJ1P0PRO WHERE PRODKOD = 'KJ1' and FUNKTION = 'DATAURVAL'");
-
-            while (result.Read())
+            using (var result = context.Database.ExecuteReader(CommandType.Text, "SELECT FUNKTION, STATUS FROM KJ1P0PRO WHERE PRODKOD = 'KJ1' and FUNKTION = 'DATAURVAL'"))
             {
-                var dataSelectionPrm = ((string)result["STATUS"]);
-                if (!string.IsNullOrEmpty(dataSelectionPrm))
+                while (result.Read())
                 {
-                    yield return dataSelectionPrm;
+                    var dataSelectionPrm = ((string)result["STATUS"]);
+                    if (!string.IsNullOrEmpty(dataSelectionPrm))
+                    {
+                        yield return dataSelectionPrm;
+                    }
                 }
             }
         }
