@@ -65,7 +65,7 @@ namespace WE.Deploy.Extensions
         {
             var dataSelectionPrms = new List<string>();
 
-            var result = context.Database.ExecuteReader(CommandType.Text, $"SELECT FUNKTION, STATUS FROM LD0P0PRO WHERE FUNKTION LIKE '%URVAL' OR FUNKTION LIKE '%UPPDRAG%' OR FUNKTION = 'LOGGNING' OR FUNKTION = 'BEVAKTYP'");
+            using (var result = context.Database.ExecuteReader(CommandType.Text, $"SELECT FUNKTION, STATUS FROM LD0P0PRO WHERE FUNKTION LIKE '%URVAL' OR FUNKTION LIKE '%UPPDRAG%' OR FUNKTION = 'LOGGNING' OR FUNKTION = 'BEVAKTYP'"))
 
             while (result.Read())
             {
