@@ -43,6 +43,8 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
                 throw new InvalidOperationException("disk full");
 
             result.MainStep = new Installers.InstallationStep("Install " + parameters.GetString("domain", "all")) { State = Installers.InstallationState.Running };
+            if (parameters.GetBool("force", false))
+                result.MainStep.Message = "forced";
             result.MainStep.AddDetail("Database").CompleteStep();
             var files = result.MainStep.AddDetail("Files");
             files.State = Installers.InstallationState.SuccessWithInfo;

@@ -50,5 +50,13 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Tests
             CollectionAssert.AreEqual(new[] { "Database", "Files" }, main.Steps.Select(s => s.Name).ToArray());
             Assert.AreEqual("2 files skipped", main.Steps[1].Message);
         }
+
+        [TestMethod]
+        public void GatewayForcedInstallWithoutDatabaseCredentialsIsForced()
+        {
+            OperationalWsResult result = new MonoOperationalWsGateway().Install(new OperationalWsConfig { Path = _address }, "D1", null, true);
+
+            Assert.AreEqual("forced", result.Steps.Single().Message);
+        }
     }
 }

@@ -58,11 +58,11 @@ namespace WE.Deploy.Gateways
                     queryString.Add("AdminPassword", databaseSourceAndAdminCredentials.AdminPassword);
                     WSlogQueryString.Add("AdminPassword", "********");
                 }
-                if (force)
-                {
-                    queryString.Add("force", "true");
-                    WSlogQueryString.Add("force", "true");
-                }
+            }
+            if (force)
+            {
+                queryString.Add("force", "true");
+                WSlogQueryString.Add("force", "true");
             }
 
             var queryString1 = queryString.ToString();
@@ -76,7 +76,7 @@ namespace WE.Deploy.Gateways
             else
             {
                 var operationalApi = new OperationalApiGateway(operationalWsConfig);
-                return operationalApi.Install(operationalWsConfig, domainId, databaseSourceAndAdminCredentials, false);
+                return operationalApi.Install(operationalWsConfig, domainId, databaseSourceAndAdminCredentials, force);
             }
         }
 
