@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using WE.Deploy.DAL;
 using WE.Deploy.Entities;
+using WE.Deploy.Manifests;
 
 namespace WE.Deploy.Tests
 {
@@ -54,6 +55,19 @@ namespace WE.Deploy.Tests
             Assert.IsTrue(core.Movable);
             CollectionAssert.AreEqual(new[] { ArtifactRole.Core, ArtifactRole.Unknown }, core.Roles, "unknown names read as Unknown");
             Assert.IsFalse(artifacts[1].InstallOnPremises);
+        }
+
+        [TestMethod]
+        public void BuilderKeepsTheNewerOfAnArtifactAddedTwice()
+        {
+            var builder = new ManifestBuilder()
+                .AddArtifact("web", "2024.2.7", "WE.Core.zip", "sha1-old", "sha256-old", new DateTime(2024, 1, 1))
+                .AddArtifact("web", "2024.2.8", "WE.Core.zip", "sha1-new", "sha256-new", new DateTime(2024, 2, 1));
+
+            var artifact = builder.GetArtifacts("web").Single();
+            Assert.AreEqual("sha1-new", artifact.Sha1);
+            Assert.AreEqual("sha256-new", artifact.Sha256);
+            Assert.AreEqual(new DateTime(2024, 2, 1), artifact.Created);
         }
 
         [TestMethod]

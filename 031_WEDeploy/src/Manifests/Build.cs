@@ -34,6 +34,7 @@ namespace WE.Deploy.Manifests
                     // newer artifact found in pre-release, take over its version
                     _artifacts.Remove(artifact);
                     _build.Version = version;
+                    artifact = new Artifact(id, sha1, sha256, created);
                 }
                 else
                 {
