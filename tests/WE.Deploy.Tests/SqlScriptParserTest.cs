@@ -73,5 +73,56 @@ namespace WE.Deploy.Tests
 
             Assert.AreEqual("ALTER TABLE KIRP0X  ADD CONSTRAINT  KIRK0X  PRIMARY KEY (ID)", commands.Single());
         }
+
+        [TestMethod]
+        public void LowerCaseAlterTablePrimaryKeyIsRewritten()
+        {
+            var commands = Parse("alter table KIRP0X add (constraint KIRK0X primary key (ID));");
+
+            Assert.AreEqual("ALTER TABLE KIRP0X  ADD CONSTRAINT  KIRK0X  PRIMARY KEY (ID)", commands.Single());
+        }
+
+        [TestMethod]
+        public void CreateOrAlterProcedureIsGranted()
+        {
+            var commands = Parse("CREATE OR ALTER PROCEDURE KIRPROC AS", "BEGIN", "  SELECT 1;", "END", "GO");
+
+            Assert.AreEqual("GRANT EXECUTE ON KIRPROC TO ANV", commands.Last());
+        }
+
+        [TestMethod]
+        public void EachParserUsesTheSchemaOfItsOwnContext()
+        {
+            var first = new SqlScriptParser(new InstallContext { DatabaseSchema = "A" });
+            new SqlScriptParser(new InstallContext { DatabaseSchema = "B" });
+
+            var commands = first.Parse(new SqlScriptCommand("script.sql"), new[] { "DELETE FROM &OWNER.KIRP0X;" });
+
+            Assert.AreEqual("DELETE FROM A.KIRP0X;", commands.Single());
+        }
+
+        [TestMethod]
+        public void StatementsAreCutAtTheDelimiterOutsideBlockComments()
+        {
+            var commands = Parse(
+                "UPDATE KIRP0X SET ID = 1; \t",
+                "INSERT INTO KIRP0X VALUES ('a",
+                "  b');",
+                "/* first;",
+                "BEGIN",
+                "*/",
+                "DELETE FROM KIRP0X;",
+                "/* note */ DELETE FROM KIRP0Y;",
+                "DROP INDEX KIRI1X;");
+
+            CollectionAssert.AreEqual(new[]
+            {
+                "UPDATE KIRP0X SET ID = 1;",
+                "INSERT INTO KIRP0X VALUES ('a\n  b');",
+                "/* first;\nBEGIN\n*/\nDELETE FROM KIRP0X;",
+                "/* note */ DELETE FROM KIRP0Y;",
+                "DROP INDEX KIRI1X ON KIRP01X"
+            }, commands);
+        }
     }
 }

@@ -14,12 +14,9 @@ namespace WE.Deploy.Parsers
 
         public IDatabaseInstallContext Context { get; }
 
-        private static string DatabaseSchema { get; set; }
-
         public SqlScriptParser(IDatabaseInstallContext context)
         {
             this.Context = context;
-            DatabaseSchema = context.DatabaseSchema;
         }
 
         private static string _currentScript;
@@ -52,6 +49,11 @@ namespace WE.Deploy.Parsers
                     }
                     else
                     {
+                        if (state.InCommentBlock)
+                        {
+                            buffer.AppendLine(line);
+                            continue;
+                        }
                         if (nLine.StartsWith("CREATE PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
                                 nLine.StartsWith("CREATE OR ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
                                 nLine.StartsWith("ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase))
@@ -94,7 +96,7 @@ namespace WE.Deploy.Parsers
                         }
                         else if (state.SplitOnDelimeter && !state.InProcedure && nLine.EndsWith(delimeter))
                         {
-                            buffer.AppendLine(line.Substring(0, line.Length - delimeter.Length) + ";");
+                            buffer.AppendLine(line.Substring(0, line.LastIndexOf(delimeter, StringComparison.Ordinal)) + ";");
                             AddCommand(commands, buffer, state);
                         }
                         else
@@ -205,7 +207,7 @@ namespace WE.Deploy.Parsers
                 commands.AddRange(Context.LasRoles.Select(role => "GRANT SELECT ON " + viewName + " TO " + role));
                 return;
             }
-            regEx = "CREATE[' ',\\t']+PROCEDURE[' ',\\t']+([A-Z0-9_]+)[' ',\\t','\\r','\\n']+.*";
+            regEx = "CREATE[' ',\\t']+(?:OR[' ',\\t']+ALTER[' ',\\t']+)?PROCEDURE[' ',\\t']+([A-Z0-9_]+)[' ',\\t','\\r','\\n']+.*";
             if (Regex.IsMatch(command, regEx))
             {
                 var m = Regex.Matches(command, regEx, RegexOptions.Singleline);
@@ -233,7 +235,7 @@ namespace WE.Deploy.Parsers
             }
             if (state.InCommentBlock)
             {
-                if (line.EndsWith(@"*/"))
+                if (line.Contains(@"*/"))
                 {
                     state.InCommentBlock = false;
                 }
@@ -241,7 +243,7 @@ namespace WE.Deploy.Parsers
             }
             if (line.StartsWith(@"/*"))
             {
-                state.InCommentBlock = !line.EndsWith(@"*/");
+                state.InCommentBlock = !line.Contains(@"*/");
                 return false;
             }
 
@@ -276,7 +278,7 @@ namespace WE.Deploy.Parsers
             command = Regex.Replace(command, " NUMBER[' ']*\\(", " DECIMAL(", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             command = Regex.Replace(command, " VARCHAR2[' ']*\\(", " VARCHAR(", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             // &OWNER.WEMFTS -> #{DbSchema}.WEMFTS
-            command = command.Replace("&OWNER.", DatabaseSchema + ".");
+            command = command.Replace("&OWNER.", Context.DatabaseSchema + ".");
             // REUSE STORAGE is not supported by MSSQL and should be removed.
             command = command.Replace("REUSE STORAGE", string.Empty);
 
@@ -408,11 +410,11 @@ namespace WE.Deploy.Parsers
             var regEx = "ALTER TABLE(.*)ADD.*\\(" +
                         ".*CONSTRAINT(.*)PRIMARY KEY.*\\((.*)\\).*\\)" +
                         ".*";
-            if (!Regex.IsMatch(command, regEx, RegexOptions.Singleline))
+            if (!Regex.IsMatch(command, regEx, RegexOptions.Singleline | RegexOptions.IgnoreCase))
             {
                 return command;
             }
-            var m = Regex.Matches(command, regEx, RegexOptions.Singleline);
+            var m = Regex.Matches(command, regEx, RegexOptions.Singleline | RegexOptions.IgnoreCase);
             if (m.Count != 1)
             {
                 return command;
@@ -427,6 +429,7 @@ namespace WE.Deploy.Parsers
 
         private static string FixDropIndex(string command)
         {
+            command = command.TrimEnd(';');
             var words = command.Split(new char[] { ' ' });
 
             if (words.Length < 3)
