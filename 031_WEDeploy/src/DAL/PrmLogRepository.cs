@@ -17,7 +17,7 @@ namespace WE.Deploy.DAL
 		{
 			get
 			{
-				var selectVersionSql = $"SELECT STATUS FROM {this.Context.ProductVersionTable} WHERE FUNKTION = 'VERSION' ORDER BY UPDDAT, UPDTID";
+				var selectVersionSql = $"SELECT STATUS FROM {this.Context.ProductVersionTable} WHERE FUNKTION = 'VERSION' ORDER BY UPDDAT DESC, UPDTID DESC";
 
 				using ( var reader = this.Context.Database.ExecuteReader(CommandType.Text, selectVersionSql) )
 				{
