@@ -430,7 +430,7 @@ select
                                       { "IFO", "LD0" }, { "VOO", "KQ0" }, { "BOU", "KJ1" }, { "CCC", "PRIVITIACommon" },
                                       { "LIFECARE", "Lifecare" }
                                   };
-            var key = name.Substring(0, 3).ToUpperInvariant();
+            var key = name.ToUpperInvariant().StartsWith("LIFECARE") ? "LIFECARE" : name.Substring(0, 3).ToUpperInvariant();
             return sddMappings.ContainsKey(key) ? sddMappings[key] : key;
         }
 
