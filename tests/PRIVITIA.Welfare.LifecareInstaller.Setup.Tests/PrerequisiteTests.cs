@@ -94,12 +94,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Tests
             var server = "127.0.0.1," + ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop(); // nothing listens there: opening the connection fails
 
-            var step = new MssqlConnectPrerequisiteStep(server, "sa", "secret");
-
-            Assert.IsFalse(step.Validate());
-            Assert.AreEqual(PrerequisiteStepStatus.Invalid, step.Status);
-            StringAssert.Contains(step.Instructions, "Failed to log in");
-            Assert.IsNotNull(step.Exception);
+            foreach (var step in new BasePrerequisiteStep[] { new MssqlConnectPrerequisiteStep(server, "sa", "secret"), new MssqlCollationPrerequisiteStep(server, "sa", "secret", "se") })
+            {
+                Assert.IsFalse(step.Validate());
+                Assert.AreEqual(PrerequisiteStepStatus.Invalid, step.Status);
+                StringAssert.Contains(step.Instructions, "Failed to log in");
+                Assert.IsNotNull(step.Exception, step.Name);
+            }
         }
     }
 }

@@ -65,11 +65,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Prerequisites
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 var domainName = string.IsNullOrWhiteSpace(_tssDomain) ? "Core" : _tssDomain;
                 InstructionList.Add("Failed to log in, please verify that database settings for " + domainName + " is correct.");
                 InstructionList.Add("Current settings for " + domainName + " is server=" + _server + " user=" + _user + " password=******");
+                Exception = ex;
             }
             return result;
         }
