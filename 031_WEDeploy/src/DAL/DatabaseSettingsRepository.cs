@@ -251,7 +251,8 @@ public class DatabaseSettingsRepository : IDatabaseSettingsRepository
     const string validChars = @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789_,.";
 
     byte[] rand = new byte[passwordLength];
-    RandomNumberGenerator.Create().GetBytes(rand);
+    using var rng = RandomNumberGenerator.Create();
+    rng.GetBytes(rand);
 
     for (int i = 0; i < passwordLength; i++)
     {
