@@ -159,6 +159,18 @@ namespace Velletec.TSS.Client.Tests
         }
 
         [TestMethod]
+        public async Task FindDataWithOnlyAnIdLooksInAllTypes()
+        {
+            var results = (await ImportAsync(
+                "CreateObject|Find.Group|TSS_GROUP",
+                "WriteData|Find.Group|TSS_GROUP|*|*|Info|Name|Found",
+                "FindData|Find.Group")).ToList();
+
+            Assert.AreEqual(StatusCode.Success, results.Last().Code, results.Last().Description);
+            StringAssert.Contains(results.Last().Output, "WriteData|Find.Group|TSS_GROUP|*|*|Info|Name|Found");
+        }
+
+        [TestMethod]
         public async Task MalformedCommandEndsInImportException()
         {
             var result = (await ImportAsync("CreateObject|Bad.Group")).Last();

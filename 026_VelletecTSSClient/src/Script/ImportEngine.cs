@@ -359,7 +359,9 @@ namespace Velletec.TSS.Client.Script
 
                     commandResult = Task.Run(() => commandConnect.FuncAsync(context, commandConnect.Arguments)).Result;
                     commandResult = Task.Run(() => commandActivateRole.FuncAsync(context, commandActivateRole.Arguments)).Result;
-                    commandResult = failedCommand.Func(context, failedCommand.Arguments);
+                    commandResult = failedCommand.Func != null
+                        ? failedCommand.Func(context, failedCommand.Arguments)
+                        : Task.Run(() => failedCommand.FuncAsync(context, failedCommand.Arguments)).Result;
                     commandResult.Command = failedCommand.Command;
                     commandResult.Description = "Retry succeeded.";
                 }
@@ -784,7 +786,7 @@ namespace Velletec.TSS.Client.Script
             StringBuilder output = new StringBuilder();
             output.Append("\r\n// ------------------------------ Find Object Data Result ------------------------------\r\n");
             string objId = arguments[0];
-            SecurityObjectType objSecurityType = (arguments.Length > 1 && string.IsNullOrEmpty(arguments[1])) ? "All".FromString() : arguments[1].FromString();
+            SecurityObjectType objSecurityType = (arguments.Length < 2 || string.IsNullOrEmpty(arguments[1])) ? "All".FromString() : arguments[1].FromString();
             DataItem filter = new DataItem(arguments.Length > 2 ? arguments[2] : "", arguments.Length > 3 ? arguments[3] : "", arguments.Length > 4 ? arguments[4] : "");
             IEnumerable<IObjectInfo> auths = (await (context.LookInRole ?? context.SecurityService.Role).GetAuthoritiesAsync(objId, objSecurityType, EnumAttribute.Inherited | EnumAttribute.InObject | EnumAttribute.Hierarchy));
 
