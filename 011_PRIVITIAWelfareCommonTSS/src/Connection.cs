@@ -126,7 +126,7 @@ namespace PRIVITIA.Welfare.Common.TSS
             do
             {
                 timestamp = length + (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
-                byte[] timestampBytes = BitConverter.GetBytes(IPAddress.HostToNetworkOrder((long)timestamp));
+                byte[] timestampBytes = BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)timestamp));
                 var crypt = new Crypt(Crypt.TssKey);
                 crypt.Encrypt(timestampBytes, timestampBytes.Length);
                 cryptedKey = BitConverter.ToUInt32(timestampBytes, 0);
