@@ -144,6 +144,7 @@ public class CachedTssDbOps : ITssDbOps
         InvalidateObjCache(domain, objId);
         InvalidateObjCache(domain, newObjId);
         InvalidateAllCachesForObject(domain, objId);
+        InvalidateAllCachesForObject(domain, newObjId);
         return _inner.RenameObject(connection, domain, objId, newObjId);
     }
 

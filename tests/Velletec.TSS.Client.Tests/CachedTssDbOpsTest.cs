@@ -57,11 +57,14 @@ namespace Velletec.TSS.Client.Tests
             Assert.IsNull(cached.ReadUserPwd(null, "TSS", "user"));
             Assert.AreEqual(0, cached.ReadContainments(null, "TSS", "Group").Count());
 
-            // reads of the new id made before a clone are stale after it
+            // reads of the new id made before a clone or rename are stale after it
             Assert.IsFalse(cached.HasAuth(null, "TSS", "Copy", "Obj"));
+            Assert.IsFalse(cached.HasAuth(null, "TSS", "Renamed", "Obj"));
             inner.Setup(o => o.HasAuth(null, "TSS", It.IsAny<string>(), "Obj")).Returns(true);
             cached.CloneObject(null, "TSS", "Role", "Copy");
+            cached.RenameObject(null, "TSS", "Role", "Renamed");
             Assert.IsTrue(cached.HasAuth(null, "TSS", "Copy", "Obj"));
+            Assert.IsTrue(cached.HasAuth(null, "TSS", "Renamed", "Obj"));
         }
     }
 }
