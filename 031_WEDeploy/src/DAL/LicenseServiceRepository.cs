@@ -18,6 +18,8 @@ namespace WE.Deploy.DAL
         private readonly IConfigurationManager _configurationManager;
         private readonly bool _useStaging;
         private readonly string[] _licenseKeys;
+
+        private static readonly HttpClient SharedHttpClient = new HttpClient();
         
         public LicenseServiceRepository(IConfigurationManager configurationManager, params string[] licenseKeys)
             : this(configurationManager, false, licenseKeys)
@@ -51,7 +53,7 @@ namespace WE.Deploy.DAL
                 requestUrl = $"{GetLicenseServiceUrl()}/builds/private/{buildId}/{version}/{artifactId}/";
             }
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             var httpResponse = await httpClient.SendAsync(httpRequest);
 
@@ -71,7 +73,7 @@ namespace WE.Deploy.DAL
         {
             var requestUrl = $"{GetLicenseServiceUrl()}/builds/{buildId}/";
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             var httpResponse = await httpClient.SendAsync(httpRequest);
             httpResponse.EnsureSuccessStatusCode();
@@ -95,7 +97,7 @@ namespace WE.Deploy.DAL
                 requestUrl = $"{GetLicenseServiceUrl()}/manifests{staging}";
             }
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             var httpResponse = await httpClient.SendAsync(httpRequest);
             httpResponse.EnsureSuccessStatusCode();
@@ -119,7 +121,7 @@ namespace WE.Deploy.DAL
                 requestUrl = $"{GetLicenseServiceUrl()}/manifests{staging}/{version}/{new ManifestRepository().GetFileName()}/";
             }
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             var httpResponse = await httpClient.SendAsync(httpRequest);
             httpResponse.EnsureSuccessStatusCode();
@@ -134,7 +136,7 @@ namespace WE.Deploy.DAL
             var builder = new ManifestBuilder();
             var requestUrl = $"{GetLicenseServiceUrl()}/builds/{buildId}/{version}/";
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, requestUrl);
             var httpResponse = await httpClient.SendAsync(httpRequest);
 
@@ -160,7 +162,7 @@ namespace WE.Deploy.DAL
                 return null;
             }
 
-            var httpClient = new HttpClient();
+            var httpClient = SharedHttpClient;
             var httpRequest = new HttpRequestMessage(HttpMethod.Head, downloadUri);
             var httpResponse = await httpClient.SendAsync(httpRequest);
 
