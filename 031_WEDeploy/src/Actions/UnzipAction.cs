@@ -263,9 +263,9 @@ namespace WE.Deploy.Actions
                     Directory.CreateDirectory(outputFolder);
                 }
 
-                // The prefix is the hash of the current tick count in uppercase hex, so moving the
-                // same file name again on a later attempt produces a different target name.
-                File.Move(path, System.IO.Path.Combine(outputFolder, DateTime.Now.Ticks.GetHashCode().ToString("x").ToUpper() + "_" + filename));
+                // The prefix is a new GUID in uppercase hex, so moving the same file name again,
+                // from another folder or on a later attempt, produces a different target name.
+                File.Move(path, System.IO.Path.Combine(outputFolder, Guid.NewGuid().ToString("N").ToUpper() + "_" + filename));
             }
             catch (Exception ex)
             {
