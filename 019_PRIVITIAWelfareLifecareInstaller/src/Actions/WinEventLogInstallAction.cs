@@ -25,7 +25,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 
         private void AddValuesToEventlog()
         {
-            if (!new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator))
+            using var identity = WindowsIdentity.GetCurrent();
+            if (!new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator))
             {
                 Log.TraceMsg(LogEventType.Error,$"{nameof(WinEventLogInstallAction)}.{nameof(AddValuesToEventlog)}: Installation failed, must be run by a user with Administrative privileges!");
                 return;
