@@ -56,19 +56,7 @@ namespace PRIVITIA.Welfare.Common.Data
             }
 
             //do it to throw execption when it's closed
-            try
-            {
-                _dbTransaction = connection.Conn.BeginTransaction(isolation);
-            }
-            catch
-            {
-                if (_connectionOwner)
-                {
-                    Connection.Close();
-                    Connection.Dispose();
-                }
-                throw;
-            }
+            _dbTransaction = BeginOrRelease(connection, _connectionOwner, isolation);
             if (_dbTransaction == null)
             {
                 throw new ApplicationException("BeginTransaction failed");
@@ -133,10 +121,18 @@ namespace PRIVITIA.Welfare.Common.Data
                 await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
             }
 
-            DbTransaction transaction;
+            return new Transaction(connection, connectionOwner, BeginOrRelease(connection, connectionOwner, isolationLevel));
+        }
+
+        /// <summary>
+        /// Begins the transaction; when that fails, a connection that the transaction owns is closed
+        /// and disposed before the error goes on.
+        /// </summary>
+        private static DbTransaction BeginOrRelease(Connection connection, bool connectionOwner, IsolationLevel isolation)
+        {
             try
             {
-                transaction = connection.Conn.BeginTransaction(isolationLevel);
+                return connection.Conn.BeginTransaction(isolation);
             }
             catch
             {
@@ -147,7 +143,6 @@ namespace PRIVITIA.Welfare.Common.Data
                 }
                 throw;
             }
-            return new Transaction(connection, connectionOwner, transaction);
         }
         #endregion
         #region Route Methods
