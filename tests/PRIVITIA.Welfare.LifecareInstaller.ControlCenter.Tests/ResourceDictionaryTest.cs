@@ -18,8 +18,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
     [TestClass]
     public class ResourceDictionaryTest
     {
-        private const string Gui = "016_PRIVITIAWelfareLifecareInstaller";
-        private const string ControlCenter = "017_PRIVITIAWelfareLifecareInstaller";
+        private const string Gui = "PRIVITIA.Welfare.LifecareInstaller.Common.Gui";
+        private const string ControlCenter = "PRIVITIA.Welfare.LifecareInstaller.ControlCenter";
         private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
 
         // The C# literals asked for through ResourceHandler, and the {DynamicResource}/{StaticResource} keys of the
@@ -118,7 +118,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Tests
         [TestMethod]
         public void EveryViewBindsWhatItsViewModelHas_ShowsStringsAsText_AndItsComboBoxesSetTheChoice()
         {
-            var types = SourceTypes("015_PRIVITIAWelfareLifecareInstaller", Gui, ControlCenter);
+            var types = SourceTypes("PRIVITIA.Welfare.LifecareInstaller.Common", Gui, ControlCenter);
             var faults = new List<string>();
             var views = Directory.GetFiles(Path.Combine(RepositoryRoot, ControlCenter, "src", "Views"), "*View.xaml")
                 .Concat(new[] { Path.Combine(RepositoryRoot, ControlCenter, "src", "MainWindow.xaml") });
