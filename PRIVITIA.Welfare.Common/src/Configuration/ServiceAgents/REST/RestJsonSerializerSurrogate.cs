@@ -191,52 +191,52 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
         {
             if (obj is ConfigurationValueSurrogate)
             {
-                var obj2 = (ConfigurationValueSurrogate)obj;
+                var surrogate = (ConfigurationValueSurrogate)obj;
                 return new Contracts.MetaService.V1.ConfigurationValue
                 {
-                    Key = obj2.Key,
-                    Binding = (String.IsNullOrEmpty(obj2.Binding) ? default(int) : (int)Enum.Parse(typeof(Contracts.MetaService.V1.MetaBindingType), obj2.Binding)),
-                    Culture = obj2.Culture,
-                    DateTime = DateTime.Parse(obj2.DateTime),
-                    Description = obj2.Description,
-                    DisplayName = obj2.DisplayName,
-                    HasCulture = obj2.HasCulture,
-                    ImportCriteria = (Contracts.MetaService.V1.ImportCriteria)Enum.Parse(typeof(Contracts.MetaService.V1.ImportCriteria), obj2.ImportCriteria),
-                    IsSystemValue = obj2.IsSystemValue,
-                    ItemId = obj2.ItemId,
-                    MetaKeyField = obj2.MetaKeyField,
-                    ToolTipText = obj2.ToolTipText,
-                    User = obj2.User,
-                    ValidateInfo = obj2.ValidateInfo,
-                    ValueRealm = (String.IsNullOrEmpty(obj2.ValueRealm) ? default(int) : (int)Enum.Parse(typeof(Contracts.MetaService.V1.ValueRealm), obj2.ValueRealm)),
-                    ValueSelectionList = obj2.ValueSelectionList,
-                    State = (Contracts.MetaService.V1.State)Enum.Parse(typeof(Contracts.MetaService.V1.State), obj2.State),
-                    Type = (Contracts.MetaService.V1.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V1.ConfigurationValueType), obj2.Type),
-                    Value = obj2.Value
+                    Key = surrogate.Key,
+                    Binding = (String.IsNullOrEmpty(surrogate.Binding) ? default(int) : (int)Enum.Parse(typeof(Contracts.MetaService.V1.MetaBindingType), surrogate.Binding)),
+                    Culture = surrogate.Culture,
+                    DateTime = DateTime.Parse(surrogate.DateTime),
+                    Description = surrogate.Description,
+                    DisplayName = surrogate.DisplayName,
+                    HasCulture = surrogate.HasCulture,
+                    ImportCriteria = (Contracts.MetaService.V1.ImportCriteria)Enum.Parse(typeof(Contracts.MetaService.V1.ImportCriteria), surrogate.ImportCriteria),
+                    IsSystemValue = surrogate.IsSystemValue,
+                    ItemId = surrogate.ItemId,
+                    MetaKeyField = surrogate.MetaKeyField,
+                    ToolTipText = surrogate.ToolTipText,
+                    User = surrogate.User,
+                    ValidateInfo = surrogate.ValidateInfo,
+                    ValueRealm = (String.IsNullOrEmpty(surrogate.ValueRealm) ? default(int) : (int)Enum.Parse(typeof(Contracts.MetaService.V1.ValueRealm), surrogate.ValueRealm)),
+                    ValueSelectionList = surrogate.ValueSelectionList,
+                    State = (Contracts.MetaService.V1.State)Enum.Parse(typeof(Contracts.MetaService.V1.State), surrogate.State),
+                    Type = (Contracts.MetaService.V1.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V1.ConfigurationValueType), surrogate.Type),
+                    Value = surrogate.Value
                 };
             }
 
             if (obj is StateListItemOfConfigurationValueSurrogate)
             {
-                var obj2 = (StateListItemOfConfigurationValueSurrogate)obj;
+                var surrogate = (StateListItemOfConfigurationValueSurrogate)obj;
                 return new StateListItemOfConfigurationValue
                 {
-                    Item = obj2.Item,
-                    Result = (ItemResult)Enum.Parse(typeof(ItemResult), obj2.Result),
-                    ResultMessage = obj2.ResultMessage,
-                    State = (ItemState)Enum.Parse(typeof(ItemState), obj2.State),
+                    Item = surrogate.Item,
+                    Result = (ItemResult)Enum.Parse(typeof(ItemResult), surrogate.Result),
+                    ResultMessage = surrogate.ResultMessage,
+                    State = (ItemState)Enum.Parse(typeof(ItemState), surrogate.State),
                 };
             }
 
             if (obj is ConfigurationValueTinySurrogate)
             {
-                var obj2 = (ConfigurationValueTinySurrogate)obj;
+                var surrogate = (ConfigurationValueTinySurrogate)obj;
                 return new Contracts.MetaService.V3.ConfigurationValueTiny
                 {
-                    Key = obj2.Key,
-                    State = (Contracts.MetaService.V1.State)Enum.Parse(typeof(Contracts.MetaService.V1.State), obj2.State),
-                    Type = (Contracts.MetaService.V1.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V1.ConfigurationValueType), obj2.Type),
-                    Value = obj2.Value,
+                    Key = surrogate.Key,
+                    State = (Contracts.MetaService.V1.State)Enum.Parse(typeof(Contracts.MetaService.V1.State), surrogate.State),
+                    Type = (Contracts.MetaService.V1.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V1.ConfigurationValueType), surrogate.Type),
+                    Value = surrogate.Value,
                 };
             }
 
@@ -255,25 +255,25 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
 
             if (obj is MetaServiceResultSurrogate)
             {
-                var obj2 = (MetaServiceResultSurrogate)obj;
+                var surrogate = (MetaServiceResultSurrogate)obj;
                 return new Contracts.MetaService.V3.MetaServiceResult
                 {
-                    Code = (Contracts.MetaService.V3.MetaServiceResultCode)Enum.Parse(typeof(Contracts.MetaService.V3.MetaServiceResultCode), obj2.Code)
+                    Code = (Contracts.MetaService.V3.MetaServiceResultCode)Enum.Parse(typeof(Contracts.MetaService.V3.MetaServiceResultCode), surrogate.Code)
                 };
             }
 
             if (obj is MetaKeySurrogate)
             {
-                var obj2 = (MetaKeySurrogate)obj;
+                var surrogate = (MetaKeySurrogate)obj;
                 return new Contracts.MetaService.V3.MetaKey
                 {
-                    Key = obj2.Key,
-                    Type = (Contracts.MetaService.V3.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V3.ConfigurationValueType), obj2.Type),
-                    Binding = stringToFlagsEnum<Contracts.MetaService.V3.MetaBindingType>(obj2.Binding),
-                    HasCulture = obj2.HasCulture,
-                    Digest = obj2.Digest,
-                    Level = obj2.Level,
-                    ValueRealm = stringToFlagsEnum<Contracts.MetaService.V3.ValueRealm>(obj2.ValueRealm)
+                    Key = surrogate.Key,
+                    Type = (Contracts.MetaService.V3.ConfigurationValueType)Enum.Parse(typeof(Contracts.MetaService.V3.ConfigurationValueType), surrogate.Type),
+                    Binding = stringToFlagsEnum<Contracts.MetaService.V3.MetaBindingType>(surrogate.Binding),
+                    HasCulture = surrogate.HasCulture,
+                    Digest = surrogate.Digest,
+                    Level = surrogate.Level,
+                    ValueRealm = stringToFlagsEnum<Contracts.MetaService.V3.ValueRealm>(surrogate.ValueRealm)
                 };
             }
 
@@ -327,14 +327,14 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
 
             if (obj.GetType().IsGenericType && obj.GetType().GetGenericTypeDefinition() == typeof(StateListItem<>))
             {
-                var type = obj.GetType();
+                var stateListItemType = obj.GetType();
                 var underlyingType = obj.GetType().GetGenericArguments()[0];
                 var surrogateType = typeof(StateListItemSurrogate<>).MakeGenericType(underlyingType);
                 var surrogate = Activator.CreateInstance(surrogateType);
-                surrogateType.GetField("Item").SetValue(surrogate, type.GetField("Item").GetValue(obj));
-                surrogateType.GetField("Result").SetValue(surrogate, Enum.GetName(typeof(ItemResult), type.GetField("Result").GetValue(obj)));
-                surrogateType.GetField("ResultMessage").SetValue(surrogate, type.GetField("ResultMessage").GetValue(obj));
-                surrogateType.GetField("State").SetValue(surrogate, Enum.GetName(typeof(ItemState), type.GetField("State").GetValue(obj)));
+                surrogateType.GetField("Item").SetValue(surrogate, stateListItemType.GetField("Item").GetValue(obj));
+                surrogateType.GetField("Result").SetValue(surrogate, Enum.GetName(typeof(ItemResult), stateListItemType.GetField("Result").GetValue(obj)));
+                surrogateType.GetField("ResultMessage").SetValue(surrogate, stateListItemType.GetField("ResultMessage").GetValue(obj));
+                surrogateType.GetField("State").SetValue(surrogate, Enum.GetName(typeof(ItemState), stateListItemType.GetField("State").GetValue(obj)));
                 return surrogate;
             }
 

@@ -247,15 +247,15 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
             }
             if (obj.GetType().IsGenericType && obj.GetType().GetGenericTypeDefinition() == typeof(StateListItemSurrogate<>))
             {
-                Type type = obj.GetType();
-                Type type2 = targetType.GetGenericArguments()[0];
-                Type type3 = typeof(StateListItem<>).MakeGenericType(type2);
-                object obj2 = Activator.CreateInstance(type3);
-                type3.GetField("Item").SetValue(obj2, type.GetField("Item").GetValue(obj));
-                type3.GetField("Result").SetValue(obj2, Enum.Parse(typeof(ItemResult), (string)type.GetField("Result").GetValue(obj)));
-                type3.GetField("ResultMessage").SetValue(obj2, type.GetField("ResultMessage").GetValue(obj));
-                type3.GetField("State").SetValue(obj2, Enum.Parse(typeof(ItemState), (string)type.GetField("State").GetValue(obj)));
-                return obj2;
+                Type surrogateType = obj.GetType();
+                Type underlyingType = targetType.GetGenericArguments()[0];
+                Type stateListItemType = typeof(StateListItem<>).MakeGenericType(underlyingType);
+                object stateListItem = Activator.CreateInstance(stateListItemType);
+                stateListItemType.GetField("Item").SetValue(stateListItem, surrogateType.GetField("Item").GetValue(obj));
+                stateListItemType.GetField("Result").SetValue(stateListItem, Enum.Parse(typeof(ItemResult), (string)surrogateType.GetField("Result").GetValue(obj)));
+                stateListItemType.GetField("ResultMessage").SetValue(stateListItem, surrogateType.GetField("ResultMessage").GetValue(obj));
+                stateListItemType.GetField("State").SetValue(stateListItem, Enum.Parse(typeof(ItemState), (string)surrogateType.GetField("State").GetValue(obj)));
+                return stateListItem;
             }
             if (targetType == typeof(DateTime))
             {
@@ -335,15 +335,15 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents.REST
             }
             if (obj.GetType().IsGenericType && obj.GetType().GetGenericTypeDefinition() == typeof(StateListItem<>))
             {
-                Type type = obj.GetType();
+                Type stateListItemType = obj.GetType();
                 Type genericArgument = obj.GetType().GetGenericArguments()[0];
-                Type type2 = typeof(StateListItemSurrogate<>).MakeGenericType(genericArgument);
-                object obj2 = Activator.CreateInstance(type2);
-                type2.GetField("Item").SetValue(obj2, type.GetField("Item").GetValue(obj));
-                type2.GetField("Result").SetValue(obj2, Enum.GetName(typeof(ItemResult), type.GetField("Result").GetValue(obj)));
-                type2.GetField("ResultMessage").SetValue(obj2, type.GetField("ResultMessage").GetValue(obj));
-                type2.GetField("State").SetValue(obj2, Enum.GetName(typeof(ItemState), type.GetField("State").GetValue(obj)));
-                return obj2;
+                Type surrogateType = typeof(StateListItemSurrogate<>).MakeGenericType(genericArgument);
+                object surrogate = Activator.CreateInstance(surrogateType);
+                surrogateType.GetField("Item").SetValue(surrogate, stateListItemType.GetField("Item").GetValue(obj));
+                surrogateType.GetField("Result").SetValue(surrogate, Enum.GetName(typeof(ItemResult), stateListItemType.GetField("Result").GetValue(obj)));
+                surrogateType.GetField("ResultMessage").SetValue(surrogate, stateListItemType.GetField("ResultMessage").GetValue(obj));
+                surrogateType.GetField("State").SetValue(surrogate, Enum.GetName(typeof(ItemState), stateListItemType.GetField("State").GetValue(obj)));
+                return surrogate;
             }
             if (obj is DateTime)
             {
