@@ -430,7 +430,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 		}
 
 
-		internal static void PublishPreCreateLogItemEvent2(string domain, string subDomain, string source, Facility facility,
+		internal static void PublishPreCreateLogItemEvents(string domain, string subDomain, string source, Facility facility,
 			LogLevel logLevel, string message, string content)
 		{
 			if (PreCreateLogItem2 != null || PreCreateLogItem != null)
@@ -458,7 +458,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 		}
 
 
-		internal static void PublishLogItemCreatedEvent2(SysLogItem item)
+		internal static void PublishLogItemCreatedEvents(SysLogItem item)
 		{
 			if (LogItemCreated2 != null || LogItemCreated != null)
 			{

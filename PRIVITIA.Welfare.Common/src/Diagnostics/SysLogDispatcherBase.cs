@@ -182,7 +182,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// </summary>
         public string Add(string domain, string subDomain, string source, Facility facility, LogLevel level, string message, string content, List<SysLogItemContext> infoList)
         {
-            SysLogBase.PublishPreCreateLogItemEvent2(domain, subDomain, source, facility, level, message, content);
+            SysLogBase.PublishPreCreateLogItemEvents(domain, subDomain, source, facility, level, message, content);
 
             if (!Activated(level))
             {
@@ -219,7 +219,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             }
             // clear the list as we are getting ready for the next call
             infoList.Clear();
-            SysLogBase.PublishLogItemCreatedEvent2(item);
+            SysLogBase.PublishLogItemCreatedEvents(item);
             return item.CorrelationId;
         }
 
