@@ -23,8 +23,7 @@ namespace PRIVITIA.Welfare.Common
         {
             try
             {
-                var types = _assembly.GetTypes();
-                return types;
+                return _assembly.GetTypes();
             }
             catch (ReflectionTypeLoadException e)
             {

@@ -680,8 +680,7 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
         public static UserConfigurationSerializer<T> GetUserConfiguration<T>(ExecutionContext context)
         {
-            UserConfigurationSerializer<T> config = new UserConfigurationSerializer<T>(context);
-            return config;
+            return new UserConfigurationSerializer<T>(context);
         }
 
         private static void CreateConfigurationFileWatcher()

@@ -23,8 +23,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			}
 			XmlSerializer serializer = new XmlSerializer(typeof(T));
 			StreamReader reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(data)), Encoding.UTF8);
-			T result = (T)serializer.Deserialize(reader);
-			return result;
+			return (T)serializer.Deserialize(reader);
 		}
 		#endregion
 	}

@@ -594,8 +594,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             // SetupFilter decides which items the admin service returns; the array is wrapped in a
             // new List for the caller.
             PRIVITIA.Welfare.Common.SysLogAdminAgent.SysLogItem[] items = m_adminProxy.BrowseLogItems(SetupFilter());
-            List<PRIVITIA.Welfare.Common.SysLogAdminAgent.SysLogItem> rList = new List<PRIVITIA.Welfare.Common.SysLogAdminAgent.SysLogItem>(items);
-            return rList;
+            return new List<PRIVITIA.Welfare.Common.SysLogAdminAgent.SysLogItem>(items);
         }
 
         // -----------------------------------------------------------
@@ -605,8 +604,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
             // m_caller is replaced on each call; Callback reads the delegate back from the async
             // result, so overlapping calls each end their own invocation.
             m_caller = new AsyncMethodCaller(Stop);
-            IAsyncResult result = m_caller.BeginInvoke(new AsyncCallback(Callback), null);
-            return result;
+            return m_caller.BeginInvoke(new AsyncCallback(Callback), null);
         }
 
         /// <summary>

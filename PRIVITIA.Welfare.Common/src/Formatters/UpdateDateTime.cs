@@ -14,8 +14,7 @@ namespace PRIVITIA.Welfare.Common.Formatters
             int minute = Convert.ToInt32(time.Substring(2, 2));
             int sec = Convert.ToInt32(time.Substring(4, 2));
 
-            DateTime retDate = new DateTime(year, month, day, hour, minute, sec);
-            return retDate;
+            return new DateTime(year, month, day, hour, minute, sec);
         }
     }
 }

@@ -198,8 +198,7 @@ namespace PRIVITIA.Welfare.Common.Security
 			{
 				// The caller owns the returned context and must undo it to return to the previous
 				// identity.
-				WindowsImpersonationContext wCtx = wID.Impersonate();
-				return wCtx;
+				return wID.Impersonate();
 			}
 		}
 	}
