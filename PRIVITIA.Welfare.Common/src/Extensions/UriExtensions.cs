@@ -51,8 +51,8 @@ namespace PRIVITIA.Welfare.Common.Extensions
             if (!parameters.Any()) return uri;
 
             var split = (uri?.OriginalString ?? string.Empty).Split(new[] { '?' }, 2);
-            var split2 = (split.Length > 1 ? split[1] : string.Empty).Split(new[] { '#' }, 2);
-            var query = HttpUtility.ParseQueryString(split2[0]);
+            var queryAndFragment = (split.Length > 1 ? split[1] : string.Empty).Split(new[] { '#' }, 2);
+            var query = HttpUtility.ParseQueryString(queryAndFragment[0]);
             parameters.ForEach(x => query.Add(x.Key, x.Value));
             var uriString = new StringBuilder(split[0]);
             if (query.Count > 0)
@@ -61,7 +61,7 @@ namespace PRIVITIA.Welfare.Common.Extensions
                 uriString.Append(query.ToString());
             }
 
-            var fragment = split2.Length > 1 ? split2[1] : string.Empty;
+            var fragment = queryAndFragment.Length > 1 ? queryAndFragment[1] : string.Empty;
             if (!string.IsNullOrEmpty(fragment))
             {
                 uriString.Append("#");
@@ -222,18 +222,18 @@ namespace PRIVITIA.Welfare.Common.Extensions
         private static Stream OpenFileInZip(Stream stream, string fileInZip)
         {
             // iteratively look for zip files within zip files
-            var fileInZip2 = string.Empty;
-            while (fileInZip2 != null)
+            var pathInNestedZip = string.Empty;
+            while (pathInNestedZip != null)
             {
                 var i = GetZipIndex(fileInZip);
 
                 if (i == -1)
                 {
-                    fileInZip2 = null;
+                    pathInNestedZip = null;
                 }
                 else
                 {
-                    fileInZip2 = fileInZip.Substring(i + ".zip/".Length);
+                    pathInNestedZip = fileInZip.Substring(i + ".zip/".Length);
                     fileInZip = fileInZip.Substring(0, i + ".zip".Length);
                 }
 
@@ -246,7 +246,7 @@ namespace PRIVITIA.Welfare.Common.Extensions
                 ExtractToStream(zip, entry, stream);
                 stream.Seek(0, SeekOrigin.Begin);
 
-                fileInZip = fileInZip2;
+                fileInZip = pathInNestedZip;
 
             }
 

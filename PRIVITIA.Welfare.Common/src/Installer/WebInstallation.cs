@@ -38,14 +38,14 @@ namespace PRIVITIA.Welfare.Common.Installer
                             foreach (Configuration.ConfigurationItem appItem in webInstallationItem["Applications"].Items)
                             {
                                 //web application specified by virtual directory
-                                Configuration.ConfigurationItem d;
-                                if (appItem.TryGetItem("VirtualDirectory", out d))
+                                Configuration.ConfigurationItem virtualDirectoryItem;
+                                if (appItem.TryGetItem("VirtualDirectory", out virtualDirectoryItem))
                                 {
                                     //Common Web Installation App found
                                     WebInstallation retVal = new WebInstallation()
                                     {
                                         Name = appItem.Name,
-                                        VirtualDirectory = d.GetString()
+                                        VirtualDirectory = virtualDirectoryItem.GetString()
                                     };
 
                                     if (appItem.ContainsItem("WebSitePort"))

@@ -175,10 +175,10 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             using (Stream responseStream = httpWebResponse.GetResponseStream())
             {
-                var serializer2 = GetSerializer<List<StateListItem<MetaKey>>>();
+                var responseSerializer = GetSerializer<List<StateListItem<MetaKey>>>();
                 return new SaveMetaKeyChangeSetResponse()
                 {
-                    MetaKeys = (List<StateListItem<MetaKey>>)serializer2.ReadObject(responseStream)
+                    MetaKeys = (List<StateListItem<MetaKey>>)responseSerializer.ReadObject(responseStream)
                 };
             }
         }
