@@ -58,17 +58,17 @@ namespace PRIVITIA.Welfare.Common
 
 		public CommonException()
 		{
-			ErrorId = 0;
+			ErrorId = ErrorCode.NotSpecified;
 		}
 
 		public CommonException(string message) : base(message)
 		{
-			ErrorId = 0;
+			ErrorId = ErrorCode.NotSpecified;
 		}
 
         public CommonException(string message, string correlationId) : base(message)
 		{
-            ErrorId = 0;
+            ErrorId = ErrorCode.NotSpecified;
             m_correlationId = correlationId;
 		}
 
@@ -85,12 +85,12 @@ namespace PRIVITIA.Welfare.Common
 
         public CommonException(string message, Exception inner) : base(message, inner)
 		{
-			ErrorId = 0;
+			ErrorId = ErrorCode.NotSpecified;
 		}
 
         public CommonException(string message, string correlationId, Exception inner) : base(message, inner)
 		{
-			ErrorId = 0;
+			ErrorId = ErrorCode.NotSpecified;
             m_correlationId = correlationId;
         }
 
@@ -108,7 +108,7 @@ namespace PRIVITIA.Welfare.Common
         }
 
 		public CommonException(Exception inner): base("See inner exception", inner) {
-			ErrorId = 0;
+			ErrorId = ErrorCode.NotSpecified;
 		}
 
 		protected CommonException(SerializationInfo info, StreamingContext context):base(info, context) {

@@ -8,6 +8,6 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
         /// <summary>
         /// A security check failed; the same code as CommonException.ErrorCode.AccessDenied.
         /// </summary>
-        public const int Security = 4;
+        public const int Security = CommonException.ErrorCode.AccessDenied;
     }
 }
