@@ -19,9 +19,9 @@ namespace PRIVITIA.Welfare.Common.Configuration.ServiceAgents {
 			};
 			BindingElementCollection bindingElements = customBinding.Elements;
 			if (!uriScheme.Equals("https", StringComparison.InvariantCultureIgnoreCase)) {
-				bindingElements.Add(new HttpTransportBindingElement { MaxReceivedMessageSize = 2147483647 });
+				bindingElements.Add(new HttpTransportBindingElement { MaxReceivedMessageSize = int.MaxValue });
 			} else {
-				bindingElements.Add(new HttpsTransportBindingElement { MaxReceivedMessageSize = 2147483647 });
+				bindingElements.Add(new HttpsTransportBindingElement { MaxReceivedMessageSize = int.MaxValue });
 			}
 			return customBinding;
 		}
