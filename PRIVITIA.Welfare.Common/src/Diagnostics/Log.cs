@@ -457,11 +457,11 @@ namespace PRIVITIA.Welfare.Common.Diagnostics
 
 		protected string GetExceptionMessage(Exception e)
 		{
-			string retMsg = "{0}: \"{1}\"\r\n{2}\r\n\r\n";
+			string exceptionFormat = "{0}: \"{1}\"\r\n{2}\r\n\r\n";
 			StringBuilder sb = new StringBuilder();
 			while (e != null)
 			{
-				sb.AppendFormat(retMsg, e.GetType().Name, e.Message, e.StackTrace);
+				sb.AppendFormat(exceptionFormat, e.GetType().Name, e.Message, e.StackTrace);
 				e = e.InnerException;
 			}
 
