@@ -107,20 +107,20 @@ namespace PRIVITIA.Welfare.Common.Configuration
 			if ( parts.Length == 1 ) { return _nodeStructure; }
 
 			BulkConfigurationTreeNode node = _nodeStructure;
-			BulkConfigurationTreeNode tmp = null;
+			BulkConfigurationTreeNode child = null;
 
 			for ( int i = 1; i < parts.Length; i++ )
 			{
-				if ( node.Children == null || ! node.Children.TryGetValue( parts[ i ], out tmp ) )
+				if ( node.Children == null || ! node.Children.TryGetValue( parts[ i ], out child ) )
 				{
-					tmp = null;
+					child = null;
 					break;
 				}
 
-				node = tmp;
+				node = child;
 			}
 
-			return tmp;
+			return child;
 		}
 
 		internal IEnumerable<BulkConfigurationTreeNode> GetNodesWithPrefix( string prefix )

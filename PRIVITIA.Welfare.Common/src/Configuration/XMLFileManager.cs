@@ -162,8 +162,8 @@ namespace PRIVITIA.Welfare.Common.Configuration
             // Succeeded.
             if (xmlNode != null)
             {
-                XmlNode temp = xmlNode.ParentNode;
-                temp.RemoveChild(xmlNode);
+                XmlNode parentNode = xmlNode.ParentNode;
+                parentNode.RemoveChild(xmlNode);
                 doc.Save(m_filePath);
             }
         }
@@ -203,8 +203,8 @@ namespace PRIVITIA.Welfare.Common.Configuration
                 if (installations.HasChildNodes)
                 {
                     //暫時設定為只有一個節點即Welfare。
-                    XmlNode tempNode = installations.FirstChild;
-                    string instName = tempNode.Name;
+                    XmlNode installationNode = installations.FirstChild;
+                    string instName = installationNode.Name;
 
                     XmlNode topNode = doc.SelectSingleNode("//Configuration/Common/Web/Installations/" + instName + "/Applications/" + topAppName);
 
