@@ -17,29 +17,29 @@ namespace PRIVITIA.Welfare.Common.Formatters
         /// <returns>language specific string</returns>
         public static string FilterLanguage(string instring, CultureInfo culture)
         {
-            string tempstring = instring;
+            string languageString = instring;
 
             if (instring.Contains("¤¤"))
             {
-                string[] tempArray;
+                string[] languageStrings;
                 string[] separator = new string[] { "¤¤" };
 
-                tempArray = instring.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                languageStrings = instring.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
 
-                if (tempArray.Length > 1 && culture.Name.Equals("sv-FI"))
+                if (languageStrings.Length > 1 && culture.Name.Equals("sv-FI"))
                 {
-                    tempstring = tempArray[1];
+                    languageString = languageStrings[1];
                 }
                 else
                 {
-                    tempstring = tempArray[0];
+                    languageString = languageStrings[0];
                 }
 
 
             }
 
-            return tempstring;
+            return languageString;
         }
     }
 }
