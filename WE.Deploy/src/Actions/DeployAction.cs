@@ -336,7 +336,7 @@ namespace WE.Deploy.Actions
 
                 if (operationalWs)
                 {
-                    System.Threading.Thread.Sleep(250); // Give some time to the service to start 
+                    System.Threading.Thread.Sleep(OperationalWsDelayAfterInstallMs); // Give some time to the service to start 
                     result.InstallResult = OperationalInstall(appConfig, 10);
                 }
             }
@@ -415,7 +415,7 @@ namespace WE.Deploy.Actions
 
                     if (serviceStarted && operationalWs)
                     {
-                        System.Threading.Thread.Sleep(250); // Give some time to the service to start 
+                        System.Threading.Thread.Sleep(OperationalWsDelayAfterInstallMs); // Give some time to the service to start 
                         result.InstallResult = OperationalInstall(appConfig, 2);
                     }
                 }
@@ -503,7 +503,7 @@ namespace WE.Deploy.Actions
                         {
                             if (operationalWs)
                             {
-                                System.Threading.Thread.Sleep(250); // Give some time to the service to start 
+                                System.Threading.Thread.Sleep(OperationalWsDelayAfterInstallMs); // Give some time to the service to start 
                                 result.InstallResult = OperationalInstall(appConfig, 2);
                             }
                         }

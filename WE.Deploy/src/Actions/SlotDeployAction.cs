@@ -71,7 +71,7 @@ namespace WE.Deploy.Actions
                 var appConfig = ReadIisAppConfig(unzipAction, isSlot: true, createSlotApplication: true);
                 WriteIisConfig(appConfig, appConfig.SiteConfig, $", activating operational slot");
 
-                Thread.Sleep(250); // Wait some time for IIS to configure app pool before accessing it
+                Thread.Sleep(OperationalWsDelayAfterInstallMs); // Wait some time for IIS to configure app pool before accessing it
 
                 result.InstallResult = OperationalInstall(appConfig, maxRetry: 2); // Don't diagnose
                 Diagnose(appConfig, result); // Collect db info, though wait until after app has been deployed
