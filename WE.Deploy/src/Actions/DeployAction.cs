@@ -646,8 +646,8 @@ namespace WE.Deploy.Actions
 
             result.UnzipResult = unzipAction.Unzip(directory);
 
-            var ProPackageAction = new LifecareInstallerPackageAction(DeployContext, directory);
-            ProPackageAction.Install(result, null, null);
+            var lifecareInstallerPackageAction = new LifecareInstallerPackageAction(DeployContext, directory);
+            lifecareInstallerPackageAction.Install(result, null, null);
             return result;
         }
 
