@@ -154,25 +154,25 @@ namespace WE.Deploy.Actions
                 // Install at once, before the failure total is checked.
                 var ownerDomain = DeployContext.EnvironmentConfigRepository.GetDatabaseOwnerDomain(domain.DomainId, Config.DatabaseIdentifier);
 
-                // Copy database settings creator->ex
+                // Copy database settings owner->domain
                 var commandProcessor = new CommandProcessor(new ExecutionContext());
                 // Settings are read once from the owner domain's repository and written unchanged
                 // into this domain's repository, so both domains describe the same database.
-                var settingsRepoCreator = new DatabaseSettingsRepository(Config.DatabaseIdentifier, ownerDomain, DeployContext.ConfigurationManager, commandProcessor, string.Empty);
-                var examinee = settingsRepoCreator.GetDatabaseSettings();
+                var ownerSettingsRepository = new DatabaseSettingsRepository(Config.DatabaseIdentifier, ownerDomain, DeployContext.ConfigurationManager, commandProcessor, string.Empty);
+                var ownerDatabaseSettings = ownerSettingsRepository.GetDatabaseSettings();
 
-                var settingsRepoEx = new DatabaseSettingsRepository(Config.DatabaseIdentifier, domain.DomainId, DeployContext.ConfigurationManager, commandProcessor, string.Empty);
-                settingsRepoEx.SetDatabaseSettings(examinee);
+                var domainSettingsRepository = new DatabaseSettingsRepository(Config.DatabaseIdentifier, domain.DomainId, DeployContext.ConfigurationManager, commandProcessor, string.Empty);
+                domainSettingsRepository.SetDatabaseSettings(ownerDatabaseSettings);
 
                 // The context is built on the owner's settings repository, so TSS settings written
                 // for a classic database describe the owner's database.
-                var context = DatabaseInstallContext.Create(DeployContext, Config, scripts, domain, _packagePath, settingsRepoCreator);
+                var context = DatabaseInstallContext.Create(DeployContext, Config, scripts, domain, _packagePath, ownerSettingsRepository);
                 if (context.IsClassic && _databaseRepository == null)
                 {
                     WriteTssDatabaseSettings(context);
                 }
 
-                DeployContext.Log.ReportInformation($"Database {examinee.Name} is shared between domains {ownerDomain} and {domain}.");
+                DeployContext.Log.ReportInformation($"Database {ownerDatabaseSettings.Name} is shared between domains {ownerDomain} and {domain}.");
             }
 
             // Only exceptions from owner domains are counted, while the message subtracts them
