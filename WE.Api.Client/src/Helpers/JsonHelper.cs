@@ -17,7 +17,7 @@ namespace WE.Api.Client.Helpers
 		/// </summary>
 		public static T FromJson<T>(string json)
 		{
-			return (T) JsonConvert.DeserializeObject<T>(json);
+			return JsonConvert.DeserializeObject<T>(json);
 		}
 	}
 }
