@@ -165,8 +165,7 @@ namespace WE.Api.Client.Providers.AccessToken
                 return string.Empty;
             }
             var request = CreateAccessTokenRequest(context);
-            var accessToken = _tokenServiceProvider.Get(context.CurrentDomain).CreateAccessToken(request).AccessToken;
-            return accessToken;
+            return _tokenServiceProvider.Get(context.CurrentDomain).CreateAccessToken(request).AccessToken;
         }
         TimeSpan IProvider<TimeSpan>.Get()
         {

@@ -63,8 +63,7 @@ namespace WE.Api.Client.Providers.AccessToken
 
         public static System.Collections.Generic.IDictionary<string, string> DefaultPropertiesProvider(IExecutionContext context)
         {
-            var result = context?.Properties;
-            return result ?? new System.Collections.Generic.Dictionary<string, string>();
+            return context?.Properties ?? new System.Collections.Generic.Dictionary<string, string>();
         }
 
         public static System.Collections.Generic.IDictionary<string, string> JwtPropertiesProvider(IExecutionContext context)
