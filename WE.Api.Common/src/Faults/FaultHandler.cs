@@ -142,8 +142,7 @@ namespace WE.Api.Common.Faults
                 return factory;
             }
 
-            IFactory<TFault, T> decoratedFactory = new FaultFactoryLoggerDecorator<TFault, T>(factory, faultLogger);
-            return decoratedFactory;
+            return new FaultFactoryLoggerDecorator<TFault, T>(factory, faultLogger);
         }
     }
 }
