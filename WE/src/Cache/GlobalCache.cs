@@ -21,9 +21,9 @@ namespace WE.Cache
         private readonly CacheWrap _cache;
         protected readonly string DomainId;
 
-        protected BaseCache(string domainId, CacheWrapType httpCache)
+        protected BaseCache(string domainId, CacheWrapType cacheType)
         {
-            _cache = new CacheWrap(domainId, false, httpCache);
+            _cache = new CacheWrap(domainId, false, cacheType);
             DomainId = domainId;
         }
 
