@@ -72,9 +72,7 @@ public class DatabaseConnection : IDatabaseConnection
       _connection.Open();
       try
       {
-        object result = cmd.ExecuteScalar();
-
-        return result;
+        return cmd.ExecuteScalar();
       }
       finally
       {

@@ -90,9 +90,7 @@ public class DatabaseSettingsRepository : IDatabaseSettingsRepository
   {
     IConfigurationReader configurationReader = _configurationManager.GetDomainReader(_domain);
 
-    bool exists = configurationReader.ContainsKey(_metaKey);
-
-    return exists;
+    return configurationReader.ContainsKey(_metaKey);
   }
 
   public DatabaseSettings GetDatabaseSettings()
