@@ -68,10 +68,10 @@ namespace WE.Deploy.DAL
 				{
 					while ( reader.Read() )
 					{
-						string tmp = (string) reader["STATUS"];
-						if ( !string.IsNullOrEmpty(tmp) )
+						string customerType = (string) reader["STATUS"];
+						if ( !string.IsNullOrEmpty(customerType) )
 						{
-							yield return tmp;
+							yield return customerType;
 						}
 					}
 				}
