@@ -43,9 +43,9 @@ namespace WE.Deploy.Entities
 			}
 			var thisVersion = Version.Split('.');
 			var that = script.Version.Split('.');
-			var objects = thisVersion[0].PadLeft(2, '0') + thisVersion[1] + thisVersion[2] + thisVersion[3].PadLeft(3, '0');
-			var thisObject = that[0].PadLeft(2, '0') + that[1] + that[2] + that[3].PadLeft(3, '0');
-			return String.Compare(objects, thisObject, StringComparison.Ordinal);
+			var thisSortKey = thisVersion[0].PadLeft(2, '0') + thisVersion[1] + thisVersion[2] + thisVersion[3].PadLeft(3, '0');
+			var thatSortKey = that[0].PadLeft(2, '0') + that[1] + that[2] + that[3].PadLeft(3, '0');
+			return String.Compare(thisSortKey, thatSortKey, StringComparison.Ordinal);
 		}
 	}
 }
