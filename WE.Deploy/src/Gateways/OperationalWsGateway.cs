@@ -31,47 +31,47 @@ namespace WE.Deploy.Gateways
         {
             var uri = GetUriFromPath(operationalWsConfig.Path, null, domainId);
             var queryString = new QueryString();
-            var WSlogQueryString = new QueryString();
+            var loggedQueryString = new QueryString();
             if (!string.IsNullOrEmpty(domainId))
             {
                 queryString.Add("domain", domainId);
-                WSlogQueryString.Add("domain", domainId);
+                loggedQueryString.Add("domain", domainId);
             }
             if (databaseSourceAndAdminCredentials != null) 
             {
                 if (!string.IsNullOrEmpty(databaseSourceAndAdminCredentials.SqlUsername)|| !string.IsNullOrEmpty(databaseSourceAndAdminCredentials.SqlPassword)|| !string.IsNullOrEmpty(databaseSourceAndAdminCredentials.SqlSource))
                 {
                     queryString.Add("sqlUsername", databaseSourceAndAdminCredentials.SqlUsername);
-                    WSlogQueryString.Add("sqlUsername", databaseSourceAndAdminCredentials.SqlUsername);
+                    loggedQueryString.Add("sqlUsername", databaseSourceAndAdminCredentials.SqlUsername);
 
                     queryString.Add("sqlPassword", databaseSourceAndAdminCredentials.SqlPassword);
-                    WSlogQueryString.Add("sqlPassword", "********");
+                    loggedQueryString.Add("sqlPassword", "********");
 
                     queryString.Add("sqlSource", databaseSourceAndAdminCredentials.SqlSource);
-                    WSlogQueryString.Add("sqlSource", databaseSourceAndAdminCredentials.SqlSource);
+                    loggedQueryString.Add("sqlSource", databaseSourceAndAdminCredentials.SqlSource);
                 }
                 if (!string.IsNullOrEmpty(databaseSourceAndAdminCredentials.AdminUsername) || !string.IsNullOrEmpty(databaseSourceAndAdminCredentials.AdminPassword))
                 {
                     queryString.Add("AdminUsername", databaseSourceAndAdminCredentials.AdminUsername);
-                    WSlogQueryString.Add("AdminUsername", databaseSourceAndAdminCredentials.AdminUsername);
+                    loggedQueryString.Add("AdminUsername", databaseSourceAndAdminCredentials.AdminUsername);
 
                     queryString.Add("AdminPassword", databaseSourceAndAdminCredentials.AdminPassword);
-                    WSlogQueryString.Add("AdminPassword", "********");
+                    loggedQueryString.Add("AdminPassword", "********");
                 }
             }
             if (force)
             {
                 queryString.Add("force", "true");
-                WSlogQueryString.Add("force", "true");
+                loggedQueryString.Add("force", "true");
             }
 
-            var queryString1 = queryString.ToString();
-            var WSLogQueryString1 = WSlogQueryString.ToString();
-            var hasQuery = WSLogQueryString1 == "" ? "without" : "with";
-            _log.ReportDebug("Running Install on " + uri + " " + hasQuery + " parameters " + WSLogQueryString1);
+            var queryStringText = queryString.ToString();
+            var loggedQueryStringText = loggedQueryString.ToString();
+            var hasQuery = loggedQueryStringText == "" ? "without" : "with";
+            _log.ReportDebug("Running Install on " + uri + " " + hasQuery + " parameters " + loggedQueryStringText);
             if (IsSoapService(operationalWsConfig.Path))
             {
-                return Map(CreateChannel(operationalWsConfig, uri).Install(queryString1));
+                return Map(CreateChannel(operationalWsConfig, uri).Install(queryStringText));
             }
             else
             {
