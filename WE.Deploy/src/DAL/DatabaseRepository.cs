@@ -9,7 +9,7 @@ namespace WE.Deploy.DAL;
 
 public class DatabaseRepository : IDatabaseRepository
 {
-  private enum DatabaseEnginge
+  private enum DatabaseEngine
   {
     MsSql = 0,
     AzureSql = 5,
@@ -19,7 +19,7 @@ public class DatabaseRepository : IDatabaseRepository
   private readonly IDatabaseConnection _masterDatabaseConnection;
   private IDatabaseConnection? _applicationDatabaseConnection;
   private readonly string _source;
-  private DatabaseEnginge? _databaseEnginge;
+  private DatabaseEngine? _databaseEngine;
 
   public DatabaseRepository(IDatabaseConnection masterDatabaseConnection)
   {
@@ -48,7 +48,7 @@ public class DatabaseRepository : IDatabaseRepository
 
   public void CreateDatabase(string database, DbSettings? dbSettings = null)
   {
-    if (Enginge() == DatabaseRepository.DatabaseEnginge.AzureSql)
+    if (Engine() == DatabaseRepository.DatabaseEngine.AzureSql)
     {
       StringBuilder sql = new StringBuilder($"CREATE DATABASE {QuoteName(database)}(EDITION = 'basic'");
 
@@ -65,7 +65,7 @@ public class DatabaseRepository : IDatabaseRepository
 
       _masterDatabaseConnection.ExecuteNonQuery(alterSql);
     }
-    else if (Enginge() == DatabaseRepository.DatabaseEnginge.AzureSqlmi)
+    else if (Engine() == DatabaseRepository.DatabaseEngine.AzureSqlmi)
     {
       _masterDatabaseConnection.ExecuteNonQuery($"CREATE DATABASE {QuoteName(database)}");
     }
@@ -211,7 +211,7 @@ public class DatabaseRepository : IDatabaseRepository
 
   private void CreateLogin(string database, string user, string password)
   {
-    string sql = Enginge() == DatabaseRepository.DatabaseEnginge.AzureSql
+    string sql = Engine() == DatabaseRepository.DatabaseEngine.AzureSql
       ? $"CREATE LOGIN {QuoteName(user)} WITH PASSWORD = '{QuoteLiteral(password)}'"
       : $"CREATE LOGIN {QuoteName(user)} WITH PASSWORD = '{QuoteLiteral(password)}', CHECK_POLICY = OFF, DEFAULT_DATABASE = {QuoteName(database)}";
 
@@ -342,7 +342,7 @@ public class DatabaseRepository : IDatabaseRepository
   {
     string sql = $"alter database {QuoteName(database)} set single_user with rollback immediate;DROP DATABASE {QuoteName(database)}";
 
-    if (this.Enginge() == DatabaseRepository.DatabaseEnginge.AzureSql || Enginge() == DatabaseRepository.DatabaseEnginge.AzureSqlmi)
+    if (this.Engine() == DatabaseRepository.DatabaseEngine.AzureSql || Engine() == DatabaseRepository.DatabaseEngine.AzureSqlmi)
     {
       sql = $"DROP DATABASE {QuoteName(database)}";
     }
@@ -387,29 +387,29 @@ public class DatabaseRepository : IDatabaseRepository
     return connectionString.ToString();
   }
 
-  private DatabaseEnginge Enginge()
+  private DatabaseEngine Engine()
   {
-    if (_databaseEnginge.HasValue)
+    if (_databaseEngine.HasValue)
     {
-      return _databaseEnginge.Value;
+      return _databaseEngine.Value;
     }
 
-    int engineVersion = (int)_masterDatabaseConnection.ExecuteScalar("SELECT SERVERPROPERTY('EngineEdition') AS EngineEdition;", new Dictionary<string, string>());
+    int engineEdition = (int)_masterDatabaseConnection.ExecuteScalar("SELECT SERVERPROPERTY('EngineEdition') AS EngineEdition;", new Dictionary<string, string>());
 
-    switch (engineVersion)
+    switch (engineEdition)
     {
       case 5:
-        _databaseEnginge = DatabaseEnginge.AzureSql;
+        _databaseEngine = DatabaseEngine.AzureSql;
         break;
       case 8:
-        _databaseEnginge = DatabaseEnginge.AzureSqlmi;
+        _databaseEngine = DatabaseEngine.AzureSqlmi;
         break;
       default:
-        _databaseEnginge = DatabaseEnginge.MsSql;
+        _databaseEngine = DatabaseEngine.MsSql;
         break;
     }
 
-    return _databaseEnginge.Value;
+    return _databaseEngine.Value;
   }
 
   private void EnsureDatabaseConnection(string database)
