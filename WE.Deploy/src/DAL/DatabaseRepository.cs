@@ -398,10 +398,10 @@ public class DatabaseRepository : IDatabaseRepository
 
     switch (engineEdition)
     {
-      case 5:
+      case (int)DatabaseEngine.AzureSql:
         _databaseEngine = DatabaseEngine.AzureSql;
         break;
-      case 8:
+      case (int)DatabaseEngine.AzureSqlmi:
         _databaseEngine = DatabaseEngine.AzureSqlmi;
         break;
       default:
