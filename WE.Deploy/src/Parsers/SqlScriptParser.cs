@@ -41,9 +41,9 @@ namespace WE.Deploy.Parsers
                 {
                     state.LineNumber++;
 
-                    string nLine = line.Trim(new char[] { '\t', ' ' });
+                    string trimmedLine = line.Trim(new char[] { '\t', ' ' });
                     // rem... rows should not be included
-                    if (SkipLine(state, nLine))
+                    if (SkipLine(state, trimmedLine))
                     {
                         continue;
                     }
@@ -54,26 +54,26 @@ namespace WE.Deploy.Parsers
                             buffer.AppendLine(line);
                             continue;
                         }
-                        if (nLine.StartsWith("CREATE PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
-                                nLine.StartsWith("CREATE OR ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
-                                nLine.StartsWith("ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase))
+                        if (trimmedLine.StartsWith("CREATE PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
+                                trimmedLine.StartsWith("CREATE OR ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase) ||
+                                trimmedLine.StartsWith("ALTER PROCEDURE", StringComparison.CurrentCultureIgnoreCase))
                         {
                             AddCommand(commands, buffer, state);
                             state.InProcedure = true;
                         }
-                        if (state.InProcedure && nLine.StartsWith("DROP PROCEDURE", StringComparison.CurrentCultureIgnoreCase))
+                        if (state.InProcedure && trimmedLine.StartsWith("DROP PROCEDURE", StringComparison.CurrentCultureIgnoreCase))
                         {
                             AddCommand(commands, buffer, state);
                             state.InProcedure = false;
                         }
 
-                        if (nLine.Equals("BEGIN", StringComparison.InvariantCultureIgnoreCase))
+                        if (trimmedLine.Equals("BEGIN", StringComparison.InvariantCultureIgnoreCase))
                         {
                             state.SplitOnDelimeter = false;
                             ++state.BeginCounter;
                         }
-                        if (nLine.Equals("END", StringComparison.InvariantCultureIgnoreCase) ||
-                            nLine.Equals("END;", StringComparison.InvariantCultureIgnoreCase))
+                        if (trimmedLine.Equals("END", StringComparison.InvariantCultureIgnoreCase) ||
+                            trimmedLine.Equals("END;", StringComparison.InvariantCultureIgnoreCase))
                         {
                             if (state.BeginCounter > 0)
                             {
@@ -85,8 +85,8 @@ namespace WE.Deploy.Parsers
                             }
                         }
 
-                        if (nLine.Equals("GO", StringComparison.InvariantCultureIgnoreCase) ||
-                            nLine == delimeter)
+                        if (trimmedLine.Equals("GO", StringComparison.InvariantCultureIgnoreCase) ||
+                            trimmedLine == delimeter)
                         {
                             if (state.BeginCounter > 0)
                             {
@@ -94,7 +94,7 @@ namespace WE.Deploy.Parsers
                             }
                             AddCommand(commands, buffer, state);
                         }
-                        else if (state.SplitOnDelimeter && !state.InProcedure && nLine.EndsWith(delimeter))
+                        else if (state.SplitOnDelimeter && !state.InProcedure && trimmedLine.EndsWith(delimeter))
                         {
                             buffer.AppendLine(line.Substring(0, line.LastIndexOf(delimeter, StringComparison.Ordinal)) + ";");
                             AddCommand(commands, buffer, state);
