@@ -360,10 +360,10 @@ namespace CertFinder
             err = null;
             if (!res)
             {
-                var cse = chain.ChainStatus;
+                var chainStatuses = chain.ChainStatus;
                 var sb = new StringBuilder();
                 var i = 1;
-                foreach (var chainStatus in cse)
+                foreach (var chainStatus in chainStatuses)
                 {
                     // Numbered per status, e.g. "1. <revocation info>\r\n2. <trust info>\r\n".
                     sb.Append(string.Format("{0}. {1}\r\n", i++, chainStatus.StatusInformation));
@@ -378,10 +378,10 @@ namespace CertFinder
             var certificates = GetAllCertificates(keyUsageFlags);
             if (certificates.Count > 0)
             {
-                var x509Ce = certificates.GetEnumerator();
-                while (x509Ce.MoveNext())
+                var certificateEnumerator = certificates.GetEnumerator();
+                while (certificateEnumerator.MoveNext())
                 {
-                    var certificate = x509Ce.Current;
+                    var certificate = certificateEnumerator.Current;
                     if (GetSerialNumber(certificate).Equals(serialNumber))
                     {
                         return certificate;
@@ -396,17 +396,17 @@ namespace CertFinder
         {
             var certs = new X509Certificate2Collection();
 
-            foreach (var t in SmartCardTypes.Values)
+            foreach (var issuerPrefix in SmartCardTypes.Values)
             {
-                var foundCerts = LoadDigitalSignatureCertificatesFromStore(t, keyUsageFlags);
+                var foundCerts = LoadDigitalSignatureCertificatesFromStore(issuerPrefix, keyUsageFlags);
                 // SITHS certificates are kept only when the subject serial looks like an HSA-ID;
                 // other issuers are accepted as found.
-                if (t.Equals("SITHS") || t.Equals("TEST SITHS"))
+                if (issuerPrefix.Equals("SITHS") || issuerPrefix.Equals("TEST SITHS"))
                 {
-                    var ce = foundCerts.GetEnumerator();
-                    while (ce.MoveNext())
+                    var certificateEnumerator = foundCerts.GetEnumerator();
+                    while (certificateEnumerator.MoveNext())
                     {
-                        var cert = ce.Current;
+                        var cert = certificateEnumerator.Current;
                         if (IsHsaId(GetSerialNumber(cert)))
                         {
                             Console.WriteLine(@"Certificate " + cert.IssuerName.Name + @" and serialnumber <" + GetSerialNumber(cert) + @">  finally added. Thumbprint " + cert.Thumbprint + "\r\n\r\n");
@@ -433,21 +433,21 @@ namespace CertFinder
             var collection = new X509Certificate2Collection();
 
             //Read all certificates in store 
-            var ce = store.Certificates.GetEnumerator();
+            var certificateEnumerator = store.Certificates.GetEnumerator();
 
-            while (ce.MoveNext())
+            while (certificateEnumerator.MoveNext())
             {
-                var cert = ce.Current;
+                var cert = certificateEnumerator.Current;
 
                 //Check if we find the propper issuer
                 var cn = cert.Issuer.GetPart("CN", 0);
                 if (cn == null || !cn.StartsWith(issuedFromFilter)) continue;
 
-                var ee = cert.Extensions.GetEnumerator();
+                var extensionEnumerator = cert.Extensions.GetEnumerator();
                 //find and check the key usage extension
-                while (ee.MoveNext())
+                while (extensionEnumerator.MoveNext())
                 {
-                    var ext = ee.Current;
+                    var ext = extensionEnumerator.Current;
                     if (!ext.Oid.Value.Equals("2.5.29.15") || (((X509KeyUsageExtension)ext).KeyUsages & keyUsageFlags) == 0) continue;
 
                     // Cert is ok! add to collection. 
@@ -462,8 +462,8 @@ namespace CertFinder
             if (string.IsNullOrWhiteSpace(id)) return false;
             // Matches 2-3 letters, 6-8 digits, an optional dash and 4 digits, then a dash and an
             // alphanumeric suffix, e.g. "AB123456-1234-X1"; surrounding whitespace is allowed.
-            var saqn = new Regex("^\\s*([A-Za-z]{2,3})([0-9]{6,8}-{0,1}[0-9]{4})-([0-9A-Za-z]+)\\s*$");
-            return saqn.IsMatch(id);
+            var hsaIdPattern = new Regex("^\\s*([A-Za-z]{2,3})([0-9]{6,8}-{0,1}[0-9]{4})-([0-9A-Za-z]+)\\s*$");
+            return hsaIdPattern.IsMatch(id);
         }
     }
 }

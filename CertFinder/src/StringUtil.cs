@@ -11,7 +11,7 @@ namespace CertFinder
         /// </summary>
         public static string GetPart(this string csvKeyValueString, string part, int index)
         {
-            var ii = 0;
+            var matchIndex = 0;
 
             var kvPairList = csvKeyValueString.Split(',');
             foreach (var kvPair in kvPairList)
@@ -20,7 +20,7 @@ namespace CertFinder
                 // match "CNX=", because the '=' is included.
                 foreach (var keyValue in kvPair.Split('+').Where(s => s != null && s.Trim().StartsWith(part + "=")))
                 {
-                    if (index == ii++)
+                    if (index == matchIndex++)
                     {
                         return keyValue.Trim().Substring(part.Length + 1);
                     }
