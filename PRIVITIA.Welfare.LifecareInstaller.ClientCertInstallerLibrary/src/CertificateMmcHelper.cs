@@ -125,9 +125,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ClientCertInstallerLibrary
                 });
                 p.WaitForExit();
 
-                var output = p.ExitCode;
-
-                return new AppPoolResult() { AppPoolName = user, ErrorMsg = "", Success = output == 0 };
+                return new AppPoolResult() { AppPoolName = user, ErrorMsg = "", Success = p.ExitCode == 0 };
             }
             catch (Exception ex)
             {
