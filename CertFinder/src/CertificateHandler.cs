@@ -139,8 +139,7 @@ namespace CertFinder
         {
             // With no matching prefix, FirstOrDefault yields a default pair whose Key is null, so
             // the method returns false.
-            var type = SmartCardTypes.FirstOrDefault(i => issuer.StartsWith(i.Value)).Key;
-            return type;
+            return SmartCardTypes.FirstOrDefault(i => issuer.StartsWith(i.Value)).Key;
         }
 
         public bool GetSpecificAuthenticatedUserInfo(string serialNumber,  out string signCert)
