@@ -385,8 +385,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
         private string GetInstallTarget(IArtifact artifact)
         {
             var installDirectory = GetInstallDirectory(artifact.Type);
-            var installTarget = Path.Combine(installDirectory, artifact.Id);
-            return installTarget;
+            return Path.Combine(installDirectory, artifact.Id);
         }
 
         private static void DeleteOtherVersions(string versionToKeep, string buildDirectory)

@@ -31,38 +31,32 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
         public static MibPortInterval Map(OldMibPortInterval oldPortInterval)
         {
-            var portInterval = new MibPortInterval
+            return new MibPortInterval
             {
                 Name = oldPortInterval.Name,
                 Min = oldPortInterval.Min,
                 Max = oldPortInterval.Max
             };
-
-            return portInterval;
         }
 
         public static MibModule Map(OldMibModule oldModule)
         {
-            var module = new MibModule
+            return new MibModule
             {
                 Name = oldModule.Name ?? oldModule.NameAttribute,
                 Type = oldModule.Type ?? oldModule.TypeAttribute,
                 Filter = oldModule.Filter ?? oldModule.FilterAttribute,
                 PortListeners = oldModule.PortListeners.Select(Map).ToList()
             };
-
-            return module;
         }
 
         public static MibPortListener Map(OldMibPortListener oldPortListener)
         {
-            var portListener = new MibPortListener
+            return new MibPortListener
             {
                 Type = oldPortListener.Type,
                 Port = oldPortListener.Port
             };
-
-            return portListener;
         }
     }
 }

@@ -172,8 +172,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             try
             {
                 var certificate = X509Helper.GetCertificateByThumbprint(certificateThumbprint);
-                var hash = certificate.GetCertHash();
-                return hash;
+                return certificate.GetCertHash();
             }
             catch (System.Security.Cryptography.CryptographicException exception)
             {

@@ -48,8 +48,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
         /// <inheritdoc />
         public IEnumerable<ParameterItem> VerifyDependencies()
         {
-            var resultItemList = new List<ParameterItem>();
-            return resultItemList;
+            return new List<ParameterItem>();
         }
     }
 }
