@@ -61,12 +61,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Installers
 
         public IEnumerable<ParameterItem> VerifyDependencies()
         {
-            var _parameterItemList = new List<ParameterItem>();
+            var parameterItems = new List<ParameterItem>();
             var dependencyValidator = new KarDependencyValidator(InstallContext);
-            _parameterItemList.AddRange(dependencyValidator.CheckParameters(InstallationParameters.DomainNames));
-            _parameterItemList.AddRange(InstallActionHandler.VerifyDependencies());
+            parameterItems.AddRange(dependencyValidator.CheckParameters(InstallationParameters.DomainNames));
+            parameterItems.AddRange(InstallActionHandler.VerifyDependencies());
 
-            return _parameterItemList;
+            return parameterItems;
         }
 
         protected override string[] TsbFilterPrefix => new string[] { "KAR." };
