@@ -39,7 +39,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             {
                 RunProcess(_m3ServerDir, @"tss.exe",
                     string.Format(" -exclusive {0}", userName));
-                Wait(2100);
+                Wait(PRIVITIA.Welfare.Common.TSS.SecurityService.DefaultPort);
             }
         }
 

@@ -15,7 +15,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
 
         public TitanFacade(string address, string user, string password, string domain)
         {
-            _tssPort = 2100;
+            _tssPort = PRIVITIA.Welfare.Common.TSS.SecurityService.DefaultPort;
             _securityService = new PRIVITIA.Welfare.Common.TSS.SecurityService(address, TssPort, domain);
 
             try

@@ -39,7 +39,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 
             // TssServer defaults to localhost, and a new service connection is opened and disposed
             // for each domain.
-            using (var sec = new SecurityService(InstallationParameters.GetValue("TssServer", "localhost"), 2100, tssDomain))
+            using (var sec = new SecurityService(InstallationParameters.GetValue("TssServer", "localhost"), SecurityService.DefaultPort, tssDomain))
             {
                 try
                 {

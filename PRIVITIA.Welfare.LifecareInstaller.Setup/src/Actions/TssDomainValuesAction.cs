@@ -66,7 +66,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             : base(installContext)
         {
             _system = system;
-            _tssPort = 2100;
+            _tssPort = SecurityService.DefaultPort;
         }
 
         private int TssPort

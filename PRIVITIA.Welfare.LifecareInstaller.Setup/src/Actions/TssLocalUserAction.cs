@@ -73,7 +73,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             {
                 // Port 2100 is fixed here, and the server name comes from TssServer with an empty
                 // default.
-                using (var securityService = new SecurityService(InstallationParameters.GetValue("TssServer", string.Empty), 2100, domain))
+                using (var securityService = new SecurityService(InstallationParameters.GetValue("TssServer", string.Empty), SecurityService.DefaultPort, domain))
                 {
                     // Connect and ActivateRole are not caught here, so a failure in one domain
                     // ends the action before the remaining domains are handled.
