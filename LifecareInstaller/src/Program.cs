@@ -1,6 +1,6 @@
 /*
- * LifecareInstaller.exe, the setup program: 017's Control Center starts it from the install media
- * (with -reinstall or nothing), 031's WE.Deploy runs it unattended (-silent, -installationType,
+ * LifecareInstaller.exe, the setup program: the Control Center starts it from the install media
+ * (with -reinstall or nothing), WE.Deploy runs it unattended (-silent, -installationType,
  * -domain). It loads the installation parameters, builds the InstallContext with its prompts answered
  * on the console, runs the prerequisite steps (stopping on a failed one) and then MainInstaller.
  *
@@ -117,7 +117,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller
             }
             finally
             {
-                // 001's SysLog keeps the process alive with its dispatcher thread once anything was
+                // PRIVITIA.Welfare.Common's SysLog keeps the process alive with its dispatcher thread once anything was
                 // logged; StopLogging on a run that logged nothing would start that dispatcher.
                 if (sysLogUsed)
                     SysLogBase.StopLogging();

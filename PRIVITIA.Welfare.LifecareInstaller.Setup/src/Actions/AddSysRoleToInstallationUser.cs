@@ -13,7 +13,7 @@ using PRIVITIA.Welfare.LifecareInstaller.Setup.Interfaces;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
-    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // the TSS client, not Setup.SecurityService
 
     public class AddSysRoleToInstallationUser : BaseAction, IAction
     {

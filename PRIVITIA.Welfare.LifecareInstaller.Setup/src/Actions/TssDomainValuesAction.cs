@@ -31,7 +31,7 @@ using LogEventType = PRIVITIA.Welfare.LifecareInstaller.Common.Log.LogEventType;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
-    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // the TSS client, not Setup.SecurityService
 
     public class TssDomainValuesAction : BaseAction, IAction
     {

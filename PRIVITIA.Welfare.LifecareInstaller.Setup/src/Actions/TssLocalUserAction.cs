@@ -19,7 +19,7 @@ using OpenAttribute = PRIVITIA.Welfare.Common.TSS.Entities.OpenAttribute;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
 {
-    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // 011's TSS client, not Setup.SecurityService
+    using SecurityService = PRIVITIA.Welfare.Common.TSS.SecurityService; // the TSS client, not Setup.SecurityService
 
     public class TssLocalUserAction : BaseAction, IAction
     {
