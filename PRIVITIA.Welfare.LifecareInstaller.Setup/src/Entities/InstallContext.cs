@@ -313,8 +313,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Entities
                         ? InstallationParameters.GetValue("ArtifactoryUri", "")
                         : string.Empty;
 
-                    using (var m = manifestBuildInfo.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
-                        ManifestReader = _manifestReaderRepository.Load(m, artifactoryUri);
+                    using (var manifestStream = manifestBuildInfo.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
+                        ManifestReader = _manifestReaderRepository.Load(manifestStream, artifactoryUri);
                 }
                 catch (Exception ex)
                 {
