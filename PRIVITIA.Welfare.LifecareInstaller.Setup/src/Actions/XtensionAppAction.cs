@@ -79,12 +79,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
             var files = Directory.GetFiles(path, $"*.cmd.sample");
             foreach (var file in files)
             {
-                var variables = new List<string>();
+                var lines = new List<string>();
                 using (var stream = new Uri(file).Open(FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var sr = new StreamReader(stream);
                     while (sr.Peek() >= 0)
-                        variables.Add(sr.ReadLine());
+                        lines.Add(sr.ReadLine());
                 }
 
                 foreach (var domain in InstallationParameters.DomainNames)
@@ -96,9 +96,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Actions
                     var action = new VariableExpandAction(variable => environmentConfigRepository.GetVariable(variable));
                     using (StreamWriter sw = new StreamWriter(targetFile,false, Encoding.Default))
                     {
-                        foreach (var t in variables)
+                        foreach (var line in lines)
                         {
-                            sw.WriteLine(action.Expand(t));
+                            sw.WriteLine(action.Expand(line));
                         }
                     }
                 }
