@@ -50,10 +50,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Converters
         {
             // A non-DateTime or null value is replaced by MinValue, so the stored text is never
             // empty.
-            if (value is not DateTime strValue)
-                strValue = DateTime.MinValue;
+            if (value is not DateTime dateValue)
+                dateValue = DateTime.MinValue;
             // Only the date part is written, so any time of day set in the control is lost.
-            return strValue.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
+            return dateValue.ToString("yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo);
         }
     }
 }

@@ -50,11 +50,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui.Converters
         {
             // A non-DateTime or null value is replaced by MinValue, so the field always gets a
             // complete timestamp.
-            if (value is not DateTime strValue)
-                strValue = DateTime.MinValue;
+            if (value is not DateTime dateValue)
+                dateValue = DateTime.MinValue;
             
             // This form is one that the TryParse in Convert can read back.
-            return strValue.ToString("O"); // Returns an ISO 8601 representation of the DateTime e.g. "2009-06-15T13:45:30.0000000" into the <see cref="DefinitionType.Value"/> field.
+            return dateValue.ToString("O"); // Returns an ISO 8601 representation of the DateTime e.g. "2009-06-15T13:45:30.0000000" into the <see cref="DefinitionType.Value"/> field.
         }
     }
 }
