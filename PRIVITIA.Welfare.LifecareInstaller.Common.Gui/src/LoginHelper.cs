@@ -20,12 +20,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Gui
         public static void LoginTss(string nameServer, string domain, string adminUser, string adminPassword, string adminRole)
         {
             var tssLookup = new NameService(new List<TnsServerAddress> { new TnsServerAddress { Address = nameServer } }).Lookup("tss");
-            var tssRememberServer = tssLookup.FirstOrDefault();
-            if (tssRememberServer == null)
+            var tssServer = tssLookup.FirstOrDefault();
+            if (tssServer == null)
             {
                 throw new LoginException("LoginTss error, Nameservice lookup to tss failed.");
             }
-            using (var tss = new SecurityService(tssRememberServer.ServiceAddress.Host, tssRememberServer.ServiceAddress.Port, domain))
+            using (var tss = new SecurityService(tssServer.ServiceAddress.Host, tssServer.ServiceAddress.Port, domain))
             {
                 try
                 {
