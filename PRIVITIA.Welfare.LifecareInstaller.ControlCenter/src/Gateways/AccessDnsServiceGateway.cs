@@ -8,7 +8,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
 {
     class AccessDnsServiceGateway : IAccessDnsServiceGateway
     {
-        int i = 0;
+        int _itemIndex = 0;
         private readonly string _userId;
         private readonly IConfigurationReader2 _reader;
 
@@ -29,13 +29,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                 return Enumerable.Empty<AccessDnsService>();
             }
 
-            return _reader["Public.Address"].Select((item, index) => { i = index; return Map(item); }).Where(dns => dns != null);
+            return _reader["Public.Address"].Select((item, index) => { _itemIndex = index; return Map(item); }).Where(dns => dns != null);
         }
 
         private AccessDnsService Map(IConfigurationItem item)
         {
             var KeyPublicAdress = string.Format("Public.Address");
-            var KeyIdPSupport = string.Format("Common.Web.IDP.ValidRedirectHost.{0}", i);
+            var KeyIdPSupport = string.Format("Common.Web.IDP.ValidRedirectHost.{0}", _itemIndex);
             if (_reader.ContainsKey(KeyPublicAdress) || _reader.ContainsKey(KeyIdPSupport))
             {
                 string intranet;
@@ -45,7 +45,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                 string trustedIdP;
                 _reader.TryGetString(string.Format("{0}.Host", KeyIdPSupport), out trustedIdP);
 
-                i++;
+                _itemIndex++;
 
                 var descriptionParts = StripCountryFromName(item.Name).Split(new char[] { '_' }, 2);
 
