@@ -43,7 +43,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                 string role;
                 _reader.TryGetString(string.Format("{0}.Role", header, item.Name), out role);
                 
-                var firstFiveCharacterOfName = StripCountryFromName(item.Name).Split(new[] {'_'}, 2);
+                var nameParts = StripCountryFromName(item.Name).Split(new[] {'_'}, 2);
 
                 return new NetworkEnvironment
                 {
