@@ -10,7 +10,6 @@ using PRIVITIA.Welfare.LifecareInstaller.Common.Installer;
 using PRIVITIA.Welfare.LifecareInstaller.Common.OS;
 using WE.Deploy.DAL;
 using WE.Deploy.Gateways;
-using IsApplicationGateway = PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways.IisApplicationGateway;
 using PRIVITIA.Welfare.LifecareInstaller.Common.Log;
 
 namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
@@ -193,7 +192,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
             var reader = GetReader(ConfigurationManager.SystemDomain.DomainId);
             var writer = GetWriter(ConfigurationManager.SystemDomain.DomainId);
 
-            return new IsApplicationGateway(reader, writer);
+            return new IisApplicationGateway(reader, writer);
         }
         
         public IPackageGateway GetPackageGateway()
