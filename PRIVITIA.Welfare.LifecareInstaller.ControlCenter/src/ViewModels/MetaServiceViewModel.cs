@@ -27,7 +27,6 @@ using System.Windows.Media.Animation;
 using System.Xml;
 using Application = System.Windows.Application;
 using Clipboard = System.Windows.Clipboard;
-using CursorType = System.Windows.Input.Cursors;
 using Cursors = System.Windows.Input.Cursors;
 using TextDataFormat = System.Windows.TextDataFormat;
 
@@ -117,7 +116,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isGettingValues = value;
-                SetCursorType(value ? CursorType.Wait : null);
+                SetCursorType(value ? Cursors.Wait : null);
                 RaisePropertyChanged(nameof(IsGettingValues));
             }
         }
@@ -132,7 +131,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isPostingValues = value;
-                SetCursorType(value ? CursorType.Wait : null);
+                SetCursorType(value ? Cursors.Wait : null);
                 RaisePropertyChanged(nameof(IsPostingValues));
             }
         }
@@ -147,7 +146,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isInitialized = value;
-                SetCursorType(value ? null : CursorType.Wait);
+                SetCursorType(value ? null : Cursors.Wait);
                 RaisePropertyChanged(nameof(IsInitialized));
             }
         }
