@@ -329,7 +329,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             IsExporting = true;
             var timeStamp = DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss.ffff");
 
-            var domainsString = new List<string>();
+            var failedDomains = new List<string>();
             bool allSelected = DomainList.All(b => b.Value.Equals(true));
 
             List<string> systemDomainMeta = new List<string>();
@@ -338,26 +338,26 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
             if (allSelected)
             {
-                foreach (var el in SystemDomainList)
+                foreach (var domainId in SystemDomainList)
                 {
-                    if (el.Equals("*"))
+                    if (domainId.Equals("*"))
                     {
                         _request = GetRequest("en-GB");
 
                         try
                         {
-                            string metaKey;
+                            string metaScript;
                             string responseText;
 
-                            bool success = GetMetaKeys(el, out metaKey, out responseText);
+                            bool success = GetMetaKeys(domainId, out metaScript, out responseText);
                             if (!success)
                             {
-                                EventLog.WriteError("{0}", ResourceHandler.GetString("FailedToReadMetaValuesFromDomain", el, responseText));
-                                domainsString.Add(el);
+                                EventLog.WriteError("{0}", ResourceHandler.GetString("FailedToReadMetaValuesFromDomain", domainId, responseText));
+                                failedDomains.Add(domainId);
                                 continue;
                             }
 
-                            foreach (var meta in FilterMetaScript(metaKey))
+                            foreach (var meta in FilterMetaScript(metaScript))
                             {
                                 systemDomainMeta.Add(meta);
                             }
@@ -365,10 +365,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                         }
                         catch (Exception ex)
                         {
-                            EventLog.WriteError(ex, "{0}", ResourceHandler.GetString("FailedToExportMetaValuesFromDomain", el, ex.Message));
-                            domainsString.Add(el);
+                            EventLog.WriteError(ex, "{0}", ResourceHandler.GetString("FailedToExportMetaValuesFromDomain", domainId, ex.Message));
+                            failedDomains.Add(domainId);
                         }
-                        domainsChecked.Add(el);
+                        domainsChecked.Add(domainId);
 
                     }
 
@@ -377,9 +377,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
             if (DomainList.All(b => b.Value.Equals(false)) || DomainList.All(b => b.Value.Equals(true)))
             {
-                foreach (var el in SystemDomainList)
+                foreach (var domainId in SystemDomainList)
                 {
-                    if (!el.Equals("*"))
+                    if (!domainId.Equals("*"))
                     {
                         foreach (var culture in cultureList)
                         {
@@ -398,32 +398,32 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
                             try
                             {
-                                string metaKey;
+                                string metaScript;
                                 string responseText;
 
-                                bool success = GetMetaKeys(el, out metaKey, out responseText);
+                                bool success = GetMetaKeys(domainId, out metaScript, out responseText);
                                 if (!success)
                                 {
-                                    EventLog.WriteError("{0}", ResourceHandler.GetString("FailedToReadMetaValuesFromDomain", el, responseText));
-                                    domainsString.Add(el);
+                                    EventLog.WriteError("{0}", ResourceHandler.GetString("FailedToReadMetaValuesFromDomain", domainId, responseText));
+                                    failedDomains.Add(domainId);
 
                                     continue;
                                 }
 
-                                foreach (var meta in FilterMetaScript(metaKey))
+                                foreach (var meta in FilterMetaScript(metaScript))
                                 {
                                     systemDomainMeta.Add(meta);
                                 }
                             }
                             catch (Exception ex)
                             {
-                                EventLog.WriteError(ex, "{0}", ResourceHandler.GetString("FailedToExportMetaValuesFromDomain", el, ex.Message));
-                                domainsString.Add(el);
+                                EventLog.WriteError(ex, "{0}", ResourceHandler.GetString("FailedToExportMetaValuesFromDomain", domainId, ex.Message));
+                                failedDomains.Add(domainId);
                                 break;
                             }
 
                         }
-                        domainsChecked.Add(el);
+                        domainsChecked.Add(domainId);
 
                     }
                 }
@@ -439,10 +439,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 throw;
             }
 
-            if (domainsString.Any())
+            if (failedDomains.Any())
             {
-                var domains = (domainsString.Count == 1 ? "domain" : "domains") + " " + string.Join(", ", domainsString);
-                if (domainsString.Count > 1)
+                var domains = (failedDomains.Count == 1 ? "domain" : "domains") + " " + string.Join(", ", failedDomains);
+                if (failedDomains.Count > 1)
                 {
                     domains = ReplaceLastOccurrence(domains, ", ", " and ");
                 }
@@ -457,7 +457,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             IsExporting = false;
         }
 
-        bool GetMetaKeys(string domain, out string metaKey, out string responseText)
+        bool GetMetaKeys(string domain, out string metaScript, out string responseText)
         {
             _request.Domain = domain;
 
@@ -466,13 +466,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             {
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    metaKey = response.ReadToEnd();
+                    metaScript = response.ReadToEnd();
                     responseText = null;
                     return true;
                 }
                 else
                 {
-                    metaKey = null;
+                    metaScript = null;
                     responseText = response.StatusCode.ToString();
                     return false;
                 }
