@@ -398,21 +398,21 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             {
                 return string.Empty;
             }
-            string manifest;
+            string updateInfoUri;
             try
             {
                 var manifestUri = await artifactRepository.GetManifestUriAsync(version);
                 using (var stream = manifestUri.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    manifest = new ManifestRepository().Load(stream).GetManifest().UpdateInfoUri;
+                    updateInfoUri = new ManifestRepository().Load(stream).GetManifest().UpdateInfoUri;
                 }
 
-                if (string.IsNullOrEmpty(manifest))
+                if (string.IsNullOrEmpty(updateInfoUri))
                 {
                     return string.Empty;
                 }
 
-                return await GetUpdateInfoAsync(manifest);
+                return await GetUpdateInfoAsync(updateInfoUri);
             }
             catch (Exception ex)
             {
@@ -448,10 +448,10 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             var endPos = Math.Min(installLevel.Length, oldReleaseIdEndPos);
             var oldReleaseName = installLevel.Substring(0, endPos);
 
-            var installLevelToInt = VersionUtil.LevelToInt(version).ToString(CultureInfo.InvariantCulture);
-            var newReleaseIdEndPos = installLevelToInt.Length > 9 ? 7 : 6;
-            var endNewPos = Math.Min(installLevelToInt.Length, newReleaseIdEndPos);
-            var newReleaseName = installLevelToInt.Substring(0, endNewPos);
+            var newInstallLevel = VersionUtil.LevelToInt(version).ToString(CultureInfo.InvariantCulture);
+            var newReleaseIdEndPos = newInstallLevel.Length > 9 ? 7 : 6;
+            var endNewPos = Math.Min(newInstallLevel.Length, newReleaseIdEndPos);
+            var newReleaseName = newInstallLevel.Substring(0, endNewPos);
 
             return oldReleaseName.Equals(newReleaseName);
         }
@@ -522,9 +522,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         private async Task<ManifestReader> DownloadManifestAsync(IArtifactRepository artifactRepository, string version)
         {
             string basePath = InstallationDirectories.MediaDirectory;
-            var sourceDirectory = await artifactRepository.GetManifestUriAsync(version);
+            var manifestUri = await artifactRepository.GetManifestUriAsync(version);
 
-            using (var stream = sourceDirectory.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (var stream = manifestUri.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var manifestRepository = new ManifestRepository();
                 var manifestReader = manifestRepository.Load(stream);
