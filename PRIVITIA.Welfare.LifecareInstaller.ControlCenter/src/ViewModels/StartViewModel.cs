@@ -159,7 +159,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
         private void UpdateDomainList()
         {
-            var configurationManager = new ConfigurationManagerHelper(_metaService);
+            var configurationManagerHelper = new ConfigurationManagerHelper(_metaService);
             _domainList.Clear();
 
             _domainList.Add(new Domain()
@@ -169,15 +169,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 TssDomain = null
             });
 
-            foreach (var domain in configurationManager.Domains)
+            foreach (var domain in configurationManagerHelper.Domains)
             {
-                if (!string.IsNullOrEmpty(configurationManager.ReadString((domain.MetaDomain), "LifecareInstaller.Configuration.General.MetaDomain", false)))
+                if (!string.IsNullOrEmpty(configurationManagerHelper.ReadString((domain.MetaDomain), "LifecareInstaller.Configuration.General.MetaDomain", false)))
                 {
                     _domainList.Add(domain);
                 }
             }
 
-            SelectedDomain = configurationManager.Domains.Count() == 1 && _domainList.Count > 1 ? _domainList[1] : _domainList[0];
+            SelectedDomain = configurationManagerHelper.Domains.Count() == 1 && _domainList.Count > 1 ? _domainList[1] : _domainList[0];
         }
 
         public string Login
