@@ -75,7 +75,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 if (_isLoadingStatus != value)
                 {
                     _isLoadingStatus = value;
-                    SetCursorType(value ? Cursors.Wait : (Cursor) null);
+                    SetCursorType(value ? Cursors.Wait : null);
                     RaisePropertyChanged(nameof(IsLoadingStatus));
                 }
             }
@@ -89,7 +89,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 if (_isSavingStatus != value)
                 {
                     _isSavingStatus = value;
-                    SetCursorType(value ? Cursors.Wait : (Cursor) null);
+                    SetCursorType(value ? Cursors.Wait : null);
                     RaisePropertyChanged(nameof(IsSavingStatus));
                 }
             }

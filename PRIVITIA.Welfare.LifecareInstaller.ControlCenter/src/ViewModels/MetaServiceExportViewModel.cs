@@ -156,7 +156,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isLoading = value;
-                SetCursorType(value ? System.Windows.Input.Cursors.Wait : (System.Windows.Input.Cursor)null);
+                SetCursorType(value ? System.Windows.Input.Cursors.Wait : null);
                 RaisePropertyChanged("IsLoading");
             }
         }
@@ -170,7 +170,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             set
             {
                 _isExporting = value;
-                SetCursorType(value ? System.Windows.Input.Cursors.Wait : (System.Windows.Input.Cursor)null);
+                SetCursorType(value ? System.Windows.Input.Cursors.Wait : null);
                 RaisePropertyChanged("IsExporting");
             }
         }
