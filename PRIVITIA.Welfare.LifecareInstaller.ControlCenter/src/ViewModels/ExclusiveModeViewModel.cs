@@ -102,7 +102,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             try
             {
                 string exclusiveModeUser;
-                using (new MinimumWorkerTime(10000000L))
+                using (new MinimumWorkerTime(TimeSpan.TicksPerSecond))
                 {
                     exclusiveModeUser = Registry.TryReadRegistryKey(ExclusiveModeRegistrySubKey,
                                                                     ExclusiveModeRegistryKey);
@@ -142,7 +142,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
             IsSavingStatus = true;
             try
             {
-                using (new MinimumWorkerTime(10000000L))
+                using (new MinimumWorkerTime(TimeSpan.TicksPerSecond))
                 {
                     if (EnableExclusiveMode)
                     {

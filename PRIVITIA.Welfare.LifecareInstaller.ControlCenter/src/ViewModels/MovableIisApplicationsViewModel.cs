@@ -204,7 +204,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 var logPath = Path.Combine(InstallationDirectories.LogDirectory, $"iis_application_locations_{timeStamp}.csv");
                 SetExportingOngoingStatus();
 
-                using (IDisposable minimumWorkerTime = new MinimumWorkerTime(10000000)) // 1 second
+                using (IDisposable minimumWorkerTime = new MinimumWorkerTime(TimeSpan.TicksPerSecond)) // 1 second
                 {
                     var lines = new List<string> { "Name; Installed; Location;" };
                     lines.AddRange(_iisApplications.Select(a =>
@@ -267,7 +267,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
                 bool success = true;
                 string logPath = null;
 
-                using (IDisposable minimumWorkerTime = new MinimumWorkerTime(10000000)) // 1 second
+                using (IDisposable minimumWorkerTime = new MinimumWorkerTime(TimeSpan.TicksPerSecond)) // 1 second
                 {
                     var movedIisApplications = _iisApplications.Where(a => a.Location != IisApplicationLocation.NotApplicable).ToList();
                     ApplicationViewModel.GatewayFactory.GetIisApplicationGateway().SetOverrideRoles(movedIisApplications);

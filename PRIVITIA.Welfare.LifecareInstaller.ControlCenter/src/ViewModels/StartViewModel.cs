@@ -97,7 +97,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
             var notifications = new List<string>();
 
-            using (new MinimumWorkerTime(10000000))
+            using (new MinimumWorkerTime(TimeSpan.TicksPerSecond))
             {
                 try
                 {
