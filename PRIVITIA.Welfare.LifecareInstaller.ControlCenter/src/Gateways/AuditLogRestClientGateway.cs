@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
         public IEnumerable<AuditLogItem> Browse(AuditFilter auditFilter, int offset, int count, bool includeOptions, string domain)
         {
             var auditLogs = _restClient.BrowseAuditLogItems(auditFilter, offset, count);
-            var results = new List<AuditLogItem>()
+            return new List<AuditLogItem>()
             {
                 new AuditLogItem()
                 {
@@ -38,7 +38,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                     }
                 }
             };
-            return results;
         }
 
         public SearchInformationResult GetSearchInformation(string domain)

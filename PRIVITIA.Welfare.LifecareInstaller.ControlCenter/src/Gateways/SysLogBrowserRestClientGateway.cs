@@ -98,15 +98,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
 
             var criterias = _sysLogBrowser.GetSearchCriterias(domain);
 
-            var result = new SearchInformationResult
+            return new SearchInformationResult
                 {
                     Hosts = criterias.Hosts,
                     LogLevels = criterias.LogLevels,
                     Sources = criterias.Sources,
                     ApplicationKeys = criterias.ApplicationKeys
                 };
-
-            return result;
         }
 
         public IEnumerable<string> GetDomains()

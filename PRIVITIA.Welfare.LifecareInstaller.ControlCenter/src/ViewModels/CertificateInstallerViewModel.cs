@@ -296,8 +296,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
 
         public void SetAppDomainText()
         {
-            var s = string.Join("\n", _product.AppPoolList);
-            AppDomainText = s;
+            AppDomainText = string.Join("\n", _product.AppPoolList);
         }
         
         public ConcurrentObservableCollection<CertificateHolder> InstalledCertificateList

@@ -446,8 +446,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         {
             var timeStamp = DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss.ffff");
             var fileName = $"iis_applications_{timeStamp}";
-            var log = new Log(LogEventType.Information, InstallationDirectories.LogDirectory, fileName);
-            return log;
+            return new Log(LogEventType.Information, InstallationDirectories.LogDirectory, fileName);
         }
 
         private bool FilterIisApplications(object o)
