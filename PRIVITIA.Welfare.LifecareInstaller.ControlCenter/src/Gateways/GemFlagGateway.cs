@@ -61,7 +61,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.Gateways
                         foreach (var dataItem in flagsDescriptionDataItems)
                             descriptions[dataItem.Key] = dataItem.Value;
 
-                        foreach (var flag in from item1 in flags where item1.Value.Equals("-1") || item1.Value.Equals("1") || item1.Value.Equals("2") select item1)
+                        foreach (var flag in from entry in flags where entry.Value.Equals("-1") || entry.Value.Equals("1") || entry.Value.Equals("2") select entry)
                         {
                             var id = flag.Key;
                             var description = descriptions.ContainsKey(flag.Key) ? descriptions[flag.Key] : string.Empty;
