@@ -75,16 +75,16 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
             {
                 string value;
 
-                var v = VersionString;
+                var versionString = VersionString;
 
                 string address;
                 switch (_subSystem)
                 {
                     case SubSystem.Welfare:
-                        address = "mak://common_messagegateway_welfare/" + v + "/MessageGateway.svc";
+                        address = "mak://common_messagegateway_welfare/" + versionString + "/MessageGateway.svc";
                         break;
                     case SubSystem.Education:
-                        address = "mak://common_messagegateway_education/" + v + "/MessageGateway.svc";
+                        address = "mak://common_messagegateway_education/" + versionString + "/MessageGateway.svc";
                         break;
                     default:
                         throw new ConfigurationException(string.Format("Invalid cloud enum {0}", _subSystem));
@@ -97,7 +97,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                     value = uri.ToString();
                 else
                 {
-                    address = "mak://common_messagegateway_private" + "/" + v + "/MessageGateway.svc";
+                    address = "mak://common_messagegateway_private" + "/" + versionString + "/MessageGateway.svc";
                     value = configurationReader2.ReadUri(address).ToString();
                 }
 

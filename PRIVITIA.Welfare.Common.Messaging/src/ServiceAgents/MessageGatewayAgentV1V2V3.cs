@@ -75,7 +75,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
                 try
                 {
-                    var locationMessage = new MessageGateway.Contracts.V1.DataContracts.Message
+                    var messageData = new MessageGateway.Contracts.V1.DataContracts.Message
                     {
                         Type = message.Type,
                         Recipients = message.Recipients,
@@ -89,7 +89,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                         ? _executionContext.DomainId
                         : _executionContext.CurrentDomain.CloudDomainId;
 
-                    messageId = channel.SendMessage(domainValue, source, locationMessage);
+                    messageId = channel.SendMessage(domainValue, source, messageData);
                 }
                 catch (FaultException<MessageGateway.Contracts.V1.FaultContracts.MessageServiceFault> e)
                 {
@@ -137,7 +137,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
                 try
                 {
-                    var locationMessage = new MessageGateway.Contracts.V1.DataContracts.Message
+                    var messageData = new MessageGateway.Contracts.V1.DataContracts.Message
                     {
                         Type = message.Type,
                         Recipients = message.Recipients,
@@ -151,7 +151,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                         ? _executionContext.DomainId
                         : _executionContext.CurrentDomain.CloudDomainId;
 
-                    return await channel.SendMessageAsync(domainValue, source, locationMessage).ConfigureAwait(false);
+                    return await channel.SendMessageAsync(domainValue, source, messageData).ConfigureAwait(false);
                 }
                 catch (FaultException<MessageGateway.Contracts.V1.FaultContracts.MessageServiceFault> e)
                 {
@@ -273,7 +273,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
                 try
                 {
-                    var locationMessage = new MessageGateway.Contracts.V1.DataContracts.Message
+                    var messageData = new MessageGateway.Contracts.V1.DataContracts.Message
                     {
                         Type = message.Type,
                         Recipients = message.Recipients,
@@ -287,7 +287,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                         ? _executionContext.DomainId
                         : _executionContext.CurrentDomain.CloudDomainId;
 
-                    messageId = channel.SendMessage(domainValue, source, locationMessage);
+                    messageId = channel.SendMessage(domainValue, source, messageData);
                 }
                 catch (FaultException<MessageGateway.Contracts.V1.FaultContracts.MessageServiceFault> e)
                 {
@@ -335,7 +335,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 
                 try
                 {
-                    var locationMessage = new MessageGateway.Contracts.V1.DataContracts.Message
+                    var messageData = new MessageGateway.Contracts.V1.DataContracts.Message
                     {
                         Type = message.Type,
                         Recipients = message.Recipients,
@@ -349,7 +349,7 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
                         ? _executionContext.DomainId
                         : _executionContext.CurrentDomain.CloudDomainId;
 
-                    return await channel.SendMessageAsync(domainValue, source, locationMessage).ConfigureAwait(false);
+                    return await channel.SendMessageAsync(domainValue, source, messageData).ConfigureAwait(false);
                 }
                 catch (FaultException<MessageGateway.Contracts.V1.FaultContracts.MessageServiceFault> e)
                 {
