@@ -220,9 +220,8 @@ namespace PRIVITIA.Welfare.Common.Messaging.ServiceAgents
 				        ? _executionContext.DomainId
 				        : _executionContext.CurrentDomain.CloudDomainId;
 
-			        var responseMessage = await client.SendMessageAsync(serviceDomain, source, serviceMessage)
+			        return await client.SendMessageAsync(serviceDomain, source, serviceMessage)
 				        .ConfigureAwait(false);
-			        return responseMessage;
 		        }
 		        catch (FaultException<MessageServiceFault> ex)
 		        {
