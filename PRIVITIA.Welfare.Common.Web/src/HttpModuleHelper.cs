@@ -31,9 +31,9 @@ namespace PRIVITIA.Welfare.Common.Web {
         }
 
         public bool TryGetCacheValue<T>(string key, out T value) {
-            var r = Cache[key];
-            if (r != null) {
-                value = (T)r;
+            var cachedValue = Cache[key];
+            if (cachedValue != null) {
+                value = (T)cachedValue;
                 return true;
             }
             else {

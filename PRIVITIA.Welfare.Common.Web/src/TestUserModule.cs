@@ -111,14 +111,14 @@ namespace PRIVITIA.Welfare.Common.Web
         {
             get
             {
-                string temp = ConfigurationManager.AppSettings["MetaServiceUri"];
+                string metaServiceUri = ConfigurationManager.AppSettings["MetaServiceUri"];
 
-                if (string.IsNullOrEmpty(temp))
+                if (string.IsNullOrEmpty(metaServiceUri))
                 {
                     return null;
                 }
 
-                return temp;
+                return metaServiceUri;
             }
         }
 

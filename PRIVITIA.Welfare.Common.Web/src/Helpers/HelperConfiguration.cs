@@ -23,9 +23,9 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
             {
                 var runtimeContext = SecurityRuntimeContext.GetCurrent();
 
-                var value = string.Format("Common.Web.RuntimeContext.{0}.ClientCertificateHeader", runtimeContext);
+                var key = string.Format("Common.Web.RuntimeContext.{0}.ClientCertificateHeader", runtimeContext);
                 string result;
-                _reader.TryGetString(value, out result);
+                _reader.TryGetString(key, out result);
 
                 if (!string.IsNullOrEmpty(result))
                 {
@@ -42,9 +42,9 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
             {
                 var runtimeContext = SecurityRuntimeContext.GetCurrent();
 
-                var value = string.Format("Common.Web.RuntimeContext.{0}.UrlDecodeClientCertificate", runtimeContext);
+                var key = string.Format("Common.Web.RuntimeContext.{0}.UrlDecodeClientCertificate", runtimeContext);
                 bool result;
-                return _reader.TryGetBool(value, out result) && result;
+                return _reader.TryGetBool(key, out result) && result;
             }
         }
 

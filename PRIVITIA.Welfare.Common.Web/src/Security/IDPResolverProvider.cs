@@ -13,8 +13,8 @@ namespace PRIVITIA.Welfare.Common.Web.Security
         /// </summary>
         public Token ResolveArtifact(string artifact, string domain)
         {
-            ArtifactService accessLogs = new ArtifactService(domain);
-            return accessLogs.ResolveArtifact(artifact);
+            ArtifactService artifactService = new ArtifactService(domain);
+            return artifactService.ResolveArtifact(artifact);
         }
 
     }
