@@ -27,9 +27,9 @@ namespace PRIVITIA.Welfare.Common.Web
         {
             string serviceUri = string.Empty;
 
-            var httpContext = sender as HttpApplication;
+            var application = sender as HttpApplication;
 
-            if (!httpContext.Request.Url.AbsoluteUri.ToLower().EndsWith("asmx".ToLower()))
+            if (!application.Request.Url.AbsoluteUri.ToLower().EndsWith("asmx".ToLower()))
             {
                 return;
             }
@@ -46,15 +46,15 @@ namespace PRIVITIA.Welfare.Common.Web
 
             if (serviceUri.Length == 0)
             {
-                if (httpContext.Request.RawUrl.IndexOf("SysLogWS.asmx") != -1)
+                if (application.Request.RawUrl.IndexOf("SysLogWS.asmx") != -1)
                 {
                     serviceUri = reader.ReadString("Common.Services.SysLog.SysLogServiceUri");
                 }
-                else if (httpContext.Request.RawUrl.IndexOf("SysLogAdministrationWS.asmx") != -1)
+                else if (application.Request.RawUrl.IndexOf("SysLogAdministrationWS.asmx") != -1)
                 {
                     serviceUri = reader.ReadString("Common.Services.SysLog.SysLogAdminServiceUri");
                 }
-                else if ((httpContext.Request.RawUrl.IndexOf("providerws.asmx") != -1))
+                else if ((application.Request.RawUrl.IndexOf("providerws.asmx") != -1))
                 {
                     serviceUri = ConfigrationManager.MetaServiceUri.ToString() + "/providerws.asmx";
                 }
@@ -66,11 +66,11 @@ namespace PRIVITIA.Welfare.Common.Web
 
             HttpWebResponse responseForward = null;
             var pathForward = serviceUri;
-            var result = this.WebServiceRedirect(httpContext, pathForward, out responseForward);
-            httpContext.Response.ContentEncoding = Encoding.UTF8;
-            httpContext.Response.ContentType = responseForward.ContentType;
-            httpContext.Response.Write(result);
-            httpContext.Response.End();
+            var result = this.WebServiceRedirect(application, pathForward, out responseForward);
+            application.Response.ContentEncoding = Encoding.UTF8;
+            application.Response.ContentType = responseForward.ContentType;
+            application.Response.Write(result);
+            application.Response.End();
         }
 
         private string WebServiceRedirect(HttpApplication context, string url, out HttpWebResponse newResponse)

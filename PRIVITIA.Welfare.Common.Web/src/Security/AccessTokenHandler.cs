@@ -149,8 +149,8 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 
 		private string GetApplicationRequiredScope()
 		{
-			string settingCommonName = $"{ConfigurationManager.ApplicationKey}.IDP.Token.RequiredScope";
-			ConfigurationReader.TryGetString(settingCommonName, out string value);
+			string settingApplicationName = $"{ConfigurationManager.ApplicationKey}.IDP.Token.RequiredScope";
+			ConfigurationReader.TryGetString(settingApplicationName, out string value);
 
 			return value;
 		}

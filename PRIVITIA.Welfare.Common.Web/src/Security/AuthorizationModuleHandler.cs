@@ -108,7 +108,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
                 throw new CommonException("No ConfigurationManager set up", log.ReportError("No ConfigurationManager set up"));
             }
 
-            List<RoleProvider> listOfRuris = new List<RoleProvider>();
+            List<RoleProvider> roleProviders = new List<RoleProvider>();
 
             RoleProviderConfiguration roleProviderConfiguration = new RoleProviderConfiguration();
             foreach (ConfigurationDomain baseConfigurationDomain in ConfigurationManager.ListDomains())
@@ -118,14 +118,14 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 
                 foreach (RoleProvider roleProvider in roleProviderConfiguration.RoleProviderList)
                 {
-                    if (!listOfRuris.Exists(delegate(RoleProvider item) { return item.Uri.Equals(roleProvider.Uri) && item.Active.Equals(roleProvider.Active); }))
+                    if (!roleProviders.Exists(delegate(RoleProvider item) { return item.Uri.Equals(roleProvider.Uri) && item.Active.Equals(roleProvider.Active); }))
                     {
-                        listOfRuris.Add(roleProvider);
+                        roleProviders.Add(roleProvider);
                     }
                 }
             }
 
-            return listOfRuris;
+            return roleProviders;
         }
 
         private void PerformDiagnosticsRoleProvider(List<RoleProvider> providerUris, ref DiagnosticsResult result)
@@ -135,7 +135,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security
             DiagnosticStep step = new DiagnosticStep("AuthorizationModule");
             step.Description = "Reading Authorization Providers from MetaService";
             result.Steps.Add(step);
-            string noRuleProviderActive = string.Empty;
+            string failureMessage = string.Empty;
 
             if (providerUris.Count == 0)
             {
@@ -182,19 +182,19 @@ namespace PRIVITIA.Welfare.Common.Web.Security
 
                 catch (Exception ex)
                 {
-                    noRuleProviderActive = "Role provider " + providerUri.ToString() + " failed with " + ex.Message;
-                    logResult.AppendLine(noRuleProviderActive);
+                    failureMessage = "Role provider " + providerUri.ToString() + " failed with " + ex.Message;
+                    logResult.AppendLine(failureMessage);
                     success = false;
-                    result.StatusText = noRuleProviderActive;
+                    result.StatusText = failureMessage;
                 }
             }
 
             if (logResult.ToString().IndexOf("IsActive:", StringComparison.InvariantCultureIgnoreCase) != -1 && logResult.ToString().IndexOf("IsActive: True", StringComparison.InvariantCultureIgnoreCase) == -1)
             {
-                noRuleProviderActive = "No Role Provider is activated";
+                failureMessage = "No Role Provider is activated";
                 success = false;
-                logResult.AppendLine(Environment.NewLine + Environment.NewLine + noRuleProviderActive);
-                result.StatusText = noRuleProviderActive;
+                logResult.AppendLine(Environment.NewLine + Environment.NewLine + failureMessage);
+                result.StatusText = failureMessage;
             }
 
             step.Messages.Add(logResult.ToString());
@@ -474,19 +474,19 @@ namespace PRIVITIA.Welfare.Common.Web.Security
                 throw new CommonException("No ConfigurationManager set up", log.ReportError("No ConfigurationManager set up"));
             }
 
-            List<RoleProvider> listOfRuris = new List<RoleProvider>();
+            List<RoleProvider> roleProviders = new List<RoleProvider>();
 
             ConfigurationSerializer serializer = new ConfigurationSerializer(typeof(RoleProviderConfiguration), ConfigurationManager.GetDomain(m_helper.Domain));
             RoleProviderConfiguration roleProviderConfiguration = (RoleProviderConfiguration)serializer.Deserialize(m_helper.ApplicationKey + ".Authorization");
 
-            listOfRuris = roleProviderConfiguration.RoleProviderList;
+            roleProviders = roleProviderConfiguration.RoleProviderList;
 
-            if (listOfRuris.Count <1)
+            if (roleProviders.Count <1)
             {
                 SecurityLog log = new SecurityLog(m_helper.ApplicationKey + "/" + m_helper.CurrentModule, m_helper.SafeDomain);
                 log.ReportInformation("No Role Providers are active.");
             }
-            return listOfRuris;
+            return roleProviders;
         }
 
         private string[] CallAssemblyProvider(string uriString, Dictionary<string, string> properties)

@@ -106,7 +106,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
             DiagnosticStep step = new DiagnosticStep("IdentityPortalModule");
             step.Description = "IdentityPortal URI";
             result.Steps.Add(step);
-            bool pass = false;
+            bool failed = false;
 
             step.Messages.Add("Reading Identity portal URI from MetaService");
             foreach (ConfigurationDomain domain in ConfigurationManager.ListDomains()) {
@@ -115,10 +115,10 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
                     step.Messages.Add("[" + domain.DomainId + "] Identity portal URI=" + reader.ReadString(m_helper.ApplicationKey + ".IDP.Uri"));
                 } else {
                     step.Messages.Add("[" + domain.DomainId + "] No Identity poratal URI specified");
-                    pass = true;
+                    failed = true;
                 }
             }
-            step.Succeeded = !pass;
+            step.Succeeded = !failed;
         }
 
         public List<string> PerformResolverUri(ref DiagnosticsResult result) {
@@ -126,7 +126,7 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
             DiagnosticStep step = new DiagnosticStep("IdentityPortalModule");
             step.Description = "Resolver URI";
             result.Steps.Add(step);
-            bool pass = false;
+            bool failed = false;
 
             step.Messages.Add("Reading Resolver URI from MetaService");
             foreach (ConfigurationDomain domain in ConfigurationManager.ListDomains()) {
@@ -148,10 +148,10 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
                     }
                 } else {
                     step.Messages.Add("[" + domain.DomainId + "] No Identity Provider specified");
-                    pass = true;
+                    failed = true;
                 }
             }
-            step.Succeeded = !pass;
+            step.Succeeded = !failed;
             return resolverURIs;
         }
 
