@@ -60,7 +60,7 @@ namespace PRIVITIA.Welfare.Common.Web
             if (configReader.ContainsKey(ApplicationKey + ".HttpModules")) {
                 foreach (ConfigurationItem configKey in configReader[ApplicationKey + ".HttpModules"]) {
                     if (configKey["IsEnabled"].GetBool()) {
-                        result.Add((IHttpModule)TypeInstanciator<IHttpModule>.CreateInstance(configKey["Type"].GetString()));
+                        result.Add(TypeInstanciator<IHttpModule>.CreateInstance(configKey["Type"].GetString()));
                     }
                 }
             }

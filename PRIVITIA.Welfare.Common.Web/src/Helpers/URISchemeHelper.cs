@@ -9,7 +9,7 @@ namespace PRIVITIA.Welfare.Common.Web.Helpers
         private const string SchemeDivider = "://";
         private readonly HelperConfiguration _configuration;
 
-        public URISchemeHelper() : this((IConfigurationReader2)ConfigurationManager.SystemDomain.GetReader())
+        public URISchemeHelper() : this(ConfigurationManager.SystemDomain.GetReader())
         {
         }
 
