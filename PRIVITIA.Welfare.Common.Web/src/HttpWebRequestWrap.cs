@@ -230,8 +230,7 @@ namespace PRIVITIA.Welfare.Common.Web
         {
             try
             {
-                var response = new HttpWebResponseWrap((HttpWebResponse) _request.GetResponse());
-                return response;
+                return new HttpWebResponseWrap((HttpWebResponse) _request.GetResponse());
             }
             catch (WebException webException)
             {

@@ -65,8 +65,7 @@ namespace PRIVITIA.Welfare.Common.Web
             }
 
             HttpWebResponse responseForward = null;
-            var pathForward = serviceUri;
-            var result = this.WebServiceRedirect(application, pathForward, out responseForward);
+            var result = this.WebServiceRedirect(application, serviceUri, out responseForward);
             application.Response.ContentEncoding = Encoding.UTF8;
             application.Response.ContentType = responseForward.ContentType;
             application.Response.Write(result);

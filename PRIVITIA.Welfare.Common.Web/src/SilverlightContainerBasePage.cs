@@ -139,9 +139,7 @@ namespace PRIVITIA.Welfare.Common.Web
 
         private int RefreshTimeOut()
         {
-            int miliseconds = 600000; // 10 min
-
-            return miliseconds;
+            return 600000; // 10 min
         }
 
 

@@ -494,14 +494,11 @@ namespace PRIVITIA.Welfare.Common.Web.Security
             IRoleProvider provider;
 
             Uri providerUri = new Uri(uriString);
-            string[] returnValue = null;
 
             provider = Factory<IRoleProvider>.Create(providerUri); 
             SecurityLog log = new SecurityLog(m_helper.ApplicationKey + "/" + m_helper.CurrentModule, m_helper.SafeDomain);
             log.ReportInformation("Calling Provider " + provider + " with URI " + providerUri);
-            returnValue = provider.GetRoles(properties);
-            
-            return returnValue;
+            return provider.GetRoles(properties);
         }
 
         private List<string> LoadFromAuthorizationProvider(List<RoleProvider> providerUris)

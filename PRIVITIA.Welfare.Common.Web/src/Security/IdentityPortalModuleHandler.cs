@@ -59,10 +59,8 @@ namespace PRIVITIA.Welfare.Common.Web.Security {
         /// </summary>
         private Uri ResolverUri {
             get {
-                Uri uri = null;
                 AddressReader reader = (AddressReader)ConfigurationManager.GetReader(this.m_helper.Domain);
-                uri = reader.Read(m_helper.ApplicationKey + ".IDP.ResolverUri");
-                return uri;
+                return reader.Read(m_helper.ApplicationKey + ".IDP.ResolverUri");
             }
         }
 
