@@ -89,7 +89,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
 
         public System.Collections.Generic.List<string> UserRoles
         {
-            get { return (System.Collections.Generic.List<string>)m_userRoles; }
+            get { return m_userRoles; }
             set { m_userRoles = value; }
         }
     }

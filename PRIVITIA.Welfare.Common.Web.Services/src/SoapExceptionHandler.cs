@@ -45,7 +45,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services
                 PRIVITIA.Welfare.Common.EntityException customException = (PRIVITIA.Welfare.Common.EntityException)e;
 
                 XmlNode exceptionCode = detailDoc.CreateNode(XmlNodeType.Element, "ExceptionCode", SoapException.DetailElementName.Namespace);
-                exceptionCode.InnerText = ((PRIVITIA.Welfare.Common.CommonException)customException).ErrorId.ToString();
+                exceptionCode.InnerText = customException.ErrorId.ToString();
                 detailNode.AppendChild(exceptionCode);
 
                 new PRIVITIA.Welfare.Common.Diagnostics.SysLog("SoapExceptionHandler", context).ReportInformation(e.Message, e);
