@@ -280,8 +280,6 @@ namespace PRIVITIA.Welfare.Common.Web.Services
         [MethodImpl(MethodImplOptions.Synchronized)]
         private static List<XmlNode> GetXmlNodesWithName(List<XmlNode> nodes, string name)
         {
-            List<XmlNode> foundNodes = new List<XmlNode>();
-
             return nodes.FindAll(delegate(XmlNode node)
             {
                 if (node.Name == name) return true;

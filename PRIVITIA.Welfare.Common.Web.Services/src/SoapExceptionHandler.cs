@@ -50,17 +50,13 @@ namespace PRIVITIA.Welfare.Common.Web.Services
 
                 new PRIVITIA.Welfare.Common.Diagnostics.SysLog("SoapExceptionHandler", context).ReportInformation(e.Message, e);
 
-                SoapException soapException = new SoapException(e.Message, SoapException.ClientFaultCode, HttpContext.Current.Request.Url.AbsoluteUri, detailNode);
-
-                throw soapException;
+                throw new SoapException(e.Message, SoapException.ClientFaultCode, HttpContext.Current.Request.Url.AbsoluteUri, detailNode);
             }
             else
             {
                 new PRIVITIA.Welfare.Common.Diagnostics.SysLog("SoapExceptionHandler", context).ReportError(e.Message, e);
 
-                SoapException soapException = new SoapException(e.Message, SoapException.ServerFaultCode, HttpContext.Current.Request.Url.AbsoluteUri, detailNode);
-
-                throw soapException;
+                throw new SoapException(e.Message, SoapException.ServerFaultCode, HttpContext.Current.Request.Url.AbsoluteUri, detailNode);
             }
         }
     }
