@@ -107,9 +107,9 @@ namespace PRIVITIA.Welfare.Common.Web
         {
             const DateTimeStyles styles = DateTimeStyles.AdjustToUniversal;
             var format = "yyyyMMddHHmmss";
-            var dt = entry.PrivitiaWsbChannelSignatureTimestamp;
+            var signatureTimestamp = entry.PrivitiaWsbChannelSignatureTimestamp;
             DateTime time;
-            if (string.IsNullOrEmpty(dt) || !DateTime.TryParseExact(dt, format, DateTimeFormatInfo.InvariantInfo, styles, out time))
+            if (string.IsNullOrEmpty(signatureTimestamp) || !DateTime.TryParseExact(signatureTimestamp, format, DateTimeFormatInfo.InvariantInfo, styles, out time))
                 time = utcNow;
             var timeTaken = (int) (utcNow - entry.Created).TotalMilliseconds;
             return string.Format("{0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10}",
