@@ -173,9 +173,9 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             var readMethod = clientType.GetMethod(method);
             var parameterInfos = readMethod.GetParameters();
             var headerInfo = CreateSyncRequestHeaderInfo();
-            var requestMethod = CreateRequestMethod(parameterInfos[1], identifier);
-            object responseMethod = null;
-            object[] param = { headerInfo, requestMethod, responseMethod };
+            var request = CreateRequest(parameterInfos[1], identifier);
+            object response = null;
+            object[] param = { headerInfo, request, response };
             var inputType = clientType;
             
             var methodCall = inputType.GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, new [] {parameterInfos[0].ParameterType, parameterInfos[1].ParameterType, parameterInfos[2].ParameterType }, null);
@@ -185,7 +185,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             return param[2];
         }
 
-        private object CreateRequestMethod(ParameterInfo parameterInfo, string identifier)
+        private object CreateRequest(ParameterInfo parameterInfo, string identifier)
         {
             var parameterType = parameterInfo.ParameterType;
             var result = Activator.CreateInstance(parameterType);
@@ -201,10 +201,10 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
                 propName = "personSourcedId";
                 property = parameterType.GetProperty(propName);
             }
-            var propertyType = Activator.CreateInstance(property.PropertyType);
+            var propertyValue = Activator.CreateInstance(property.PropertyType);
             var identifierPropery = property.PropertyType.GetProperty("identifier");
-            identifierPropery.SetValue(propertyType, identifier, null);
-            parameterType.GetProperty(propName).SetValue(result, propertyType, null);
+            identifierPropery.SetValue(propertyValue, identifier, null);
+            parameterType.GetProperty(propName).SetValue(result, propertyValue, null);
             return result;
         }
 
@@ -394,9 +394,9 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             {
                 result.Add(new MembershipExtWrapper(membership, "ALL"));
             }
-            foreach (var persons in resp.Persons)
+            foreach (var person in resp.Persons)
             {
-                result.Add(new PersonExtWrapper(persons, "ALL"));
+                result.Add(new PersonExtWrapper(person, "ALL"));
             }
             foreach (var group in resp.Groups)
             {
