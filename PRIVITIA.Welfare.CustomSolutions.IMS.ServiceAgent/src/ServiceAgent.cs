@@ -131,8 +131,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
         protected EndpointAddress CreateEndpointAddress(String type)
         {
             var url = _imsUrl + "PRIVITIA.Welfare.CustomSolutions.Integration.IISHost/V1/IMSBasicService.svc/" + type + "?DomainId=" + _domainId;                        
-            var endpoint = new EndpointAddress(url);
-            return endpoint;
+            return new EndpointAddress(url);
         }
         protected string CreateEcomWebGetUrl(bool all, bool objects, DateTime searchDateFrom, DateTime searchDateTo, IMSBasicService.readOptions primarySchoolReadOptions, IMSBasicService.readOptions secondarySchoolReadOptions, IMSBasicService.readOptions adultEducationReadOptions, IMSBasicService.unitFilter unitFilter)
         {
@@ -176,11 +175,10 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             var request = CreateRequest(parameterInfos[1], identifier);
             object response = null;
             object[] param = { headerInfo, request, response };
-            var inputType = clientType;
             
-            var methodCall = inputType.GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, new [] {parameterInfos[0].ParameterType, parameterInfos[1].ParameterType, parameterInfos[2].ParameterType }, null);
+            var methodCall = clientType.GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, new [] {parameterInfos[0].ParameterType, parameterInfos[1].ParameterType, parameterInfos[2].ParameterType }, null);
            
-            var result = methodCall.Invoke(client, param);
+            methodCall.Invoke(client, param);
 
             return param[2];
         }
@@ -383,8 +381,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             req.UnitFilter = unitFilter;
             req.syncRequestHeaderInfo = new IMSBasicService.syncRequestHeaderInfo();
     
-            var resp = ExtClient.extReadAllObjects(req);
-            return resp;
+            return ExtClient.extReadAllObjects(req);
         }
         public List<ExtWrapper> ReadAllObjects(DateTime searchDate, IMSBasicService.readOptions primarySchoolReadOptions, IMSBasicService.readOptions secondarySchoolReadOptions, IMSBasicService.readOptions adultEducationReadOptions, IMSBasicService.unitFilter unitFilter)
         {
