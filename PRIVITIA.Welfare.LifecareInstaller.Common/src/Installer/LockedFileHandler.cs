@@ -62,20 +62,20 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
 		private void KillKnownPotentialLockingProcesses(string lockedFilePath)
 		{
-			foreach (Process render in Process.GetProcesses())
+			foreach (Process process in Process.GetProcesses())
 			{
-				int id = render.Id;
-				string str = render.ProcessName + ".exe";
-				if (ProcessKnownAndKillable(lockedFilePath, str))
+				int id = process.Id;
+				string processFileName = process.ProcessName + ".exe";
+				if (ProcessKnownAndKillable(lockedFilePath, processFileName))
 				{
 					try
 					{
-						render.Kill();
-						_log.TraceMsg(LogEventType.Verbose, "Killed process {0} ({1})", id, str);
+						process.Kill();
+						_log.TraceMsg(LogEventType.Verbose, "Killed process {0} ({1})", id, processFileName);
 					}
 					catch (Exception ex)
 					{
-						_log.TraceMsg(LogEventType.Verbose, ex, "Can't kill process {0} ({1})", id, str);
+						_log.TraceMsg(LogEventType.Verbose, ex, "Can't kill process {0} ({1})", id, processFileName);
 					}
 				}
 			}
