@@ -177,12 +177,12 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       if (includeCallStack)
         exceptionTxt = exceptionTxt + "\r\n" + indent + "StackTrace:\r\n" + e.StackTrace;
 
-      for (Exception ik = e.InnerException; ik != null; ik = ik.InnerException)
+      for (Exception inner = e.InnerException; inner != null; inner = inner.InnerException)
       {
         indent += "  ";
-        exceptionTxt = exceptionTxt + "\r\n\r\n" + indent + ik.GetType().Name + ": " + ik.Message;
+        exceptionTxt = exceptionTxt + "\r\n\r\n" + indent + inner.GetType().Name + ": " + inner.Message;
         if (includeCallStack)
-          exceptionTxt = exceptionTxt + "\r\n" + indent + "StackTrace:\r\n" + ik.StackTrace;
+          exceptionTxt = exceptionTxt + "\r\n" + indent + "StackTrace:\r\n" + inner.StackTrace;
       }
 
       return exceptionTxt;
