@@ -517,13 +517,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
 		public void EnableDomain(string domainId, bool enable)
 		{
-			XmlNodeList customerNodes =
+			XmlNodeList domainNodes =
 				  _xmlDoc.SelectNodes("/parameters/domains/domain[@name='" + domainId + "']");
-			if (customerNodes != null && customerNodes.Count > 0)
+			if (domainNodes != null && domainNodes.Count > 0)
 			{
 
 
-				XmlNode domain = customerNodes[0];
+				XmlNode domain = domainNodes[0];
 				if (domain != null)
 				{
 					XmlAttribute enabled = domain.Attributes["enabled"];
@@ -887,9 +887,9 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 				return;
 
 			XmlNode rolesNode;
-			var hostsNodes = _xmlDoc.GetElementsByTagName("roles");
+			var rolesNodes = _xmlDoc.GetElementsByTagName("roles");
 
-			if (hostsNodes.Count == 0)
+			if (rolesNodes.Count == 0)
 			{
 				var parameters = _xmlDoc.GetElementsByTagName("parameters");
 				rolesNode = _xmlDoc.CreateElement("roles");
@@ -897,15 +897,15 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 			}
 			else
 			{
-				rolesNode = hostsNodes[0];
+				rolesNode = rolesNodes[0];
 			}
 
 			XmlAttribute nameAttribute = _xmlDoc.CreateAttribute("name");
 			nameAttribute.Value = serverRole.ToString();
 
-			XmlElement host = _xmlDoc.CreateElement("role");
-			host.Attributes.Append(nameAttribute);
-			rolesNode.AppendChild(host);
+			XmlElement role = _xmlDoc.CreateElement("role");
+			role.Attributes.Append(nameAttribute);
+			rolesNode.AppendChild(role);
 		}
 
 		private XmlElement CreateParameterNode(string key, string value)
