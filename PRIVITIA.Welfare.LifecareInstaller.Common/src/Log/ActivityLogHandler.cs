@@ -11,13 +11,13 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
   {
     private readonly ISqlConnectionManager _sqlConnectionManager;
     private const int CommandTimeout = 120; //Seconds
-    private readonly string _logInformation;
+    private readonly string _logName;
 
     public ActivityLogHandler(ISqlConnectionManager sqlConnectionManager, string LogName, string exportSeparator, Action<int, int> onExportStatusChange = null) 
       : base (onExportStatusChange, exportSeparator)
     {
       _sqlConnectionManager = sqlConnectionManager;
-      _logInformation = LogName;
+      _logName = LogName;
     }
 
     protected override string Domain
@@ -27,7 +27,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
 
     protected override string LogName
     {
-      get { return _logInformation; }
+      get { return _logName; }
     }
 
     protected override string GetFirstMonth(string lastMonth)
