@@ -234,7 +234,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
                 var publicAddressCoreBase = installationParameters.GetPublicAddressHost("CoreBase", null);
                 var publicAddressVelletecBase = installationParameters.GetPublicAddressHost("VelletecServicesBase", null);
                 var defaultHostname = publicAddressCoreBase ?? publicAddressVelletecBase ?? string.Empty;
-                var useCoreMeta = bool.TryParse(installationParameters.GetValue("UseCoreMeta", "false"), out bool m_useCorMeta) && m_useCorMeta;
+                var useCoreMeta = bool.TryParse(installationParameters.GetValue("UseCoreMeta", "false"), out bool useCoreMetaValue) && useCoreMetaValue;
                 defaultMetaServiceUri = useCoreMeta ? $"{webProtocol}://{defaultHostname}:23610/WE.Platform.MetaService/" : $"{webProtocol}://{defaultHostname}:23610/";
             }
             return installationParameters.GetValue("MetaServiceUri", defaultMetaServiceUri);
