@@ -317,7 +317,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 			var encryptedPassword = new TitanCryptString();
             encryptedPassword.Decrypt(GetValue("RabbitMqWelfarePassword", "") ?? string.Empty);
 
-			var rabbitMqConfiguration = new RabbitMqConfiguration()
+			return new RabbitMqConfiguration()
 			{
 				HostName = GetValue("RabbitMqHostName", "mak://ApplicationBase"),
 				UseTls = Convert.ToBoolean(GetValue("RabbitMqUseTls", "False")),
@@ -325,8 +325,6 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 				WelfareUserName = GetValue("RabbitMqWelfareUserName", "lifecare"),
 				WelfarePassword = encryptedPassword.ToString()
 			};
-
-			return rabbitMqConfiguration;
 		}
 
 		public void AddRabbitMqConfiguration(RabbitMqConfiguration rabbitMqConfiguration)

@@ -157,9 +157,7 @@ public IEnumerable<string> GetOverrideRoles(string packageName)
 
     if (!string.IsNullOrEmpty(rolesString))
     {
-        var roles = rolesString.Split(',');
-
-        return roles;
+        return rolesString.Split(',');
     }
     else
     {

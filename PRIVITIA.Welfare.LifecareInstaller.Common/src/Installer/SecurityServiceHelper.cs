@@ -112,12 +112,10 @@ private static TnsServerAddress GetTssServerWithPort(string serverAddress)
         serverAddress += ":2100"; //That's the default port for TSS
     }
 
-    var tnsServerAddress = new TnsServerAddress
+    return new TnsServerAddress
     {
         Address = serverAddress
     };
-
-    return tnsServerAddress;
 }
 }
 }

@@ -42,7 +42,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     {
       DateTime dtMonth = DateTime.ParseExact(lastMonth, "yyyyMM", null);
       dtMonth = dtMonth.AddMonths(1);
-      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
+      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
       this.EnsureOpen();
       List<Dictionary<string, object>> result;
@@ -65,7 +65,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
 
       DateTime dtMonth = DateTime.ParseExact(month, "yyyyMM", null);
       dtMonth = dtMonth.AddMonths(1);
-      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
+      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
       this.Open();
       List<Dictionary<string, object>> result;
@@ -84,7 +84,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     {
       DateTime dtMonth = DateTime.ParseExact(month, "yyyyMM", null);
       dtMonth = dtMonth.AddMonths(1);
-      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff").ToString();
+      var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
       this.Open();
       try

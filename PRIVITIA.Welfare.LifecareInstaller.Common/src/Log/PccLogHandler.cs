@@ -56,9 +56,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       this.Open();
       try
       {
-        var result =
+        return
         _sqlConnectionManager.ExecuteReader(@"SELECT * FROM " + _logInformation.Database + "." + _logInformation.Schema + "." + _logInformation.LogTable + " WHERE DATUM LIKE '" + month + "%' ORDER BY DATUM, KLOCKSLAG;", CommandTimeout).ToList();
-        return result;
       }
       finally
       {
