@@ -109,7 +109,7 @@ private static TnsServerAddress GetTssServerWithPort(string serverAddress)
 {
     if (!serverAddress.Contains(":"))
     {
-        serverAddress += ":2100"; //That's the default port for TSS
+        serverAddress += ":" + SecurityService.DefaultPort; //That's the default port for TSS
     }
 
     return new TnsServerAddress
