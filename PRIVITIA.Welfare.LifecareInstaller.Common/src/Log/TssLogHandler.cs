@@ -45,7 +45,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     {
         try
         {
-          var items = _securityService.GetLogItems(month).Cast<PRIVITIA.Welfare.Common.TSS.Entities.LogItem>().Select(logItem => new Dictionary<string, object>
+          var items = _securityService.GetLogItems(month).Select(logItem => new Dictionary<string, object>
           {
               { "USER", logItem.User },
               { "ROLE", logItem.Role },
