@@ -89,8 +89,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         public void AClosedConnectionIsRefused()
         {
             var sqlConnection = Database(new List<Dictionary<string, object>>());
-            var x = Assert.ThrowsExactly<Exception>(() => new ActivityLogHandler(sqlConnection.Object, "ActivityLog", ";").Export("202403", Path.GetTempPath(), false));
-            Assert.AreEqual("sql connection is not open!", x.Message);
+            var exception = Assert.ThrowsExactly<Exception>(() => new ActivityLogHandler(sqlConnection.Object, "ActivityLog", ";").Export("202403", Path.GetTempPath(), false));
+            Assert.AreEqual("sql connection is not open!", exception.Message);
         }
     }
 }

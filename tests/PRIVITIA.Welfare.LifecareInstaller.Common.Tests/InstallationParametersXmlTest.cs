@@ -79,8 +79,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         public void AFileThatCannotBeReadIsReported()
         {
             var missing = Path.Combine(Path.GetTempPath(), "params-missing", "installationparameters.xml");
-            var x = Assert.ThrowsExactly<Exception>(() => new InstallationParametersXml(new Uri(missing)));
-            StringAssert.StartsWith(x.Message, "Couldn't load parameters from");
+            var exception = Assert.ThrowsExactly<Exception>(() => new InstallationParametersXml(new Uri(missing)));
+            StringAssert.StartsWith(exception.Message, "Couldn't load parameters from");
         }
 
         [TestMethod]

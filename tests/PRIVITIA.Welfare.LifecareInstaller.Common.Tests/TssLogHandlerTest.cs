@@ -71,8 +71,8 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         {
             using (var service = Connect())
             {
-                var x = Assert.ThrowsExactly<Exception>(() => new TssLogHandler(service, ";").Export("2024-01", Path.GetTempPath(), false));
-                Assert.AreEqual("Invalid lastMonth variable (yyyyMM)", x.Message);
+                var exception = Assert.ThrowsExactly<Exception>(() => new TssLogHandler(service, ";").Export("2024-01", Path.GetTempPath(), false));
+                Assert.AreEqual("Invalid lastMonth variable (yyyyMM)", exception.Message);
             }
         }
     }
