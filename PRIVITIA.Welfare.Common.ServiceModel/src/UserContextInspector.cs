@@ -16,17 +16,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 		}
 		public object AfterReceiveRequest(ref System.ServiceModel.Channels.Message request, System.ServiceModel.IClientChannel channel, System.ServiceModel.InstanceContext instanceContext)
 		{
-			int num = request.Headers.FindHeader("UserContext", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
-			if (num == -1)
+			int userContextHeaderIndex = request.Headers.FindHeader("UserContext", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
+			if (userContextHeaderIndex == -1)
 			{
 				return null;
 			}
-			PRIVITIA.Welfare.Common.ServiceModel.V1.UserContextData header = request.Headers.GetHeader<PRIVITIA.Welfare.Common.ServiceModel.V1.UserContextData>(num);
+			PRIVITIA.Welfare.Common.ServiceModel.V1.UserContextData header = request.Headers.GetHeader<PRIVITIA.Welfare.Common.ServiceModel.V1.UserContextData>(userContextHeaderIndex);
 			if (header == null)
 			{
 				return null;
 			}
-			request.Headers.UnderstoodHeaders.Add(request.Headers[num]);
+			request.Headers.UnderstoodHeaders.Add(request.Headers[userContextHeaderIndex]);
 			var explicitDomainId = string.Empty;
 			var messageDomainId = header.DomainId;
 			var httpRequestProperty = OperationContext.Current.IncomingMessageProperties[System.ServiceModel.Channels.HttpRequestMessageProperty.Name] as System.ServiceModel.Channels.HttpRequestMessageProperty;
@@ -53,15 +53,15 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 			System.Globalization.CultureInfo defaultCulture = PRIVITIA.Welfare.Common.Configuration.ConfigurationManager.GetDomain(domain.DomainId).DefaultCulture;
 			System.Globalization.CultureInfo uICulture = new System.Globalization.CultureInfo(header.UICulture);
 			System.Security.Principal.IPrincipal principal = null;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> properties = new Dictionary<string, string>();
 			if (!string.IsNullOrEmpty(header.Artifact))
 			{
 				ArtifactService artifactService = new ArtifactService(domain.DomainId);
 				Token token = artifactService.ResolveArtifact(header.Artifact);
-				dictionary = token.Properties;
-				if (!dictionary.ContainsKey("Common.Welfare.IdentityKey"))
+				properties = token.Properties;
+				if (!properties.ContainsKey("Common.Welfare.IdentityKey"))
 				{
-					dictionary["Common.Welfare.IdentityKey"] = token.IdentityKey;
+					properties["Common.Welfare.IdentityKey"] = token.IdentityKey;
 				}
 				principal = new PRIVITIA.Welfare.Common.ServiceModel.Security.Principal(token);
 			}
@@ -76,15 +76,15 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 			}
 			if (!string.IsNullOrEmpty(header.ApplicationSessionId))
 			{
-				dictionary["ApplicationSessionId"] = header.ApplicationSessionId;
+				properties["ApplicationSessionId"] = header.ApplicationSessionId;
 			}
-			int num2 = request.Headers.FindHeader("CiceronSecurityRole", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
-			if (num2 != -1)
+			int securityRoleHeaderIndex = request.Headers.FindHeader("CiceronSecurityRole", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
+			if (securityRoleHeaderIndex != -1)
 			{
-				string header2 = request.Headers.GetHeader<string>(num2);
-				dictionary["CiceronSecurityRole"] = header2;
+				string securityRole = request.Headers.GetHeader<string>(securityRoleHeaderIndex);
+				properties["CiceronSecurityRole"] = securityRole;
 			}
-			ExecutionContext executionContext = new ExecutionContext(domain, principal, defaultCulture, uICulture, string.Empty, string.Empty, dictionary);
+			ExecutionContext executionContext = new ExecutionContext(domain, principal, defaultCulture, uICulture, string.Empty, string.Empty, properties);
 			CurrentOperation currentOperation = new CurrentOperation(executionContext);
 			System.Threading.Thread.CurrentThread.CurrentCulture = defaultCulture;
 			System.Threading.Thread.CurrentThread.CurrentUICulture = uICulture;
