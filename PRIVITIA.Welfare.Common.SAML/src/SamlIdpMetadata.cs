@@ -306,13 +306,13 @@ namespace PRIVITIA.Welfare.Common.SAML
 			// Takes the text of the first X509Certificate under KeyInfo/X509Data, and its base64
 			// bytes become the certificate. Missing or blank text returns null, so the caller
 			// skips that descriptor.
-			var str = node.SelectSingleNode("ds:KeyInfo/ds:X509Data/ds:X509Certificate", _nsMgr)?.FirstChild?.Value;
-			if (string.IsNullOrWhiteSpace(str))
+			var certificateText = node.SelectSingleNode("ds:KeyInfo/ds:X509Data/ds:X509Certificate", _nsMgr)?.FirstChild?.Value;
+			if (string.IsNullOrWhiteSpace(certificateText))
 			{
 				return null;
 			}
 
-			byte[] data = Convert.FromBase64String(str);
+			byte[] data = Convert.FromBase64String(certificateText);
 			return new X509Certificate2(data);
 		}
 
@@ -324,18 +324,18 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleSignOnService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST")
 					{
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 					throw new Exception("HTTP-POST Service Uri is missing.");
-				return str;
+				return location;
 			}
 		}
 
@@ -343,18 +343,18 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleSignOnService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-Redirect")
 					{
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 					throw new Exception("HTTP-Redirect Service Uri is missing.");
-				return str;
+				return location;
 			}
 		}
 
@@ -362,21 +362,21 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleLogoutService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST")
 					{
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 				{
 					throw new Exception("HTTP-POST Service Uri is missing.");
 				}
-				return str;
+				return location;
 			}
 		}
 
@@ -384,21 +384,21 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleLogoutService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-Redirect")
 					{
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 				{
 					throw new Exception("HTTP-Redirect Service Uri is missing.");
 				}
-				return str;
+				return location;
 			}
 		}
 
@@ -411,24 +411,24 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleLogoutService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST")
 					{
 						if (node.Attributes["ResponseLocation"] != null)
-							str = node.Attributes["ResponseLocation"].Value;
-						if (!string.IsNullOrWhiteSpace(str))
+							location = node.Attributes["ResponseLocation"].Value;
+						if (!string.IsNullOrWhiteSpace(location))
 							break;
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 				{
 					throw new Exception("HTTP-POST Service Uri is missing.");
 				}
-				return str;
+				return location;
 			}
 		}
 
@@ -436,24 +436,24 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			get
 			{
-				string str = null;
+				string location = null;
 				foreach (XmlNode node in IdpSsoDescriptor.SelectNodes("md:SingleLogoutService", _nsMgr))
 				{
 					if (node.Attributes["Binding"].Value == "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-Redirect")
 					{
 						if (node.Attributes["ResponseLocation"] != null)
-							str = node.Attributes["ResponseLocation"].Value;
-						if (!string.IsNullOrWhiteSpace(str))
+							location = node.Attributes["ResponseLocation"].Value;
+						if (!string.IsNullOrWhiteSpace(location))
 							break;
-						str = node.Attributes["Location"].Value;
+						location = node.Attributes["Location"].Value;
 						break;
 					}
 				}
-				if (string.IsNullOrEmpty(str))
+				if (string.IsNullOrEmpty(location))
 				{
 					throw new Exception("HTTP-Redirect Service Uri is missing.");
 				}
-				return str;
+				return location;
 			}
 		}
 
