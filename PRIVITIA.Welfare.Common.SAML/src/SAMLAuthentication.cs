@@ -32,7 +32,7 @@ namespace PRIVITIA.Welfare.Common.SAML
         private readonly ISysLogBase _log;
         private readonly IFeatureControl _featureControl;
         private readonly ICache2 _cache;
-        private readonly IConfigurationReader2 _cr;
+        private readonly IConfigurationReader2 _configurationReader;
         private readonly ICrypto _crypto;
 
         private ISamlIdpMetadata _idPMetadata;
@@ -64,7 +64,7 @@ namespace PRIVITIA.Welfare.Common.SAML
             _idPMetadata = idPMetadata;
             _featureControl = featureControl ?? new FeatureControlImpl();
             _cache = cache;
-            _cr = cr;
+            _configurationReader = cr;
             _crypto = crypto;
         }
 
@@ -93,7 +93,7 @@ namespace PRIVITIA.Welfare.Common.SAML
             securityLog.ReportDebug("SAMLAuthentication.Execute called domain=" + domain + " actor=" + actor + ", federationprofile=" + federationProfile + ", HttpMethod=" + context.Request.HttpMethod);
             userInfo = new Dictionary<string, string>();
 
-            var configuration = _cr ?? ConfigurationManager.GetReader(metaDomain);
+            var configuration = _configurationReader ?? ConfigurationManager.GetReader(metaDomain);
 
             if (context.Request.HttpMethod == "GET")
             {
@@ -375,7 +375,7 @@ namespace PRIVITIA.Welfare.Common.SAML
             return domainList.Any(d => d.Id == domain || d.Id == Configuration.ConfigurationManager.SystemDomainId);
         }
 
-        private string GetLoa(IConfigurationReader2 cr, string domain, string actor, string federationProfileStr, SamlAuthnResponse samlResponse)
+        private string GetLoa(IConfigurationReader2 configuration, string domain, string actor, string federationProfileStr, SamlAuthnResponse samlResponse)
         {
             var profile = SamlConfigurationHelper.GetFederationProfile(domain, federationProfileStr);
             var method = profile.SamlIdpMetadataConfig.SamlAuthenticationMethodList.FirstOrDefault(am => am.Key == samlResponse.AuthnContextClassRef.MetaKeyValue);
@@ -627,7 +627,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 
                     cache.Set(cacheKey, requestInfo, TimeSpan.FromMinutes(5));
 
-                    var m = new Dictionary<string, string>
+                    var endLogoutParameters = new Dictionary<string, string>
                     {
                         {"idpmethod", "saml"},
                         {"idpendlogout", "true"}, //indicates final logout response to IDP
@@ -639,23 +639,23 @@ namespace PRIVITIA.Welfare.Common.SAML
                         {
                             "idptarget",
                             schema.ReplaceSchemeIfNeccesaryV2(requestUrl
-                                .RemoveAndAddParameterToUrl(new[] {"SAMLRequest", "Signature", "SigAlg"}, m), headers)
+                                .RemoveAndAddParameterToUrl(new[] {"SAMLRequest", "Signature", "SigAlg"}, endLogoutParameters), headers)
                         },
                         {"idplogoutstatus", "success"},
                         {"domain", domain}
                     };
 
-                    var r = schema.ReplaceSchemeIfNeccesaryV2(requestUrl
+                    var logoutUrl = schema.ReplaceSchemeIfNeccesaryV2(requestUrl
                         .RemoveAndAddParameterToUrlAndAlterPage("Logout.aspx", new[] {"SAMLRequest", "Signature", "SigAlg"},
                             query), headers);
 
-                    Redirect(context, r);
+                    Redirect(context, logoutUrl);
                 }
                 else if (qs["SAMLResponse"] != null)
                 {
                     securityLog.ReportDebug("Logout: Logout Response from SAML IDP (GET)");
 
-                    string lcm = null;
+                    string idpTarget = null;
                     try
                     {
                         var samlResponseString = qs["SAMLResponse"];
@@ -665,9 +665,9 @@ namespace PRIVITIA.Welfare.Common.SAML
                         // can happen by calling logout.aspx
                         if (qs["RelayState"] != null)
                         {
-                            var q = new QueryStrings(ResolveRelayState(metaDomain, qs["RelayState"],
+                            var relayStateQuery = new QueryStrings(ResolveRelayState(metaDomain, qs["RelayState"],
                                 samlLogoutResponse.InResponseTo));
-                            lcm = ((QueryString)q)["idptarget"];
+                            idpTarget = ((QueryString)relayStateQuery)["idptarget"];
                         }
                     }
                     catch (Exception ex)
@@ -679,9 +679,9 @@ namespace PRIVITIA.Welfare.Common.SAML
                     // return to final logout.aspx that finishes logout by calling UpdateLogoutInfo
                     // and clears session, cache, and cookies
                     string redirectTarget = "logout.aspx?idplogoutstatus=success";
-                    if (!string.IsNullOrEmpty(lcm))
+                    if (!string.IsNullOrEmpty(idpTarget))
                     {
-                        redirectTarget += "&idptarget=" + Uri.EscapeDataString(lcm);
+                        redirectTarget += "&idptarget=" + Uri.EscapeDataString(idpTarget);
                     }
 
                     var learnMoreReturnUrl =
@@ -760,7 +760,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 
                     var samlResponseString = context.Request.Form["SAMLResponse"];
 
-                    string lcm = null;
+                    string idpTarget = null;
                     try
                     {
                         var samlLogoutResponse = new SamlLogoutResponse(null, _idPMetadata, samlResponseString, false);
@@ -768,10 +768,10 @@ namespace PRIVITIA.Welfare.Common.SAML
                         // can happen by calling logout.aspx
                         if (context.Request.Form["RelayState"] != null)
                         {
-                            var q = new QueryStrings(ResolveRelayState(metaDomain, context.Request.Form["RelayState"],
+                            var relayStateQuery = new QueryStrings(ResolveRelayState(metaDomain, context.Request.Form["RelayState"],
                                 samlLogoutResponse.InResponseTo));
 
-                            lcm = ((QueryString)q)["idptarget"];
+                            idpTarget = ((QueryString)relayStateQuery)["idptarget"];
                         }
                     }
                     catch (Exception ex)
@@ -783,9 +783,9 @@ namespace PRIVITIA.Welfare.Common.SAML
                     // return to final logout.aspx that finishes logout by calling UpdateLogoutInfo
                     // and clears session, cache, and cookies
                     string redirectTarget = "logout.aspx?idplogoutstatus=success";
-                    if (!string.IsNullOrEmpty(lcm))
+                    if (!string.IsNullOrEmpty(idpTarget))
                     {
-                        redirectTarget += "&idptarget=" + Uri.EscapeDataString(lcm);
+                        redirectTarget += "&idptarget=" + Uri.EscapeDataString(idpTarget);
                     }
 
                     var learnMoreReturnUrl =
@@ -826,7 +826,7 @@ namespace PRIVITIA.Welfare.Common.SAML
                         { "LogoffInfoKey", cacheKey },
                     };
 
-                    var query2 = new QueryStrings
+                    var logoutQuery = new QueryStrings
                     {
                         {
                             "idptarget",
@@ -838,11 +838,11 @@ namespace PRIVITIA.Welfare.Common.SAML
                         { "domain", domain },
                     };
 
-                    var r = schema.ReplaceSchemeIfNeccesaryV2(
-                        requestUrl.MakeAbsoluteUriAsUri("Logout.aspx" + query2),
+                    var logoutUrl = schema.ReplaceSchemeIfNeccesaryV2(
+                        requestUrl.MakeAbsoluteUriAsUri("Logout.aspx" + logoutQuery),
                         headers);
 
-                    Redirect(context, r);
+                    Redirect(context, logoutUrl);
                 }
             }
         }
@@ -850,10 +850,10 @@ namespace PRIVITIA.Welfare.Common.SAML
         private static string GetRedirectUrlWithoutDoingSamlResponse(QueryString qs, URISchemeHelper schema, Uri requestUrl, NameValueCollection requestHeaders)
         {
             string redirectTarget = "logout.aspx?idplogoutstatus=disabled";
-            var lcm = qs["idptarget"];
-            if (!string.IsNullOrEmpty(lcm))
+            var idpTarget = qs["idptarget"];
+            if (!string.IsNullOrEmpty(idpTarget))
             {
-                redirectTarget += "&idptarget=" + Uri.EscapeDataString(lcm);
+                redirectTarget += "&idptarget=" + Uri.EscapeDataString(idpTarget);
             }
             return schema.ReplaceSchemeIfNeccesaryV2(requestUrl.MakeAbsoluteUriAsUri(redirectTarget),
                     requestHeaders);
@@ -912,9 +912,9 @@ namespace PRIVITIA.Welfare.Common.SAML
             return string.IsNullOrEmpty(entityId);
         }
 
-        private static string FindEntityId(string qs, SamlSpMetadataConfig samlSpMetadataConfig)
+        private static string FindEntityId(string entityIdFromQuery, SamlSpMetadataConfig samlSpMetadataConfig)
         {
-            return string.IsNullOrWhiteSpace(samlSpMetadataConfig.DiscoveryShortcut) ? qs : samlSpMetadataConfig.DiscoveryShortcut;
+            return string.IsNullOrWhiteSpace(samlSpMetadataConfig.DiscoveryShortcut) ? entityIdFromQuery : samlSpMetadataConfig.DiscoveryShortcut;
         }
 
         private static bool IsFederationActivated(SamlSpMetadataConfig samlSpMetadataConfig)
@@ -961,14 +961,14 @@ namespace PRIVITIA.Welfare.Common.SAML
             attributes.Add("NameIdSPNameQualifier", samlAssertion.NameId?.SPNameQualifier);
             attributes.Add("SAMLSessionIndex", samlAssertion.SessionIndex);
 
-            foreach (var v in SamlConfigurationHelper.GetAllOptionalAttributesForFederationProfile(configuration, metaDomain, samlAssertion, federationProfileStr))
+            foreach (var attribute in SamlConfigurationHelper.GetAllOptionalAttributesForFederationProfile(configuration, metaDomain, samlAssertion, federationProfileStr))
             {
-                attributes.Add(v.Key, v.Value);
+                attributes.Add(attribute.Key, attribute.Value);
             }
 
-            if (samlAssertion.TryGetAuthenticationType(out var temp))
+            if (samlAssertion.TryGetAuthenticationType(out var authenticationType))
             {
-                attributes.Add("ExternalAuthenticationMethod", temp);
+                attributes.Add("ExternalAuthenticationMethod", authenticationType);
             }
 
             return attributes;
@@ -1037,12 +1037,12 @@ namespace PRIVITIA.Welfare.Common.SAML
             using (var memoryStream = new MemoryStream())
             {
                 xmlSerializer.Serialize(memoryStream, value);
-                var d = new XmlDocument { PreserveWhitespace = false };
+                var document = new XmlDocument { PreserveWhitespace = false };
 
                 // Force UTF8-encoding. Normal deserialization methodes (XmlDocument.Load etc.) will default to UTF16 if not declared in the document itself
                 // and our signing logic doesn't take UTF16 into consideration, causing invalid signatures
-                d.LoadXml(Encoding.UTF8.GetString(memoryStream.ToArray()));
-                return d;
+                document.LoadXml(Encoding.UTF8.GetString(memoryStream.ToArray()));
+                return document;
             }
         }
 
