@@ -326,8 +326,8 @@ namespace PRIVITIA.Welfare.Common.SAML
             var futureTime = now + TimeSpan.FromHours(1);
             if (rsp.IssueInstant > futureTime)
             {
-                string cid = $@"IssueInstant: {rsp.IssueInstant}, Now: {_context.DateTime.Now}.";
-                var exceptionId = log.ReportWarning("Invalid IssueInstant in SAML response.", cid);
+                string content = $@"IssueInstant: {rsp.IssueInstant}, Now: {_context.DateTime.Now}.";
+                var exceptionId = log.ReportWarning("Invalid IssueInstant in SAML response.", content);
                 throw new CommonException("Invalid IssueInstant in SAML response.", exceptionId);
             }
 
@@ -344,8 +344,8 @@ namespace PRIVITIA.Welfare.Common.SAML
                         log.ReportDebug($"Checking SAML Assertion NotBeforeSpecified Condition: {conditions.NotBefore}, Now: {nowUTC}");
                         if (conditions.NotBefore > nowUTC)
                         {
-                            string cid = $"NotBefore: {conditions.NotBefore}, Now: {nowUTC} (UTC).";
-                            var exceptionId = log.ReportWarning("Current time is before assertion NotBefore in SAML response.", cid);
+                            string content = $"NotBefore: {conditions.NotBefore}, Now: {nowUTC} (UTC).";
+                            var exceptionId = log.ReportWarning("Current time is before assertion NotBefore in SAML response.", content);
                             throw new DateBeforeConditionException(exceptionId);
                         }
                     }
@@ -356,8 +356,8 @@ namespace PRIVITIA.Welfare.Common.SAML
                         log.ReportDebug($"Checking SAML Assertion NotOnOrAfter Condition: {conditions.NotOnOrAfter}, Now: {nowUTC}");
                         if (conditions.NotOnOrAfter <= nowUTC)
                         {
-                            string cid = $"NotOnOrAfter: {conditions.NotOnOrAfter}, Now: {nowUTC} (UTC).";
-                            var exceptionId = log.ReportWarning("Current time is on or after assertion NotOnOrAfter in SAML response.", cid);
+                            string content = $"NotOnOrAfter: {conditions.NotOnOrAfter}, Now: {nowUTC} (UTC).";
+                            var exceptionId = log.ReportWarning("Current time is on or after assertion NotOnOrAfter in SAML response.", content);
                             throw new DateOnOrAfterConditionException(exceptionId);
                         }
                     }
@@ -370,9 +370,9 @@ namespace PRIVITIA.Welfare.Common.SAML
 
             if (cache.Get(rsp.ID) != null)
             {
-                string cid = $@"IssueInstant: {rsp.IssueInstant}, Now: {_context.DateTime.UtcNow} (UTC), Id: {rsp.ID}.";
+                string content = $@"IssueInstant: {rsp.IssueInstant}, Now: {_context.DateTime.UtcNow} (UTC), Id: {rsp.ID}.";
 
-                var exceptionId = log.ReportWarning("Replay verification failed.", cid);
+                var exceptionId = log.ReportWarning("Replay verification failed.", content);
                 throw new RequestReplayException("Replay verification failed.", exceptionId);
             }
 
