@@ -66,11 +66,9 @@ namespace PRIVITIA.Welfare.Common.SAML
                 return false;
             }
 
-            var resultEqual = SamlSpMetadataConfig.Equals(other.SamlSpMetadataConfig)
+            return SamlSpMetadataConfig.Equals(other.SamlSpMetadataConfig)
                            && SamlIdpMetadataConfig.Equals(other.SamlIdpMetadataConfig)
                            && SamlUserResponseAttributes.Equals(other.SamlUserResponseAttributes);
-
-            return resultEqual;
         }
 
         /// <summary>

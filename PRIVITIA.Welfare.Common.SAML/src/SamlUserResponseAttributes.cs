@@ -27,9 +27,7 @@ namespace PRIVITIA.Welfare.Common.SAML
             var serializer = new ConfigurationSerializer2(ConfigurationManager.Instance, domainId);
             configurationManager = configurationManager ?? ConfigurationManager.Instance;
             var reader = configurationManager.GetReader(domainId, (CultureInfo)null);
-            var samlSpecialConfig = SamlConfigurationHelper.GetFederationProfile(domainId, federationProfile).SamlUserResponseAttributes;
-
-            return samlSpecialConfig;
+            return SamlConfigurationHelper.GetFederationProfile(domainId, federationProfile).SamlUserResponseAttributes;
         }
 
         public override bool Equals(object obj)

@@ -237,8 +237,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 if (!match.Success)
                     return string.Empty;
 
-                var identityString = match.Groups[3].Value;
-                return identityString;
+                return match.Groups[3].Value;
             }
         }
 

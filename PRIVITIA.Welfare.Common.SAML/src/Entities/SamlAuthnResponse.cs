@@ -181,8 +181,7 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
 
         private static IEnumerable<XNode> RetrieveAssertions(XNode node)
         {
-            var assertions = node.XPathSelectElements("//saml:Assertion", SamlResponseNamespaceResolver);
-            return assertions;
+            return node.XPathSelectElements("//saml:Assertion", SamlResponseNamespaceResolver);
         }
 
         private void VerifyCertificateAndSignature(XNode doc, XNode signatureElement)
@@ -283,8 +282,7 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
 
         private static XElement RetrieveSignature(XNode node)
         {
-            var signature = node.XPathSelectElement(".//ds:Signature", SamlResponseNamespaceResolver);
-            return signature;
+            return node.XPathSelectElement(".//ds:Signature", SamlResponseNamespaceResolver);
         }
 
         private static X509Certificate2 RetrieveCertificate(XNode signatureElement)
@@ -299,8 +297,7 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
                 throw new SecurityException("XML value for element X509Certificate is null or empty.");
             }
 
-            var cert = new X509Certificate2(Convert.FromBase64String(certElement.Value));
-            return cert;
+            return new X509Certificate2(Convert.FromBase64String(certElement.Value));
         }
 
         private static XElement RetrieveSignedElement(XNode node, XNode signatureElement)
@@ -571,16 +568,12 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
                 settings.ValidationType = ValidationType.Schema;
                 settings.Schemas = SamlResponseSchemaSet;
             }
-            var doc = XDocument.Load(XmlReader.Create(stream, settings), LoadOptions.PreserveWhitespace);
-            
-            return doc;
+            return XDocument.Load(XmlReader.Create(stream, settings), LoadOptions.PreserveWhitespace);
         }
 
         private static IEnumerable<XNode> RetrieveEncryptedAssertions(XNode node)
         {
-            var encryptedAssertions = node.XPathSelectElements("//saml:EncryptedAssertion", SamlResponseNamespaceResolver);
-
-            return encryptedAssertions;
+            return node.XPathSelectElements("//saml:EncryptedAssertion", SamlResponseNamespaceResolver);
         }
 
         private AssertionType GetAssertion(XElement signedElement)
