@@ -146,8 +146,8 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                                           IClientChannel channel,
                                           InstanceContext instanceContext)
         {
-            int index;
-            int index2 = -1;
+            int authorizationHeaderIndex;
+            int userContextHeaderIndex = -1;
             string domainId;
             ApplicationAuthorizationData data = null;
 
@@ -156,17 +156,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 return null;
             }
 
-            index = request.Headers.FindHeader("ApplicationAuthorization", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
-            if (index != -1)
+            authorizationHeaderIndex = request.Headers.FindHeader("ApplicationAuthorization", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
+            if (authorizationHeaderIndex != -1)
             {
                 data = request.Headers.GetHeader<ApplicationAuthorizationData>("ApplicationAuthorization", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
-                request.Headers.UnderstoodHeaders.Add(request.Headers[index]);
+                request.Headers.UnderstoodHeaders.Add(request.Headers[authorizationHeaderIndex]);
             }
 
             if (data == null)
             {
-                index2 = request.Headers.FindHeader("urn:PRIVITIA.Welfare.Common.ServiceModel.V1", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
-                if (index2 == -1)
+                userContextHeaderIndex = request.Headers.FindHeader("urn:PRIVITIA.Welfare.Common.ServiceModel.V1", "urn:PRIVITIA.Welfare.Common.ServiceModel.V1");
+                if (userContextHeaderIndex == -1)
                 {
                     if (HttpContext.Current != null && HttpContext.Current.Request != null)
                     {
@@ -179,7 +179,7 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                 }
                 else
                 {
-                    request.Headers.UnderstoodHeaders.Add(request.Headers[index2]);
+                    request.Headers.UnderstoodHeaders.Add(request.Headers[userContextHeaderIndex]);
                     domainId = request.Headers.GetHeader<PRIVITIA.Welfare.Common.ServiceModel.V1.UserContextData>("urn:PRIVITIA.Welfare.Common.ServiceModel.V1",
                                                                  "urn:PRIVITIA.Welfare.Common.ServiceModel.V1").DomainId;
                 }
