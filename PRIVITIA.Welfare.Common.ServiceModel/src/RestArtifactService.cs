@@ -335,10 +335,10 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
                     string line;
                     while ((line = reader.ReadLine()) != null)
                     {
-                        ServiceModel.Security.AuthenticationResponseStatus s;
-                        if (line.StartsWith("AuthStatus") && Enum.TryParse(line.Split('=')[1], true, out s))
+                        ServiceModel.Security.AuthenticationResponseStatus parsedStatus;
+                        if (line.StartsWith("AuthStatus") && Enum.TryParse(line.Split('=')[1], true, out parsedStatus))
                         {
-                            status = s;
+                            status = parsedStatus;
                         }
                         if (!line.StartsWith("Property_"))
                         {
