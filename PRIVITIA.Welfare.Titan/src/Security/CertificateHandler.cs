@@ -174,16 +174,16 @@ namespace PRIVITIA.Welfare.Titan.Security
                     {
                         // Cryptographic Message Syntax Standard
                         case strRSAOIDValue:
-                            byte[] signature = cert.GetRSAPrivateKey().SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                            byte[] cert1 = cert.Export(X509ContentType.SerializedCert);
-                            signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(cert1);
+                            byte[] rsaSignature = cert.GetRSAPrivateKey().SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                            byte[] rsaSerializedCert = cert.Export(X509ContentType.SerializedCert);
+                            signCert = Convert.ToBase64String(rsaSignature) + "." + Convert.ToBase64String(rsaSerializedCert);
                             break;
 
                         // The digital signature algorithm as defined in the ANSI X9.62-1998 standard 
                         case strECDsaOIDValue:
-                            byte[] signature1 = ((ECDsa)cert.GetECDsaPrivateKey()).SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256);
-                            byte[] cert2 = cert.Export(X509ContentType.SerializedCert);
-                            signCert = Convert.ToBase64String(signature1) + "." + Convert.ToBase64String(cert2);
+                            byte[] ecdsaSignature = ((ECDsa)cert.GetECDsaPrivateKey()).SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256);
+                            byte[] ecdsaSerializedCert = cert.Export(X509ContentType.SerializedCert);
+                            signCert = Convert.ToBase64String(ecdsaSignature) + "." + Convert.ToBase64String(ecdsaSerializedCert);
                             break;
                     }
                 }
@@ -226,22 +226,22 @@ namespace PRIVITIA.Welfare.Titan.Security
             {
                 throw new Exception("Null argument SignCert not allowed"); 
             }
-            string[] arr = signCert.Split('.');
-            if (arr.Length != 2)
+            string[] signCertParts = signCert.Split('.');
+            if (signCertParts.Length != 2)
             {
                 throw new Exception("SignCert malformatted. Is a certificate user trying to do a normal tss login?");
             }
-            X509Certificate2 cert1 = new X509Certificate2();
+            X509Certificate2 certificate = new X509Certificate2();
             try
             {
-                cert1.Import(Convert.FromBase64String(arr[1]));
+                certificate.Import(Convert.FromBase64String(signCertParts[1]));
             }
             catch (Exception e)
             {
                 throw new Exception("Unable to import certificate for certificate user. " + e.Message);
             }
 
-            var issuer = StringUtil.GetPart(cert1.Issuer, "CN", 0);
+            var issuer = StringUtil.GetPart(certificate.Issuer, "CN", 0);
             type = GetTypeFromIssuer(issuer);
 
             return !string.IsNullOrWhiteSpace(type);
@@ -296,8 +296,8 @@ namespace PRIVITIA.Welfare.Titan.Security
                 {
                     serialNumber = GetSerialNumber(cert);
                     byte[] signature = ((RSACryptoServiceProvider)cert.PrivateKey).SignData(Encoding.ASCII.GetBytes(serialNumber), SHA256.Create());
-                    byte[] cert1 = cert.Export(X509ContentType.SerializedCert);
-                    signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(cert1);
+                    byte[] serializedCert = cert.Export(X509ContentType.SerializedCert);
+                    signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(serializedCert);
                     result = true;
                 }
                 catch (Exception ex)
@@ -326,8 +326,8 @@ namespace PRIVITIA.Welfare.Titan.Security
                 {
                     serialNumber = GetSerialNumber(cert);
                     byte[] signature = cert.GetECDsaPrivateKey().SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256);
-                    byte[] cert1 = cert.Export(X509ContentType.SerializedCert);
-                    signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(cert1);
+                    byte[] serializedCert = cert.Export(X509ContentType.SerializedCert);
+                    signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(serializedCert);
                     result = true;
                 }
                 catch (Exception ex)
@@ -367,8 +367,8 @@ namespace PRIVITIA.Welfare.Titan.Security
             {
                 serialNumber = GetSerialNumber(cert);
                 byte[] signature = ((RSACryptoServiceProvider)cert.PrivateKey).SignData(Encoding.ASCII.GetBytes(serialNumber), SHA256.Create());
-                byte[] cert1 = cert.Export(X509ContentType.SerializedCert);
-                signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(cert1);
+                byte[] serializedCert = cert.Export(X509ContentType.SerializedCert);
+                signCert = Convert.ToBase64String(signature) + "." + Convert.ToBase64String(serializedCert);
                 return true;
             }
             catch (Exception ex)
@@ -387,15 +387,15 @@ namespace PRIVITIA.Welfare.Titan.Security
             {
                 throw new Exception("Null argument SerialNumber or SignCert not allowed"); 
             }
-            string[] arr = signCert.Split('.');
-            if (arr.Length != 2)
+            string[] signCertParts = signCert.Split('.');
+            if (signCertParts.Length != 2)
             {
                 throw new Exception("SignCert malformatted. Is a certificate user trying to do a normal tss login?");
             }
             X509Certificate2 cert = new X509Certificate2();
             try
             {
-                cert.Import(Convert.FromBase64String(arr[1]));
+                cert.Import(Convert.FromBase64String(signCertParts[1]));
             }
             catch (Exception e)
             {
@@ -414,12 +414,12 @@ namespace PRIVITIA.Welfare.Titan.Security
             {
                 // Cryptographic Message Syntax Standard
                 case strRSAOIDValue:
-                    ret = ((RSACryptoServiceProvider)cert.PublicKey.Key).VerifyData(Encoding.ASCII.GetBytes(serialNumber), SHA256.Create(), Convert.FromBase64String(arr[0]));
+                    ret = ((RSACryptoServiceProvider)cert.PublicKey.Key).VerifyData(Encoding.ASCII.GetBytes(serialNumber), SHA256.Create(), Convert.FromBase64String(signCertParts[0]));
                     break;
 
                 // The digital signature algorithm as defined in the ANSI X9.62-1998 standard 
                 case strECDsaOIDValue:
-                    ret = cert.GetECDsaPublicKey().VerifyData(Encoding.ASCII.GetBytes(serialNumber), Convert.FromBase64String(arr[0]), HashAlgorithmName.SHA256);
+                    ret = cert.GetECDsaPublicKey().VerifyData(Encoding.ASCII.GetBytes(serialNumber), Convert.FromBase64String(signCertParts[0]), HashAlgorithmName.SHA256);
                     break;
             }
 
@@ -467,15 +467,15 @@ namespace PRIVITIA.Welfare.Titan.Security
 
         private static bool AuthenticateWithECDsaCertificate(X509Certificate2 cert)
         {
-            ECDsa publicDSACryptoServiceProvider = cert.GetECDsaPublicKey();
-            ECDsa privateDSACryptoServiceProvider = cert.GetECDsaPrivateKey();
+            ECDsa publicKey = cert.GetECDsaPublicKey();
+            ECDsa privateKey = cert.GetECDsaPrivateKey();
 
 
             // Look for the smart card.
             bool ret;
             byte[] datatoVerify = Encoding.ASCII.GetBytes("A");
-            byte[] signature = privateDSACryptoServiceProvider.SignData(datatoVerify, HashAlgorithmName.SHA256);
-            if (publicDSACryptoServiceProvider.VerifyData(datatoVerify, signature, HashAlgorithmName.SHA256))
+            byte[] signature = privateKey.SignData(datatoVerify, HashAlgorithmName.SHA256);
+            if (publicKey.VerifyData(datatoVerify, signature, HashAlgorithmName.SHA256))
             {
                 ret = true;
             }
