@@ -181,7 +181,7 @@ namespace PRIVITIA.Welfare.Titan.Security
 
                         // The digital signature algorithm as defined in the ANSI X9.62-1998 standard 
                         case strECDsaOIDValue:
-                            byte[] ecdsaSignature = ((ECDsa)cert.GetECDsaPrivateKey()).SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256);
+                            byte[] ecdsaSignature = cert.GetECDsaPrivateKey().SignData(Encoding.ASCII.GetBytes(serialNumber), HashAlgorithmName.SHA256);
                             byte[] ecdsaSerializedCert = cert.Export(X509ContentType.SerializedCert);
                             signCert = Convert.ToBase64String(ecdsaSignature) + "." + Convert.ToBase64String(ecdsaSerializedCert);
                             break;
@@ -457,10 +457,10 @@ namespace PRIVITIA.Welfare.Titan.Security
             byte[] clearData = Encoding.ASCII.GetBytes("A");
 
             // Use the public key to encrypt some data.
-            byte[] sentToServerEncryptedData = ((RSACryptoServiceProvider)((RSACryptoServiceProvider)cert.PublicKey.Key)).Encrypt(clearData, false);
+            byte[] sentToServerEncryptedData = ((RSACryptoServiceProvider)cert.PublicKey.Key).Encrypt(clearData, false);
 
             // Use the smart card to decrypt the data.
-            ((RSACryptoServiceProvider)((RSACryptoServiceProvider)cert.PrivateKey)).Decrypt(sentToServerEncryptedData, false);
+            ((RSACryptoServiceProvider)cert.PrivateKey).Decrypt(sentToServerEncryptedData, false);
 
             return true;
         }
