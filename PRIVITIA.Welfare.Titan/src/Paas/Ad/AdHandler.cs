@@ -9,7 +9,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 	  /// <summary>flag to indicate that the password never expires (0x10000)</summary>
 	  private const int PASSWORD_NEVER_EXPIRES = 0x10000;
 	  /// <summary>mask that clears the account disabled flag (~0x0002)</summary>
-	  private const int DISABLE_USER = -0x0003;
+	  private const int CLEAR_ACCOUNT_DISABLE = -0x0003;
 
 	  /// <summary>Looks up a entry from its LDAP path</summary>
 	  /// <param name="path">Path to entry</param>
@@ -255,7 +255,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 			// Password must not expire
 			newEntry.Properties["userAccountControl"].Value = (int)newEntry.Properties["userAccountControl"].Value | PASSWORD_NEVER_EXPIRES;
 			// Remove disable if exist (Must be after first CommitChanges - else set's it back to disable mode)
-			newEntry.Properties["userAccountControl"].Value = (int)newEntry.Properties["userAccountControl"].Value & DISABLE_USER;
+			newEntry.Properties["userAccountControl"].Value = (int)newEntry.Properties["userAccountControl"].Value & CLEAR_ACCOUNT_DISABLE;
 			newEntry.CommitChanges();
 			return newEntry;
 		 }
