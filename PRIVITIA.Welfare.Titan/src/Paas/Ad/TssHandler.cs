@@ -93,17 +93,17 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
         public void CreateAccount(string tssId, string name, string description, string unit)
         {
             var baseRole = GetUnitBaseRole(unit);
-            using (var User = _securityService.CreateObject(tssId, ObjectType.User))
+            using (var user = _securityService.CreateObject(tssId, ObjectType.User))
             {
-                User.Write("Object", "Name", name);
-                User.Write("Object", "Description", description);
-                User.Write("Logon", "TSS", "0");
+                user.Write("Object", "Name", name);
+                user.Write("Object", "Description", description);
+                user.Write("Logon", "TSS", "0");
 
                 if (baseRole.Length > 0)
                 {
                     using (var role = _securityService.OpenObject(baseRole, ObjectType.Role, OpenAttribute.Parent))
                     {
-                        role.AddAuthority(User);
+                        role.AddAuthority(user);
                     }
                 }
 
@@ -111,7 +111,7 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
                     return;
                 using (var allRoles = _securityService.OpenObject("@Samtliga.Roller", ObjectType.Role, OpenAttribute.Read | OpenAttribute.Parent))
                 {
-                    User.AddContainment(allRoles);
+                    user.AddContainment(allRoles);
                 }
             }
         }
@@ -182,12 +182,12 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         public string GetDnsConnectString()
         {
-            string adDomain;
+            string dnsConnectString;
             using (var tccConfigObject = _securityService.OpenObject("TCC.Konfiguration", ObjectType.Unit, OpenAttribute.Read | OpenAttribute.Parent))
             {
-                adDomain = tccConfigObject.Read("Data", "DnsConnectString", "");
+                dnsConnectString = tccConfigObject.Read("Data", "DnsConnectString", "");
             }
-            return adDomain;
+            return dnsConnectString;
         }
 
         public string GetName(string tssId)
@@ -219,11 +219,11 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         private bool SetIdpUser(string tssId, bool value)
         {
-            var str = value ? "1" : "0";
+            var idpFlag = value ? "1" : "0";
             using (var targetUser = _securityService.OpenObject(tssId, ObjectType.User, OpenAttribute.Write | OpenAttribute.Parent))
             {
                 var previous = targetUser.Read("Logon", "IDP", 0);
-                targetUser.Write("Logon", "IDP", str);
+                targetUser.Write("Logon", "IDP", idpFlag);
                 return previous == 1;
             }
         }
@@ -242,13 +242,13 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         public void UpdateAccount(string tssId, IEnumerable<PersonId> personIds, out IEnumerable<PersonId> previousIds)
         {
-            var List = new List<PersonId>();
+            var previousIdList = new List<PersonId>();
             foreach (var id in personIds)
             {
                 UpdateAccount(tssId, id, out var previousId);
-                List.Add(previousId);
+                previousIdList.Add(previousId);
             }
-            previousIds = List;
+            previousIds = previousIdList;
         }
 
         public void UpdateAccount(string tssId, IEnumerable<PersonId> previousIds)
@@ -304,8 +304,8 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
 
         private TssIdpUser CreateAdCredentials(string tssId, string adDomainConnectString)
         {
-            var authRequest = GetTssIdpUser(tssId);
-            return CreateAdCredentials(authRequest, adDomainConnectString);
+            var tssIdpUser = GetTssIdpUser(tssId);
+            return CreateAdCredentials(tssIdpUser, adDomainConnectString);
         }
 
         private static TssIdpUser CreateAdCredentials(TssIdpUser tssIdpUser, string adDomainConnectString)
@@ -445,9 +445,9 @@ namespace PRIVITIA.Welfare.Titan.Paas.Ad
         private Dictionary<string, Dictionary<string, string>> GetUserData(ObjectInfo objectInfo)
         {
             var userData = new Dictionary<string, Dictionary<string, string>>();
-            using (var obj = _securityService.OpenObject(objectInfo.Id, ObjectType.User, OpenAttribute.Read | OpenAttribute.Parent))
+            using (var userObject = _securityService.OpenObject(objectInfo.Id, ObjectType.User, OpenAttribute.Read | OpenAttribute.Parent))
             {
-                using (var dataitems = obj.GetDataItems("", "", ReadAttribute.TitanData))
+                using (var dataitems = userObject.GetDataItems("", "", ReadAttribute.TitanData))
                 {
                     foreach (DataItem item in dataitems)
                     {
