@@ -51,20 +51,20 @@ namespace PRIVITIA.Welfare.Titan.Net
 
         private Dictionary<string, string> GetFields(string fieldStr)
         {
-            var dictionary = new Dictionary<string, string>();
-            var num = int.Parse(fieldStr.Substring(0, 8), NumberStyles.HexNumber);
+            var fields = new Dictionary<string, string>();
+            var fieldCount = int.Parse(fieldStr.Substring(0, 8), NumberStyles.HexNumber);
             var pos = 8;
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < fieldCount; i++)
             {
+                var key = GetValue(fieldStr, pos);
+                pos += 8 + key.Length;
+
                 var value = GetValue(fieldStr, pos);
                 pos += 8 + value.Length;
 
-                var value2 = GetValue(fieldStr, pos);
-                pos += 8 + value2.Length;
-
-                dictionary.Add(value, value2);
+                fields.Add(key, value);
             }
-            return dictionary;
+            return fields;
         }
     }
 }
