@@ -26,12 +26,12 @@ namespace PRIVITIA.Welfare.Titan
         {
             propertiesEnc = propertiesEnc ?? string.Empty;
             var properties = new Dictionary<string, string>();
-            foreach(var trip in propertiesEnc.Split('|'))
+            foreach(var encodedProperty in propertiesEnc.Split('|'))
             {
-                string[] tri = trip.Split(new[] { '=' }, 2);
-                if (tri.Length == 2)
+                string[] keyAndValue = encodedProperty.Split(new[] { '=' }, 2);
+                if (keyAndValue.Length == 2)
                 {
-                    properties[tri[0]] = tri[1];
+                    properties[keyAndValue[0]] = keyAndValue[1];
                 }
             }
             return properties;
