@@ -20,33 +20,33 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 
       if (currentOperationExecutionContext == null)
       {
-        var reportId1 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("ExecutionContext is missing.");
-        throw new CommonException("ExecutionContext is missing.", Diagnostics.ExceptionCategory.Security, reportId1);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("ExecutionContext is missing.");
+        throw new CommonException("ExecutionContext is missing.", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       if (currentOperationExecutionContext.CurrentPrincipal == null)
       {
-        var reportId2 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Principal is missing.");
-        throw new CommonException("Principal is missing.", Diagnostics.ExceptionCategory.Security, reportId2);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Principal is missing.");
+        throw new CommonException("Principal is missing.", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       if (!currentOperationExecutionContext.CurrentPrincipal.Identity.IsAuthenticated)
       {
-        var reportId3 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Identity not authenticated");
-        throw new CommonException("Identity not authenticated", Diagnostics.ExceptionCategory.Security, reportId3);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Identity not authenticated");
+        throw new CommonException("Identity not authenticated", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       if (context.Resource.Count != 1 || context.Action.Count != 1)
       {
-        var reportId4 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Configuration error, illegal number of resource or action parameters");
-        throw new CommonException("Configuration error, illegal number of resource or action parameters", Diagnostics.ExceptionCategory.Security, reportId4);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Configuration error, illegal number of resource or action parameters");
+        throw new CommonException("Configuration error, illegal number of resource or action parameters", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       var principal = currentOperationExecutionContext.CurrentPrincipal as ClaimsPrincipal;
       if (principal == null)
       {
-        var reportId5 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Missing claims principal");
-        throw new CommonException("Missing claims principal", Diagnostics.ExceptionCategory.Security, reportId5);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Missing claims principal");
+        throw new CommonException("Missing claims principal", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       var resource = context.Resource.First();
@@ -54,8 +54,8 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 
       if (resource.Type != ClaimTypes.Name)
       {
-        var reportId6 = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Configuration error, unknown resource type");
-        throw new CommonException("Configuration error, unknown resource type", Diagnostics.ExceptionCategory.Security, reportId6);
+        var reportId = new SecurityLog(GetType().Name, ConfigurationManager.SystemDomain.DomainId).ReportError("Configuration error, unknown resource type");
+        throw new CommonException("Configuration error, unknown resource type", Diagnostics.ExceptionCategory.Security, reportId);
       }
 
       var claims = new Collection<Claim>();
@@ -87,8 +87,8 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
     {
       //Get all claims.
       var multipleResources = resource.Split(separator);
-      foreach (var r in multipleResources)
-        claims.Add(CreateClaim(r, action));
+      foreach (var singleResource in multipleResources)
+        claims.Add(CreateClaim(singleResource, action));
 
       return claims;
     }
