@@ -79,13 +79,13 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
       }
 
       //Create a new instance.
-      var temp = new T();
+      var message = new T();
       //Set the _artifact, _identityKey, _authorizationContext and _clientIpAddr fields.
-      temp.ArtifactData = CreateArtifactData(identityKey);
-      temp.AuthorizationContext = authorizationContext;
-      temp.ClientIpAddr = clientIpAddr;
+      message.ArtifactData = CreateArtifactData(identityKey);
+      message.AuthorizationContext = authorizationContext;
+      message.ClientIpAddr = clientIpAddr;
       //Return the modified object.
-      return temp;
+      return message;
     }
 
     #endregion
