@@ -52,17 +52,17 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 		{
 			// The header is looked up by the CLR type's name and namespace, which match the header
 			// name and namespace that ExternalDomainRequest writes for ArtifactData.
-			int artifactHeaderIndex =
+			int headerIndex =
 				request.Headers.FindHeader(typeof(ArtifactData).Name,
 					typeof(ArtifactData).Namespace);
 
-			if (artifactHeaderIndex == -1)
+			if (headerIndex == -1)
 			{
 				throw new ApplicationException("Missing artifact header");
 			}
 
 			ArtifactData artifactData =
-				request.Headers.GetHeader<ArtifactData>(artifactHeaderIndex);
+				request.Headers.GetHeader<ArtifactData>(headerIndex);
 
 			if (artifactData == null)
 			{
@@ -72,24 +72,24 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.Security
 			string authorizationContextHeaderValue = null;
 
 			// If there is no authorization context, no biggie.
-			artifactHeaderIndex =
+			headerIndex =
 				request.Headers.FindHeader("AuthorizationContext", "PRIVITIA.Welfare.Common.ServiceModel.Security");
 
-			if (artifactHeaderIndex != -1)
+			if (headerIndex != -1)
 			{
 				authorizationContextHeaderValue =
-					request.Headers.GetHeader<string>(artifactHeaderIndex);
+					request.Headers.GetHeader<string>(headerIndex);
 			}
 
 			string externalDomainIdHeaderValue = null;
 
-			artifactHeaderIndex =
+			headerIndex =
 				request.Headers.FindHeader("ExternalDomain", "PRIVITIA.Welfare.Common.ServiceModel.Security");
 
-			if (artifactHeaderIndex != -1)
+			if (headerIndex != -1)
 			{
 				externalDomainIdHeaderValue =
-					request.Headers.GetHeader<string>(artifactHeaderIndex);
+					request.Headers.GetHeader<string>(headerIndex);
 			}
 
 			ExecutionContext context =
