@@ -11,11 +11,11 @@ namespace PRIVITIA.Welfare.Common.ServiceModel
 		public FaultContract() : this(-1, string.Empty, Guid.Empty)
 		{
 		}
-		public FaultContract(int m_errorId, string m_errorMessage, Guid m_correlationId)
+		public FaultContract(int errorId, string errorMessage, Guid correlationId)
 		{
-			this.m_errorId = m_errorId;
-			this.m_errorMessage = m_errorMessage;
-			this.m_correlationId = m_correlationId;
+			this.m_errorId = errorId;
+			this.m_errorMessage = errorMessage;
+			this.m_correlationId = correlationId;
 		}
 		[DataMember(IsRequired = true, Name = "ErrorId", Order = 1)]
 		public int ErrorId

@@ -13,9 +13,9 @@ namespace PRIVITIA.Welfare.Common.ServiceModel.V2
 		public FaultContract() : this(-1, string.Empty, string.Empty)
 		{
 		}
-		public FaultContract(int m_errorId, string errorMessage, string correlationId)
+		public FaultContract(int errorId, string errorMessage, string correlationId)
 		{
-			this.m_errorId = m_errorId;
+			this.m_errorId = errorId;
 			this.m_errorMessage = errorMessage;
 			this.m_correlationId = correlationId;
 		}
