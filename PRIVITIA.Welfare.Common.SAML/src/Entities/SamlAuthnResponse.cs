@@ -57,7 +57,7 @@ namespace PRIVITIA.Welfare.Common.SAML.Entities
             SamlResponseNamespaceResolver = namespaceManager;
         }
 
-        public SamlAuthnResponse(ISysLogBase log, ISamlIdpMetadata idpMetadata, ISamlSpMetadata spMetadata, string samlResponse, bool includeKeyInfo, SamlResponseVerification verification = SamlResponseVerification.Full) : base(includeKeyInfo)
+        public SamlAuthnResponse(ISysLogBase log, ISamlIdpMetadata idpMetadata, ISamlSpMetadata spMetadata, string samlResponse, bool excludeKeyInfo, SamlResponseVerification verification = SamlResponseVerification.Full) : base(excludeKeyInfo)
         {
             _log = log;
             _spMetadata = spMetadata;

@@ -243,8 +243,8 @@ public class SamlLogoutResponse : SamlResponseBase
 
     public override string Id => this._response.ID;
 
-    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, ISamlLogoutRequest samlLogoutRequest, SamlBinding binding, bool includeKeyInfo, Welfare.Common.Diagnostics.ISysLogBase log)
-        : base(includeKeyInfo)
+    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, ISamlLogoutRequest samlLogoutRequest, SamlBinding binding, bool excludeKeyInfo, Welfare.Common.Diagnostics.ISysLogBase log)
+        : base(excludeKeyInfo)
     {
         this.SpMetadata = spMetadata;
         this.IdpMetadata = idpMetadata;
@@ -254,13 +254,13 @@ public class SamlLogoutResponse : SamlResponseBase
         this._response = this.GenerateResponse(binding);
     }
 
-    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, ISamlLogoutRequest samlLogoutRequest, SamlBinding binding, bool includeKeyInfo)
-        : this(spMetadata, idpMetadata, samlLogoutRequest, binding, includeKeyInfo, null)
+    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, ISamlLogoutRequest samlLogoutRequest, SamlBinding binding, bool excludeKeyInfo)
+        : this(spMetadata, idpMetadata, samlLogoutRequest, binding, excludeKeyInfo, null)
     {
     }
 
-    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, string b64SamlLogoutResponse, bool includeKeyInfo, Welfare.Common.Diagnostics.ISysLogBase log)
-        : base(includeKeyInfo)
+    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, string b64SamlLogoutResponse, bool excludeKeyInfo, Welfare.Common.Diagnostics.ISysLogBase log)
+        : base(excludeKeyInfo)
     {
         this.SpMetadata = spMetadata;
         this.IdpMetadata = idpMetadata;
@@ -269,8 +269,8 @@ public class SamlLogoutResponse : SamlResponseBase
         this._response = this.ParseSamlResponse(xDoc);
     }
 
-    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, string b64SamlLogoutResponse, bool includeKeyInfo)
-        : this(spMetadata, idpMetadata, b64SamlLogoutResponse, includeKeyInfo, null)
+    public SamlLogoutResponse(ISamlSpMetadata spMetadata, ISamlIdpMetadata idpMetadata, string b64SamlLogoutResponse, bool excludeKeyInfo)
+        : this(spMetadata, idpMetadata, b64SamlLogoutResponse, excludeKeyInfo, null)
     {
     }
 

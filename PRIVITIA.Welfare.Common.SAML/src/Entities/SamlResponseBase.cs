@@ -4,7 +4,7 @@ public abstract class SamlResponseBase : SamlDocBase
 {
     public abstract string InResponseTo { get; }
 
-    protected SamlResponseBase(bool incluedeKeyInfo) : base(incluedeKeyInfo)
+    protected SamlResponseBase(bool excludeKeyInfo) : base(excludeKeyInfo)
     {
     }
     public override string Type => "SAMLResponse";
