@@ -199,10 +199,10 @@ public class SamlLogoutRequest : SamlRequestBase, ISamlLogoutRequest
 
     private XDocument LoadSamlRequest(string samlRequestb64)
     {
-        return SamlDocHelper.SamlDocLoader(samlRequestb64, null, this.LoadSamlResponseFromBase64);
+        return SamlDocHelper.SamlDocLoader(samlRequestb64, null, this.LoadSamlRequestFromBase64);
     }
 
-    private XDocument LoadSamlResponseFromBase64(string b64, Encoding? encoding)
+    private XDocument LoadSamlRequestFromBase64(string b64, Encoding? encoding)
     {
         using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(b64)))
         using (var sr = new XmlTextReader(ms) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null })
