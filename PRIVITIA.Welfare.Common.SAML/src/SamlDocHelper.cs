@@ -76,20 +76,20 @@ namespace PRIVITIA.Welfare.Common.SAML
 
 			// Only the first failure is kept, so the error thrown reflects the preferred attempt
 			// rather than the fallback.
-			Exception theException = null;
+			Exception firstException = null;
 
 			XDocument doc = null;
 
-			foreach (string o in order)
+			foreach (string form in order)
 			{
 				string xmlStr;
 				try
 				{
-					xmlStr = o == "Compressed" ? decompress(samlDocBase64) : samlDocBase64;
+					xmlStr = form == "Compressed" ? decompress(samlDocBase64) : samlDocBase64;
 				}
 				catch (Exception e)
 				{
-					theException = theException ?? e;
+					firstException = firstException ?? e;
 					// A decompression failure skips parsing and moves on to the other form.
 					continue;
 				}
@@ -101,7 +101,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 				}
 				catch (Exception e)
 				{
-					theException = theException ?? e;
+					firstException = firstException ?? e;
 				}
 			}
 
@@ -109,7 +109,7 @@ namespace PRIVITIA.Welfare.Common.SAML
 			// without throwing on both tries.
 			if (doc == null)
 			{
-				throw theException ?? new SecurityException("Doc not loaded in SamlDocLoader " + samlDocBase64);
+				throw firstException ?? new SecurityException("Doc not loaded in SamlDocLoader " + samlDocBase64);
 			}
 
 			return doc;
