@@ -39,11 +39,11 @@ namespace PRIVITIA.Welfare.Common.SAML
 		{
 			// The name match ignores case; SingleOrDefault throws if two allowed entries differ
 			// only in case.
-			var allowedFederationProfileList = new ConfigurationSerializer2(ConfigurationManager.Instance, domain)
+			var allowedFederationProfile = new ConfigurationSerializer2(ConfigurationManager.Instance, domain)
 				.Deserialize<IDPConfiguration>("Common.Web.IDP").Federation.AllowedFederationProfileList
 				.SingleOrDefault(a => a.Name.Equals(federationProfileStr, StringComparison.InvariantCultureIgnoreCase));
 
-			if (allowedFederationProfileList == null)
+			if (allowedFederationProfile == null)
 			{
 				throw new SecurityException(
 					"GetFederationProfile: FederationProfile " + federationProfileStr + " not allowed for domain " + domain);
