@@ -11,7 +11,7 @@ using PRIVITIA.Welfare.Common.ServiceModel.Security;
 namespace PRIVITIA.Welfare.Common.ServiceModel.Tests
 {
     /// <summary>
-    /// 009's identity-provider facades against the IdentityProvider stand-in on 127.0.0.1, found through the
+    /// PRIVITIA.Welfare.Common.ServiceModel's identity-provider facades against the IdentityProvider stand-in on 127.0.0.1, found through the
     /// meta address keys Public.Address.idp and .token of a file:// meta source, once over WCF and once over
     /// REST (the feature System_UseRestIpService).
     /// </summary>

@@ -1,6 +1,6 @@
 /*
  * Builds the claims of a user from an identity provider token: name and upn (the token's UserId,
- * else its identity key), identity key (under 009's and 001's claim types, as their readers look for it),
+ * else its identity key), identity key (under the claim types of PRIVITIA.Welfare.Common.ServiceModel and PRIVITIA.Welfare.Common, as their readers look for it),
  * domain, person id and roles, plus, unless left out, the claims of the token's domain. All claims
  * carry the factory's issuer and appear once.
  */
