@@ -40,42 +40,42 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             {
                 Objects = new List<CacheObject>()
             };
-            string text = ReadLine(stream);
-            while (text != null && text != "END")
+            string line = ReadLine(stream);
+            while (line != null && line != "END")
             {
-                string[] array = text.Split(new char[]
+                string[] parts = line.Split(new char[]
                 {
                     ' '
                 });
-                if (array.Length < 4 || StringArrayUtil.Get<string>(array, 0, "") != "VALUE")
+                if (parts.Length < 4 || StringArrayUtil.Get<string>(parts, 0, "") != "VALUE")
                 {
-                    throw new ProtocolException(string.Format("malformed Get/Gets result on line {0}. line {1}", lineNum, text));
+                    throw new ProtocolException(string.Format("malformed Get/Gets result on line {0}. line {1}", lineNum, line));
                 }
-                string key = StringArrayUtil.Get<string>(array, 1, "missing key");
-                short flags = StringArrayUtil.Get<short>(array, 2, "missing/malformed flags");
-                int num = StringArrayUtil.Get<int>(array, 3, "missing/malformed length");
-                if (num < 0 || num > this.MaxResultSize)
+                string key = StringArrayUtil.Get<string>(parts, 1, "missing key");
+                short flags = StringArrayUtil.Get<short>(parts, 2, "missing/malformed flags");
+                int length = StringArrayUtil.Get<int>(parts, 3, "missing/malformed length");
+                if (length < 0 || length > this.MaxResultSize)
                 {
-                    throw new ProtocolException(string.Format("malformed VALUE in Get/Gets result on line {0}. bytes {1} is not between 0 and {2} inclusive", lineNum, array[3], this.MaxResultSize));
+                    throw new ProtocolException(string.Format("malformed VALUE in Get/Gets result on line {0}. bytes {1} is not between 0 and {2} inclusive", lineNum, parts[3], this.MaxResultSize));
                 }
-                long casunique = StringArrayUtil.GetIfPresentOrDefault<long>(array, 4, 0L, "malformed cas");
-                byte[] array2 = new byte[num];
-                StreamUtil.ReadAll(stream, array2);
-                byte[] array3 = new byte[2];
-                StreamUtil.ReadAll(stream, array3);
-                if (array3[0] != 13 || array3[1] != 10)
+                long casunique = StringArrayUtil.GetIfPresentOrDefault<long>(parts, 4, 0L, "malformed cas");
+                byte[] data = new byte[length];
+                StreamUtil.ReadAll(stream, data);
+                byte[] terminator = new byte[2];
+                StreamUtil.ReadAll(stream, terminator);
+                if (terminator[0] != 13 || terminator[1] != 10)
                 {
-                    throw new ProtocolException(string.Format("data section not properly terminated, expected 1310 got {0}{1}", array3[0], array3[1]));
+                    throw new ProtocolException(string.Format("data section not properly terminated, expected 1310 got {0}{1}", terminator[0], terminator[1]));
                 }
                 CacheObject item = new CacheObject
                 {
-                    Data = array2,
+                    Data = data,
                     Flags = flags,
                     Key = key,
                     Cas = casunique
                 };
                 result.Objects.Add(item);
-                text = ReadLine(stream);
+                line = ReadLine(stream);
                 lineNum++;
             }
             return result;
@@ -87,28 +87,28 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             {
                 Dataset = new Dictionary<string, string>()
             };
-            string text = ReadLine(stream);
-            int num = 1;
-            while (text != null && text != "END")
+            string line = ReadLine(stream);
+            int lineNum = 1;
+            while (line != null && line != "END")
             {
-                string[] array = text.Split(new char[]
+                string[] parts = line.Split(new char[]
                 {
                     ' '
                 }, 4);
-                if (array[0] == "STAT" && array.Length == 3)
+                if (parts[0] == "STAT" && parts.Length == 3)
                 {
-                    result.Dataset[array[1]] = array[2];
+                    result.Dataset[parts[1]] = parts[2];
                 }
                 else
                 {
-                    if (!(array[0] == "STAT_VERBOSE") || array.Length != 4)
+                    if (!(parts[0] == "STAT_VERBOSE") || parts.Length != 4)
                     {
-                        throw new ProtocolException(string.Format("malformed Stats result on line {0}. line {1}", num, text));
+                        throw new ProtocolException(string.Format("malformed Stats result on line {0}. line {1}", lineNum, line));
                     }
-                    result.Dataset[array[1] + " " + array[2]] = array[3];
+                    result.Dataset[parts[1] + " " + parts[2]] = parts[3];
                 }
-                text = ReadLine(stream);
-                num++;
+                line = ReadLine(stream);
+                lineNum++;
             }
             return result;
         }
@@ -119,26 +119,26 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             {
                 Dataset = new Dictionary<string, string>()
             };
-            string text = ReadLine(stream);
-            int num = 1;
-            if (text != null && text.StartsWith("ERROR"))
+            string line = ReadLine(stream);
+            int lineNum = 1;
+            if (line != null && line.StartsWith("ERROR"))
             {
-                result.Status = text;
+                result.Status = line;
                 return result;
             }
-            while (text != null && text != "END")
+            while (line != null && line != "END")
             {
-                string[] array = text.Split(new char[]
+                string[] parts = line.Split(new char[]
                 {
                     ' '
                 }, 2);
-                if (array.Length != 2)
+                if (parts.Length != 2)
                 {
-                    throw new ProtocolException(string.Format("malformed GetAllKeys result on line {0}. line {1}", num, text));
+                    throw new ProtocolException(string.Format("malformed GetAllKeys result on line {0}. line {1}", lineNum, line));
                 }
-                result.Dataset.Add(array[0], array[1]);
-                text = ReadLine(stream);
-                num++;
+                result.Dataset.Add(parts[0], parts[1]);
+                line = ReadLine(stream);
+                lineNum++;
             }
             return result;
         }
@@ -164,24 +164,24 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             {
                 Objects = new List<CacheObject>()
             };
-            string text = ReadLine(stream);
-            while (text != null && text != "END")
+            string line = ReadLine(stream);
+            while (line != null && line != "END")
             {
-                string[] array = text.Split(new char[]
+                string[] parts = line.Split(new char[]
                 {
                     ' '
                 });
-                if (array.Length != 2 || StringArrayUtil.Get<string>(array, 0, "") != "KEY")
+                if (parts.Length != 2 || StringArrayUtil.Get<string>(parts, 0, "") != "KEY")
                 {
-                    throw new ProtocolException(string.Format("malformed ListCollection result on line {0}. line {1}", lineNum, text));
+                    throw new ProtocolException(string.Format("malformed ListCollection result on line {0}. line {1}", lineNum, line));
                 }
-                string key = StringArrayUtil.Get<string>(array, 1, "missing key");
+                string key = StringArrayUtil.Get<string>(parts, 1, "missing key");
                 CacheObject item = new CacheObject
                 {
                     Key = key
                 };
                 result.Objects.Add(item);
-                text = ReadLine(stream);
+                line = ReadLine(stream);
                 lineNum++;
             }
             return result;
@@ -189,10 +189,10 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
 
         private static string ReadLine(Stream stream)
         {
-            string text = StreamUtil.ReadUntil(stream, '\n', null, -1L);
-            if (text != null)
+            string line = StreamUtil.ReadUntil(stream, '\n', null, -1L);
+            if (line != null)
             {
-                return text.TrimEnd(Array.Empty<char>());
+                return line.TrimEnd(Array.Empty<char>());
             }
             return null;
         }
