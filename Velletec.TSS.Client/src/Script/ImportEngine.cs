@@ -253,8 +253,8 @@ namespace Velletec.TSS.Client.Script
 
             using (StreamReader reader = new StreamReader(path, encoding ?? Encoding.GetEncoding(DefaultEncoding), true))
             {
-                string c;
-                while ((c = await reader.ReadLineAsync()) != null) commands.Add(c);
+                string line;
+                while ((line = await reader.ReadLineAsync()) != null) commands.Add(line);
             }
 
             return await this.ImportAsync(securityService, commands, basePath, encoding);
@@ -266,14 +266,14 @@ namespace Velletec.TSS.Client.Script
             string basePath = ".",
             Encoding encoding = null)
         {
-            ImportCommands c = this.Parse(commands, basePath, encoding);
-            return await this.ImportAsync(securityService, c);
+            ImportCommands importCommands = this.Parse(commands, basePath, encoding);
+            return await this.ImportAsync(securityService, importCommands);
         }
 
         protected async Task<IEnumerable<ImportStatus>> ImportAsync(ISecurityService securityService, ImportCommands importCommands)
         {
-            ImportContext c = new ImportContext(securityService, null);
-            return await this.ImportAsync(c, importCommands.Commands);
+            ImportContext context = new ImportContext(securityService, null);
+            return await this.ImportAsync(context, importCommands.Commands);
         }
 
         private async Task<IEnumerable<ImportStatus>> ImportAsync(IImportContext context, IList<ImportCommand> commands)
@@ -396,9 +396,9 @@ namespace Velletec.TSS.Client.Script
                 await context.SecurityService.ActivateRoleAsync(role);
                 return new ImportStatus { Code = AbstractionsEnums.StatusCode.Success, Command = "ActivateRole(" + role + ")" };
             }
-            catch (TssException tssExceptionce)
+            catch (TssException tssException)
             {
-                return this.Map(tssExceptionce.Status);
+                return this.Map(tssException.Status);
             }
         }
 
@@ -471,7 +471,7 @@ namespace Velletec.TSS.Client.Script
             string objId = arguments[0];
             SecurityObjectType objSecurityType = arguments[1].FromString();
             string secondId = arguments.Length > 2 ? arguments[2] : "";
-            SecurityObjectType secondSecrityType = (arguments.Length > 3) ? arguments[3].FromString() : SecurityObjectType.All;
+            SecurityObjectType secondSecurityType = (arguments.Length > 3) ? arguments[3].FromString() : SecurityObjectType.All;
             string browseObjectOptions = _browseObjectOptions.Contains(secondId.ToLowerInvariant()) ? secondId : (arguments.Length > 4) ? arguments[4] : "";
             EnumAttribute enumAttributes = BrowseObjectOptionsToEnumAttribute(browseObjectOptions);
 
@@ -511,16 +511,16 @@ namespace Velletec.TSS.Client.Script
 
                 if ((secondId != "") && (secondId != "*") && !_browseObjectOptions.Contains(secondId.ToLowerInvariant()))
                 {
-                    using (ISecurityObject obj2 = await context.SecurityService.OpenObjectAsync(secondId, secondSecrityType, OpenAttribute.OpenForRead))
+                    using (ISecurityObject secondObj = await context.SecurityService.OpenObjectAsync(secondId, secondSecurityType, OpenAttribute.OpenForRead))
                     {
-                        IDataItem[] datas = (await obj.GetDataItemsAsync("", "", obj2)).Select(this.ExpandDataItem).ToArray();
+                        IDataItem[] datas = (await obj.GetDataItemsAsync("", "", secondObj)).Select(this.ExpandDataItem).ToArray();
 
                         if (datas.Length > 0)
                         {
                             output.AppendFormat("\r\n// Data for {0}\r\n", secondId);
                             foreach (IDataItem d in datas)
                             {
-                                output.AppendFormat("WriteData|{0}|{1}|{2}|{3}|{4}|{5}|{6}\r\n", objId, SecurityObjectTypeUtil.ToString(objSecurityType), obj2.Id, SecurityObjectTypeUtil.ToString(obj2.Type), d.Section, d.Key, d.Value);
+                                output.AppendFormat("WriteData|{0}|{1}|{2}|{3}|{4}|{5}|{6}\r\n", objId, SecurityObjectTypeUtil.ToString(objSecurityType), secondObj.Id, SecurityObjectTypeUtil.ToString(secondObj.Type), d.Section, d.Key, d.Value);
                             }
                         }
                     }
@@ -608,9 +608,9 @@ namespace Velletec.TSS.Client.Script
                 throw new TssException("Invalid connect command");
             }
 
-            string[] tmp = arguments[0].Split(new[] { '@' }, 2);
-            if (tmp.Length > 1) context.Domain = tmp[1];
-            string user = tmp[0];
+            string[] userAndDomain = arguments[0].Split(new[] { '@' }, 2);
+            if (userAndDomain.Length > 1) context.Domain = userAndDomain[1];
+            string user = userAndDomain[0];
             string password = arguments[1];
             string commandPassword = "'****'";
             if (arguments.Length > 2)
@@ -761,7 +761,7 @@ namespace Velletec.TSS.Client.Script
             {
                 foreach (ILogItem item in await context.SecurityService.GetLogItemsAsync(date))
                 {
-                    string b = string.Join(delimiter,
+                    string line = string.Join(delimiter,
                         item.User,
                         item.Role,
                         item.Workstation,
@@ -769,7 +769,7 @@ namespace Velletec.TSS.Client.Script
                         item.Text,
                         item.Type.ToString());
 
-                    output.WriteLine("{0}", b);
+                    output.WriteLine("{0}", line);
                 }
             }
 
@@ -1095,10 +1095,10 @@ namespace Velletec.TSS.Client.Script
         {
             if (preserveExisting)
             {
-                string dataAsync = await obj.ReadAsync(section, key, "", contextObj);
-                if (!string.IsNullOrEmpty(dataAsync))
+                string existingValue = await obj.ReadAsync(section, key, "", contextObj);
+                if (!string.IsNullOrEmpty(existingValue))
                 {
-                    return dataAsync == value;
+                    return existingValue == value;
                 }
             }
 
