@@ -15,26 +15,26 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Command
             {
                 return new Result(string.Format("{0} item size {1} greater than max {2}", "CLIENT_ERROR", base.Bytes, base.CacheContext.Configuration.ItemMaxSizeBytes));
             }
-            byte[] array;
-            CacheObject key;
+            byte[] newData;
+            CacheObject cached;
             using (base.CacheContext.AcquireWriterLock())
             {
                 if (!base.CacheContext.ContainsKey(Key))
                 {
                     return new Result("NOT_STORED");
                 }
-                key = base.CacheContext.GetKey(Key);
-                int num = key.Data.Length + base.Data.Length;
-                if (num > base.CacheContext.Configuration.ItemMaxSizeBytes)
+                cached = base.CacheContext.GetKey(Key);
+                int totalLength = cached.Data.Length + base.Data.Length;
+                if (totalLength > base.CacheContext.Configuration.ItemMaxSizeBytes)
                 {
-                    return new Result(string.Format("{0} combined item size {1} greater than max {2}", "CLIENT_ERROR", num, base.CacheContext.Configuration.ItemMaxSizeBytes));
+                    return new Result(string.Format("{0} combined item size {1} greater than max {2}", "CLIENT_ERROR", totalLength, base.CacheContext.Configuration.ItemMaxSizeBytes));
                 }
-                array = new byte[num];
-                Array.Copy(key.Data, array, key.Data.Length);
-                Array.Copy(base.Data, 0, array, key.Data.Length, base.Data.Length);
-                base.CacheContext.SetKey(Key, array, key.Flags, key.ExpTime, false);
+                newData = new byte[totalLength];
+                Array.Copy(cached.Data, newData, cached.Data.Length);
+                Array.Copy(base.Data, 0, newData, cached.Data.Length, base.Data.Length);
+                base.CacheContext.SetKey(Key, newData, cached.Flags, cached.ExpTime, false);
             }
-            base.CacheContext.SyncSetKey(Key, array, key.Flags, key.ExpTime, false);
+            base.CacheContext.SyncSetKey(Key, newData, cached.Flags, cached.ExpTime, false);
             return new Result("STORED");
         }
 

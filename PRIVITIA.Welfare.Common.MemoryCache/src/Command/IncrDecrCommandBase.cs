@@ -32,24 +32,24 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Command
                     return new Result(Constants.StatusNotFound);
                 }
 
-                var s = new UTF8Encoding().GetString(obj.Data);
+                var text = new UTF8Encoding().GetString(obj.Data);
 
-                ulong v;
+                ulong number;
 
-                if (!ulong.TryParse(s, out v))
-                    return new Result($"{Constants.StatusServerError} {s} is not a valid number");
+                if (!ulong.TryParse(text, out number))
+                    return new Result($"{Constants.StatusServerError} {text} is not a valid number");
 
-                v = _incrDecrFunc(v, Value);
+                number = _incrDecrFunc(number, Value);
 
-                s = v.ToString(CultureInfo.InvariantCulture);
+                text = number.ToString(CultureInfo.InvariantCulture);
 
-                var b = new UTF8Encoding().GetBytes(s);
+                var data = new UTF8Encoding().GetBytes(text);
 
-                CacheContext.SetKey(Key, b, obj.Flags, obj.ExpTime);
+                CacheContext.SetKey(Key, data, obj.Flags, obj.ExpTime);
 
                 IncrHits();
 
-                return new Result(s);
+                return new Result(text);
             }
         }
 
