@@ -14,10 +14,10 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Configuration
         public CacheConfiguration()
         {
             this.ClientRetryIntervalS = 5;
-            this.MaxCacheTimeSpan = 10800;
+            this.MaxCacheTimeSpan = DefaultMaxCacheTimeSpan;
             this.ItemMaxSizeKb = 2048;
             this.MaxSizeKb = 524288;
-            this.MaxLineLength = 32768;
+            this.MaxLineLength = DefaultMaxLineLength;
             this.ExpireIntervalS = 300;
             this.Listen = "::";
             this.Port = 11211;
