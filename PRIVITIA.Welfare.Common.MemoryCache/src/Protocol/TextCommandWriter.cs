@@ -113,13 +113,13 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
             if (command is BramezoSyncAddCommand)
             {
                 BramezoSyncAddCommand bramezoSyncAddCommand = command as BramezoSyncAddCommand;
-                string arg = bramezoSyncAddCommand.Touched.ToString("o", CultureInfo);
+                string touched = bramezoSyncAddCommand.Touched.ToString("o", CultureInfo);
                 text = string.Format("bramezo_syncadd {0} {1} {2} {3} {4}{5}\r\n", new object[]
                 {
                     command.Key,
                     bramezoSyncAddCommand.Flags,
                     bramezoSyncAddCommand.ExpTime,
-                    arg,
+                    touched,
                     bramezoSyncAddCommand.Data.Length,
                     NoReplyArg(bramezoSyncAddCommand.NoReply)
                 });
