@@ -15,7 +15,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
     {
         private const int MaxVerboseKeys = 1000;
 
-        private enum C
+        private enum Counter
         {
             Connections, SyncConnects, WatchConnects, TotalConnections, TotalDisconnects, Commands,
             ReceivedSyncs, SentSyncs, ObjectsReceivedFullSync, FullSyncsSent, ObjectsSentFullSync,
@@ -27,7 +27,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
             Count
         }
 
-        private readonly long[] _c = new long[(int)C.Count];
+        private readonly long[] _counts = new long[(int)Counter.Count];
         private readonly CacheConfiguration _configuration;
         private readonly ConcurrentQueue<Tuple<string, string>> _getMissedKeys = new ConcurrentQueue<Tuple<string, string>>();
         private readonly ConcurrentQueue<Tuple<string, string>> _deleteMissedKeys = new ConcurrentQueue<Tuple<string, string>>();
@@ -38,9 +38,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
             _configuration = configuration;
         }
 
-        private long V(C c) => Interlocked.Read(ref _c[(int)c]);
-        private void Inc(C c) => Interlocked.Increment(ref _c[(int)c]);
-        private void Dec(C c) => Interlocked.Decrement(ref _c[(int)c]);
+        private long Read(Counter counter) => Interlocked.Read(ref _counts[(int)counter]);
+        private void Inc(Counter counter) => Interlocked.Increment(ref _counts[(int)counter]);
+        private void Dec(Counter counter) => Interlocked.Decrement(ref _counts[(int)counter]);
 
         private void Remember(ConcurrentQueue<Tuple<string, string>> keys, string key)
         {
@@ -53,8 +53,8 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
 
         public void Reset()
         {
-            for (var c = C.TotalConnections; c < C.Count; c++)
-                Interlocked.Exchange(ref _c[(int)c], 0);
+            for (var counter = Counter.TotalConnections; counter < Counter.Count; counter++)
+                Interlocked.Exchange(ref _counts[(int)counter], 0);
             Tuple<string, string> dropped;
             foreach (var keys in new[] { _getMissedKeys, _deleteMissedKeys, _deleteHitKeys })
                 while (keys.TryDequeue(out dropped)) { }
@@ -72,48 +72,48 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
         public int CachePercent => MaxCacheBytes == 0 ? 0 : (int)(CacheBytes * 100L / MaxCacheBytes);
         public int MaxCacheBytes { get; private set; }
 
-        public long Connections => V(C.Connections);
-        public long Commands => V(C.Commands);
-        public long SyncConnects => V(C.SyncConnects);
-        public long WatchConnects => V(C.WatchConnects);
-        public long ReceivedSyncs => V(C.ReceivedSyncs);
-        public long SentSyncs => V(C.SentSyncs);
-        public long ObjectsReceivedFullSync => V(C.ObjectsReceivedFullSync);
-        public long FullSyncsSent => V(C.FullSyncsSent);
-        public long ObjectsSentFullSync => V(C.ObjectsSentFullSync);
-        public long CommandsDelete => V(C.CommandsDelete);
-        public long CommandsGet => V(C.CommandsGet);
-        public long CommandsSet => V(C.CommandsSet);
-        public long CommandsFlush => V(C.CommandsFlush);
-        public long CommandsTouch => V(C.CommandsTouch);
-        public long CommandsPop => V(C.CommandsPop);
-        public long CommandsIncr => V(C.CommandsIncr);
-        public long CommandsDecr => V(C.CommandsDecr);
-        public long CommandsListCollection => V(C.CommandsListCollection);
-        public long MissesGet => V(C.MissesGet);
-        public long HitsGet => V(C.HitsGet);
-        public long MissesPeek => V(C.MissesPeek);
-        public long HitsPeek => V(C.HitsPeek);
-        public long TotalConnections => V(C.TotalConnections);
-        public long TotalDisconnects => V(C.TotalDisconnects);
-        public long HitsDelete => V(C.HitsDelete);
-        public long MissesDelete => V(C.MissesDelete);
-        public long HitsIncr => V(C.HitsIncr);
-        public long MissesIncr => V(C.MissesIncr);
-        public long HitsDecr => V(C.HitsDecr);
-        public long MissesDecr => V(C.MissesDecr);
-        public long HitsCas => V(C.HitsCas);
-        public long MissesCas => V(C.MissesCas);
-        public long BadvalCas => V(C.BadvalCas);
-        public long HitsTouch => V(C.HitsTouch);
-        public long MissesTouch => V(C.MissesTouch);
-        public long MissesPop => V(C.MissesPop);
-        public long HitsPop => V(C.HitsPop);
-        public long MissesListCollection => V(C.MissesListCollection);
-        public long HitsListCollection => V(C.HitsListCollection);
-        public long Evicted => V(C.Evicted);
-        public long MaxCacheTimeSpanTruncatedM => V(C.MaxCacheTimeSpanTruncated);
-        public long Reclaimed => V(C.Reclaimed);
+        public long Connections => Read(Counter.Connections);
+        public long Commands => Read(Counter.Commands);
+        public long SyncConnects => Read(Counter.SyncConnects);
+        public long WatchConnects => Read(Counter.WatchConnects);
+        public long ReceivedSyncs => Read(Counter.ReceivedSyncs);
+        public long SentSyncs => Read(Counter.SentSyncs);
+        public long ObjectsReceivedFullSync => Read(Counter.ObjectsReceivedFullSync);
+        public long FullSyncsSent => Read(Counter.FullSyncsSent);
+        public long ObjectsSentFullSync => Read(Counter.ObjectsSentFullSync);
+        public long CommandsDelete => Read(Counter.CommandsDelete);
+        public long CommandsGet => Read(Counter.CommandsGet);
+        public long CommandsSet => Read(Counter.CommandsSet);
+        public long CommandsFlush => Read(Counter.CommandsFlush);
+        public long CommandsTouch => Read(Counter.CommandsTouch);
+        public long CommandsPop => Read(Counter.CommandsPop);
+        public long CommandsIncr => Read(Counter.CommandsIncr);
+        public long CommandsDecr => Read(Counter.CommandsDecr);
+        public long CommandsListCollection => Read(Counter.CommandsListCollection);
+        public long MissesGet => Read(Counter.MissesGet);
+        public long HitsGet => Read(Counter.HitsGet);
+        public long MissesPeek => Read(Counter.MissesPeek);
+        public long HitsPeek => Read(Counter.HitsPeek);
+        public long TotalConnections => Read(Counter.TotalConnections);
+        public long TotalDisconnects => Read(Counter.TotalDisconnects);
+        public long HitsDelete => Read(Counter.HitsDelete);
+        public long MissesDelete => Read(Counter.MissesDelete);
+        public long HitsIncr => Read(Counter.HitsIncr);
+        public long MissesIncr => Read(Counter.MissesIncr);
+        public long HitsDecr => Read(Counter.HitsDecr);
+        public long MissesDecr => Read(Counter.MissesDecr);
+        public long HitsCas => Read(Counter.HitsCas);
+        public long MissesCas => Read(Counter.MissesCas);
+        public long BadvalCas => Read(Counter.BadvalCas);
+        public long HitsTouch => Read(Counter.HitsTouch);
+        public long MissesTouch => Read(Counter.MissesTouch);
+        public long MissesPop => Read(Counter.MissesPop);
+        public long HitsPop => Read(Counter.HitsPop);
+        public long MissesListCollection => Read(Counter.MissesListCollection);
+        public long HitsListCollection => Read(Counter.HitsListCollection);
+        public long Evicted => Read(Counter.Evicted);
+        public long MaxCacheTimeSpanTruncatedM => Read(Counter.MaxCacheTimeSpanTruncated);
+        public long Reclaimed => Read(Counter.Reclaimed);
 
         public long CommandsM => Commands;
         public long CommandsGetM => CommandsGet;
@@ -148,50 +148,50 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Service
         public IEnumerable<Tuple<string, string>> DeleteMissedKeys => _deleteMissedKeys.ToArray();
         public IEnumerable<Tuple<string, string>> DeleteHitKeys => _deleteHitKeys.ToArray();
 
-        public void IncConnections() { Inc(C.Connections); Inc(C.TotalConnections); }
-        public void DecConnections() { Dec(C.Connections); Inc(C.TotalDisconnects); }
-        public void IncCommands() => Inc(C.Commands);
-        public void IncReceivedSyncs() => Inc(C.ReceivedSyncs);
-        public void IncObjectsReceivedFullSync() => Inc(C.ObjectsReceivedFullSync);
-        public void ResetObjectsReceivedFullSync() => Interlocked.Exchange(ref _c[(int)C.ObjectsReceivedFullSync], 0);
-        public void IncFullSyncsSent() => Inc(C.FullSyncsSent);
-        public void IncObjectsSentFullSync() => Inc(C.ObjectsSentFullSync);
-        public void IncSentSyncs() => Inc(C.SentSyncs);
-        public void IncSyncConnections() => Inc(C.SyncConnects);
-        public void DecSyncConnections() => Dec(C.SyncConnects);
-        public void IncWatchConnections() => Inc(C.WatchConnects);
-        public void DecWatchConnections() => Dec(C.WatchConnects);
-        public void IncCommandsDelete() => Inc(C.CommandsDelete);
-        public void IncCommandsFlush() => Inc(C.CommandsFlush);
-        public void IncCommandsGet() => Inc(C.CommandsGet);
-        public void IncCommandsPeek() => Inc(C.CommandsPeek);
-        public void IncCommandsSet() => Inc(C.CommandsSet);
-        public void IncCommandsTouch() => Inc(C.CommandsTouch);
-        public void IncCommandsPop() => Inc(C.CommandsPop);
-        public void IncCommandsIncr() => Inc(C.CommandsIncr);
-        public void IncCommandsDecr() => Inc(C.CommandsDecr);
-        public void IncCommandsListCollection() => Inc(C.CommandsListCollection);
-        public void IncGetMisses(string key) { Inc(C.MissesGet); Remember(_getMissedKeys, key); }
-        public void IncGetHits() => Inc(C.HitsGet);
-        public void IncPeekMisses() => Inc(C.MissesPeek);
-        public void IncPeekHits() => Inc(C.HitsPeek);
-        public void IncDeleteMisses(string key) { Inc(C.MissesDelete); Remember(_deleteMissedKeys, key); }
-        public void IncDeleteHits(string key) { Inc(C.HitsDelete); Remember(_deleteHitKeys, key); }
-        public void IncCasMisses() => Inc(C.MissesCas);
-        public void IncCasHits() => Inc(C.HitsCas);
-        public void IncCasBadValue() => Inc(C.BadvalCas);
-        public void IncTouchMisses() => Inc(C.MissesTouch);
-        public void IncTouchHits() => Inc(C.HitsTouch);
-        public void IncIncrMisses() => Inc(C.MissesIncr);
-        public void IncIncrHits() => Inc(C.HitsIncr);
-        public void IncDecrMisses() => Inc(C.MissesDecr);
-        public void IncDecrHits() => Inc(C.HitsDecr);
-        public void IncPopMisses() => Inc(C.MissesPop);
-        public void IncPopHits() => Inc(C.HitsPop);
-        public void IncListCollectionMisses() => Inc(C.MissesListCollection);
-        public void IncListCollectionHits() => Inc(C.HitsListCollection);
-        public void IncEvicted() => Inc(C.Evicted);
-        public void IncReclaimed() => Inc(C.Reclaimed);
-        public void IncMaxCacheTimeSpanTruncated() => Inc(C.MaxCacheTimeSpanTruncated);
+        public void IncConnections() { Inc(Counter.Connections); Inc(Counter.TotalConnections); }
+        public void DecConnections() { Dec(Counter.Connections); Inc(Counter.TotalDisconnects); }
+        public void IncCommands() => Inc(Counter.Commands);
+        public void IncReceivedSyncs() => Inc(Counter.ReceivedSyncs);
+        public void IncObjectsReceivedFullSync() => Inc(Counter.ObjectsReceivedFullSync);
+        public void ResetObjectsReceivedFullSync() => Interlocked.Exchange(ref _counts[(int)Counter.ObjectsReceivedFullSync], 0);
+        public void IncFullSyncsSent() => Inc(Counter.FullSyncsSent);
+        public void IncObjectsSentFullSync() => Inc(Counter.ObjectsSentFullSync);
+        public void IncSentSyncs() => Inc(Counter.SentSyncs);
+        public void IncSyncConnections() => Inc(Counter.SyncConnects);
+        public void DecSyncConnections() => Dec(Counter.SyncConnects);
+        public void IncWatchConnections() => Inc(Counter.WatchConnects);
+        public void DecWatchConnections() => Dec(Counter.WatchConnects);
+        public void IncCommandsDelete() => Inc(Counter.CommandsDelete);
+        public void IncCommandsFlush() => Inc(Counter.CommandsFlush);
+        public void IncCommandsGet() => Inc(Counter.CommandsGet);
+        public void IncCommandsPeek() => Inc(Counter.CommandsPeek);
+        public void IncCommandsSet() => Inc(Counter.CommandsSet);
+        public void IncCommandsTouch() => Inc(Counter.CommandsTouch);
+        public void IncCommandsPop() => Inc(Counter.CommandsPop);
+        public void IncCommandsIncr() => Inc(Counter.CommandsIncr);
+        public void IncCommandsDecr() => Inc(Counter.CommandsDecr);
+        public void IncCommandsListCollection() => Inc(Counter.CommandsListCollection);
+        public void IncGetMisses(string key) { Inc(Counter.MissesGet); Remember(_getMissedKeys, key); }
+        public void IncGetHits() => Inc(Counter.HitsGet);
+        public void IncPeekMisses() => Inc(Counter.MissesPeek);
+        public void IncPeekHits() => Inc(Counter.HitsPeek);
+        public void IncDeleteMisses(string key) { Inc(Counter.MissesDelete); Remember(_deleteMissedKeys, key); }
+        public void IncDeleteHits(string key) { Inc(Counter.HitsDelete); Remember(_deleteHitKeys, key); }
+        public void IncCasMisses() => Inc(Counter.MissesCas);
+        public void IncCasHits() => Inc(Counter.HitsCas);
+        public void IncCasBadValue() => Inc(Counter.BadvalCas);
+        public void IncTouchMisses() => Inc(Counter.MissesTouch);
+        public void IncTouchHits() => Inc(Counter.HitsTouch);
+        public void IncIncrMisses() => Inc(Counter.MissesIncr);
+        public void IncIncrHits() => Inc(Counter.HitsIncr);
+        public void IncDecrMisses() => Inc(Counter.MissesDecr);
+        public void IncDecrHits() => Inc(Counter.HitsDecr);
+        public void IncPopMisses() => Inc(Counter.MissesPop);
+        public void IncPopHits() => Inc(Counter.HitsPop);
+        public void IncListCollectionMisses() => Inc(Counter.MissesListCollection);
+        public void IncListCollectionHits() => Inc(Counter.HitsListCollection);
+        public void IncEvicted() => Inc(Counter.Evicted);
+        public void IncReclaimed() => Inc(Counter.Reclaimed);
+        public void IncMaxCacheTimeSpanTruncated() => Inc(Counter.MaxCacheTimeSpanTruncated);
     }
 }
