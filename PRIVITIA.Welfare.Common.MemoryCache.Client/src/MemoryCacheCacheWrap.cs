@@ -117,9 +117,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
     /// </summary>
     public object Get(string key, out object token)
     {
-      long t;
-      var value = _cacheClient.GetsObject(GetKeyWithPrefix(key), out t);
-      token = t;
+      long cas;
+      var value = _cacheClient.GetsObject(GetKeyWithPrefix(key), out cas);
+      token = cas;
       return value;
     }
 

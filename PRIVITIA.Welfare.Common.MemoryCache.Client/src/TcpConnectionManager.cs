@@ -59,8 +59,8 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
 
             if (_connections.Count == 0)
             {
-                var ei = new EnvironmentInfo(_configurationManager.GetReader(_configurationManager.SystemDomain.DomainId));
-                _connections.AddRange(ReadTcpEndpoints(_cacheConfiguration, ei, fallbackToLocalhost).Select(e => new TcpConnection(Id, e.Host, e.Port, _cacheConfiguration.ClientRetryInterval)));
+                var environmentInfo = new EnvironmentInfo(_configurationManager.GetReader(_configurationManager.SystemDomain.DomainId));
+                _connections.AddRange(ReadTcpEndpoints(_cacheConfiguration, environmentInfo, fallbackToLocalhost).Select(e => new TcpConnection(Id, e.Host, e.Port, _cacheConfiguration.ClientRetryInterval)));
             }
             if (_connections.Count == 0)
             {
@@ -213,19 +213,19 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
         internal static IEnumerable<TcpEndpoint> ReadTcpEndpoints(CacheConfiguration cacheConfiguration, IEnvironmentInfo environmentInfo, bool fallbackToLocalhost)
         {
             List<string> roles = new List<string> { "Unknown" };
-            var em = environmentInfo.GetHost();
-            if (em != null)
+            var environmentHost = environmentInfo.GetHost();
+            if (environmentHost != null)
             {
-                roles.AddRange(em.Roles);
+                roles.AddRange(environmentHost.Roles);
                 roles.Reverse();
             }
             List<string> hosts = new List<string>();
             foreach (var role in roles)
             {
-                var nw = cacheConfiguration.Networks.FirstOrDefault(n => n.Name == role);
-                if (nw != null && nw.Hosts.Count > 0)
+                var network = cacheConfiguration.Networks.FirstOrDefault(n => n.Name == role);
+                if (network != null && network.Hosts.Count > 0)
                 {
-                    hosts = nw.Hosts;
+                    hosts = network.Hosts;
                     break;
                 }
             }
