@@ -112,8 +112,8 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
 
         public ICacheClientSimple Create(TcpConnection connection)
         {
-            var configurationManager = new TcpConnectionManager(_cacheConfiguration, new List<string> { connection.Host }, false);
-            return new TextClientSimple(_cacheConfiguration, configurationManager);
+            var connectionManager = new TcpConnectionManager(_cacheConfiguration, new List<string> { connection.Host }, false);
+            return new TextClientSimple(_cacheConfiguration, connectionManager);
         }
     }
 }
