@@ -433,10 +433,9 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
                 }
 
                 var numberValue = GetNumber(key);
-                var partValue = value;
                 // Example: a stored "5" and a value of 3 give 8, which is written back as "8" and
                 // returned.
-                var result = numberValue + partValue;
+                var result = numberValue + value;
                 // The timeout passed on is always 0, because Increment takes none.
                 SetNumber(key, result, 0);
                 return result;
@@ -460,9 +459,8 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
                 }
 
                 var numberValue = GetNumber(key);
-                var partValue = value;
                 // Example: a stored "10" and a value of 4 give 6, written back as "6".
-                var result = numberValue < partValue ? 0 : numberValue - partValue;
+                var result = numberValue < value ? 0 : numberValue - value;
                 SetNumber(key, result, 0);
                 return result;
             }
@@ -525,8 +523,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Client
         public object PeekObject(string key)
         {
             // note: In-Memory client has no concept of id, so peeking is the same as getting
-            var res = GetObject(key);
-            return res;
+            return GetObject(key);
         }
 
         /// <summary>
