@@ -164,9 +164,9 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
                 do
                 {
                     // read the data item
-                    string s = response.ReadLengthString();
-                    string k = response.ReadLengthString();
-                    string v = response.ReadLengthString();
+                    string retrievedSection = response.ReadLengthString();
+                    string retrievedKey = response.ReadLengthString();
+                    string retrievedValue = response.ReadLengthString();
 
                     // Read the TssResult on the *end* of response
                     tssResult = response.ReadTssResult();
@@ -174,9 +174,9 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
                     if (tssResult == TssResult.Succeeded || tssResult == TssResult.SucceededWithEof)
                         values.Add(new DataItem
                         {
-                            Section = s,
-                            Key = k,
-                            Value = v,
+                            Section = retrievedSection,
+                            Key = retrievedKey,
+                            Value = retrievedValue,
                         });
                 } while (tssResult == TssResult.Succeeded && !response.EndOfData);
 
@@ -404,9 +404,9 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
                 do
                 {
                     // read data item
-                    var sss = response.ReadLengthString();
-                    var sk = response.ReadLengthString();
-                    var sv = response.ReadLengthString();
+                    var retrievedSection = response.ReadLengthString();
+                    var retrievedKey = response.ReadLengthString();
+                    var retrievedValue = response.ReadLengthString();
 
                     // Read the *last* result from the response
                     tssResult = response.ReadTssResult();
@@ -415,9 +415,9 @@ namespace PRIVITIA.Welfare.Common.TSS.Entities
                     {
                         var item = new DataItem
                         {
-                            Section = sss,
-                            Key = sk,
-                            Value = sv
+                            Section = retrievedSection,
+                            Key = retrievedKey,
+                            Value = retrievedValue
                         };
                         dataItems.Add(item);
                     }
