@@ -28,16 +28,16 @@ namespace PRIVITIA.Welfare.Common.TSS {
 
         private void SendLoginRequest(string hostname, string username, string password, string domain) {
             // Reuse the same encoder as for the other direction
-            var dcs = new MemoryStream();
-            var xr = new MessageStream(dcs);
-            xr.WriteNullString(CmpVersion);
-            xr.WriteNullString(GetConnectedUser(username));
-            xr.WriteNullString(password);
-            xr.WriteNullString(domain);
-            xr.WriteNullString(hostname);
-            xr.WriteNullString("");            
+            var stream = new MemoryStream();
+            var messageStream = new MessageStream(stream);
+            messageStream.WriteNullString(CmpVersion);
+            messageStream.WriteNullString(GetConnectedUser(username));
+            messageStream.WriteNullString(password);
+            messageStream.WriteNullString(domain);
+            messageStream.WriteNullString(hostname);
+            messageStream.WriteNullString("");            
 
-            SendData(ControlType.PrivateConnect, dcs.ToArray(), 0);
+            SendData(ControlType.PrivateConnect, stream.ToArray(), 0);
 
             ReadLoginResponse();
         }
@@ -53,8 +53,8 @@ namespace PRIVITIA.Welfare.Common.TSS {
         }
 
         private void SendLogoutRequest() {
-            var dcs = new MemoryStream();
-            SendData(ControlType.PrivateDisconnect, dcs.ToArray(), 0);
+            var stream = new MemoryStream();
+            SendData(ControlType.PrivateDisconnect, stream.ToArray(), 0);
         }
 
         // ID for an open connection.
@@ -73,10 +73,9 @@ namespace PRIVITIA.Welfare.Common.TSS {
                     Path.GetFileName(entryAssembly.Location),
                     entryAssembly.GetName().Version);
             }
-            var conn = string.Format("\\\\progid:Titan.QSecurityConnection" +
+            return string.Format("\\\\progid:Titan.QSecurityConnection" +
                 "\\system:{0}\\host:{1}\\application:{2} {3}\\screen:0*0\\{4}",
                 osId, hostname, applicationId, CmpVersion, user);
-            return conn;
         }
     }
 }

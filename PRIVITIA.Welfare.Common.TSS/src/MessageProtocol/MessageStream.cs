@@ -71,8 +71,8 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
             var data = ReadData(16, 0);
 
             // fixed key for header
-            var c = new Crypt(0x0AAAAAAA);
-            c.Decrypt(data, 4, 12);
+            var crypt = new Crypt(0x0AAAAAAA);
+            crypt.Decrypt(data, 4, 12);
 
             return new MessageHeader
             {
@@ -102,12 +102,12 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
             using (var received = new MemoryStream())
             {
                 var chunk = new byte[(int)Math.Min(size, (uint)ReadChunkSize)];
-                int n;
+                int count;
                 while (offset < size &&
-                       (n = _stream.Read(chunk, 0, (int)Math.Min((long)chunk.Length, size - offset))) > 0)
+                       (count = _stream.Read(chunk, 0, (int)Math.Min((long)chunk.Length, size - offset))) > 0)
                 {
-                    received.Write(chunk, 0, n);
-                    offset += n;
+                    received.Write(chunk, 0, count);
+                    offset += count;
                 }
                 buffer = received.ToArray();
             }
@@ -120,8 +120,8 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
 
             if (key > 0)
             {
-                var c = new Crypt(key);
-                c.Decrypt(buffer, buffer.Length);
+                var crypt = new Crypt(key);
+                crypt.Decrypt(buffer, buffer.Length);
             }
 
             return buffer;
@@ -129,14 +129,14 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
 
         public string ReadNullString()
         {
-            var l = new List<byte>();
+            var buffer = new List<byte>();
             var c = new byte[1];
             while (_stream.Read(c, 0, 1) == 1)
             {
                 if (c[0] == 0) break;
-                l.Add(c[0]);
+                buffer.Add(c[0]);
             }
-            return Encoding.GetEncoding("ISO-8859-1").GetString(l.ToArray());
+            return Encoding.GetEncoding("ISO-8859-1").GetString(buffer.ToArray());
         }
 
         public string ReadLengthString()
@@ -147,9 +147,9 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
                 throw new TssException(string.Format("invalid string length {0} read from stream", length),
                                        new Exception("Read data failed"));
             }
-            byte[] b = ReadData((uint)length, 0);
+            byte[] data = ReadData((uint)length, 0);
 
-            return Encoding.GetEncoding("ISO-8859-1").GetString(b);
+            return Encoding.GetEncoding("ISO-8859-1").GetString(data);
         }
 
         public void Dispose()
