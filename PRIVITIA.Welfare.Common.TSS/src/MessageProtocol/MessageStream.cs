@@ -23,7 +23,7 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
             WriteUInt32(header.Id, 0);
             WriteUInt32(header.Length, 0);
             WriteUInt32(header.Control, 0);
-            WriteUInt32(header.Key, 0x0AAAAAAA);
+            WriteUInt32(header.Key, Crypt.TssKey);
         }
 
         public void WriteData(byte[] data, uint key = 0)
@@ -71,7 +71,7 @@ namespace PRIVITIA.Welfare.Common.TSS.MessageProtocol
             var data = ReadData(16, 0);
 
             // fixed key for header
-            var crypt = new Crypt(0x0AAAAAAA);
+            var crypt = new Crypt(Crypt.TssKey);
             crypt.Decrypt(data, 4, 12);
 
             return new MessageHeader
