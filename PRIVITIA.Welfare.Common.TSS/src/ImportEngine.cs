@@ -130,11 +130,11 @@ namespace PRIVITIA.Welfare.Common.TSS
                     {
                         var connect = commands.First(c => c.Func == CmdConnect);
                         var activateRole = commands.First(d => d.Func == CmdActivateRole);
-                        var cj = commands.First(e => e.Command == context.CurrentCommand);
+                        var failedCommand = commands.First(e => e.Command == context.CurrentCommand);
                         importStatus = connect.Func.Invoke(context, connect.Arguments);
                         importStatus = activateRole.Func.Invoke(context, activateRole.Arguments);
-                        importStatus = cj.Func.Invoke(context, cj.Arguments);
-						importStatus.Command = cj.Command;
+                        importStatus = failedCommand.Func.Invoke(context, failedCommand.Arguments);
+						importStatus.Command = failedCommand.Command;
                         importStatus.Description = string.Format("Retry succeeded.");
                     }
                     catch (Exception ex)
@@ -188,10 +188,10 @@ namespace PRIVITIA.Welfare.Common.TSS
 				var pairs = newString.Split(Separators, 2);
 
 				// Command name.
-				var temp = pairs[0].ToLowerInvariant();
+				var commandName = pairs[0].ToLowerInvariant();
 
 				// If Import, we have to recursively call Parse.
-				if (temp == "import")
+				if (commandName == "import")
 				{
 					if (pairs.Length < 2)
 					{
@@ -243,10 +243,10 @@ namespace PRIVITIA.Welfare.Common.TSS
 					}
 
 				}
-				else if (StringToCommand.ContainsKey(temp))
+				else if (StringToCommand.ContainsKey(commandName))
 				{
 					var arguments = pairs.Length > 1 ? pairs[1].Split(Separators) : new string[0];
-					var func = StringToCommand[temp];
+					var func = StringToCommand[commandName];
 
 					if (func.Transform != null)
 					{
@@ -542,12 +542,12 @@ namespace PRIVITIA.Welfare.Common.TSS
                 throw new TssException(string.Format("Invalid connect command"));
 		    }
 
-		    var arg = arguments[0].Split(new[] { '@' }, 2);
-			if (arg.Length > 1)
+		    var userAndDomain = arguments[0].Split(new[] { '@' }, 2);
+			if (userAndDomain.Length > 1)
 			{
-				context.Domain = arg[1];
+				context.Domain = userAndDomain[1];
 			}
-			var id = arg[0];
+			var id = userAndDomain[0];
 			var password = arguments[1];
 			var hiddenPassword = "'****'";
 
