@@ -118,9 +118,9 @@ namespace Velletec.TSS.Client.Script
                 throw new TssException("Invalid connect command");
             }
 
-            string[] tmp = arguments[0].Split(new[] { '@' }, 2);
-            if (tmp.Length > 1) context.Domain = tmp[1];
-            string user = tmp[0];
+            string[] userAndDomain = arguments[0].Split(new[] { '@' }, 2);
+            if (userAndDomain.Length > 1) context.Domain = userAndDomain[1];
+            string user = userAndDomain[0];
 
             var stored = _dbOps.ReadUserPwd(Sql(context), context.Domain, user);
             var valid = !string.IsNullOrEmpty(stored) &&
