@@ -369,7 +369,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 		{
 			ImportResult result = this.Parse(domainId, reader);
 
-			StateList<configurationValue> tmp = result.DomainValueChangeSet;
+			StateList<configurationValue> domainValueChangeSet = result.DomainValueChangeSet;
 
 			if (result.MetaChangeSet.RawList.Count > 0)
 				this.SaveMetaKeys(result, silent);
@@ -393,7 +393,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 						return result;
 					foreach (ConfigurationDomain domain in domains)
 					{
-						result.DomainValueChangeSet = tmp;
+						result.DomainValueChangeSet = domainValueChangeSet;
 						this.SaveMetaKeyValues(result, domain, silent);
 					}
 				}
