@@ -262,7 +262,7 @@ internal class SecurityService : ISecurityService
         try
         {
             var request = new MessageRequest().AppendLengthString( "21" ).AppendUInt32( roleObject.Pointer ); // login role
-            var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+            var response = await this._connection.SendSimpleRequestAsync( request );
 
             result = response.ReadTssResult();
 
@@ -301,7 +301,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "20" ).AppendLengthString( id ).AppendInt32( (Int32) type ); // createObject
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         return await this.HandleObjectResponse( id, type, response );
     }
@@ -321,7 +321,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "3" ).AppendLengthString( id ).AppendInt32( (Int32) type ).AppendInt32( (Int32) attribute ); // openObject
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         return await this.HandleObjectResponse( id, type, response );
     }
@@ -347,7 +347,7 @@ internal class SecurityService : ISecurityService
         try
         {
             var request = new MessageRequest().AppendLengthString( "10" ).AppendUInt32( obj.Pointer ).AppendInt32( (Int32) attribute );
-            var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+            var response = await this._connection.SendSimpleRequestAsync( request );
             var result = response.ReadTssResult();
 
             // SucceededWithInfo counts as failure in this method.
@@ -386,7 +386,7 @@ internal class SecurityService : ISecurityService
 
         request.AppendInt32( onlyVisibleFunctions ? 1 : 0 );
 
-        var response   = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response   = await this._connection.SendSimpleRequestAsync( request );
         
         return response.ReadLengthString();
     }
@@ -408,7 +408,7 @@ internal class SecurityService : ISecurityService
 
         request.AppendInt32( onlyVisibleFunctions ? 1 : 0 );
 
-        var response   = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response   = await this._connection.SendSimpleRequestAsync( request );
         
         return response.ReadLengthString();    
     }
@@ -430,7 +430,7 @@ internal class SecurityService : ISecurityService
 
         request.AppendInt32( onlyVisibleFunctions ? 1 : 0 );
 
-        var response   = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response   = await this._connection.SendSimpleRequestAsync( request );
         
         return response.ReadLengthString();      
     }
@@ -452,7 +452,7 @@ internal class SecurityService : ISecurityService
 
         request.AppendInt32( onlyVisibleFunctions ? 1 : 0 );
 
-        var response   = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response   = await this._connection.SendSimpleRequestAsync( request );
         
         return response.ReadLengthString();
     }
@@ -475,7 +475,7 @@ internal class SecurityService : ISecurityService
         while( found == TssResult.Succeeded )
         {
             var request  = new MessageRequest().AppendLengthString( "19" ).AppendLengthString( logTime ).AppendInt32( index ).AppendInt32( 50 ); // getLog
-            var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+            var response = await this._connection.SendSimpleRequestAsync( request );
 
             do
             {
@@ -514,7 +514,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "9" ).AppendLengthString( text ).AppendInt32( type ); // writeLog
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         if( response.ReadTssResult() != TssResult.Succeeded )
         {
@@ -534,7 +534,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "18" ).AppendLengthString( logTime ); // deleteLogItem
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         if( response.ReadTssResult() != TssResult.Succeeded )
         {
@@ -575,7 +575,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "32" ).AppendLengthString( this.UserId ).AppendLengthString( password ?? String.Empty ).AppendLengthString( this._localHostName ); // verifyPassword
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         return result == TssResult.Succeeded || result == TssResult.SucceededWithInfo;
@@ -590,7 +590,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "32" ).AppendLengthString( this.UserId ).AppendLengthString( oldPassword ?? String.Empty ).AppendLengthString( newPassword ?? String.Empty ).AppendLengthString( this._localHostName ); // verifyPassword, setPassword
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         return result == TssResult.Succeeded || result == TssResult.SucceededWithInfo;
@@ -610,7 +610,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request = new MessageRequest().AppendLengthString( "34" ).AppendLengthString( this.UserId ).AppendLengthString( idType ?? String.Empty ).AppendLengthString( id ).AppendLengthString( this._localHostName ); // lookupUserId
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         return response.ReadLengthString() ?? String.Empty;
     }
@@ -629,7 +629,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "36" ).AppendLengthString( this.UserId ).AppendLengthString( userId ).AppendLengthString( this._localHostName ); // lookupPrivatePersonId
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         var idType = response.ReadLengthString();
 
@@ -649,7 +649,7 @@ internal class SecurityService : ISecurityService
         // The lifetime is sent as whole seconds truncated toward zero, so 90.9 seconds sends 90.
         // Spans longer than Int32.MaxValue seconds do not fit the field.
         var request  = new MessageRequest().AppendLengthString( "35" ).AppendLengthString( this.UserId ).AppendLengthString( this._domainId ).AppendLengthString( clientId ?? String.Empty ).AppendLengthString( scope ?? String.Empty ).AppendInt32( (Int32) lifetime.TotalSeconds ).AppendLengthString( propertiesString ).AppendLengthString( this._localHostName ); // createToken
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         
         var result   = response.ReadLengthString();
 
@@ -676,7 +676,7 @@ internal class SecurityService : ISecurityService
 
         var propertiesString = ( properties ?? new Dictionary<String, String>() ).EncodeToString();
         var request  = new MessageRequest().AppendLengthString( "37" ).AppendLengthString( userId ).AppendLengthString( propertiesString ); // createIdentity
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadLengthString();
 
         if( String.IsNullOrEmpty( result ) )
@@ -701,7 +701,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request = new MessageRequest().AppendLengthString( "39" ).AppendLengthString( identityKey ); // deleteIdentity
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
 
         var _        = response.ReadTssResult();
     }
@@ -720,7 +720,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "38" ).AppendLengthString( identityKey ); // createArtifact
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadLengthString();
 
         if( String.IsNullOrEmpty( result ) )
@@ -767,7 +767,7 @@ internal class SecurityService : ISecurityService
             }
         }
 
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = new List<String>();
         var count    = response.ReadInt32();
 
@@ -813,7 +813,7 @@ internal class SecurityService : ISecurityService
             }
         }
 
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = new List<String>();
         var count    = response.ReadInt32();
 
@@ -844,7 +844,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request = new MessageRequest().AppendLengthString( "44" ).AppendLengthString( userId ).AppendLengthString( urlFilter );
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result = response.ReadInt32() != 0;
 
         return result;
@@ -859,7 +859,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "52" );
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadInt32() != 0;
 
         return result;
@@ -874,7 +874,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "53" );
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result  = response.ReadLengthString();
 
         if( String.IsNullOrEmpty( result ) )
@@ -893,7 +893,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "26" ); // compress server database
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         if( result != TssResult.Succeeded )
@@ -911,7 +911,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "25" ).AppendByte( 1 ); // lock server database
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         if( result != TssResult.Succeeded )
@@ -925,7 +925,7 @@ internal class SecurityService : ISecurityService
         this.AssertConnection();
 
         var request = new MessageRequest().AppendLengthString( "25" ).AppendByte( 0 ); // unlock server database
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         if( result != TssResult.Succeeded )
@@ -1029,7 +1029,7 @@ internal class SecurityService : ISecurityService
         }
 
         var request  = new MessageRequest().AppendLengthString( "27" ).AppendLengthString( "@SecurityId" ).AppendLengthString( this._localHostName ); // connect with user id "@SecurityId"
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         // SecurityId, UserId and properties are assigned before the result check below, so a
@@ -1065,7 +1065,7 @@ internal class SecurityService : ISecurityService
         // The password goes as a null-terminated string, unlike the length-prefixed fields around
         // it.
         var request  = new MessageRequest().AppendLengthString( "1" ).AppendLengthString( userId ).AppendNullString( password ?? String.Empty ).AppendLengthString( this._localHostName ); // logon
-        var response = (SimpleMessageResponse) await this._connection.SendSimpleRequestAsync( request );
+        var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 
         if( result != TssResult.Succeeded && result != TssResult.SucceededWithInfo )
