@@ -7,18 +7,18 @@ namespace Velletec.TSS.Client
     {
         public static string ToSqlInsertable(this string str)
         {
-            System.Text.StringBuilder b = new System.Text.StringBuilder();
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
             foreach (char c in str.ToCharArray())
             {
-                b.Append(c);
+                builder.Append(c);
                 if (c == '\'')
                 {
-                    b.Append(c);
+                    builder.Append(c);
                 }
             }
 
-            return b.ToString();
+            return builder.ToString();
         }
     }
     

@@ -446,9 +446,9 @@ namespace Velletec.TSS.Client.Script
             {
                 // Have to shorten string *after* writing into flags
                 flags = string.Format("{0};ln={1}", flags, name);
-                var h = TitanInterop.HashKey(name.ToUpperInvariant());
-                var hStr = h.ToString("X8");
-                name = string.Format("{0}{1}", name.Substring(0, 32 - hStr.Length), hStr);
+                var hashKey = TitanInterop.HashKey(name.ToUpperInvariant());
+                var hashValue = hashKey.ToString("X8");
+                name = string.Format("{0}{1}", name.Substring(0, 32 - hashValue.Length), hashValue);
             }
 
             return new string[] { arguments[0], arguments[1], arguments[2], arguments[3], option, name, flags};
