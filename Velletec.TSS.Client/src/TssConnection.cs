@@ -62,9 +62,7 @@ namespace Velletec.TSS.Client
         {
             var (responseHeader, responseData) = await ReadResponseAsync();
 
-            var loginMessageResponse = new LoginMessageResponse(responseHeader, responseData);
-
-            return loginMessageResponse;
+            return new LoginMessageResponse(responseHeader, responseData);
         }
 
         private Task SendLogoutRequestAsync()

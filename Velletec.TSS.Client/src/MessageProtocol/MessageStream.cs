@@ -79,15 +79,13 @@ namespace Velletec.TSS.Client.MessageProtocol
 
             cipher.Decrypt(data, 4, 12);
 
-            var header = new MessageHeader
+            return new MessageHeader
             {
                 Id = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, 0)),
                 Length = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, 4)),
                 Control = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, 8)),
                 Key = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, 12))
             };
-
-            return header;
         }
 
         public int ReadInt32(uint key = 0)
