@@ -845,9 +845,7 @@ internal class SecurityService : ISecurityService
 
         var request = new MessageRequest().AppendLengthString( "44" ).AppendLengthString( userId ).AppendLengthString( urlFilter );
         var response = await this._connection.SendSimpleRequestAsync( request );
-        var result = response.ReadInt32() != 0;
-
-        return result;
+        return response.ReadInt32() != 0;
     }
 
     /// <summary>
@@ -860,9 +858,7 @@ internal class SecurityService : ISecurityService
 
         var request = new MessageRequest().AppendLengthString( "52" );
         var response = await this._connection.SendSimpleRequestAsync( request );
-        var result   = response.ReadInt32() != 0;
-
-        return result;
+        return response.ReadInt32() != 0;
     }
 
     /// <summary>
