@@ -121,7 +121,7 @@ namespace Velletec.TSS.Client
             {
                 key = length + (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
                 byte[] keyBytes = BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)key));
-                Crypt crypt = new Crypt(0xaaaaaaa);
+                Crypt crypt = new Crypt(Crypt.TssKey);
                 crypt.Encrypt(keyBytes, keyBytes.Length, 0);
                 var cryptedKey = BitConverter.ToUInt32(keyBytes, 0);
                 
