@@ -240,8 +240,8 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
 
         private static ICommand ParseSlabsCommand(ICacheContext cacheContext, string[] parts)
         {
-            var lruCommand = parts.Get<string>(1, "missing SLABS command");
-            switch (lruCommand)
+            var slabsCommand = parts.Get<string>(1, "missing SLABS command");
+            switch (slabsCommand)
             {
                 case "automove":
                     return new SlabsAutomoveCommand(cacheContext)
@@ -257,15 +257,15 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
                 default:
                     return new UnsupportedCommand(cacheContext)
                     {
-                        Command = parts.Get<string>(0) + " " + lruCommand
+                        Command = parts.Get<string>(0) + " " + slabsCommand
                     };
             }
         }
 
         private static ICommand ParseBramezoCommand(ICacheContext cacheContext, string[] parts)
         {
-            var key = parts.Get<string>(0);
-            switch (key)
+            var commandName = parts.Get<string>(0);
+            switch (commandName)
             {
                 case "bramezo_setmany":
                     var bramezoSetmanyCommand = new BramezoSetManyCommand(cacheContext)
@@ -284,7 +284,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
 
                     return bramezoSetmanyCommand;
                 case "bramezo_syncadd":
-                    var keyValue = parts.Get<string>(1, "missing key");
+                    var key = parts.Get<string>(1, "missing key");
                     var flags = parts.Get<int>(2, "missing/invalid flags");
                     var expTime = parts.Get<int>(3, "missing/invalid expTime");
                     var touched = parts.Get<DateTime>(4, "missing/invalid touched").ToUniversalTime();
@@ -297,7 +297,7 @@ namespace PRIVITIA.Welfare.Common.MemoryCache.Protocol
                         Flags = flags,
                         ExpTime = expTime,
                         Touched = touched,
-                        Key = keyValue,
+                        Key = key,
                         NoReply = noReply
                     };
                 case "bramezo_list_collection":
