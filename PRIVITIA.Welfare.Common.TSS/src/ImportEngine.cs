@@ -564,7 +564,7 @@ namespace PRIVITIA.Welfare.Common.TSS
 
 			try
 			{
-				var port = 2100;
+				var port = SecurityService.DefaultPort;
 				var host = context.Host;
 				if (context.Host.Contains("]:"))
 				{
