@@ -47,7 +47,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<CreateDomainRequest>();
 
@@ -76,7 +76,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "DELETE";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<DeleteDomainRequest>();
 
@@ -105,7 +105,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<RenameDomainRequest>();
 
@@ -134,7 +134,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<RenameDomainIdRequest>();
 
@@ -163,7 +163,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<List<StateListItem<MetaKey>>>();
 
@@ -205,7 +205,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
             httpWebRequest.Method = "GET";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -234,7 +234,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
             httpWebRequest.Method = "GET";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -258,7 +258,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
             httpWebRequest.Method = "GET";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -280,7 +280,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "DELETE";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<UserConfigurationRequest>();
 
@@ -309,7 +309,7 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.UserAgent = ConfigurationManager.ApplicationKey;
-            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {uri}");
+            System.Diagnostics.Trace.WriteLine($"[MetaAdminClient] {httpWebRequest.Method}: {WithoutUserToken(uri)}");
 
             var serializer = GetSerializer<UserConfigurationRequest>();
 
@@ -331,6 +331,16 @@ namespace PRIVITIA.Welfare.Common.Meta.ServiceAgents.REST
             {
                 queryParams["UserToken"] = userToken;
             }
+        }
+
+        // The user token goes to the service in the query, but stays out of what is traced.
+        private static Uri WithoutUserToken(Uri uri)
+        {
+            var builder = new UriBuilder(uri);
+            var queryParams = HttpUtility.ParseQueryString(builder.Query);
+            queryParams.Remove("UserToken");
+            builder.Query = queryParams.ToQueryString();
+            return builder.Uri;
         }
 
         internal static DataContractJsonSerializer GetSerializer<T>()
