@@ -129,6 +129,16 @@ namespace PRIVITIA.Welfare.Common.Tests
             }
         }
 
+        [TestMethod]
+        public void BrowserWithoutAnExecutionContextSaysItHasNoIdentity()
+        {
+            // built with the log service's address only, as the constructor's defaults allow
+            var client = new SysLogBrowserRestClient(new Uri(s_server.Url));
+
+            var error = Assert.ThrowsExactly<ApplicationException>(() => client.GetDomains());
+            StringAssert.Contains(error.Message, "missing identity key");
+        }
+
         static void WriteAndBrowseAudit()
         {
             UseMeta();

@@ -30,7 +30,7 @@ namespace PRIVITIA.Welfare.Common.Diagnostics.ServiceAgents.REST
 
         public AuthDataFactory(string authorizationContext, IExecutionContext executionContext)
         {
-            _executionContext = executionContext;
+            _executionContext = executionContext ?? new ExecutionContext();
             _authorizationContext = authorizationContext;
         }
 
