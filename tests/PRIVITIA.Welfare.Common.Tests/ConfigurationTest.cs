@@ -213,6 +213,31 @@ namespace PRIVITIA.Welfare.Common.Tests
             }
         }
 
+        [TestMethod]
+        public void FileWriterSavesAHookValueUnderItsHooksElement()
+        {
+            string name = "cfgtest-" + Guid.NewGuid().ToString("N") + ".xml";
+            string path = Path.GetTempPath() + name;
+            File.WriteAllText(path, "<Configuration><Common><Web><Installations><Welfare><Applications><Portal>" +
+                "<Packages><Hooks /></Packages></Portal></Applications></Welfare></Installations></Web></Common></Configuration>");
+            const string hooks = "Common.Web.Installations.Welfare.Applications.Portal.Packages.Hooks";
+            try
+            {
+                var writer = new ConfigurationWriter(ConfigurationManager.GetDomain("*"));
+                writer.AddValue(State.Visible, hooks + ".Started.Url", "http://portal.example/started");
+                var result = writer.FlushToFileWithReturn(name).RawList.Single();
+                Assert.AreEqual(ItemResult.Succeeded, result.Result, result.ResultMessage);
+
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(path);
+                Assert.AreEqual("http://portal.example/started", doc.SelectSingleNode("//Configuration/" + hooks.Replace('.', '/') + "/Started/Url").InnerText);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         public class Settings
         {
             public string Name { get; set; }

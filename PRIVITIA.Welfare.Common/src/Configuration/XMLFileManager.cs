@@ -309,9 +309,10 @@ namespace PRIVITIA.Welfare.Common.Configuration
             {
                 // 7 is the length of ".Hooks."; the remainder is split at its first dot into a
                 // hook element name and a child name, so "H1.Value" adds an element H1 holding a
-                // Value element with the text.
+                // Value element with the text. The path keeps ".Hooks" but not the trailing dot
+                // (6), as a trailing slash is no valid XPath.
                 string tempHooksNode = key.Substring(key.IndexOf(".Hooks.") + 7);
-                string hookPath = key.Substring(0, key.IndexOf(".Hooks.") + 7).Replace(".", "/");
+                string hookPath = key.Substring(0, key.IndexOf(".Hooks.") + 6).Replace(".", "/");
 
                 string hookNodeName = tempHooksNode.Substring(0, tempHooksNode.IndexOf("."));
                 string hookChildNode = tempHooksNode.Substring(tempHooksNode.IndexOf(".") + 1);
