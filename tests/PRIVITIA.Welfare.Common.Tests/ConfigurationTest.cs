@@ -214,7 +214,7 @@ namespace PRIVITIA.Welfare.Common.Tests
         }
 
         [TestMethod]
-        public void FileWriterSavesAHookValueUnderItsHooksElement()
+        public void FileWriterSavesAHookValueAndReplacesItOnASecondSave()
         {
             string name = "cfgtest-" + Guid.NewGuid().ToString("N") + ".xml";
             string path = Path.GetTempPath() + name;
@@ -223,14 +223,20 @@ namespace PRIVITIA.Welfare.Common.Tests
             const string hooks = "Common.Web.Installations.Welfare.Applications.Portal.Packages.Hooks";
             try
             {
-                var writer = new ConfigurationWriter(ConfigurationManager.GetDomain("*"));
-                writer.AddValue(State.Visible, hooks + ".Started.Url", "http://portal.example/started");
-                var result = writer.FlushToFileWithReturn(name).RawList.Single();
-                Assert.AreEqual(ItemResult.Succeeded, result.Result, result.ResultMessage);
+                // saved twice, the second time with a changed value
+                for (int i = 0; i < 2; i++)
+                {
+                    var writer = new ConfigurationWriter(ConfigurationManager.GetDomain("*"));
+                    writer.AddValue(State.Visible, hooks + ".Started.Url", "http://portal.example/started" + i);
+                    var result = writer.FlushToFileWithReturn(name).RawList.Single();
+                    Assert.AreEqual(ItemResult.Succeeded, result.Result, result.ResultMessage);
+                }
 
                 var doc = new System.Xml.XmlDocument();
                 doc.Load(path);
-                Assert.AreEqual("http://portal.example/started", doc.SelectSingleNode("//Configuration/" + hooks.Replace('.', '/') + "/Started/Url").InnerText);
+                var urls = doc.SelectNodes("//Configuration/" + hooks.Replace('.', '/') + "/Started/Url");
+                Assert.AreEqual(1, urls.Count);
+                Assert.AreEqual("http://portal.example/started1", urls[0].InnerText);
             }
             finally
             {

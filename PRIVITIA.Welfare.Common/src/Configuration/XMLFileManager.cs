@@ -319,13 +319,11 @@ namespace PRIVITIA.Welfare.Common.Configuration
 
                 //然後在Hooks節點下添加精確值
                 XmlNode hooksNode = doc.SelectSingleNode("//Configuration/" + hookPath);
-                // A new hook element is appended on every call, so saving the same key twice
-                // produces two elements.
-                XmlNode hook = doc.CreateElement(hookNodeName);
-                XmlElement hookChild = doc.CreateElement(hookChildNode);
+                // An existing hook element and child are reused, so saving the same key again
+                // replaces the value.
+                XmlNode hook = hooksNode.SelectSingleNode(hookNodeName) ?? hooksNode.AppendChild(doc.CreateElement(hookNodeName));
+                XmlNode hookChild = hook.SelectSingleNode(hookChildNode) ?? hook.AppendChild(doc.CreateElement(hookChildNode));
                 hookChild.InnerText = value;
-                hook.AppendChild(hookChild);
-                hooksNode.AppendChild(hook);
             }
             else
             {
