@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PRIVITIA.Welfare.Common.Configuration;
 using PRIVITIA.Welfare.Common.Configuration.ServiceAgents;
@@ -242,6 +243,57 @@ namespace PRIVITIA.Welfare.Common.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        [TestMethod]
+        public void AChangedLocalConfigThatCannotBeReadStaysInTheWatcher()
+        {
+            AppDomain domain = AppDomain.CreateDomain("LocalConfigWatcher", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("directory", _directory);
+                domain.DoCallBack(ChangeLocalConfig);
+                Assert.AreEqual("none none", domain.GetData("escaped"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        // The watcher's Changed event is raised as the FileSystemWatcher raises it, for a local.config in the test's
+        // folder: one entry without key attribute, then the same file still locked by its writer. SysLog goes to
+        // file://dev/null in this application domain.
+        static void ChangeLocalConfig()
+        {
+            string directory = (string)AppDomain.CurrentDomain.GetData("directory");
+            string meta = Path.Combine(directory, "watched.xml");
+            File.WriteAllText(meta, Meta.Replace("<Common>", "<Common><Services><SysLog><SysLogServiceUri>file://dev/null</SysLogServiceUri></SysLog></Services>"));
+            ConfigurationManager.MetaServiceUri = new Uri(meta);
+
+            var watcher = (FileSystemWatcher)typeof(ConfigurationManager).GetField("s_localConfigurationWatcher", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            MethodInfo onChanged = typeof(FileSystemWatcher).GetMethod("OnChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            var change = new FileSystemEventArgs(WatcherChangeTypes.Changed, directory, "local.config");
+            Func<string> raise = () =>
+            {
+                try
+                {
+                    onChanged.Invoke(watcher, new object[] { change });
+                    return "none";
+                }
+                catch (TargetInvocationException e)
+                {
+                    return e.InnerException.GetType().Name;
+                }
+            };
+
+            File.WriteAllText(change.FullPath, "<appSettings><add value=\"Welfare\" /></appSettings>");
+            string escaped = raise();
+            using (new FileStream(change.FullPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                escaped += " " + raise();
+            }
+            AppDomain.CurrentDomain.SetData("escaped", escaped);
         }
 
         public class Settings

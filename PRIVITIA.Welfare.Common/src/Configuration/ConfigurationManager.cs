@@ -700,25 +700,36 @@ namespace PRIVITIA.Welfare.Common.Configuration
                         (s_metaServiceLocal != null && s_metaServiceLocal.AbsolutePath.EndsWith(e.Name)) ||
                         (s_metaServiceUri != null && s_metaServiceUri.AbsolutePath.EndsWith(e.Name)))
                     {
-                        if (e.Name == "local.config")
+                        try
                         {
-                            System.Configuration.ConfigurationManager.RefreshSection("appSettings");
-
-                            var settings = XDocument.Load(e.FullPath);
-                            var results = from setting in settings.Descendants("add")
-                                          select new KeyValuePair<string, string>(setting.Attribute("key").Value, setting.Attribute("value").Value);
-
-                            foreach (var item in results)
+                            if (e.Name == "local.config")
                             {
-                                if (item.Key == "MetaServiceUri")
+                                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+
+                                var settings = XDocument.Load(e.FullPath);
+                                var results = from setting in settings.Descendants("add")
+                                              select new KeyValuePair<string, string>(setting.Attribute("key").Value, setting.Attribute("value").Value);
+
+                                foreach (var item in results)
                                 {
-                                    MetaServiceUri = CreateMetaServiceUriFromString(item.Value);
-                                }
-                                else if (item.Key == "MetaServiceLocal")
-                                {
-                                    MetaServiceLocal = CreateMetaServiceUriFromString(item.Value);
+                                    if (item.Key == "MetaServiceUri")
+                                    {
+                                        MetaServiceUri = CreateMetaServiceUriFromString(item.Value);
+                                    }
+                                    else if (item.Key == "MetaServiceLocal")
+                                    {
+                                        MetaServiceLocal = CreateMetaServiceUriFromString(item.Value);
+                                    }
                                 }
                             }
+                        }
+                        catch (IOException ex)
+                        {
+                            logger.ReportError("Failed to read changed file: " + e.FullPath, ex);
+                        }
+                        catch (NullReferenceException ex)
+                        {
+                            logger.ReportError("Failed to read changed file: " + e.FullPath, ex);
                         }
 
                         logger.ReportInformation("Resetting configuration due to change in " + e.Name);
