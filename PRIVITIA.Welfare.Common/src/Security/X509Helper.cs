@@ -70,9 +70,10 @@ namespace PRIVITIA.Welfare.Common.Security
 
 			using (X509Chain chain = new X509Chain())
 			{
-				// The chain is built without revocation checks, and wrong key usage is ignored. On
+				// The chain is built with revocation checked online, so a revoked certificate, or
+				// one whose revocation cannot be read, fails; wrong key usage is ignored. On
 				// failure, the status flags are joined into the exception message.
-				chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+				chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
 				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreWrongUsage;
 				if(!chain.Build(m_cert))
 				{
