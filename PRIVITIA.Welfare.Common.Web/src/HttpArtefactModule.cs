@@ -58,7 +58,7 @@ namespace PRIVITIA.Welfare.Common.Web
             {
                 GenericConfigurationDomain configurationDomain = new GenericConfigurationDomain(domain);
 
-                string user = HttpUtility.UrlDecode(artefact);
+                string user = new ServiceModel.ArtifactService(domain).ResolveArtifact(artefact).Properties["UserId"];
                 string[] roles = new string[0];
                 sessionUser = new ExecutionContext(configurationDomain,
                                                    new GenericPrincipal(new GenericIdentity(user), roles),
