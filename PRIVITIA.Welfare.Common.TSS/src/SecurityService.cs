@@ -447,7 +447,7 @@ namespace PRIVITIA.Welfare.Common.TSS
             // Sends the old and the new password in that order after User. Failure is reported
             // only through the false return value, never as an exception.
             var request = new MessageRequest().
-                AppendLengthString("32").
+                AppendLengthString("33").
                 AppendLengthString(User).
                 AppendLengthString(oldPassword).
                 AppendLengthString(newPassword).

@@ -377,7 +377,8 @@ namespace TssServer
                     }
                     break;
                 }
-                case "32": // VerifyPassword (user, password, host) or SetPassword (user, old, new, host)
+                case "32": // VerifyPassword (user, password, host)
+                case "33": // SetPassword (user, old, new, host)
                 {
                     var user = Store.Find(r.LengthString(), Store.UserType);
                     var password = r.LengthString();
@@ -387,7 +388,7 @@ namespace TssServer
                         Fail(s, w, 22);
                         break;
                     }
-                    if (!r.AtEnd)
+                    if (code == "33")
                     {
                         user.Password = newPassword;
                     }
