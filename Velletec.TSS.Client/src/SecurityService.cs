@@ -589,7 +589,7 @@ internal class SecurityService : ISecurityService
     {
         this.AssertConnection();
 
-        var request = new MessageRequest().AppendLengthString( "32" ).AppendLengthString( this.UserId ).AppendLengthString( oldPassword ?? String.Empty ).AppendLengthString( newPassword ?? String.Empty ).AppendLengthString( this._localHostName ); // verifyPassword, setPassword
+        var request = new MessageRequest().AppendLengthString( "33" ).AppendLengthString( this.UserId ).AppendLengthString( oldPassword ?? String.Empty ).AppendLengthString( newPassword ?? String.Empty ).AppendLengthString( this._localHostName ); // setPassword
         var response = await this._connection.SendSimpleRequestAsync( request );
         var result   = response.ReadTssResult();
 

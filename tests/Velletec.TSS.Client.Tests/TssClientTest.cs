@@ -26,6 +26,7 @@ namespace Velletec.TSS.Client.Tests
         {
             var store = new TssServer.Store("TSS");
             store.AddUser("admin", "secret", "SysRole");
+            store.AddUser("clerk", "old");
             _server = new TssServer.Server(0, store);
             _server.Start();
 
@@ -115,6 +116,21 @@ namespace Velletec.TSS.Client.Tests
             var e = await Assert.ThrowsExactlyAsync<TssException>(() => service.ConnectAsync("admin", "wrong"));
             Assert.AreEqual("invalid password", e.Message);
             service.Dispose();
+        }
+
+        [TestMethod]
+        public async Task SetPasswordChangesTheLogin()
+        {
+            using (var service = _services.GetRequiredService<ISecurityManager>().GetSecurityService())
+            {
+                await service.ConnectAsync("clerk", "old");
+                Assert.IsTrue(await service.SetPasswordAsync("old", "new"));
+            }
+            using (var service = _services.GetRequiredService<ISecurityManager>().GetSecurityService())
+            {
+                await service.ConnectAsync("clerk", "new");
+                Assert.AreEqual("clerk", service.UserId);
+            }
         }
 
         private static Task<IEnumerable<ImportStatus>> ImportAsync(params string[] lines)
