@@ -13,7 +13,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
 {
     /// <summary>
     /// The activity log exporter over a test database source: an in-memory ActivityLogs table that
-    /// answers the handler's "LogTime &lt; '...'" selects and deletes.
+    /// answers the handler's "LogTime &lt; '...'" selects and deletes and its selects of one month by parameters.
     /// </summary>
     [TestClass]
     public class ActivityLogHandlerTest
@@ -32,6 +32,11 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
             sqlConnection.Setup(c => c.Close()).Returns(() => { state = ConnectionState.Closed; return true; });
             sqlConnection.Setup(c => c.ExecuteReader(It.IsAny<string>(), It.IsAny<int>()))
                 .Returns((string sql, int timeout) => rows.Where(before(sql)).OrderBy(r => (string)r["LogTime"]).Take(sql.Contains("TOP 1") ? 1 : int.MaxValue).ToList());
+            sqlConnection.Setup(c => c.ExecuteReader(It.IsAny<string>(), It.IsAny<IDictionary<string, object>>(), It.IsAny<int>()))
+                .Returns((string sql, IDictionary<string, object> parameters, int timeout) => rows
+                    .Where(row => string.CompareOrdinal((string)row["LogTime"], (string)parameters[Regex.Match(sql, @"LogTime >= (@\w+)").Groups[1].Value]) >= 0)
+                    .Where(row => string.CompareOrdinal((string)row["LogTime"], (string)parameters[Regex.Match(sql, @"LogTime < (@\w+)").Groups[1].Value]) < 0)
+                    .OrderBy(r => (string)r["LogTime"]).ToList());
             sqlConnection.Setup(c => c.ExecuteNonQuery(It.IsAny<string>(), It.IsAny<int>()))
                 .Returns((string sql, int timeout) => rows.RemoveAll(new Predicate<Dictionary<string, object>>(before(sql))));
             return sqlConnection;
@@ -64,6 +69,28 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
         }
 
         [TestMethod]
+        public void ExportsEachMonthOnlyToItsFile_WhenItemsAreKept()
+        {
+            var rows = new List<Dictionary<string, object>> { Row("2024-01-05 10:00:00", "login"), Row("2024-03-02 08:30:00", "logout") };
+            var sqlConnection = Database(rows);
+            sqlConnection.Object.Open();
+            var dir = Path.Combine(Path.GetTempPath(), "activitylog-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var count = new ActivityLogHandler(sqlConnection.Object, "ActivityLog", ";").Export("202403", dir, false);
+
+                Assert.AreEqual(2, count);
+                CollectionAssert.AreEqual(new[] { "2024-01-05 10:00:00;login;" }, File.ReadAllLines(Path.Combine(dir, "2024-01.ActivityLog.csv")));
+                CollectionAssert.AreEqual(new[] { "2024-03-02 08:30:00;logout;" }, File.ReadAllLines(Path.Combine(dir, "2024-03.ActivityLog.csv")));
+                Assert.AreEqual(2, rows.Count, "nothing is deleted");
+            }
+            finally
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+
+        [TestMethod]
         public void ExportsLogTimesReadAsDateValues()
         {
             // the database returns the LogTime column as a date value
@@ -73,6 +100,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Tests
             sqlConnection.Setup(c => c.Open()).Returns(true);
             sqlConnection.Setup(c => c.Close()).Returns(true);
             sqlConnection.Setup(c => c.ExecuteReader(It.IsAny<string>(), It.IsAny<int>())).Returns(rows);
+            sqlConnection.Setup(c => c.ExecuteReader(It.IsAny<string>(), It.IsAny<IDictionary<string, object>>(), It.IsAny<int>())).Returns(rows);
             var dir = Path.Combine(Path.GetTempPath(), "activitylog-" + Guid.NewGuid().ToString("N"));
             try
             {

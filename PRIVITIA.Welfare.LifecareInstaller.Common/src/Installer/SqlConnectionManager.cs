@@ -93,6 +93,30 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
             }
         }
 
+        public IEnumerable<Dictionary<string, object>> ExecuteReader(string commandText, IDictionary<string, object> parameters, int commandTimeout = -1)
+        {
+            using (var command = new SqlCommand(commandText, _connection))
+            {
+                if (commandTimeout >= 0)
+                {
+                    command.CommandTimeout = commandTimeout;
+                }
+
+                foreach (var parameter in parameters)
+                {
+                    command.Parameters.AddWithValue(parameter.Key, parameter.Value);
+                }
+
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        yield return Map(reader);
+                    }
+                }
+            }
+        }
+
         public int ExecuteNonQuery(string commandText, int commandTimeout = -1)
         {
             using (var command = new SqlCommand(commandText, _connection))

@@ -19,6 +19,14 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Interfaces
         /// <param name="command">SQL command</param>
         /// <param name="commandTimeout">Command timeout, in seconds. -1 == never timeout (Default = 30 seconds used, when value isn't set)</param>
         IEnumerable<Dictionary<string, object>> ExecuteReader(string command, int commandTimeout = -1);
+
+        /// <summary>
+        /// Executes a query with the given parameter values and returns the database response as ExecuteReader(command, commandTimeout) does
+        /// </summary>
+        /// <param name="command">SQL command</param>
+        /// <param name="parameters">Parameter names (e.g. @name) and their values</param>
+        /// <param name="commandTimeout">Command timeout, in seconds. -1 == never timeout (Default = 30 seconds used, when value isn't set)</param>
+        IEnumerable<Dictionary<string, object>> ExecuteReader(string command, IDictionary<string, object> parameters, int commandTimeout = -1);
         
         /// <summary>
         /// Executes a query and returns the result as an affected row count

@@ -64,6 +64,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
     {
 
       DateTime dtMonth = DateTime.ParseExact(month, "yyyyMM", null);
+      var sFirst = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff");
       dtMonth = dtMonth.AddMonths(1);
       var sMonth = dtMonth.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
@@ -71,7 +72,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Log
       List<Dictionary<string, object>> result;
       try
       {
-        result = _sqlConnectionManager.ExecuteReader(@"SELECT * FROM ActivityLogs WHERE LogTime < '" + sMonth + "'  ORDER BY LogTime", CommandTimeout).ToList();
+        result = _sqlConnectionManager.ExecuteReader(@"SELECT * FROM ActivityLogs WHERE LogTime >= @first AND LogTime < @month ORDER BY LogTime", new Dictionary<string, object> { { "@first", sFirst }, { "@month", sMonth } }, CommandTimeout).ToList();
       }
       finally
       {
