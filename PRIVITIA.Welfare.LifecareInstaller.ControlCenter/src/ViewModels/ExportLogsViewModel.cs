@@ -467,7 +467,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.ControlCenter.ViewModels
         public static PccLogInformation CreatePccLogInformation(IInstallationParameters installationParameters, string tssDomainId, SubSystem subSystem)
         {
             var installationDatabase = installationParameters.GetDomainValue(tssDomainId, subSystem, "Database", "");
-            var installationSchemaOwner = installationParameters.GetDomainValue(tssDomainId, subSystem, "Database", "");
+            var installationSchemaOwner = installationParameters.GetDomainValue(tssDomainId, subSystem, "TableOwner", "");
             switch (subSystem)
             {
                 case SubSystem.Administration:
