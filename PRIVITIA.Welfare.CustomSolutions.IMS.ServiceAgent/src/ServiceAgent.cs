@@ -426,7 +426,7 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             webRequest.Method = "POST";
             webRequest.ContentLength = 0;
             ASCIIEncoding encoding = new ASCIIEncoding();
-            string stringCondition = "IncludeUnits=Exempel Gr Skola";
+            string stringCondition = ((int)unitFilter.UnitFilterType == 0 ? "IncludeUnits=" : "ExcludeUnits=") + String.Join(";", unitFilter.UnitNames.Select(Uri.EscapeDataString).ToArray());
             byte[] byte1 = encoding.GetBytes(stringCondition);
 
             webRequest.ContentType = "application/x-www-form-urlencoded";
