@@ -356,6 +356,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             {
                 _installContext.Log.TraceMsg(LogEventType.Error, exception,
                     "Failed to download {0} due to exception {1}", artifact.Id, exception.Message);
+                throw;
             }
         }
 
