@@ -411,7 +411,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             try
             {
                 using (var source = uri.Open(FileMode.Open, FileAccess.Read, FileShare.Read))
-                using (var dest = File.OpenWrite(path))
+                using (var dest = File.Create(path))
                 {
                     var stopWatch = new Stopwatch();
                     stopWatch.Start();
@@ -436,6 +436,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup
             {
                 if (retry == 3)
                 {
+                    File.Delete(path);
                     throw;
                 }
 

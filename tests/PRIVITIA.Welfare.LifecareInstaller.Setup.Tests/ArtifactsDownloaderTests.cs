@@ -21,60 +21,73 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Tests
     [TestClass]
     public class ArtifactsDownloaderTests
     {
-        private HttpListener _listener;
+        private TcpListener _listener;
         private string _prefix;
         private string _folder;
 
-        /// <summary>What the source serves: an artifact's bytes by its id; any other id is 404.</summary>
+        /// <summary>What the source serves: an artifact's bytes by its id; any other id is 404. While _broken, it sends half (chunked) and drops the connection.</summary>
         private readonly System.Collections.Concurrent.ConcurrentDictionary<string, byte[]> _files = new System.Collections.Concurrent.ConcurrentDictionary<string, byte[]>();
+        private volatile bool _broken;
 
         [TestInitialize]
         public void StartSource()
         {
             _folder = Path.Combine(Path.GetTempPath(), "ad-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            _prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            _listener = new HttpListener();
-            _listener.Prefixes.Add(_prefix);
+            _listener = new TcpListener(IPAddress.Loopback, 0);
             _listener.Start();
+            _prefix = "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/";
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
         [TestCleanup]
         public void StopSource()
         {
-            _listener.Close();
+            _listener.Stop();
             Directory.Delete(_folder, true);
         }
 
         private void Serve()
         {
-            while (_listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
+                TcpClient client;
                 try
                 {
-                    context = _listener.GetContext();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
 
-                var name = context.Request.Url.AbsolutePath.TrimStart('/');
-                if (!_files.TryGetValue(name, out var content))
+                using (client)
                 {
-                    context.Response.StatusCode = 404;
-                    context.Response.Close();
-                }
-                else
-                {
-                    context.Response.ContentLength64 = content.Length;
-                    context.Response.OutputStream.Write(content, 0, content.Length);
-                    context.Response.Close();
+                    var stream = client.GetStream();
+                    var reader = new StreamReader(stream, Encoding.ASCII);
+                    var name = reader.ReadLine().Split(' ')[1].TrimStart('/');
+                    while (!string.IsNullOrEmpty(reader.ReadLine()))
+                    {
+                    }
+
+                    byte[] head;
+                    var content = _files.TryGetValue(name, out var bytes) ? bytes : new byte[0];
+                    if (bytes == null)
+                    {
+                        head = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                    }
+                    else if (_broken)
+                    {
+                        content = new byte[bytes.Length / 2];
+                        head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n" + content.Length.ToString("x") + "\r\n");
+                    }
+                    else
+                    {
+                        head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+                    }
+
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(content, 0, content.Length);
                 }
             }
         }
@@ -104,6 +117,22 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Setup.Tests
             StringAssert.Contains(exception.Message, "404");
             Assert.AreEqual("first", File.ReadAllText(DownloadedPath("First.zip")));
             Assert.IsFalse(File.Exists(DownloadedPath("Missing.zip")));
+        }
+
+        [TestMethod]
+        public void ADownloadReplacesTheWholeFileAndLeavesNoPartOfOneThatBreaksOff()
+        {
+            _files["Web.zip"] = Encoding.ASCII.GetBytes("new");
+            Directory.CreateDirectory(Path.GetDirectoryName(DownloadedPath("Web.zip")));
+            File.WriteAllText(DownloadedPath("Web.zip"), "an older and longer file");
+
+            Downloader("Web.zip").DownloadArtifactsFromManifest();
+            Assert.AreEqual("new", File.ReadAllText(DownloadedPath("Web.zip")));
+
+            _files["Web.zip"] = new byte[100000];
+            _broken = true;
+            Assert.Throws<Exception>(() => Downloader("Web.zip").DownloadArtifactsFromManifest());
+            Assert.IsFalse(File.Exists(DownloadedPath("Web.zip")));
         }
     }
 }
