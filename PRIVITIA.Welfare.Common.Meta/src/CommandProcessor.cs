@@ -115,6 +115,13 @@ namespace PRIVITIA.Welfare.Common.Meta
 				get { return this.obsoleteVerb; }
 				set { this.obsoleteVerb = value; }
 			}
+
+			private StateList<configurationValue> changeSet;
+			public StateList<configurationValue> ChangeSet
+			{
+				get { return this.changeSet; }
+				set { this.changeSet = value; }
+			}
 		}
 
 		string m_currentDomain;
@@ -499,6 +506,8 @@ namespace PRIVITIA.Welfare.Common.Meta
 			foreach (StateListItem<configurationValue> item in result.DomainValueChangeSet.RawList)
 				result.SystemValueChangeSet.RawList.AddLast(item);
 			result.DomainValueChangeSet.RawList.Clear();
+			foreach (AssociatedData data in m_valueAssociatedData)
+				if (data.ChangeSet == result.DomainValueChangeSet) data.ChangeSet = result.SystemValueChangeSet;
 		}
 
 		private void SetDomainChangeSetErrors(ImportResult result, bool silent)
@@ -509,12 +518,13 @@ namespace PRIVITIA.Welfare.Common.Meta
 
 			string message;
 			int index = 0;
+			List<AssociatedData> associatedData = m_valueAssociatedData.FindAll(data => data.ChangeSet == result.DomainValueChangeSet);
 			foreach (StateListItem<configurationValue> item in result.DomainValueChangeSet.RawList)
 			{
 				item.Result = ItemResult.Failed;
 				item.ResultMessage = "Failed to AddDomainValue when domain is System";
 
-				message = item.Result.ToString() + " | " + m_valueAssociatedData[index].AssociateVerb.ToString() + " | " + item.State.ToString() +
+				message = item.Result.ToString() + " | " + associatedData[index].AssociateVerb.ToString() + " | " + item.State.ToString() +
 					" | Key: " + item.Item.Key + " | Message: " + item.ResultMessage;
 				AddResultDetails(result, message, silent);
 
@@ -607,15 +617,19 @@ namespace PRIVITIA.Welfare.Common.Meta
 			AddResultDetails(result, "-------------------------------------------------------------------------------", silent);
 
 			StateList<configurationValue> changeSet;
+			List<AssociatedData> associatedData;
 			if (domain.DomainId == ConfigurationManager.SystemDomain.DomainId)
 			{
 				AddResultDetails(result, "Configuration (system values)", silent);
+				associatedData = m_valueAssociatedData.FindAll(data => data.ChangeSet == result.SystemValueChangeSet);
 				result.SystemValueChangeSet = ConfigurationManager.SystemDomain.SaveChangeSet(result.SystemValueChangeSet);
+				associatedData.ForEach(data => data.ChangeSet = result.SystemValueChangeSet);
 				changeSet = result.SystemValueChangeSet;
 			}
 			else
 			{
 				AddResultDetails(result, "Configuration (" + domain.DomainId + ")", silent);
+				associatedData = m_valueAssociatedData.FindAll(data => data.ChangeSet == result.DomainValueChangeSet);
 				result.DomainValueChangeSet = domain.SaveChangeSet(result.DomainValueChangeSet);
 				changeSet = result.DomainValueChangeSet;
 			}
@@ -625,10 +639,10 @@ namespace PRIVITIA.Welfare.Common.Meta
 			int ix = 0;
 			foreach (StateListItem<configurationValue> item in changeSet.RawList)
 			{
-				if (item.Result == ItemResult.RuleViolation && m_valueAssociatedData[ix].AssociateVerb == Verbs.RemoveValue)
+				if (item.Result == ItemResult.RuleViolation && associatedData[ix].AssociateVerb == Verbs.RemoveValue)
 					item.Result = ItemResult.Success; // Dont fail remove operations, as if they keep on failing no one can import
 				message = item.Result.ToString();
-				verb = m_valueAssociatedData[ix].AssociateVerb.ToString();
+				verb = associatedData[ix].AssociateVerb.ToString();
 				description = item.State.ToString();
 				key = item.Item.Key;
 
@@ -636,7 +650,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 				if (item.ResultMessage != String.Empty)
 					message2 = item.ResultMessage;
 
-				if (m_valueAssociatedData[ix].ObsoleteVerb)
+				if (associatedData[ix].ObsoleteVerb)
 				{
 					AddResultDetails(result, "Warning! Use of obsolete verb: " + verb, silent);
 					m_useOfObsoleteVerb = true;
@@ -806,6 +820,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 		{
 			AssociatedData associatedVerb = new AssociatedData();
 			associatedVerb.AssociateVerb = Verbs.AddValue;
+			associatedVerb.ChangeSet = changeSet;
 			m_valueAssociatedData.Add(associatedVerb);
 
 			configurationValue value = new configurationValue();
@@ -819,6 +834,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 
 			if (statement[0].StartsWith("OpenValue")) { associatedVerb.AssociateVerb = Verbs.OpenValue; associatedVerb.ObsoleteVerb = true; }
 
+			associatedVerb.ChangeSet = valueChangeSet;
 			m_valueAssociatedData.Add(associatedVerb);
 			configurationValue value = new configurationValue() { ImportCriteria = ImportCriteria.Once };
 
@@ -830,6 +846,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 			AssociatedData associatedVerb = new AssociatedData();
 
 			associatedVerb.AssociateVerb = Verbs.CopyValue;
+			associatedVerb.ChangeSet = changeSet;
 
 			foreach (configurationValue value in values)
 			{
@@ -914,6 +931,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 		{
 			AssociatedData associatedVerb = new AssociatedData();
 			associatedVerb.AssociateVerb = Verbs.SetValueState;
+			associatedVerb.ChangeSet = valueChangeSet;
 			m_valueAssociatedData.Add(associatedVerb);
 
 			configurationValue value = new configurationValue();
@@ -932,6 +950,7 @@ namespace PRIVITIA.Welfare.Common.Meta
 		{
 			AssociatedData associatedVerb = new AssociatedData();
 			associatedVerb.AssociateVerb = Verbs.RemoveValue;
+			associatedVerb.ChangeSet = changeSet;
 			m_valueAssociatedData.Add(associatedVerb);
 
 			configurationValue value = new configurationValue();

@@ -168,6 +168,20 @@ second line";
         }
 
         [TestMethod]
+        public void DomainValuesAreReportedWithTheirOwnVerbsBesideSystemValues()
+        {
+            using (Start())
+            {
+                // a system value first, then the removal of a domain value that is not there (RuleViolation, taken as done)
+                CommandProcessor.ImportResult result = Import("D1", string.Join("\r\n", Script.Split('\n').Take(5)) + "\r\nRemoveDomainValue|*|Common.Test.Port");
+
+                Assert.AreEqual(0, result.DomainValueFailure, string.Join(Environment.NewLine, result.Details));
+                Assert.AreEqual(1, result.DomainValueSuccess);
+                Assert.IsTrue(result.Details.Any(d => d.Contains("| RemoveValue |") && d.Contains("Key: Common.Test.Port")), string.Join(Environment.NewLine, result.Details));
+            }
+        }
+
+        [TestMethod]
         public void ImportIntoAnUnknownDomainEndsInUnknownDomain()
         {
             using (MetaServiceServer server = Start())
