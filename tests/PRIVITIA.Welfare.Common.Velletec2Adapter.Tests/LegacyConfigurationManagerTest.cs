@@ -1,8 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using MetaService;
+using PRIVITIA.Welfare.Common.Contracts.MetaService.V3;
 using PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration;
 using Velletec.MetaService.Client.Abstractions;
 using LegacyConfigurationManagerOf001 = PRIVITIA.Welfare.Common.Configuration.ConfigurationManager;
@@ -74,6 +78,37 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Tests
 
             CollectionAssert.AreEqual(new[] { "alpha", "beta" }, items.Select(i => i.Value).ToArray());
             await Assert.ThrowsExactlyAsync<NotImplementedException>(() => reader.GetItemsAsync("Common.Test.Servers", 2, false));
+        }
+
+        public class TestSettings
+        {
+            public string Name { get; set; }
+        }
+
+        [TestMethod]
+        public async Task AnObjectIsReadFromTheValuesOfItsReader()
+        {
+            // the meta-service stand-in (API version 4 reads a domain's own values), with the system's values only
+            File.WriteAllText(Path.Combine(_directory, "seed.xml"), Meta.Replace("<Common>",
+                "<Common><Services><MetaService><ApiVersion ValueType=\"Int\">4</ApiVersion></MetaService></Services>"));
+            MetaStore store = new MetaStore();
+            store.LoadMetaXml(Path.Combine(_directory, "seed.xml"));
+            store.CreateDomain(new CreateDomainRequest { DomainId = "cust1", DomainName = "Customer 1", DefaultCulture = "sv-SE" });
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (MetaServiceServer server = new MetaServiceServer(port, store))
+            {
+                LegacyConfigurationManagerOf001.MetaServiceUri = server.MetaServiceUri;
+                IConfigurationManager manager = new LegacyConfigurationManager();
+                IConfigurationReader withFallback = await manager.GetReaderAsync("cust1");
+                IConfigurationReader domainOnly = await manager.GetReaderAsync("cust1", systemFallback: false);
+
+                Assert.AreEqual("Welfare", (await withFallback.GetAsync<TestSettings>("Common.Test")).Name);
+                Assert.IsFalse(await domainOnly.ContainsKeyAsync("Common.Test.Name"));
+                Assert.IsNull((await domainOnly.GetAsync<TestSettings>("Common.Test")).Name);
+            }
         }
 
         [TestMethod]

@@ -22,7 +22,7 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Configuration
         public Task<T> GetAsync<T>(string rootKey = null)
         {
             rootKey = rootKey ?? typeof(T).Name;
-            return Task.FromResult(new global::PRIVITIA.Welfare.Common.Configuration.ConfigurationSerializer2(global::PRIVITIA.Welfare.Common.Configuration.ConfigurationManager.Instance, _domainId).Deserialize<T>(rootKey));
+            return Task.FromResult(new global::PRIVITIA.Welfare.Common.Configuration.ConfigurationSerializer2(global::PRIVITIA.Welfare.Common.Configuration.ConfigurationManager.Instance, _domainId, _reader).Deserialize<T>(rootKey));
         }
 
         public Task<(bool finded, T value)> TryGetAsync<T>(string rootKey = null)

@@ -16,6 +16,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 		private readonly IConfigurationManager _configurationManager;
 		private readonly string _domainId;
 		private readonly bool _ignoreMetaKeyDoesNotExist;
+		private readonly IConfigurationReader2 _reader;
 		#endregion
 		#region Construction
 		public ConfigurationSerializer2(IConfigurationManager configurationManager, string domainId, bool ignoreMetaKeyDoesNotExist) {
@@ -24,6 +25,9 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			_ignoreMetaKeyDoesNotExist = ignoreMetaKeyDoesNotExist;
 		}
 		public ConfigurationSerializer2(IConfigurationManager configurationManager, string domainId) : this(configurationManager, domainId, true) {}
+		public ConfigurationSerializer2(IConfigurationManager configurationManager, string domainId, IConfigurationReader2 reader) : this(configurationManager, domainId, true) {
+			_reader = reader;
+		}
 		#endregion
 		#region IConfigurationSerializer Members
 		public T Deserialize<T>(string rootKey) {
@@ -35,7 +39,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			if (properties.Length == 0) {
 				throw new ArgumentException("type " + type.Name + " does not contain any properties");
 			}
-			IConfigurationReader2 reader = _configurationManager.GetReader(_domainId, null);
+			IConfigurationReader2 reader = _reader ?? _configurationManager.GetReader(_domainId, null);
 			foreach (PropertyInfo propertyInfo in properties) {
 				if (propertyInfo.CanWrite) {
 					MetaInformation metaInformation = GetMetaInformation(propertyInfo);
@@ -152,7 +156,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 			return result;
 		}
 		private void SetNodeValue(object t, PropertyInfo propertyInfo, IConfigurationItem item) {
-			ConfigurationSerializer2 helper = new ConfigurationSerializer2(_configurationManager, _domainId);
+			ConfigurationSerializer2 helper = new ConfigurationSerializer2(_configurationManager, _domainId, _reader);
 			object value = helper.Deserialize(item.Key, propertyInfo.PropertyType);
 			propertyInfo.SetValue(t, value, null);
 		}
@@ -201,7 +205,7 @@ namespace PRIVITIA.Welfare.Common.Configuration {
 					list.Add(item.GetString());
 				}
 			} else {
-				ConfigurationSerializer2 helper = new ConfigurationSerializer2(_configurationManager, _domainId);
+				ConfigurationSerializer2 helper = new ConfigurationSerializer2(_configurationManager, _domainId, _reader);
 				foreach (IConfigurationItem item in parentItem.Items) {
 					object val = helper.Deserialize(item.Key, metaInformation.ListItemType);
 					list.Add(val);
