@@ -89,6 +89,30 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Tests
         }
 
         [TestMethod]
+        public void ALoggerBuiltUponAnotherKeepsItsContext()
+        {
+            string[] context = null;
+            SysLogBase.LogItemCreatedDelegate2 created = (sender, args) =>
+            {
+                if (args.SysLogItem.Message == "step failed")
+                    context = args.SysLogItem.SysLogItemContext.Select(i => i.Key + "=" + i.Value).ToArray();
+            };
+            SysLogBase.LogItemCreated2 += created;
+            try
+            {
+                ISysLogger logger = new LegacySysLoggerFactory().CreateLoggerBuilder(null, "AdapterTest", "*").AddContext("User", "anna").Build();
+
+                logger.BuildUpon().AddContext("Step", "2").Build().LogError("step failed");
+            }
+            finally
+            {
+                SysLogBase.LogItemCreated2 -= created;
+            }
+
+            CollectionAssert.IsSubsetOf(new[] { "User=anna", "Step=2" }, context);
+        }
+
+        [TestMethod]
         public void IsEnabledFollowsTheSysLogLevel()
         {
             SysLogBase.SetLogLevel(LogLevel.Warning);

@@ -29,7 +29,8 @@ namespace PRIVITIA.Welfare.Common.Velletec2Adapter.Logging
             _context = context;
         }
 
-        public ISysLoggerBuilder BuildUpon() => new LegacySysLoggerBuilder(_sysLogFactory);
+        public ISysLoggerBuilder BuildUpon()
+            => _context.Aggregate((ISysLoggerBuilder) new LegacySysLoggerBuilder(_sysLogFactory), (builder, entry) => builder.AddContext(entry.Key, entry.Value));
 
         public bool IsEnabled(SysLogLevel logLevel) => SysLogBase.IsActive(Convert(logLevel));
 
