@@ -92,7 +92,7 @@ namespace PRIVITIA.Welfare.Common.Web.Services.Security
             {
                 if (m_useAppSettings)
                 {
-                    m_timeout = int.Parse(ConfigurationManager.AppSettings[value]);
+                    m_timeout = int.Parse(ConfigurationManager.AppSettings[value.ToString()]);
                 }
                 else
                 {
