@@ -76,21 +76,7 @@ namespace PRIVITIA.Welfare.LifecareInstaller.Common.Installer
 
         public IEnumerable<Dictionary<string, object>> ExecuteReader(string commandText, int commandTimeout = -1)
         {
-            using (var command = new SqlCommand(commandText, _connection))
-            {
-                if (commandTimeout >= 0)
-                {
-                    command.CommandTimeout = commandTimeout;
-                }
-
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        yield return Map(reader);
-                    }
-                }
-            }
+            return ExecuteReader(commandText, new Dictionary<string, object>(), commandTimeout);
         }
 
         public IEnumerable<Dictionary<string, object>> ExecuteReader(string commandText, IDictionary<string, object> parameters, int commandTimeout = -1)
