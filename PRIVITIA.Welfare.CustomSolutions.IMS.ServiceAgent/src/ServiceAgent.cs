@@ -338,13 +338,13 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent
             OnResponseRecieved(resp);
         }
 
-        public IMSBasicService.Enterprise ReadBatch(DateTime searchDate)
+        public IMSBasicService.Enterprise ReadBatch(DateTime searchDate, string unit)
         {
             var req = new IMSBasicService.extReadBatchHeaderRequest();
             req.SearchDate = searchDate;
             req.syncRequestHeaderInfo = new IMSBasicService.syncRequestHeaderInfo();
             req.syncRequestHeaderInfo.messageIdentifier = "readBatch";
-            req.Unit = "Exempel testskola";
+            req.Unit = unit;
             req.UnitDomain = "";
             req.CreateSecondarySchoolUnitMembership = true;
             var resp =    ExtClient.extReadBatch(req);

@@ -170,11 +170,12 @@ namespace PRIVITIA.Welfare.CustomSolutions.IMS.ServiceAgent.Tests
         [TestMethod]
         public void ReadBatchReadsTheUnitAsAtTheSearchDate()
         {
-            var batch = _agent.ReadBatch(new DateTime(2026, 2, 15));
+            var batch = _agent.ReadBatch(new DateTime(2026, 2, 15), "Exempel testskola");
 
             Assert.AreEqual("g3", batch.Groups.Single().sourcedId.identifier);
             Assert.AreEqual("p3", batch.Memberships.Single().member.memberSourcedId.identifier);
             Assert.AreEqual("p3", batch.Persons.Single().sourcedId.identifier);
+            Assert.AreEqual("g1", _agent.ReadBatch(new DateTime(2026, 2, 15), "Klass 7A").Groups.Single().sourcedId.identifier);
         }
 
         [TestMethod]
