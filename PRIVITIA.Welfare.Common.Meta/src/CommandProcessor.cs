@@ -332,10 +332,10 @@ namespace PRIVITIA.Welfare.Common.Meta
 						case Verbs.AddSystemValue: OnAddValue(result.SystemValueChangeSet, statement); continue;
 						case Verbs.OpenValue: OnOpenValue(result.DomainValueChangeSet, statement); continue;
 						case Verbs.SetValueState: OnSetValueState(result.DomainValueChangeSet, statement); continue;
-						case Verbs.SetDomainValueState: OnSetValueState(result.DomainValueChangeSet, statement); continue;
+						case Verbs.SetDomainValueState: OnSetValueState(this.GetValueChangeSet(result), statement); continue;
 						case Verbs.SetSystemValueState: OnSetValueState(result.SystemValueChangeSet, statement); continue;
 						case Verbs.RemoveValue: OnRemoveValue(result.DomainValueChangeSet, statement); continue;
-						case Verbs.RemoveDomainValue: OnRemoveValue(result.DomainValueChangeSet, statement); continue;
+						case Verbs.RemoveDomainValue: OnRemoveValue(this.GetValueChangeSet(result), statement); continue;
 						case Verbs.RemoveSystemValue: OnRemoveValue(result.SystemValueChangeSet, statement); continue;
 						case Verbs.CopyValue: this.OnCopyValue(result.DomainValueChangeSet, domainId, statement); continue;
 						case Verbs.CopyDomainValue: this.OnCopyValue(result.DomainValueChangeSet, domainId, statement); continue;

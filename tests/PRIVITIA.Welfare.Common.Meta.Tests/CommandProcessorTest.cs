@@ -26,7 +26,9 @@ second line
 RemoveValue|*-*|Common.Test.Old
 AddSystemValue|*|Common.System.Name|Sys
 SetDomain|D2
-AddDomainValue|*|Common.Test.Name|Other";
+AddDomainValue|*|Common.Test.Name|Other
+SetDomainValueState|Locked|*|Common.Test.Name
+RemoveDomainValue|*|Common.Test.Old";
 
         static CommandProcessor.ImportResult Parse(CommandProcessor processor, string script)
         {
@@ -62,7 +64,9 @@ AddDomainValue|*|Common.Test.Name|Other";
             Assert.AreEqual(ItemState.Deleted, values[2].State);
 
             Assert.AreEqual("Common.System.Name", result.SystemValueChangeSet.Single().Key);
-            Assert.AreEqual("Other", result.CurrentDomainResults["D2"].ValueChangeSet.Single().Value);
+            // the domain value verbs after SetDomain change that domain
+            CollectionAssert.AreEqual(new[] { "Common.Test.Name:Other", "Common.Test.Name:Locked", "Common.Test.Old:Deleted" },
+                result.CurrentDomainResults["D2"].ValueChangeSet.RawList.Select(i => i.Item.Key + ":" + (i.State == ItemState.Deleted ? "Deleted" : i.Item.Value ?? i.Item.State.ToString())).ToArray());
             Assert.IsTrue(result.UseOfNewValuesVerbs);
             Assert.AreEqual(MetaServiceResultCode.Success, result.OperationResult.Single().Code);
             StringAssert.Contains(result.OperationResult.Single().Text, "Verb: SetDomain");
