@@ -7,9 +7,11 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
 using PRIVITIA.Welfare.Common;
 using PRIVITIA.Welfare.Common.Configuration;
+using PRIVITIA.Welfare.Common.Data.Configuration;
 using WE.Deploy.Actions;
 using WE.Deploy.DAL;
 using WE.Deploy.Entities;
+using WE.Deploy.Gateways;
 
 namespace WE.Deploy.Tests
 {
@@ -47,6 +49,11 @@ namespace WE.Deploy.Tests
         /// <summary>Without domains, the configuration service is the one not set up; with them, one that lists them.</summary>
         private DeployAction CreateDeployAction(params string[] domains)
         {
+            return new DeployAction(CreateContext(domains));
+        }
+
+        private DeployContext CreateContext(string[] domains)
+        {
             var environment = new XmlEnvironmentConfigRepository(new XDocument(new XElement("Configuration",
                 new XElement("Roles", new XElement("Role", "Core")),
                 new XElement("Path", new XElement("Root", _root), new XElement("WindowsService", Path.Combine(_root, "services"))))), "Domain1");
@@ -61,7 +68,7 @@ namespace WE.Deploy.Tests
                 configuration.Setup(c => c.ListDomains()).Returns(domains.Select(id => Mock.Of<IConfigurationDomain>(d => d.DomainId == id)).ToList());
                 context.ConfigurationManager = configuration.Object;
             }
-            return new DeployAction(context);
+            return context;
         }
 
         private string CreatePackage(string name, string binary, string oldName = null, bool multiDomainTopShelf = false)
@@ -72,7 +79,7 @@ namespace WE.Deploy.Tests
             {
                 using (var writer = new StreamWriter(zip.CreateEntry("installation.config").Open()))
                 {
-                    writer.Write("<IisApp>" + (multiDomainTopShelf ? "<Type>TopShelfService</Type><MultiDomain>true</MultiDomain>" : "<Type>WindowsService</Type>") + (name == null ? "" : "<Name>" + name + "</Name>")
+                    writer.Write("<IisApp>" + (multiDomainTopShelf ? "<Type>TopShelfService</Type><MultiDomain>true</MultiDomain><OperationalWs><Path>http://localhost/[Domain]/Operational</Path><Installation>DomainSpecific</Installation></OperationalWs>" : "<Type>WindowsService</Type>") + (name == null ? "" : "<Name>" + name + "</Name>")
                         + "<DisplayName>WE Test Service</DisplayName><Executable>WE.TestService.exe</Executable><Roles><Role>Core</Role></Roles>"
                         + (oldName == null ? "" : "<OldNames><OldName>" + oldName + "</OldName></OldNames>") + "</IisApp>");
                 }
@@ -156,6 +163,28 @@ namespace WE.Deploy.Tests
                 Assert.AreEqual(ServiceState.Running, manager.GetState(ServiceName + "$" + domain));
                 Assert.AreEqual("WE Test Service (Instance: " + domain + ")", (string)StandInService(ServiceName + "$" + domain).Attribute("displayName"));
             }
+        }
+
+        [TestMethod]
+        public void AMultiDomainDeployFailsWhenAnEarlierDomainsOperationalInstallFails()
+        {
+            var manager = new ServiceManager(ScmAccessRights.AllAccess);
+            var domains = new[] { "Domain1", "Domain2" };
+            foreach (var domain in domains)
+            {
+                manager.Install(ServiceName + "$" + domain, "WE Test Service", Path.Combine(_root, "services", domain, "WE.TestService", "WE.TestService.exe"), ServiceBootFlag.AutoStart);
+            }
+            var gateway = new Mock<IOperationalWsGateway>();
+            gateway.Setup(g => g.Install(It.IsAny<OperationalWsConfig>(), It.IsAny<string>(), It.IsAny<DatabaseSourceAndAdminCredentials>(), It.IsAny<bool>()))
+                .Returns((OperationalWsConfig config, string domainId, DatabaseSourceAndAdminCredentials credentials, bool force) => config.Path.Contains("/Domain1/")
+                    ? new OperationalWsResult { Success = false, Steps = { new OperationalWsResultStep { Name = "Install", Message = "Domain1 refused", State = OperationalWsResultState.Failed } } }
+                    : new OperationalWsResult { Success = true });
+
+            var result = new DeployAction(CreateContext(domains), Mock.Of<IIisManager>(), gateway.Object, Mock.Of<IEndpointRepository>(), Mock.Of<IInstallationRepository>())
+                .Deploy(CreatePackage(ServiceName, "v2", multiDomainTopShelf: true));
+
+            Assert.IsFalse(result.Success);
+            Assert.AreEqual("Domain1 refused", result.Message);
         }
 
         [TestMethod]

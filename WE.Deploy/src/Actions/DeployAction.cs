@@ -442,7 +442,7 @@ namespace WE.Deploy.Actions
                         }
 
                         CleanIfNeeded(directory, appConfig, unzipAction);
-                        result.UnzipResult = unzipAction.Unzip(directory);
+                        result.UnzipResult += unzipAction.Unzip(directory);
                         ExpandLocalConfiguration(directory);
                         AddDomainToLocalConfiguration(directory, domain.DomainId);
 
@@ -504,7 +504,7 @@ namespace WE.Deploy.Actions
                             if (operationalWs)
                             {
                                 System.Threading.Thread.Sleep(OperationalWsDelayAfterInstallMs); // Give some time to the service to start 
-                                result.InstallResult = OperationalInstall(appConfig, 2);
+                                result.Add(domain.DomainId, new DeployResult { InstallResult = OperationalInstall(appConfig, 2) });
                             }
                         }
                     }
